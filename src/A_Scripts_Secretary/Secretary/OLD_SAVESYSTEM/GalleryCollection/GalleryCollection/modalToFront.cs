@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class modalToFront : MonoBehaviour {
+	
+
+    void OnEnable(){
+
+        transform.SetAsLastSibling();
+
+    }
+
+ }

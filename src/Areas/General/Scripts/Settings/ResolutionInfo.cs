@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ResolutionInfo 
+{
+    public int width = 0;
+    public int height = 0;
+}

@@ -1,0 +1,7 @@
+using System;
+using UnityEngine;
+
+public class AchievementData : MonoBehaviour
+{
+    public Achievement.Type achievementType;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public class UnityEventActivatable : Activatable
+{
+    public UnityEvent myUnityEvent;
+
+    protected override void VirtualActivate()
+    {
+        myUnityEvent.Invoke();
+    }
+}

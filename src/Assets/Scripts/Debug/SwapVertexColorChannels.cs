@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[ExecuteInEditMode()]
+public class SwapVertexColorChannels : MonoBehaviour
+{
+    
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StartLevelOnEnable : MonoBehaviour
+{
+    void OnEnable()
+    {
+        Singleton<LevelManager>.instance.LevelStart();
+    }
+}

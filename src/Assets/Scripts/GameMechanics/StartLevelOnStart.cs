@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StartLevelOnStart : MonoBehaviour
+{
+    void Start()
+    {
+        Singleton<LevelManager>.instance.LevelStart();
+    }
+}

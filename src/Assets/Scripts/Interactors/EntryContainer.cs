@@ -1,0 +1,48 @@
+using UnityEngine;
+
+public class EntryContainer : Container
+{
+    public DisplayDialog myDisplayDialog;
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+
+        DialogManager.storyAction += StoryAction;
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+
+        DialogManager.storyAction -= StoryAction;
+    }
+
+    private void StoryAction(string action)
+    {
+        if (action == "open_chest")
+        {
+            Open();
+            Singleton<ContainerInventory>.instance.OpenContainer(this);
+        }
+    }
+
+    protected override void Interacted_Generic(GameObject callerObject, bool secondaryInteract)
+    {
+        if(open == true)
+        {
+            Close();
+        }
+        else
+        {
+            // Player
+            if (callerObject.tag == "Player")
+            {
+                if (myDisplayDialog != null)
+                {
+                    myDisplayDialog.ShowDialog();
+                }
+            }
+        }
+    }
+}

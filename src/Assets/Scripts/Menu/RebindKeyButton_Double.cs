@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class RebindKeyButton_Double : RebindKeyButton
+{
+    public string secondaryKeyName = "";
+}

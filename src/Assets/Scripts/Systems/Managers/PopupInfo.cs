@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class PopupInfo {
+	public string text;
+    public JournalManager.PopupType type;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class FixedCamera : MonoBehaviour {
+
+    //! Public Members
+    public Camera myCamera;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+public class SetMegaFlowSourceOnTriggerEnter : MonoBehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Comment : MonoBehaviour
+{
+	[TextArea]
+	public string comment;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DoNotDestroyOnLoad : MonoBehaviour
+{
+	private void Start()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+}

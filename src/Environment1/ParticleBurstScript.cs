@@ -1,0 +1,15 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class ParticleBurstScript : MonoBehaviour {
+
+    public ParticleSystem targetSystem;
+
+    public void PlayBurst()
+    {
+        if (targetSystem != null)
+        {
+            targetSystem.Play();
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace FIMSpace.Basics
+{
+    public enum EFUpdateClock { Update, LateUpdate, FixedUpdate }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class PickupGeocacheActivatable : Activatable
+{
+    public Geocache myGeoCache;
+
+    protected override void VirtualActivate()
+    {
+        if (myGeoCache != null)
+        {
+            myGeoCache.GeocacheFound();
+        }
+    }
+}

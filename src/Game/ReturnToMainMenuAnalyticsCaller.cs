@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ReturnToMainMenuAnalyticsCaller : MonoBehaviour
+{
+	public void MakeAnalyticsCall()
+	{
+	}
+}

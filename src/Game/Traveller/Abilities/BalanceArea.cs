@@ -1,0 +1,6 @@
+using Cinemachine;
+
+public class BalanceArea : MobilityArea
+{
+	public CinemachinePath balancePath;
+}

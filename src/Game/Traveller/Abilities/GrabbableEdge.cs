@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class GrabbableEdge : MonoBehaviour
+{
+	void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class JumpSpot : MonoBehaviour
+{
+    public Transform endPoint;
+
+    public float jumpPower;
+}

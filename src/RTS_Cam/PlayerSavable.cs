@@ -1,0 +1,79 @@
+using System;
+using CMSimpleJSON;
+using UnityEngine;
+
+public class PlayerSavable : Saveable
+{
+	public PlayerCharacter thePlayer;
+	public Rigidbody playerRigidbody;
+	public Collider playerCollider;
+
+	public override JSONClass SaveMe()
+	{
+		JSONClass jsonclass = base.SaveMe();
+		try
+		{
+			jsonclass["position"] = thePlayer.transform.position.x + ":" + thePlayer.transform.position.y + ":" + thePlayer.transform.position.z;
+			jsonclass["rotation"] = thePlayer.transform.localEulerAngles.x + ":" + thePlayer.transform.localEulerAngles.y + ":" + thePlayer.transform.localEulerAngles.z;
+		}
+		catch (Exception ex)
+		{
+			throw ex;
+		}
+		return jsonclass;
+	}
+
+	public override void LoadMe(JSONNode loadedData)
+	{
+		base.LoadMe(loadedData);
+		try
+		{
+			if ((string)loadedData["uniqueId"] == uniqueId)
+			{
+				Vector3 zero = Vector3.zero;
+				string[] array = ((string)loadedData["position"]).Split(new char[]
+				{
+					':'
+				});
+				if (array.Length > 2)
+				{
+					zero.x = float.Parse(array[0]);
+					zero.y = float.Parse(array[1]);
+					zero.z = float.Parse(array[2]);
+				}
+				thePlayer.transform.position = zero;
+				zero = Vector3.zero;
+				string[] array2 = ((string)loadedData["rotation"]).Split(new char[]
+				{
+					':'
+				});
+				if (array2.Length > 2)
+				{
+					zero.x = float.Parse(array2[0]);
+					zero.y = float.Parse(array2[1]);
+					zero.z = float.Parse(array2[2]);
+				}
+				thePlayer.transform.localEulerAngles = zero;
+				thePlayer.m_AnimateVertically = false;
+				playerRigidbody.useGravity = true;
+				playerCollider.isTrigger = false;
+				thePlayer.myAnimator.SetBool("Crouch", false);
+				thePlayer.myAnimator.SetBool("MobilityMode", false);
+				thePlayer.myAnimator.SetBool("Smelling", false);
+				thePlayer.myAnimator.SetBool("OnLadder", false);
+				thePlayer.myAnimator.SetBool("Pushing", false);
+				thePlayer.myAnimator.SetBool("InBarrel", false);
+				thePlayer.myAnimator.SetBool("OnLedge", false);
+				thePlayer.myAnimator.SetBool("AtLedge", false);
+				thePlayer.myAnimator.SetBool("InSqueezehole", false);
+				thePlayer.myAnimator.SetBool("Cranking", false);
+				thePlayer.myAnimator.SetBool("OnZipline", false);
+				thePlayer.myAnimator.SetBool("OnBalance", false);
+			}
+		}
+		catch (Exception ex)
+		{
+			throw ex;
+		}
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Sense_AI : Base_Sense_AI {
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GroupWithWayglass : MonoBehaviour
+{
+    public PlayerAIGroupMember myGroupScript;
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CompleteLevelOnEnable: MonoBehaviour {
+	private void OnEnable () {
+		LevelManager.instance.LevelComplete();
+	}
+}

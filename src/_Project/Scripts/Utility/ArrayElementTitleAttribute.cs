@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ArrayElementTitleAttribute : PropertyAttribute
+{
+    public string Varname;
+
+    public ArrayElementTitleAttribute(string ElementTitleVar)
+    {
+        Varname = ElementTitleVar;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class RefugeeWaypoint : MonoBehaviour {
+
+    public RefugeeManager.WaypointType myWaypointType = RefugeeManager.WaypointType.none;
+    public Item itemAtWaypoint;
+}
