@@ -239,7 +239,7 @@ public class ControlManager : Singleton<ControlManager>
         yield return new WaitForSecondsRealtime(delay);
         EnablePlayerControls(caller, types);
     }
-    public void DisableAllPlayerControls(MonoBehaviour caller)
+    public void DisableAllPlayerControls(MonoBehaviour caller = null)
     {
         if (debug) Debug.Log("ControlManager.DisableAllPlayerControls(" + (caller != null ? caller.name : "NULL") + ")", caller);
         DisablePlayerControls(caller, ControlType.Movement, ControlType.Camera, ControlType.Interaction, ControlType.Mobility, ControlType.Tools, ControlType.Notebook, ControlType.Grouping, ControlType.Lantern, ControlType.ActiveSense);

@@ -257,13 +257,13 @@ public class AchievementManager : Singleton<AchievementManager>
     }
 
     //This should only be used to set the achievement values (and not store any in-game progress towards reaching it)
-    public void SetAchievementStatus(Achievement.Type type, bool newStatus)
+    public void SetAchievementStatus(Achievement.Type type, bool status)
     {
-        if (debug) Debug.Log("Setting achievement with type: " + type + " to: " + newStatus, this);
+        if (debug) Debug.Log("Setting achievement with type: " + type + " to: " + status, this);
 
         for (int i = 0; i < achievements.Count; ++i)
             if (achievements[i].type == type)
-                SetAchievementStatus(i, newStatus);
+                SetAchievementStatus(i, status);
     }
 
     //This should only be used to set the achievement values (and not store any in-game progress towards reaching it)

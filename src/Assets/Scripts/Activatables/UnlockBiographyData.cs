@@ -23,13 +23,13 @@ public class UnlockBiographyData : Activatable
 
     public void Register()
     {
-        if(unlockBiography && character != BiographyData.Character.None)
+        if(unlockBiography && character != BiographyData.Character.Unspecified)
             Singleton<ProgressionManager>.instance.RegisterUnlockableBiography(character);
     }
 
     protected override void VirtualActivate()
     {
-        if(character != BiographyData.Character.None)
+        if(character != BiographyData.Character.Unspecified)
 
         {
             BiographyData data = Singleton<NotebookManager>.instance.GetBiographyDataForCharacter(character);

@@ -49,7 +49,7 @@ public class MultiStepAchievement : MonoBehaviour {
 
     public void CheckSteps() {
         if ( mySteps != null && mySteps.Count > 0 ) {
-            if ( achievement != Achievement.Type.NONE ) {
+            if ( achievement != Achievement.Type.none ) {
                 if ( CheckSteps( mySteps ) ) {
                     Debug.Log( "MultiStepAchievement requirements met!  TRIGGERING ACHIEVEMENT: " + achievement.ToString() );
                     Singleton<AchievementManager>.instance.SetAchievementStatus( achievement, true );

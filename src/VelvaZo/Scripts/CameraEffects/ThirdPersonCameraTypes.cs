@@ -9,6 +9,6 @@ namespace ThirdPersonCamera
         public float distanceFromTarget;
     }
 
-    public enum CameraMode { Always, Hold }
+    public enum CameraMode { Always, Hold, Toggle }
 
 }

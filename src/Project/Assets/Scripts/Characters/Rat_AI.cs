@@ -1842,7 +1842,7 @@ public class Rat_AI : Base_Smell_AI {
         }
     }
 
-    public void GetHit (GameObject hittingObject, float stunTime) {
+    public void GetHit (GameObject hittingObject, float stunTime = 0f) {
         if(ratInterrupted != null)
         {
             ratInterrupted(this);

@@ -1,0 +1,4 @@
+// The namespace that ScentManager imports.
+namespace ZalraFen.GameOver.TheEnd
+{
+}

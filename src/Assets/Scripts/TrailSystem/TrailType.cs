@@ -1,0 +1,9 @@
+// Who left a trail.
+public enum TrailType
+{
+    None,
+    Player,
+    Mouse,
+    Rat,
+    Scumsnout
+}

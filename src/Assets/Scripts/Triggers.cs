@@ -1,0 +1,4 @@
+// The namespace that MasterAudioSaveable imports.
+namespace Triggers
+{
+}

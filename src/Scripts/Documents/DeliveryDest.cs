@@ -1,0 +1,5 @@
+// The mailboxes that mail is delivered to.
+public enum DeliveryDest
+{
+    None
+}

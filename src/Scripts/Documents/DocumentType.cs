@@ -1,0 +1,10 @@
+// The kinds of document the player collects.
+public enum DocumentType
+{
+    All,
+    Lore,
+    Mail,
+    Memoir,
+    Recipe,
+    Riddle
+}

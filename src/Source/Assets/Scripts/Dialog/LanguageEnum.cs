@@ -1,0 +1,5 @@
+// The languages of the subtitles.
+public enum LanguageEnum
+{
+    English
+}

@@ -1,0 +1,7 @@
+// How an activatable changes a boolean state.
+public enum BooleanStateChange
+{
+    True,
+    False,
+    Toggle
+}
