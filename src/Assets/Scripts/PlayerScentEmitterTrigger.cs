@@ -53,9 +53,9 @@ public class PlayerScentEmitterTrigger : MonoBehaviour {
 		Debug.Log ("OverrideScentType with type "+newType);
 		if (myParticleSystem != null) {
 			var em = myParticleSystem.emission;
-			em.enabled = (newType != ScentManager.ScentObjectType.UnknownScent);
+			em.enabled = (newType != ScentManager.ScentObjectType.None);
 		}
-		if (newType != ScentManager.ScentObjectType.UnknownScent) {
+		if (newType != ScentManager.ScentObjectType.None) {
 		myCurrentScentType = newType;
 		UpdateScentTexture();
 		}

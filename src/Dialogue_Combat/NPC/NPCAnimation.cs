@@ -119,7 +119,7 @@ public class NPCAnimation : CharacterAnimation
             //If there is a Nav Mesh Agent
             if (myNavMeshAgent.enabled)
             {
-                if(myAI.myNavigationSpeed == Base_Sense_AI.NavigationSpeed.Stationary)
+                if(myAI.myNavigationSpeed == AIEnum.NavigationSpeed.Stationary)
                 {
                     move = Vector2.zero;
                 }
@@ -189,7 +189,7 @@ public class NPCAnimation : CharacterAnimation
                 {
                     animatorForward = functionInputMove.z;
 
-                    if (myAI.myNavigationSpeed != Base_Sense_AI.NavigationSpeed.Stationary)
+                    if (myAI.myNavigationSpeed != AIEnum.NavigationSpeed.Stationary)
                     {
                         animatorForward = functionInputMove.z / myAI.CurrentSpeedModeModifier(myAI.myNavigationSpeed);
                     }

@@ -48,7 +48,7 @@ public class NPCMoleAnimation : NPCAnimation
 
     public void FinishEnterBurrow()
     {
-        if (myAI != null && myAI.GetType() == typeof(Refugee_AI) && ((Refugee_AI)myAI).currentDigStage == Refugee_AI.DigStages.EnterWalls)
+        if (myAI != null && myAI.GetType() == typeof(Refugee_AI) && ((Refugee_AI)myAI).currentDigStage == Refugee_AI.DigStages.Enter)
         {
             if (myDigParticleSystem != null)
             {

@@ -27,6 +27,12 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>
 
     protected virtual void Awake()
     {
+        PerformCommonAwakeFunctions();
+    }
+
+    // Takes the instance unless another copy holds it already, then runs the waiting callbacks.
+    protected void PerformCommonAwakeFunctions()
+    {
         if (instance != null && instance != this)
         {
             Destroy(gameObject);

@@ -52,7 +52,8 @@ public class RefugeeManager : Singleton<RefugeeManager>
         Hide,
         Gather,
         RidePlatform,
-        BuddyActivate
+        BuddyActivate,
+        none
     }
 
     public enum RefugeeID

@@ -6,8 +6,8 @@ using Random = UnityEngine.Random;
 public class ScentObject : MonoBehaviour {
     [Header("Basic Scent Info")]
 
-    public ScentManager.ScentObjectType myType = ScentManager.ScentObjectType.Environment;
-    public ScentManager.ScentObjectFreshness myFreshness = ScentManager.ScentObjectFreshness.Normal;
+    public ScentManager.ScentObjectType myType = ScentManager.ScentObjectType.None;
+    public ScentManager.ScentObjectFreshness myFreshness = ScentManager.ScentObjectFreshness.Neutral;
 
     public ScentPoolCaller baseNote;
     public ScentPoolCaller middleNote;
@@ -118,7 +118,7 @@ public class ScentObject : MonoBehaviour {
             }
 
             if (data != null) {
-                ApplyNoteDataToScentPoolCaller(ref freshnessNote, data, (myCurrentFreshness != ScentManager.ScentObjectFreshness.Normal));
+                ApplyNoteDataToScentPoolCaller(ref freshnessNote, data, (myCurrentFreshness != ScentManager.ScentObjectFreshness.Neutral));
             } else {
                 Debug.LogWarning("The ScentManager did not resolve data for freshness note!\n" +
                     "Current Freshness: " + myCurrentFreshness.ToString(), freshnessNote);
@@ -186,7 +186,7 @@ public class ScentObject : MonoBehaviour {
                 myScentEffectVisualizer.StartEffect(newType, duration);
             }
         } else if (myScentEffectVisualizer != null) {
-            if (((newType == myType) || ((newType == ScentManager.ScentObjectType.Environment) && (duration == -100)))) {
+            if (((newType == myType) || ((newType == ScentManager.ScentObjectType.None) && (duration == -100)))) {
                 myScentEffectVisualizer.StopEffects();
             } else {
                 myScentEffectVisualizer.StartEffect(newType);

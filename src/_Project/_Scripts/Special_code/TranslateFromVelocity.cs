@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class TranslateFromVelocity : MonoBehaviour {
 
-    public LocalSpin.Axis axis = LocalSpin.Axis.In;
+    public LocalSpin.Axis axis = LocalSpin.Axis.Vertical;
     private Vector3 translationAxis;
     public float minPosition;
     public float maxPosition;
@@ -33,7 +33,7 @@ public class TranslateFromVelocity : MonoBehaviour {
             manipulationVector.z = newValue;
         } else if (axis == LocalSpin.Axis.Horizontal) {
             manipulationVector.x = newValue;
-        } else if (axis == LocalSpin.Axis.In) {
+        } else if (axis == LocalSpin.Axis.Vertical) {
             manipulationVector.y = newValue;
 
         }

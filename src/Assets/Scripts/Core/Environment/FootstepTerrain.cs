@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [System.Serializable]
-public enum TerrainTags {Unknown, TypeA, TypeB, TypeC, TypeD, TypeE, TypeF, TypeG, TypeH, TypeI};
+public enum TerrainTags {Unknown, TypeA, TypeB, TypeC, TypeD, TypeE, TypeF, TypeG, TypeH, TypeI, Terrain};
 
 [System.Serializable]
 public class TagStringAssociation

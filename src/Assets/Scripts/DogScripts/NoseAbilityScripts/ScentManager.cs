@@ -165,7 +165,8 @@ public class ScentManager : Singleton<ScentManager>
         Valerian,
         Vanilla,
         Eggplant,
-        Pineapple
+        Pineapple,
+        Flour
     }
 
     [Serializable]

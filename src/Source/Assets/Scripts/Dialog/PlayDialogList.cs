@@ -167,7 +167,7 @@ public class PlayDialogList : Activatable
                     {
                         if (baseSenseAI.currentTarget != null)
                         {
-                            if(baseSenseAI.currentTarget.myType == AITargetManager.AITargetType.Enemy ||
+                            if(baseSenseAI.currentTarget.myType == AITargetManager.AITargetType.Player ||
                                 baseSenseAI.currentTarget.myType == AITargetManager.AITargetType.Refugee ||
                                 baseSenseAI.currentTarget.myType == AITargetManager.AITargetType.Sound ||
                                 baseSenseAI.currentTarget.myType == AITargetManager.AITargetType.Scent)
