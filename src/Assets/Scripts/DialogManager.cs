@@ -538,7 +538,7 @@ public class DialogManager : Singleton<DialogManager> {
         Debug.Log(story.state.ToJson());
     }
 
-    public void StartStory(string chapter, Transform speakerTransform)
+    public void StartStory(string chapter, Transform speakerTransform = null)
     {
         if (debug)
         {

@@ -328,7 +328,7 @@ public class Scumsnout_AI_LilygroveTownSquare : Base_Sense_AI {
         if (debug) {
             Debug.Log ("Scumsnout_AI_LilygroveTownSquare.ReceiveTarget(" + newTarget.name + ")", this);
         }
-        if (newTarget.myType == AIEnum.AITargetType.Player) {
+        if (newTarget.myType == AITargetManager.AITargetType.Player) {
 
             ignoredAIDestructables.Clear ();
             for (int i = currentAIDestructables.Count - 1; i >= 0; i--) {

@@ -129,9 +129,4 @@ public static class AIEnum
         Stoat,
         Stoat_Mila
     }
-
-    public enum AITargetType
-    {
-        Player
-    }
 }

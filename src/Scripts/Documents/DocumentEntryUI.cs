@@ -1,0 +1,22 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+// One row of a notebook document list; clicking it asks the document manager to show the document.
+public class DocumentEntryUI : MonoBehaviour
+{
+    public Text title;
+
+    public DocumentObj myDocument;
+    public DocumentUIManager myManager;
+
+    public Selectable mySelectable;
+    public SelectableDynamicScrollviewElement mySDSE;
+
+    public void ShowDocument()
+    {
+        if (myManager != null && myDocument != null)
+        {
+            myManager.ShowDocument(myDocument.documentType, myDocument.documentImage);
+        }
+    }
+}
