@@ -24,7 +24,7 @@ public static class Program
     }
 
     // One typed line: "wait N", "screen", "key W" / "key W up", "press Jump" / "release Jump",
-    // "move X Y" (the Move action), "value Action X [Y]", "scheme Gamepad", "click ButtonName", "quit".
+    // "move X Y" (the move axes), "value Action X [Y]", "scheme Gamepad", "click ButtonName", "quit".
     public static void Command(string line)
     {
         if (line.Length == 0 || line.StartsWith("#")) return;
@@ -38,7 +38,10 @@ public static class Program
                 foreach (string text in UIScreen.ActiveTexts()) Console.WriteLine("screen: " + text);
                 return;
             case "key":
-                Input.SetKey(Enum.Parse<KeyCode>(w[1], true), w.Length < 3 || w[2] != "up");
+                bool down = w.Length < 3 || w[2] != "up";
+                if (Enum.TryParse(w[1], true, out KeyCode key)) Input.SetKey(key, down);
+                string control = "<Keyboard>/" + char.ToLowerInvariant(w[1][0]) + w[1].Substring(1);
+                if (down) InputFeed.PressControl(control); else InputFeed.ReleaseControl(control);
                 break;
             case "press":
                 InputFeed.Press(w[1]);
@@ -47,7 +50,8 @@ public static class Program
                 InputFeed.Release(w[1]);
                 break;
             case "move":
-                InputFeed.SetValue("Move", new Vector2(float.Parse(w[1]), float.Parse(w[2])));
+                InputFeed.SetValue("MoveHorizontal", float.Parse(w[1]));
+                InputFeed.SetValue("MoveVertical", float.Parse(w[2]));
                 break;
             case "value":
                 if (w.Length > 3) InputFeed.SetValue(w[1], new Vector2(float.Parse(w[2]), float.Parse(w[3])));

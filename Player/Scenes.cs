@@ -1,32 +1,243 @@
 // The build's scenes as the host's builders: each creates the scene's objects, adds the game's components
 // and sets their serialized fields, as Unity does when it loads the scene. No game logic lives here.
+using System.Collections.Generic;
+using System.Reflection;
+using DarkTonic.MasterAudio;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class Scenes
 {
     public const string First = "Splash";
+    public const string Title = "Title";
+    public const string MainMenu = "Main Menu";
+    public const string Level = "Dev_Level_1_HilltopCamp_Combined";
 
     public static void RegisterAll()
     {
         SceneManager.Register("Splash", Splash);
         SceneManager.Register("Managers", Managers);
-        SceneManager.Register("MainMenu", MainMenu);
+        SceneManager.Register(Title, TitleScreen);
+        SceneManager.Register(MainMenu, Menu);
+        SceneManager.Register(Level, LevelScene);
+    }
+
+    static T Add<T>(string name, Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
+    }
+
+    // The scene's plain objects behind a manager's references: every unset engine-type reference (a UI text, an image,
+    // an animator, a panel object...) gets a blank object of its own under the manager, as the scene would hold one.
+    static T Wired<T>(T component) where T : Component
+    {
+        for (var t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(component) as Object != null) continue;
+                if (f.FieldType == typeof(GameObject))
+                {
+                    var go = new GameObject(f.Name);
+                    go.transform.SetParent(component.transform, false);
+                    go.SetActive(false);
+                    f.SetValue(component, go);
+                }
+                else if (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(Object).Assembly && !f.FieldType.IsAbstract
+                    && f.FieldType != typeof(Transform) && f.FieldType != typeof(Camera))
+                {
+                    var go = new GameObject(f.Name);
+                    go.transform.SetParent(component.transform, false);
+                    f.SetValue(component, go.AddComponent(f.FieldType));
+                    go.SetActive(false);
+                }
+            }
+        }
+        return component;
+    }
+
+    static Text Label(string name, Transform parent, string text = "")
+    {
+        var label = Add<Text>(name, parent);
+        label.text = text;
+        return label;
+    }
+
+    static Button MenuButton(string name, Transform parent, string caption)
+    {
+        var button = Add<Button>(name, parent);
+        button.gameObject.AddComponent<Image>();
+        Label(name + " Text", button.transform, caption);
+        return button;
     }
 
     static void Splash()
     {
-        new GameObject("Splash");
+        var splash = Add<RunSplashOperations>("Splash");
+        splash.managersSceneName = "Managers";
+        splash.mainMenuSceneName = Title;
+        splash.mainMenuLoadDelay = 1f;
     }
 
+    // The game's input actions, in the maps and control schemes that KeybindsManager reads.
+    public static InputActionAsset GameActions()
+    {
+        var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+        var game = asset.AddActionMap("GameActions");
+        var vertical = game.AddAction("MoveVertical", InputActionType.PassThrough);
+        vertical.AddCompositeBinding("1DAxis").With("negative", "<Keyboard>/s", "Keyboard").With("positive", "<Keyboard>/w", "Keyboard");
+        vertical.AddBinding("<Gamepad>/leftStick/y", "Xbox;PS4");
+        var horizontal = game.AddAction("MoveHorizontal", InputActionType.PassThrough);
+        horizontal.AddCompositeBinding("1DAxis").With("negative", "<Keyboard>/a", "Keyboard").With("positive", "<Keyboard>/d", "Keyboard");
+        horizontal.AddBinding("<Gamepad>/leftStick/x", "Xbox;PS4");
+        game.AddAction("LookVertical", InputActionType.PassThrough, "<Mouse>/delta/y", "Keyboard");
+        game.AddAction("LookHorizontal", InputActionType.PassThrough, "<Mouse>/delta/x", "Keyboard");
+        var buttons = new Dictionary<string, string>
+        {
+            { "Interact", "e" }, { "MobilityAction", "space" }, { "Jump", "space" }, { "Dash", "leftShift" }, { "ToggleDash", "capsLock" },
+            { "Slingshot", "q" }, { "SlingshotCancelPull", "x" }, { "FireSlingshot", "f" }, { "ActiveScent", "r" },
+            { "DropFromLedge", "c" }, { "ClimbUpLedge", "space" }, { "DescendToLedge", "c" }, { "ExitWayglass", "escape" },
+        };
+        foreach (var b in buttons) game.AddAction(b.Key, InputActionType.PassThrough, "<Keyboard>/" + b.Value, "Keyboard");
+        var toggles = asset.AddActionMap("ToggleActions");
+        foreach (var b in new[] { "TogglePause:escape", "ToggleNotebook:tab", "ToggleMapPanel:m", "ToggleObjectivesPanel:o", "ToggleProgressPanel:p",
+            "ToggleDocumentsPanel:j", "ToggleScentsPanel:k", "ToggleBiographiesPanel:b", "NextNotebookTab:period", "PrevNotebookTab:comma" })
+            toggles.AddAction(b.Split(':')[0], InputActionType.PassThrough, "<Keyboard>/" + b.Split(':')[1], "Keyboard");
+        var gui = asset.AddActionMap("GUIActions");
+        foreach (var b in new[] { "MenuConfirm:enter", "CloseMenu:escape", "ContinueDialog:space", "SkipAllDialog:backspace", "MenuViewControls:v" })
+            gui.AddAction(b.Split(':')[0], InputActionType.PassThrough, "<Keyboard>/" + b.Split(':')[1], "Keyboard");
+        return asset;
+    }
+
+    // Every manager singleton that the game's code looks up, kept across scene loads. Those that others reach
+    // from their Awake or OnEnable come first, as the game's own scene has them awake first.
     static void Managers()
     {
-        var root = new GameObject("Managers");
-        new GameObject("ScreenFade").AddComponent<ScreenFade>().transform.SetParent(root.transform);
+        var root = Add<DoNotDestroyOnLoad>("Managers").transform;
+        Wired(Add<ScreenFade>("ScreenFade", root));
+        Wired(Add<EventSystem>("EventSystem", root));
+        Wired(Add<MasterAudio>("MasterAudio", root));
+        Wired(Add<PlaylistController>("PlaylistController", root));
+
+        var input = Add<PlayerInput>("PlayerInput", root);
+        input.actions = GameActions();
+        input.defaultActionMap = "GameActions";
+        input.defaultControlScheme = "Keyboard";
+        Add<KeybindsManager>("KeybindsManager", root).playerInput = input;
+
+        Wired(Add<DebugMode>("DebugMode", root));
+        Wired(Add<UIManager>("UIManager", root));
+        Wired(Add<CursorManager>("CursorManager", root));
+        Wired(Add<ControlManager>("ControlManager", root));
+        Wired(Add<ControlLookupManager>("ControlLookupManager", root));
+        var inventory = Wired(Add<PlayerInventory>("PlayerInventory", root));
+        var notebook = Wired(Add<NotebookManager>("NotebookManager", root));
+        notebook.playerInv = inventory;
+        notebook.loreUIManager = Wired(Add<DocumentUIManager>("LoreUIManager", notebook.transform));
+        Wired(Add<JournalManager>("JournalManager", root));
+        Wired(Add<ObjectiveManager>("ObjectiveManager", root));
+        Wired(Add<PlayerManager>("PlayerManager", root));
+        var icons = Wired(Add<WorldspaceIconManager>("WorldspaceIconManager", root));
+        icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
+        icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform));
+        Wired(Add<SettingsManager>("SettingsManager", root));
+        var levelManager = Add<LevelManager>("LevelManager", root);
+        levelManager.fallbackLevel = MainMenu;
+        Wired(Add<ProgressionManager>("ProgressionManager", root));
+        Wired(Add<PlayerDocumentManager>("PlayerDocumentManager", root));
+        Wired(Add<PlayerAIGroupManager>("PlayerAIGroupManager", root));
+        Wired(Add<AchievementManager>("AchievementManager", root));
+        Wired(Add<RankManager>("RankManager", root));
+        Wired(Add<ScentManager>("ScentManager", root));
+        Wired(Add<AITargetManager>("AITargetManager", root));
+        Wired(Add<AISquawkManager>("AISquawkManager", root));
+        Wired(Add<SaveManager>("SaveManager", root)).startingScene = Level;
+        Wired(Add<PauseManager>("PauseManager", root));
+        Wired(Add<DialogManager>("DialogManager", root));
+        Wired(Add<MailBag>("MailBag", root));
+        Wired(Add<ContainerInventory>("ContainerInventory", root));
+        Wired(Add<GameSaveManager>("GameSaveManager", root));
+        Wired(Add<AnalyticsManager>("AnalyticsManager", root));
+        Wired(Add<FootStepManager>("FootStepManager", root));
+        Wired(Add<RumbleManager>("RumbleManager", root));
+        Wired(Add<NarrationManager>("NarrationManager", root));
+        Wired(Add<CameraShakeManager>("CameraShakeManager", root));
     }
 
-    static void MainMenu()
+    static void TitleScreen()
     {
-        new GameObject("MainMenu");
+        var canvas = Add<Canvas>("Title Canvas").transform;
+        var title = Add<TitleScreenManager>("TitleScreenManager", canvas);
+        title.sceneToLoad = MainMenu;
+        title.waitTillShowPrompt = 2f;
+        title.pressKeyText = Label("Press Key Text", canvas);
+        title.savePanel = Label("Save Notice", canvas, "This game saves automatically at checkpoints.").gameObject;
+        title.savePanel.SetActive(false);
+    }
+
+    static void Menu()
+    {
+        var canvas = Add<Canvas>("Main Menu Canvas").transform;
+        Label("Menu Title", canvas, "Main Menu");
+
+        var continueButton = MenuButton("Continue", canvas, "Continue");
+        var continueLoader = continueButton.gameObject.AddComponent<LoadScene>();
+        var continueFromSave = continueButton.gameObject.AddComponent<ContinueFromSave>();
+        continueFromSave.myButton = continueButton;
+        continueFromSave.myImage = continueButton.GetComponent<Image>();
+        continueFromSave.loader = continueLoader;
+        continueFromSave.specificLevelCheck = "";
+        continueButton.onClick.AddListener(continueFromSave.ContinueSave);
+
+        var newGame = MenuButton("New Game", canvas, "New Game");
+        var newGameLoader = newGame.gameObject.AddComponent<LoadScene>();
+        var startNewSave = newGame.gameObject.AddComponent<StartNewSave>();
+        startNewSave.myButton = newGame;
+        startNewSave.loader = newGameLoader;
+        startNewSave.characterSetBehavior = StartNewSave.CharacterSetBehavior.Select;
+
+        var selectPanel = new GameObject("Character Select");
+        selectPanel.transform.SetParent(canvas, false);
+        var sophia = MenuButton("Sophia", selectPanel.transform, "Sophia");
+        var liam = MenuButton("Liam", selectPanel.transform, "Liam");
+        startNewSave.characterSelectPanel = selectPanel;
+        startNewSave.defaultCharacterSelectSelectable = sophia;
+        sophia.onClick.AddListener(startNewSave.SelectSophia);
+        liam.onClick.AddListener(startNewSave.SelectLiam);
+        selectPanel.SetActive(false);
+        newGame.onClick.AddListener(startNewSave.StartNewGame);
+    }
+
+    static void LevelScene()
+    {
+        Add<LevelSaveManager>("LevelSaveManager");
+        Add<RefugeeManager>("RefugeeManager");
+        Add<TrailManager>("TrailManager");
+        Add<NoiseManager>("NoiseManager");
+
+        var ground = Add<BoxCollider>("Ground");
+        ground.size = new Vector3(200f, 1f, 200f);
+        ground.transform.position = new Vector3(0f, -0.5f, 0f);
+
+        var camera = Add<Camera>("Main Camera");
+        camera.tag = "MainCamera";
+        camera.transform.position = new Vector3(0f, 3f, -6f);
+
+        var player = new GameObject("Player");
+        player.tag = "Player";
+        player.transform.position = new Vector3(0f, 0.05f, 0f);
+        player.AddComponent<Rigidbody>();
+        player.AddComponent<CapsuleCollider>();
+        player.AddComponent<Animator>();
+        player.AddComponent<PlayerScoutAudio>();
+        player.AddComponent<PlayerMovement_Scout>();
+
+        var hud = Add<Canvas>("HUD").transform;
+        Label("Level Name", hud, "Hilltop Camp");
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,6 +19,22 @@ namespace Game.Tests
             Directory.CreateDirectory(dataDir);
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
             EngineLoop.Reset();
+        }
+
+        // The program's start: the host's scenes, then Splash, as Player/ does.
+        protected static void StartGame()
+        {
+            Scenes.RegisterAll();
+            SceneManager.LoadScene(Scenes.First);
+            EngineLoop.RunFrames(1);
+        }
+
+        // The Managers scene alone (every manager singleton), for a job that runs inside a level.
+        protected static void LoadManagers()
+        {
+            Scenes.RegisterAll();
+            SceneManager.LoadScene("Managers", LoadSceneMode.Additive);
+            EngineLoop.RunFrames(2);
         }
 
         public void Dispose()

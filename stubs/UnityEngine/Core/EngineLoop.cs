@@ -54,7 +54,12 @@ namespace UnityEngine
         // Clears every object, scene, timer and clock: a fresh player for the next run or test.
         public static void Reset()
         {
-            foreach (var go in AllGameObjects.ToArray()) if (go) go.m_Destroyed = true;
+            foreach (var go in AllGameObjects.ToArray())
+                if (go && go.transform.parent == null)
+                {
+                    try { DestroyNow(go); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
             AllGameObjects.Clear(); Assets.Clear(); s_DestroyQueue.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
             s_FixedAccumulator = 0f; Frame = 0; QuitRequested = false;
             Time.ResetClock();

@@ -78,6 +78,7 @@ namespace UnityEngine
                 foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (rt != null && GetComponent(rt) == null && !rt.IsAbstract) AddComponent(rt);
             var c = (Component)Activator.CreateInstance(type, true);
+            SerializedFields.FillDefaults(c, 0);
             c.m_GameObject = this;
             m_Components.Add(c);
             if (c is Behaviour b && m_ActiveInHierarchy) b.ActiveChanged(true);

@@ -78,7 +78,7 @@ namespace UnityEngine.SceneManagement
             if (!scene.isLoaded) return false;
             var old = new Scene(s_Active);
             s_Active = scene.m_Data;
-            if (old != scene) activeSceneChanged?.Invoke(old, scene);
+            if (old != scene) Raise(activeSceneChanged, old, scene);
             return true;
         }
         public static Scene GetSceneAt(int index) { return new Scene(s_Loaded[index]); }
@@ -123,6 +123,17 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
+        // Each listener is called on its own: an exception in one is logged and the others still run, as in Unity.
+        static void Raise(Delegate handlers, params object[] args)
+        {
+            if (handlers == null) return;
+            foreach (var d in handlers.GetInvocationList())
+            {
+                try { d.DynamicInvoke(args); }
+                catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            }
+        }
+
         static int IndexOf(string name) { return s_Builders.FindIndex(b => b.Key == name); }
         static string NameOf(int index) { return index >= 0 && index < s_Builders.Count ? s_Builders[index].Key : "#" + index; }
 
@@ -153,9 +164,9 @@ namespace UnityEngine.SceneManagement
                 var old = new Scene(s_Active);
                 s_Active = data;
                 Time.LevelLoaded();
-                activeSceneChanged?.Invoke(old, scene);
+                Raise(activeSceneChanged, old, scene);
             }
-            sceneLoaded?.Invoke(scene, mode);
+            Raise(sceneLoaded, scene, mode);
         }
 
         static void Unload(SceneData data)
@@ -166,7 +177,7 @@ namespace UnityEngine.SceneManagement
             data.loaded = false;
             s_Loaded.Remove(data);
             if (s_Active == data) s_Active = s_Loaded.LastOrDefault();
-            if (data != s_Untitled) sceneUnloaded?.Invoke(scene);
+            if (data != s_Untitled) Raise(sceneUnloaded, scene);
         }
 
         internal static void ResetScenes()
