@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ActivationTests : GameTest
+    {
+        // Counts its activations, as any Activatable a scene links to.
+        class Probe : Activatable
+        {
+            public int count;
+            protected override void VirtualActivate() { count++; }
+        }
+
+        static Probe MakeProbe(string name = "Probe")
+        {
+            return new GameObject(name).AddComponent<Probe>();
+        }
+
+        static GameObject Ball(string tag, Vector3 position)
+        {
+            var ball = new GameObject("Ball " + tag) { tag = tag };
+            ball.transform.position = position;
+            ball.AddComponent<Rigidbody>();
+            ball.AddComponent<SphereCollider>().radius = 0.25f;
+            return ball;
+        }
+
+        // J14: a PhysicsEventActivator's trigger collider fires its activatable (after the activatable's delay) when a
+        // Player-tagged Rigidbody falls into it in a physics step; another tag doesn't fire it, and numActivates runs out.
+        [Fact]
+        public void PhysicsTriggerFiresItsActivatableAfterTheDelay()
+        {
+            LoadManagers();
+            var probe = MakeProbe();
+            probe.delay = 0.5f;
+            var zone = new GameObject("Trigger Zone");
+            var box = zone.AddComponent<BoxCollider>();
+            box.size = new Vector3(4f, 1f, 4f);
+            box.isTrigger = true;
+            var activator = zone.AddComponent<PhysicsEventActivator>();
+            activator.numActivates = 1;
+            activator.myActivatables = new List<Activatable> { probe };
+
+            Ball("Untagged", new Vector3(0f, 0.8f, 0f));
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal(0, probe.count);
+
+            Ball("Player", new Vector3(1f, 0.8f, 0f));
+            EngineLoop.RunSeconds(0.4f);
+            Assert.Equal(0, probe.count);
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(1, probe.count);
+            Assert.Equal(0, activator.numActivates);
+
+            Ball("Player", new Vector3(-1f, 0.8f, 0f));
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal(1, probe.count);
+        }
+    
+        static void PressKey(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            EngineLoop.RunFrames(1);
+            Input.SetKey(key, false);
+            EngineLoop.RunFrames(1);
+        }
+
+        // J15: key presses through a KeyPressActivator step an ActivatableSequence: a locked step holds it until
+        // unlocked, and a looping sequence starts over at the first step.
+        [Fact]
+        public void KeyPressesStepALoopingSequenceThatWaitsAtALockedStep()
+        {
+            LoadManagers();
+            var first = MakeProbe("First");
+            var second = MakeProbe("Second");
+            var sequence = new GameObject("Sequence").AddComponent<ActivatableSequence>().With("currentStep", -1);
+            sequence.numLoops = -1;
+            sequence.sequenceSteps = new List<ActivatableSequence.ActivatableSequenceStep>
+            {
+                new ActivatableSequence.ActivatableSequenceStep { stepActivatables = new List<Activatable> { first } },
+                new ActivatableSequence.ActivatableSequenceStep { stepActivatables = new List<Activatable> { second }, locked = true },
+            };
+            var keys = new GameObject("Keys").AddComponent<KeyPressActivator>();
+            keys.myKey = KeyCode.G;
+            keys.myActivatables = new List<Activatable> { sequence };
+            EngineLoop.RunFrames(1);
+
+            PressKey(KeyCode.G);
+            PressKey(KeyCode.G);
+            Assert.Equal((1, 0), (first.count, second.count));
+            sequence.UnlockStep(1);
+            PressKey(KeyCode.G);
+            PressKey(KeyCode.G);
+            Assert.Equal((2, 1), (first.count, second.count));
+        }
+    
+        static T On<T>(GameObject go, System.Action<T> setup) where T : Component
+        {
+            var c = go.AddComponent<T>();
+            setup(c);
+            return c;
+        }
+
+        // J17: the Interact button, through a ButtonPressActivator and ActivateActivates, runs the Set* activatables of a
+        // gate: the bar hides, its collider turns off, the crate drops (rigidbody no longer kinematic), the door opens,
+        // the animator bool is set, the guard script is disabled, the lever is rescaled and the dolly cart moves on.
+        [Fact]
+        public void InteractButtonRunsTheSetActivatablesOfAGate()
+        {
+            LoadManagers();
+            var gate = new GameObject("Gate");
+            var bar = new GameObject("Bar");
+            var wall = bar.AddComponent<BoxCollider>();
+            var crate = new GameObject("Crate");
+            crate.transform.position = new Vector3(0f, 5f, 0f);
+            var body = crate.AddComponent<Rigidbody>();
+            body.isKinematic = true;
+            var door = new GameObject("Door").AddComponent<Door>();
+            door.myAnimator = door.gameObject.AddComponent<Animator>();
+            var guard = new GameObject("Guard").AddComponent<KeyPressActivator>();
+            var cart = new GameObject("Cart").AddComponent<Cinemachine.CinemachineDollyCart>();
+            var fan = gate.AddComponent<ActivateActivates>();
+            fan.activates = new List<Activatable>
+            {
+                On<SetObjectActiveStatus>(gate, a => { a.myType = SetObjectActiveStatus.Type.Toggle; a.myGameObjects = new List<GameObject> { bar }; }),
+                On<SetColliderEnabledStatus>(gate, a => { a.myType = SetColliderEnabledStatus.Type.SetDisabled; a.myColliders = new List<Collider> { wall }; }),
+                On<SetRigidbodyProps>(gate, a => { a.myRB = body; a.useGravity = true; }),
+                On<SetDoorStateActivatable>(gate, a => { a.myDoor = door; a.openedStateChange = SetDoorStateActivatable.DoorOpenedStateChange.Open; }),
+                On<SetAnimatorBool>(gate, a => { a.myAnimator = door.myAnimator; a.valueName = "Rattle"; a.newValue = true; }),
+                On<SetScriptActiveStatus>(gate, a => { a.myType = SetObjectActiveStatus.Type.SetInactive; a.myComponents = new List<Component> { guard }; }),
+                On<SetGameObjectScale>(gate, a => { a.setObjectSize = bar; a.setLocalScale = new Vector3(2f, 2f, 2f); }),
+                On<SetDollyCartValues>(gate, a => { a.myDollyCart = cart; a.setPosition = true; a.newPosition = 7f; }),
+            };
+            var button = gate.AddComponent<ButtonPressActivator>();
+            button.buttonName = "Interact";
+            button.myActivatables = new List<Activatable> { fan };
+            EngineLoop.RunFrames(1);
+
+            InputFeed.Press("Interact");
+            EngineLoop.RunFrames(1);
+            InputFeed.Release("Interact");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.False(bar.activeSelf);
+            Assert.False(wall.enabled);
+            Assert.False(body.isKinematic);
+            Assert.True(crate.transform.position.y < 5f);
+            Assert.True(door.open && door.myAnimator.GetBool("Open") && door.myAnimator.GetBool("Rattle"));
+            Assert.False(guard.enabled);
+            Assert.Equal(new Vector3(2f, 2f, 2f), bar.transform.localScale);
+            Assert.Equal(7f, cart.m_Position);
+        }
+    }
+}
