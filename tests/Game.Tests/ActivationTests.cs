@@ -152,5 +152,104 @@ namespace Game.Tests
             Assert.Equal(new Vector3(2f, 2f, 2f), bar.transform.localScale);
             Assert.Equal(7f, cart.m_Position);
         }
+    
+        // J15 rules: an exact multi-condition fires only on its Nth activation, a counter fires per activation down to
+        // zero and once at zero, a revolving list takes its lists in turn, and a timer fires its set number of times.
+        [Fact]
+        public void CountingActivatablesFireOnTheirCount()
+        {
+            LoadManagers();
+            var multiHit = MakeProbe();
+            var multi = new GameObject("Multi").AddComponent<ActivatableMultiCondition>();
+            multi.activationsRequired = 2;
+            multi.requireExactActivations = true;
+            multi.activatables = new List<Activatable> { multiHit };
+            var perHit = MakeProbe();
+            var zeroHit = MakeProbe();
+            var counter = new GameObject("Counter").AddComponent<ActivateBasedOnCounter>();
+            counter.activations = 2;
+            counter.activatablesPerActivation = new List<Activatable> { perHit };
+            counter.activatablesAtZero = new List<Activatable> { zeroHit };
+            var a = MakeProbe();
+            var b = MakeProbe();
+            var revolving = new GameObject("Revolving").AddComponent<RevolvingActivatableList>();
+            revolving.rotatingList = new List<RevolvingActivatableList.ActivatableList>
+            {
+                new RevolvingActivatableList.ActivatableList { activatables = new List<Activatable> { a } },
+                new RevolvingActivatableList.ActivatableList { activatables = new List<Activatable> { b } },
+            };
+            var ticks = MakeProbe();
+            var timer = new GameObject("Timer").AddComponent<ActivateOnTimer>();
+            timer.myActivatables = new List<Activatable> { ticks };
+            timer.numTimesToActivate = 2;
+            timer.minTime = timer.maxTime = 0.5f;
+            EngineLoop.RunFrames(1);
+
+            for (int i = 0; i < 3; i++)
+            {
+                multi.Activate();
+                counter.Activate();
+                revolving.Activate();
+            }
+            timer.Activate();
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal(1, multiHit.count);
+            Assert.Equal((2, 1), (perHit.count, zeroHit.count));
+            Assert.Equal((2, 1), (a.count, b.count));
+            Assert.Equal(2, ticks.count);
+            Assert.False(timer.timerRunning);
+        }
+
+        // J15 rules: flag-requirement lists go by the number of level flags met, the control-scheme list by the current
+        // scheme, the per-player list by the chosen character; an Activator's required flag holds it back until set.
+        [Fact]
+        public void ConditionalActivatablesPickTheirListFromFlagsSchemeAndPlayer()
+        {
+            LoadManagers();
+            var level = Singleton<LevelManager>.instance;
+            var flag = new FlagRequierment { key = "gate", comparisonType = FlagRequierment.ComparisonType.IsTrue };
+            var none = MakeProbe();
+            var one = MakeProbe();
+            var byFlags = new GameObject("Flags").AddComponent<ActivateBasedOnFlagRequirementsMet>();
+            byFlags.flagsRequirements = new List<FlagRequierment> { flag, new FlagRequierment { key = "bridge", value = 2 } };
+            byFlags.requirementsToActivatablesAssociations = new List<ActivateBasedOnFlagRequirementsMet.NumFlagRequirementToActivatablesAssociator>
+            {
+                new ActivateBasedOnFlagRequirementsMet.NumFlagRequirementToActivatablesAssociator { numRequirementsMet = 0, activatables = new List<Activatable> { none } },
+                new ActivateBasedOnFlagRequirementsMet.NumFlagRequirementToActivatablesAssociator { numRequirementsMet = 1, activatables = new List<Activatable> { one } },
+            };
+            var pad = MakeProbe();
+            var keyboard = MakeProbe();
+            var byScheme = new GameObject("Scheme").AddComponent<ActivateBasedOnControlScheme>();
+            byScheme.controlSchemes = new List<ActivateBasedOnControlScheme.ControlSchemeActivations>
+            {
+                new ActivateBasedOnControlScheme.ControlSchemeActivations { scheme = "Xbox", activatables = new List<Activatable> { pad } },
+                new ActivateBasedOnControlScheme.ControlSchemeActivations { scheme = "Keyboard", activatables = new List<Activatable> { keyboard } },
+            };
+            var sophia = MakeProbe();
+            var liam = MakeProbe();
+            var byPlayer = new GameObject("Player").AddComponent<ActivateBasedOnPlayer>();
+            byPlayer.sophiaActivatables = new List<Activatable> { sophia };
+            byPlayer.liamActivatables = new List<Activatable> { liam };
+            var gated = MakeProbe();
+            var activator = new GameObject("Gated").AddComponent<Activator>();
+            activator.requiredFlags = new List<FlagRequierment> { flag };
+            activator.myActivatables = new List<Activatable> { gated };
+
+            byFlags.Activate();
+            Assert.False(activator.TryActivateActivatables());
+            level.SetLevelFlag("gate", true);
+            byFlags.Activate();
+            Assert.True(activator.TryActivateActivatables());
+            Assert.Equal((1, 1, 1), (none.count, one.count, gated.count));
+
+            byScheme.Activate();
+            InputFeed.SetControlScheme("Xbox");
+            byScheme.Activate();
+            Assert.Equal((1, 1), (keyboard.count, pad.count));
+
+            PlayerManager.instance.playerCharacter = PlayerManager.Character.Liam;
+            byPlayer.Activate();
+            Assert.Equal((0, 1), (sophia.count, liam.count));
+        }
     }
 }

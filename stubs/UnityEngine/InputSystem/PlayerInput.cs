@@ -71,6 +71,15 @@ namespace UnityEngine.InputSystem
             ControlsChanged();
         }
 
-        internal void ControlsChanged() { onControlsChanged?.Invoke(this); }
+        // As the InputSystem's InvokeCallbacksSafe: a listener that throws is logged and the others still hear the change.
+        internal void ControlsChanged()
+        {
+            if (onControlsChanged == null) return;
+            foreach (System.Action<PlayerInput> listener in onControlsChanged.GetInvocationList())
+            {
+                try { listener(this); }
+                catch (System.Exception e) { Debug.LogException(e); }
+            }
+        }
     }
 }
