@@ -1,5 +1,8 @@
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -95,6 +98,112 @@ namespace Game.Tests
             show.Activate();
             EngineLoop.RunFrames(2);
             Assert.True(icon.showing);
+        }
+    
+        // The confirm dialog as the menu canvas holds it: every text, panel and button (each in its own holder) set
+        // on the panel, and the confirm/cancel buttons calling its Choice methods.
+        static manageModalPanel BuildModal()
+        {
+            var root = new GameObject("Modal Canvas");
+            var modal = root.AddComponent<manageModalPanel>();
+            foreach (var f in typeof(manageModalPanel).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.FieldType == typeof(GameObject))
+                {
+                    var go = new GameObject(f.Name);
+                    go.transform.SetParent(root.transform, false);
+                    f.SetValue(modal, go);
+                }
+                else if (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType != typeof(openModal))
+                {
+                    var holder = new GameObject(f.Name + " Holder");
+                    holder.transform.SetParent(root.transform, false);
+                    var go = new GameObject(f.Name);
+                    go.transform.SetParent(holder.transform, false);
+                    f.SetValue(modal, go.AddComponent(f.FieldType == typeof(Selectable) ? typeof(Button) : f.FieldType));
+                }
+            }
+            ((Button)SerializedFields.Get(modal, "confirmOption_Btn")).onClick.AddListener(modal.ChoiceConfirm);
+            ((Button)SerializedFields.Get(modal, "cancelOption_Btn")).onClick.AddListener(modal.ChoiceCancel);
+            modal.modalPanelObject.SetActive(false);
+            return modal;
+        }
+
+        // J12 confirm dialog: with a checkpoint saved, New Game asks first; Cancel keeps the menu, Confirm with
+        // "Reset All Progress" ticked clears the persistent flags and goes on to the character select.
+        [Fact]
+        public void NewGameOverASaveAsksForConfirmation()
+        {
+            LoadManagers();
+            PlayerPrefs.SetString(SaveManager.checkpointSaveKey, "{}");
+            Singleton<LevelManager>.instance.SetPersistentFlag("met_owl", 1);
+            SceneManager.LoadScene(Scenes.MainMenu);
+            EngineLoop.RunFrames(2);
+            var modal = BuildModal();
+            EngineLoop.RunFrames(1);
+            var select = GameObject.Find("Main Menu Canvas").transform.Find("Character Select").gameObject;
+
+            Assert.True(UIScreen.Click("New Game"));
+            Assert.True(modal.modalPanelObject.activeSelf && modal.waitingForOptionChoice);
+            Assert.True(UIScreen.Click("cancelOption_Btn"));
+            Assert.False(modal.modalPanelObject.activeSelf);
+            Assert.False(select.activeSelf);
+
+            Assert.True(UIScreen.Click("New Game"));
+            Assert.True(UIScreen.Click("option_ChkBx"));
+            Assert.True(UIScreen.Click("confirmOption_Btn"));
+            Assert.False(modal.modalPanelObject.activeSelf);
+            Assert.True(select.activeSelf);
+            Assert.Equal(0, Singleton<LevelManager>.instance.GetPersistentFlag("met_owl"));
+        }
+    
+        // J12 rules: SetPauseStatus pauses without the menu and hides the HUD icons and player controls; a pause
+        // blocker stops the pause key; in an unpausable scene the key does nothing; loading the main menu unpauses
+        // and hides the return-to-main-menu button.
+        [Fact]
+        public void PauseFollowsActivatablesBlockersAndScenes()
+        {
+            LoadManagers();
+            var pause = PauseManager.instance;
+            pause.unpausableScenes = new List<string> { Scenes.Title };
+            var baseMenu = pause.baseMenu = new GameObject("Base Menu");
+            baseMenu.transform.SetParent(pause.transform, false);
+            baseMenu.SetActive(false);
+            var returnButton = pause.returnToMainMenuButton = new GameObject("Return To Main Menu");
+            returnButton.transform.SetParent(baseMenu.transform, false);
+            var setPause = new GameObject("Pause Cutscene").AddComponent<SetPauseStatus>();
+            setPause.myType = SetObjectActiveStatus.Type.SetActive;
+
+            setPause.Activate();
+            EngineLoop.RunFrames(2);
+            Assert.True(pause.IsPaused());
+            Assert.False(baseMenu.activeSelf);
+            Assert.False(UIManager.instance.IsUITypeShowing(UIManager.UIType.InteractIcons));
+            Assert.False(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Tap("TogglePause");
+            Assert.False(pause.IsPaused());
+            Assert.True(UIManager.instance.IsUITypeShowing(UIManager.UIType.InteractIcons));
+            Assert.True(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+
+            pause.BlockPause(setPause);
+            Tap("TogglePause");
+            Assert.False(pause.IsPaused());
+            pause.UnblockPause(setPause);
+
+            SceneManager.LoadScene(Scenes.Title);
+            EngineLoop.RunFrames(2);
+            Tap("TogglePause");
+            Assert.False(pause.IsPaused());
+            Assert.True(returnButton.activeSelf);
+
+            SceneManager.LoadScene(Scenes.MainMenu);
+            EngineLoop.RunFrames(2);
+            Tap("TogglePause");
+            Assert.True(pause.IsPaused() && baseMenu.activeSelf);
+            SceneManager.LoadScene(Scenes.MainMenu);
+            EngineLoop.RunFrames(3);
+            Assert.False(pause.IsPaused());
+            Assert.True(returnButton != null && !returnButton.activeSelf);
         }
     }
 }
