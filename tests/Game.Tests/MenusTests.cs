@@ -205,5 +205,43 @@ namespace Game.Tests
             Assert.False(pause.IsPaused());
             Assert.True(returnButton != null && !returnButton.activeSelf);
         }
+    
+        // J13 rules: a dynamic prompt names the bound key of its action and hides again; an icon type hidden by two
+        // HideUIElements stays hidden until both have shown it again.
+        [Fact]
+        public void PromptsNameTheKeyAndHiddenIconsWaitForEveryHider()
+        {
+            LoadManagers();
+            ControlLookupManager.instance.With("bindingMaps", new List<ControlBinding>
+            {
+                new ControlBinding { name = "E", shortName = "[E]", inputs = new List<string> { "E" }, osxInputs = new List<string>() },
+            });
+            var hud = new GameObject("Prompt");
+            var display = hud.AddComponent<DynamicPromptDisplay>();
+            display.displayRoot = new GameObject("Prompt Root");
+            display.promptText = display.displayRoot.AddComponent<TMPro.TextMeshProUGUI>();
+            var show = hud.AddComponent<DynamicPrompt_Show>();
+            show.myDPD = display;
+            (show.prefix, show.buttonName, show.suffix) = ("Press ", "Interact", " to open");
+            var hidePrompt = hud.AddComponent<DynamicPrompt_Hide>();
+            hidePrompt.myDPD = display;
+            EngineLoop.RunFrames(1);
+            Assert.False(display.displayRoot.activeSelf);
+            show.Activate();
+            Assert.True(display.displayRoot.activeSelf);
+            Assert.Equal("Press [E] to open", display.promptText.text);
+            hidePrompt.Activate();
+            Assert.False(display.displayRoot.activeSelf);
+
+            var cutscene = new GameObject("Cutscene").AddComponent<HideUIElements>();
+            var dialog = new GameObject("Dialog").AddComponent<HideUIElements>();
+            cutscene.uIToHide = dialog.uIToHide = new[] { UIManager.UIType.InteractIcons };
+            cutscene.Activate();
+            dialog.Activate();
+            cutscene.ShowUI();
+            Assert.False(UIManager.instance.IsUITypeShowing(UIManager.UIType.InteractIcons));
+            dialog.ShowUI();
+            Assert.True(UIManager.instance.IsUITypeShowing(UIManager.UIType.InteractIcons));
+        }
     }
 }
