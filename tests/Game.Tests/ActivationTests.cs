@@ -251,5 +251,44 @@ namespace Game.Tests
             byPlayer.Activate();
             Assert.Equal((0, 1), (sophia.count, liam.count));
         }
+    
+        // J14 rules: a pressure plate (PhysicsEventDelayedActivator) fires only once the player has stayed on it for its
+        // activation time; a collision activator with a force threshold ignores a soft landing and fires on a hard one.
+        [Fact]
+        public void PlateWaitsForTheStayAndBellWaitsForTheForce()
+        {
+            LoadManagers();
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(40f, 1f, 40f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            var plateHit = MakeProbe();
+            var plate = new GameObject("Plate");
+            var plateBox = plate.AddComponent<BoxCollider>();
+            plateBox.size = new Vector3(2f, 1f, 2f);
+            plateBox.isTrigger = true;
+            var stay = plate.AddComponent<PhysicsEventDelayedActivator>();
+            stay.activationTime = 1f;
+            stay.myActivatables = new List<Activatable> { plateHit };
+            var bellHit = MakeProbe();
+            var bell = new GameObject("Bell");
+            bell.transform.position = new Vector3(10f, 0.5f, 0f);
+            bell.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 2f);
+            var force = bell.AddComponent<PhysicsEventActivator>();
+            force.triggerTime = PhysicsEventActivator.TriggerTime.OnCollisionEnter;
+            force.requiredTriggeringObjectTag = "";
+            force.forceThreshold = 1000f;
+            force.myActivatables = new List<Activatable> { bellHit };
+
+            Ball("Player", new Vector3(0f, 0.3f, 0f));
+            Ball("Untagged", new Vector3(10f, 1.3f, 0f));
+            EngineLoop.RunSeconds(0.8f);
+            Assert.Equal((0, 0), (plateHit.count, bellHit.count));
+            EngineLoop.RunSeconds(0.6f);
+            Assert.Equal(1, plateHit.count);
+
+            Ball("Untagged", new Vector3(10.7f, 6f, 0f));
+            EngineLoop.RunSeconds(1.5f);
+            Assert.Equal(1, bellHit.count);
+        }
     }
 }
