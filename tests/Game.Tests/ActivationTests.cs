@@ -290,5 +290,44 @@ namespace Game.Tests
             EngineLoop.RunSeconds(1.5f);
             Assert.Equal(1, bellHit.count);
         }
+    
+        // J17 rules: toggles flip back on a second activation (objects, scripts and colliders, animator bools, door lock
+        // and opening), and turning a floor into a trigger lets a resting ball fall through it.
+        [Fact]
+        public void TogglesFlipBackAndATriggerFloorDropsTheBall()
+        {
+            LoadManagers();
+            var gate = new GameObject("Switch");
+            var lamp = new GameObject("Lamp");
+            var guard = new GameObject("Guard").AddComponent<KeyPressActivator>();
+            guard.transform.position = new Vector3(10f, 0f, 0f);
+            var fence = guard.gameObject.AddComponent<BoxCollider>();
+            var anim = new GameObject("Anim").AddComponent<Animator>();
+            var door = new GameObject("Door").AddComponent<LockableDoor>().With("m_Locked", true);
+            var floor = new GameObject("Floor").AddComponent<BoxCollider>();
+            floor.size = new Vector3(4f, 1f, 4f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var toggles = new List<Activatable>
+            {
+                On<ToggleActiveObjects>(gate, a => { a.myType = SetObjectActiveStatus.Type.Toggle; a.myGameObjects = new List<GameObject> { lamp }; }),
+                On<ToggleEnabledForScript>(gate, a => { a.script = guard; a.toggleCollider = fence; }),
+                On<ToggleAnimatorBool>(gate, a => { a.myAnimator = anim; a.valueName = "Lit"; }),
+                On<SetDoorStateActivatable>(gate, a => { a.myDoor = door; a.lockedStateChange = SetDoorStateActivatable.DoorLockedStateChange.Toggle; a.openedStateChange = SetDoorStateActivatable.DoorOpenedStateChange.Toggle; }),
+            };
+            var ball = Ball("Untagged", new Vector3(0f, 0.3f, 0f));
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(ball.transform.position.y > 0.2f);
+
+            toggles.ForEach(t => t.Activate());
+            Assert.Equal((false, false, false), (lamp.activeSelf, guard.enabled, fence.enabled));
+            Assert.True(anim.GetBool("Lit") && door.open && !door.locked);
+            toggles.ForEach(t => t.Activate());
+            Assert.Equal((true, true, true), (lamp.activeSelf, guard.enabled, fence.enabled));
+            Assert.True(!anim.GetBool("Lit") && !door.open && door.locked);
+
+            On<SetColliderTriggerStatus>(gate, a => { a.myType = SetColliderTriggerStatus.Type.Toggle; a.myColliders = new List<Collider> { floor }; }).Activate();
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(ball.transform.position.y < -0.5f);
+        }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Collider family (Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider) and PhysicMaterial: shapes in world space.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -11,8 +12,10 @@ namespace UnityEngine
     {
         bool m_Enabled = true;
 
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isTrigger { get; set; }
+        bool m_IsTrigger;
+
+        public bool enabled { get { return m_Enabled; } set { if (m_Enabled && !value) WakeTouching(); m_Enabled = value; } }
+        public bool isTrigger { get { return m_IsTrigger; } set { if (!m_IsTrigger && value) WakeTouching(); m_IsTrigger = value; } }
         public PhysicMaterial material { get; set; }
         public Bounds bounds { get { return GetShape().bounds; } }
 
@@ -34,6 +37,17 @@ namespace UnityEngine
             if (!GetShape().Raycast(ray.origin, ray.direction, maxDistance, 0f, out var distance, out var normal)) return false;
             hitInfo = new RaycastHit(this, ray.origin + ray.direction * distance, normal, distance);
             return true;
+        }
+
+        // As PhysX does when a shape stops being solid: the sleeping bodies touching it wake up (and may fall).
+        void WakeTouching()
+        {
+            if (m_GameObject == null || m_IsTrigger) return;
+            var b = bounds;
+            foreach (var go in EngineLoop.AllGameObjects.ToArray())
+                foreach (var c in go.m_Components)
+                    if (c is Collider other && other != this && other.attachedRigidbody is Rigidbody rb && rb.IsSleeping()
+                        && PhysicsShape.BoundsTouch(b, other.bounds, 0.05f)) rb.WakeUp();
         }
 
         // A plain collider (and a MeshCollider, whose mesh is not read) is taken as the unit box around its object.

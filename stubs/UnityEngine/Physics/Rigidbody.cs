@@ -100,7 +100,7 @@ namespace UnityEngine
 
         public void Sleep() { m_Sleeping = true; m_Velocity = m_AngularVelocity = Vector3.zero; ClearPending(); }
         public bool IsSleeping() { return m_Sleeping; }
-        void WakeUp() { m_Sleeping = false; m_StillSteps = 0; }
+        internal void WakeUp() { m_Sleeping = false; m_StillSteps = 0; }
 
         void ClearPending() { m_LinearAccel = m_LinearDelta = m_AngularAccel = m_AngularDelta = Vector3.zero; }
 
