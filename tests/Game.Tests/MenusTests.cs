@@ -1,0 +1,247 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MenusTests : GameTest
+    {
+        static Panel MakePanel(string name, Transform parent)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go.AddComponent<Panel>();
+        }
+
+        static void Tap(string action)
+        {
+            InputFeed.Press(action);
+            EngineLoop.RunFrames(1);
+            InputFeed.Release(action);
+            EngineLoop.RunFrames(3);
+        }
+
+        // J12: the pause key pauses (time stops, cursor shows, the root panel comes up); a menu button opens a sub-panel,
+        // Backtrace returns to the root, and the pause key unpauses and hides the menu.
+        [Fact]
+        public void PauseKeyShowsTheMenuPanelsAndUnpauses()
+        {
+            LoadManagers();
+            var menu = new GameObject("Pause Menu");
+            var main = MakePanel("Main", menu.transform);
+            var options = MakePanel("Options", menu.transform);
+            var breadcrumbs = menu.AddComponent<BreadcrumbPanelManager>().With("panels", new[] { main, options });
+            menu.SetActive(false);
+            var pause = PauseManager.instance.With("rootPanelManager", breadcrumbs);
+            var optionsButton = new GameObject("Options Button").AddComponent<Button>();
+            optionsButton.transform.SetParent(main.transform, false);
+            optionsButton.onClick.AddListener(() => breadcrumbs.LoadPanel("Options"));
+
+            Tap("TogglePause");
+            Assert.True(pause.IsPaused());
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(Cursor.visible);
+            Assert.True(menu.activeSelf && main.amShowing && !options.amShowing);
+
+            Assert.True(UIScreen.Click("Options Button"));
+            Assert.True(options.amShowing && !main.amShowing);
+            Tap("TogglePause");
+            Assert.True(pause.IsPaused());
+            breadcrumbs.Backtrace();
+            Assert.True(main.amShowing && !options.amShowing);
+
+            Tap("TogglePause");
+            Assert.False(pause.IsPaused());
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Cursor.visible);
+        }
+            // J13: the player's detector trigger meets an interactable in a physics step and the icon manager puts up a
+        // world-space interact icon; HideUIElements hides interact icons, ShowUIElements brings them back.
+        [Fact]
+        public void DetectorShowsWorldspaceIconThatHideAndShowUIElementsToggle()
+        {
+            LoadManagers();
+            var prefab = new GameObject("WSI Prefab");
+            prefab.SetActive(false);
+            var iconPrefab = prefab.AddComponent<WSI_WorldspaceInteractIcon>();
+            iconPrefab.myAnimator = prefab.AddComponent<Animator>();
+            iconPrefab.iconImage = prefab.AddComponent<Image>();
+            iconPrefab.buttonMask = new GameObject("Mask");
+            var icons = WorldspaceIconManager.instance;
+            icons.useWorldSpaceInteractIcons = true;
+            icons.myWorldSpaceInteractionIconPrefab = iconPrefab;
+            icons.myWorldSpaceIconParent = new GameObject("Icons").transform;
+
+            var player = new GameObject("Player") { tag = "Player" };
+            player.AddComponent<Rigidbody>().isKinematic = true;
+            player.AddComponent<SphereCollider>().isTrigger = true;
+            player.AddComponent<DetectInteractions>();
+            var crate = new GameObject("Crate") { tag = "Interactable", layer = 22 };
+            crate.transform.position = new Vector3(0.5f, 0f, 0f);
+            crate.AddComponent<BoxCollider>().isTrigger = true;
+            crate.AddComponent<Interactable>();
+            EngineLoop.RunFrames(3);
+
+            var icon = icons.myWorldSpaceIconParent.GetComponentInChildren<WSI_WorldspaceInteractIcon>();
+            Assert.NotNull(icon);
+            Assert.True(icon.showing);
+            var hide = new GameObject("Hide HUD").AddComponent<HideUIElements>();
+            hide.uIToHide = new[] { UIManager.UIType.InteractIcons };
+            var show = new GameObject("Show HUD").AddComponent<ShowUIElements>().With("hideUI", hide);
+            hide.Activate();
+            EngineLoop.RunFrames(2);
+            Assert.False(icon.showing);
+            show.Activate();
+            EngineLoop.RunFrames(2);
+            Assert.True(icon.showing);
+        }
+    
+        // The confirm dialog as the menu canvas holds it: every text, panel and button (each in its own holder) set
+        // on the panel, and the confirm/cancel buttons calling its Choice methods.
+        static manageModalPanel BuildModal()
+        {
+            var root = new GameObject("Modal Canvas");
+            var modal = root.AddComponent<manageModalPanel>();
+            foreach (var f in typeof(manageModalPanel).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.FieldType == typeof(GameObject))
+                {
+                    var go = new GameObject(f.Name);
+                    go.transform.SetParent(root.transform, false);
+                    f.SetValue(modal, go);
+                }
+                else if (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType != typeof(openModal))
+                {
+                    var holder = new GameObject(f.Name + " Holder");
+                    holder.transform.SetParent(root.transform, false);
+                    var go = new GameObject(f.Name);
+                    go.transform.SetParent(holder.transform, false);
+                    f.SetValue(modal, go.AddComponent(f.FieldType == typeof(Selectable) ? typeof(Button) : f.FieldType));
+                }
+            }
+            ((Button)SerializedFields.Get(modal, "confirmOption_Btn")).onClick.AddListener(modal.ChoiceConfirm);
+            ((Button)SerializedFields.Get(modal, "cancelOption_Btn")).onClick.AddListener(modal.ChoiceCancel);
+            modal.modalPanelObject.SetActive(false);
+            return modal;
+        }
+
+        // J12 confirm dialog: with a checkpoint saved, New Game asks first; Cancel keeps the menu, Confirm with
+        // "Reset All Progress" ticked clears the persistent flags and goes on to the character select.
+        [Fact]
+        public void NewGameOverASaveAsksForConfirmation()
+        {
+            LoadManagers();
+            PlayerPrefs.SetString(SaveManager.checkpointSaveKey, "{}");
+            Singleton<LevelManager>.instance.SetPersistentFlag("met_owl", 1);
+            SceneManager.LoadScene(Scenes.MainMenu);
+            EngineLoop.RunFrames(2);
+            var modal = BuildModal();
+            EngineLoop.RunFrames(1);
+            var select = GameObject.Find("Main Menu Canvas").transform.Find("Character Select").gameObject;
+
+            Assert.True(UIScreen.Click("New Game"));
+            Assert.True(modal.modalPanelObject.activeSelf && modal.waitingForOptionChoice);
+            Assert.True(UIScreen.Click("cancelOption_Btn"));
+            Assert.False(modal.modalPanelObject.activeSelf);
+            Assert.False(select.activeSelf);
+
+            Assert.True(UIScreen.Click("New Game"));
+            Assert.True(UIScreen.Click("option_ChkBx"));
+            Assert.True(UIScreen.Click("confirmOption_Btn"));
+            Assert.False(modal.modalPanelObject.activeSelf);
+            Assert.True(select.activeSelf);
+            Assert.Equal(0, Singleton<LevelManager>.instance.GetPersistentFlag("met_owl"));
+        }
+    
+        // J12 rules: SetPauseStatus pauses without the menu and hides the HUD icons and player controls; a pause
+        // blocker stops the pause key; in an unpausable scene the key does nothing; loading the main menu unpauses
+        // and hides the return-to-main-menu button.
+        [Fact]
+        public void PauseFollowsActivatablesBlockersAndScenes()
+        {
+            LoadManagers();
+            var pause = PauseManager.instance;
+            pause.unpausableScenes = new List<string> { Scenes.Title };
+            var baseMenu = pause.baseMenu = new GameObject("Base Menu");
+            baseMenu.transform.SetParent(pause.transform, false);
+            baseMenu.SetActive(false);
+            var returnButton = pause.returnToMainMenuButton = new GameObject("Return To Main Menu");
+            returnButton.transform.SetParent(baseMenu.transform, false);
+            var setPause = new GameObject("Pause Cutscene").AddComponent<SetPauseStatus>();
+            setPause.myType = SetObjectActiveStatus.Type.SetActive;
+
+            setPause.Activate();
+            EngineLoop.RunFrames(2);
+            Assert.True(pause.IsPaused());
+            Assert.False(baseMenu.activeSelf);
+            Assert.False(UIManager.instance.IsUITypeShowing(UIManager.UIType.InteractIcons));
+            Assert.False(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Tap("TogglePause");
+            Assert.False(pause.IsPaused());
+            Assert.True(UIManager.instance.IsUITypeShowing(UIManager.UIType.InteractIcons));
+            Assert.True(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+
+            pause.BlockPause(setPause);
+            Tap("TogglePause");
+            Assert.False(pause.IsPaused());
+            pause.UnblockPause(setPause);
+
+            SceneManager.LoadScene(Scenes.Title);
+            EngineLoop.RunFrames(2);
+            Tap("TogglePause");
+            Assert.False(pause.IsPaused());
+            Assert.True(returnButton.activeSelf);
+
+            SceneManager.LoadScene(Scenes.MainMenu);
+            EngineLoop.RunFrames(2);
+            Tap("TogglePause");
+            Assert.True(pause.IsPaused() && baseMenu.activeSelf);
+            SceneManager.LoadScene(Scenes.MainMenu);
+            EngineLoop.RunFrames(3);
+            Assert.False(pause.IsPaused());
+            Assert.True(returnButton != null && !returnButton.activeSelf);
+        }
+    
+        // J13 rules: a dynamic prompt names the bound key of its action and hides again; an icon type hidden by two
+        // HideUIElements stays hidden until both have shown it again.
+        [Fact]
+        public void PromptsNameTheKeyAndHiddenIconsWaitForEveryHider()
+        {
+            LoadManagers();
+            ControlLookupManager.instance.With("bindingMaps", new List<ControlBinding>
+            {
+                new ControlBinding { name = "E", shortName = "[E]", inputs = new List<string> { "E" }, osxInputs = new List<string>() },
+            });
+            var hud = new GameObject("Prompt");
+            var display = hud.AddComponent<DynamicPromptDisplay>();
+            display.displayRoot = new GameObject("Prompt Root");
+            display.promptText = display.displayRoot.AddComponent<TMPro.TextMeshProUGUI>();
+            var show = hud.AddComponent<DynamicPrompt_Show>();
+            show.myDPD = display;
+            (show.prefix, show.buttonName, show.suffix) = ("Press ", "Interact", " to open");
+            var hidePrompt = hud.AddComponent<DynamicPrompt_Hide>();
+            hidePrompt.myDPD = display;
+            EngineLoop.RunFrames(1);
+            Assert.False(display.displayRoot.activeSelf);
+            show.Activate();
+            Assert.True(display.displayRoot.activeSelf);
+            Assert.Equal("Press [E] to open", display.promptText.text);
+            hidePrompt.Activate();
+            Assert.False(display.displayRoot.activeSelf);
+
+            var cutscene = new GameObject("Cutscene").AddComponent<HideUIElements>();
+            var dialog = new GameObject("Dialog").AddComponent<HideUIElements>();
+            cutscene.uIToHide = dialog.uIToHide = new[] { UIManager.UIType.InteractIcons };
+            cutscene.Activate();
+            dialog.Activate();
+            cutscene.ShowUI();
+            Assert.False(UIManager.instance.IsUITypeShowing(UIManager.UIType.InteractIcons));
+            dialog.ShowUI();
+            Assert.True(UIManager.instance.IsUITypeShowing(UIManager.UIType.InteractIcons));
+        }
+    }
+}
