@@ -1,0 +1,183 @@
+using System.Collections.Generic;
+using Cinemachine;
+using DarkTonic.MasterAudio;
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class WorldTests : GameTest
+    {
+        // Builds an object inactive, lets the caller set its fields as a scene would, then wakes it.
+        static T Build<T>(string name, System.Action<T> setup = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var c = go.AddComponent<T>();
+            setup?.Invoke(c);
+            go.SetActive(true);
+            return c;
+        }
+
+        static KeyPressActivator KeyActivator(KeyCode key, params Activatable[] targets)
+        {
+            return Build<KeyPressActivator>("Activator " + key, a => { a.myKey = key; a.myActivatables = new List<Activatable>(targets); });
+        }
+
+        static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            EngineLoop.RunFrames(1);
+            Input.SetKey(key, false);
+        }
+
+        // J42: a key-press activator starts a camera shake; the manager drives the registered camera's noise, then stops it.
+        [Fact]
+        public void CameraShakeDrivesRegisteredVirtualCameraNoise()
+        {
+            LoadManagers();
+            var vcamGo = new GameObject("PlayerVCam");
+            var vcam = vcamGo.AddComponent<CinemachineVirtualCamera>();
+            var noise = vcamGo.AddComponent<CinemachineBasicMultiChannelPerlin>();
+            Build<ShakeableVirtualCameras>("Shakeable", s => s.myVirtualCameras = new List<CinemachineVirtualCamera> { vcam });
+            var shake = Build<CameraShakeActivatable>("Shake", s => { s.amplitude = 2f; s.frequency = 3f; s.shakeDuration = 1f; });
+            KeyActivator(KeyCode.K, shake);
+            EngineLoop.RunFrames(1);
+
+            Press(KeyCode.K);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(2f, noise.m_AmplitudeGain);
+            Assert.Equal(3f, noise.m_FrequencyGain);
+
+            EngineLoop.RunSeconds(1.2f);
+            Assert.Equal(0f, noise.m_AmplitudeGain);
+        }
+
+        // J43: a falling crate hits the ground in a physics step and plays its collision sound through MasterAudio.
+        [Fact]
+        public void CollisionPlaysSoundGroup()
+        {
+            LoadManagers();
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(10f, 1f, 10f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            var crate = Build<PlaySoundOnCollision>("Crate", s => s.collisionSound = "CrateThud");
+            crate.gameObject.AddComponent<BoxCollider>();
+            crate.gameObject.AddComponent<Rigidbody>();
+            crate.transform.position = new Vector3(0f, 1.5f, 0f);
+
+            EngineLoop.RunFrames(5);
+            Assert.False(MasterAudio.IsSoundGroupPlaying("CrateThud"));
+            EngineLoop.RunSeconds(1f);
+            Assert.True(MasterAudio.IsSoundGroupPlaying("CrateThud"));
+        }
+
+        // J44: a pushed slide crate slides from node to node until the next node is blocked, holding its destination while it slides.
+        [Fact]
+        public void SlideCrateSlidesToTheLastFreeNode()
+        {
+            LoadManagers();
+            var nodes = new SlideCratePuzzleNode[4];
+            for (int i = 0; i < 4; i++)
+            {
+                nodes[i] = new GameObject("Node" + i).AddComponent<SlideCratePuzzleNode>();
+                nodes[i].transform.position = new Vector3(i * 2f, 0f, 0f);
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                if (i < 3) nodes[i].eastNode = nodes[i + 1];
+                if (i > 0) nodes[i].westNode = nodes[i - 1];
+            }
+            nodes[3].blocker = true;
+            var crate = Build<SlideCrate>("Crate", c => c.startNode = nodes[0]);
+            var pusher = new GameObject("Pusher");
+            pusher.transform.position = new Vector3(-1f, 0f, 0f);
+            EngineLoop.RunFrames(1);
+            Assert.True(crate.CanBeInteractedWith());
+
+            crate.Interact(pusher);
+            Assert.True(crate.isMoving);
+            Assert.Same(nodes[2], crate.GetCurrentNode());
+            Assert.False(nodes[0].cratePresent);
+            EngineLoop.RunSeconds(2.5f);
+            Assert.False(crate.isMoving);
+            Assert.Equal(4f, crate.transform.position.x, 3);
+            Assert.True(nodes[2].cratePresent);
+        }
+
+        // J45: a fog activatable blends the scene fog to its settings over time.
+        [Fact]
+        public void FogBlendsToActivatedSettings()
+        {
+            RenderSettings.fogDensity = 0f;
+            RenderSettings.fogColor = Color.black;
+            var fog = Build<FogSettingsActivatable>("Fog", f => f.With("fogColor", Color.white).With("fogMode", FogMode.Linear)
+                .With("fogDensity", 0.2f).With("fogEndDistance", 50f).With("changeOverTime", true).With("timeToChange", 1f));
+            KeyActivator(KeyCode.G, fog);
+            EngineLoop.RunFrames(1);
+
+            Press(KeyCode.G);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(FogMode.Linear, RenderSettings.fogMode);
+            Assert.InRange(RenderSettings.fogDensity, 0.05f, 0.15f);
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(0.2f, RenderSettings.fogDensity, 3);
+            Assert.Equal(Color.white, RenderSettings.fogColor);
+            Assert.Equal(50f, RenderSettings.fogEndDistance, 3);
+        }
+
+        // J46: renderers hide when the main camera comes close and while force-hidden, and show again when it leaves.
+        [Fact]
+        public void RendererTogglesByCameraDistance()
+        {
+            var camera = new GameObject("Main Camera").AddComponent<Camera>();
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 0f, -20f);
+            var rendererGo = new GameObject("Bush");
+            var mesh = rendererGo.AddComponent<MeshRenderer>();
+            var toggle = Build<ToggleRendererByDistance>("Toggle", t => { t.minimumDistance = 5f; t.myRenderers = new List<Renderer> { mesh }; });
+            EngineLoop.RunFrames(2);
+            Assert.True(mesh.enabled);
+
+            camera.transform.position = new Vector3(0f, 0f, -2f);
+            EngineLoop.RunFrames(1);
+            Assert.False(mesh.enabled);
+
+            camera.transform.position = new Vector3(0f, 0f, -20f);
+            EngineLoop.RunFrames(1);
+            Assert.True(mesh.enabled);
+
+            toggle.ForceHideRenderers(toggle);
+            EngineLoop.RunFrames(1);
+            Assert.False(mesh.enabled);
+        }
+
+        // J47: an activated cinematic locks controls, plays its timeline, then gives control back and moves the player to its end spot.
+        [Fact]
+        public void CinematicPlaysTimelineThenReturnsControl()
+        {
+            LoadManagers();
+            var clip = new TimelineClip().With("m_Start", 0.0).With("m_Duration", 2.0);
+            var track = ScriptableObject.CreateInstance<PlayableTrack>().With("m_Clips", new List<TimelineClip> { clip });
+            var timeline = ScriptableObject.CreateInstance<TimelineAsset>().With("m_Tracks", new List<TrackAsset> { track });
+            var director = Build<PlayableDirector>("Director", d => d.With("m_PlayableAsset", timeline).With("m_PlayOnAwake", false));
+            var player = new GameObject("Player").AddComponent<Animator>();
+            var endSpot = new GameObject("EndSpot").transform;
+            endSpot.position = new Vector3(5f, 0f, 5f);
+            var cinematic = Build<PlayCinematic>("Cinematic", c => { c.myDirector = director; c.playerAnimator = player; c.playerEndSpot = endSpot; });
+            KeyActivator(KeyCode.C, cinematic);
+            EngineLoop.RunFrames(1);
+
+            Press(KeyCode.C);
+            Assert.False(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(PlayState.Playing, director.state);
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal(PlayState.Paused, director.state);
+            Assert.True(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.Equal(endSpot.position, player.transform.position);
+        }
+    }
+}
