@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ARCHITECT;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ToolsServicesTests : GameTest
+    {
+        // Runs an action and returns what it wrote to the log (the stand-in logs to standard output).
+        static string Logged(Action action)
+        {
+            var previous = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { action(); }
+            finally { Console.SetOut(previous); }
+            return log.ToString();
+        }
+
+        // J49: the "Search Through Renderers" context menu lists the scene's renderers that lack a material.
+        [Fact]
+        public void FindMissingMaterialsListsRenderersWithoutMaterial()
+        {
+            var material = new Material(Shader.Find("Standard"));
+            var good = new GameObject("Good").AddComponent<MeshRenderer>();
+            good.sharedMaterial = material;
+            var empty = new GameObject("Empty").AddComponent<MeshRenderer>();
+            var partial = new GameObject("Partial").AddComponent<MeshRenderer>();
+            partial.sharedMaterials = new[] { material, null };
+            var particles = new GameObject("Particles").AddComponent<ParticleSystemRenderer>();
+            particles.sharedMaterials = new[] { material, null };
+            var tool = new GameObject("Tool").AddComponent<FindMissingMaterials>();
+
+            tool.GetRenderers();
+            Assert.Equal(new HashSet<Renderer> { empty, partial }, new HashSet<Renderer>(tool.renderers));
+
+            tool.includeParticleSystems = true;
+            tool.GetRenderers();
+            Assert.Equal(3, tool.renderers.Count);
+            Assert.Contains(particles, tool.renderers);
+        }
+
+        // J50: loading a scene listed as a debug scene turns debug mode on (cursor shown); a normal scene turns it off.
+        [Fact]
+        public void DebugModeFollowsDebugScenes()
+        {
+            LoadManagers();
+            DebugMode.instance.debugScenes = new List<string> { "DebugRoom" };
+            SceneManager.Register("DebugRoom", () => new GameObject("Room"));
+            SceneManager.Register("PlainRoom", () => new GameObject("Room"));
+            Assert.False(DebugMode.instance.active);
+
+            SceneManager.LoadScene("DebugRoom", LoadSceneMode.Additive);
+            EngineLoop.RunFrames(2);
+            Assert.True(DebugMode.instance.active);
+            Assert.True(Cursor.visible);
+
+            SceneManager.LoadScene("PlainRoom", LoadSceneMode.Additive);
+            EngineLoop.RunFrames(2);
+            Assert.False(DebugMode.instance.active);
+        }
+
+        // J51: a vote button submits the Architect task once; the points display updates, greeting without a Steam name.
+        [Fact]
+        public void ArchitectVoteUpdatesPointsDisplayWithoutSteam()
+        {
+            var canvas = new GameObject("Canvas").AddComponent<Canvas>().transform;
+            var displayGo = new GameObject("Points");
+            displayGo.transform.SetParent(canvas, false);
+            displayGo.SetActive(false);
+            var display = displayGo.AddComponent<ArchitectPointsDisplay>();
+            display.welcomeText = new GameObject("Welcome").AddComponent<Text>();
+            display.welcomeEllipsis = new GameObject("Ellipsis").AddComponent<Text>();
+            display.architectPointsText = new GameObject("PointsText").AddComponent<Text>();
+            displayGo.SetActive(true);
+            var vote = new GameObject("Vote").AddComponent<ArchitectVoteGUIButton>();
+            vote.GCC_VOTE_SENTINEL = "vote-" + Guid.NewGuid().ToString("N");
+            vote.ARCHITECT_TASK_SENTINEL = "task-" + Guid.NewGuid().ToString("N");
+            vote.task_value = 25;
+            var button = vote.gameObject.AddComponent<Button>();
+            button.onClick.AddListener(vote.SubmitArchitectTaskAndGCCVote);
+            EngineLoop.RunFrames(2);
+            int before = ArchitectsManager.instance.architectPoints;
+            Assert.Equal("Welcome", display.welcomeText.text);
+
+            button.onClick.Invoke();
+            button.onClick.Invoke();
+            EngineLoop.RunFrames(2);
+            Assert.Equal(before + 25, ArchitectsManager.instance.architectPoints);
+            Assert.Equal("Architect Points: " + (before + 25).ToString("N0"), display.architectPointsText.text);
+            var votes = (List<string>)SerializedFields.Get(GCC.Singleton<GCC.MessagingAPI>.instance, "votes");
+            Assert.Equal(2, votes.FindAll(v => v == vote.GCC_VOTE_SENTINEL).Count);
+        }
+
+        // J51: a link button opens its URL; a found geocache sends its analytics event only for the NonHeatmaps group.
+        [Fact]
+        public void OpenUrlAndGeocacheAnalyticsEvent()
+        {
+            LoadManagers();
+            var link = new GameObject("Link").AddComponent<openBrowserLink>();
+            var button = link.gameObject.AddComponent<Button>();
+            button.onClick.AddListener(() => link.loadSetURL("https://example.org/store"));
+            Assert.Contains("OpenURL: https://example.org/store", Logged(() => button.onClick.Invoke()));
+
+            var cacheParent = new GameObject("Cache Spot");
+            var cache = new GameObject("Geocache").AddComponent<Geocache>();
+            cache.transform.SetParent(cacheParent.transform, false);
+            var pickup = new GameObject("Pickup").AddComponent<PickupGeocacheActivatable>();
+            pickup.myGeoCache = cache;
+            EngineLoop.RunFrames(1);
+
+            AnalyticsManager.instance.currentAnalyticsType = AnalyticsManager.AnalyticsType.PlayerPosition;
+            Assert.DoesNotContain("geocache_found", Logged(() => { pickup.Activate(); EngineLoop.RunFrames(1); }));
+            AnalyticsManager.instance.currentAnalyticsType = AnalyticsManager.AnalyticsType.NonHeatmaps;
+            Assert.Contains("Analytics event geocache_found: scene_name=", Logged(() => { pickup.Activate(); EngineLoop.RunFrames(1); }));
+        }
+    }
+}
