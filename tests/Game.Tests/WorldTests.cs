@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Cinemachine;
 using DarkTonic.MasterAudio;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Xunit;
@@ -10,6 +11,36 @@ namespace Game.Tests
 {
     public class WorldTests : GameTest
     {
+        // The timeline clip asset that carries the game's skip behaviour (its asset is data in the game's project).
+        class SkipClip : PlayableAsset
+        {
+            public FadeTimelineController controller;
+            public float jumpTo;
+            public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
+            {
+                return ScriptPlayable<SkipTimelineBehaviour>.Create(graph, new SkipTimelineBehaviour { imageContainer = controller, jumpToTime = jumpTo });
+            }
+        }
+
+        static TimelineAsset Timeline(double seconds, Object clipAsset = null)
+        {
+            var clip = new TimelineClip().With("m_Start", 0.0).With("m_Duration", seconds).With("m_Asset", clipAsset);
+            var track = ScriptableObject.CreateInstance<PlayableTrack>().With("m_Clips", new List<TimelineClip> { clip });
+            return ScriptableObject.CreateInstance<TimelineAsset>().With("m_Tracks", new List<TrackAsset> { track });
+        }
+
+        static GameObject Shown(string name, bool active)
+        {
+            var go = new GameObject(name);
+            go.SetActive(active);
+            return go;
+        }
+
+        static SetObjectActiveStatus Show(GameObject target)
+        {
+            return Build<SetObjectActiveStatus>("Show " + target.name, s => { s.myType = SetObjectActiveStatus.Type.SetActive; s.myGameObjects = new List<GameObject> { target }; });
+        }
+
         // Builds an object inactive, lets the caller set its fields as a scene would, then wakes it.
         static T Build<T>(string name, System.Action<T> setup = null) where T : Component
         {
@@ -159,10 +190,7 @@ namespace Game.Tests
         public void CinematicPlaysTimelineThenReturnsControl()
         {
             LoadManagers();
-            var clip = new TimelineClip().With("m_Start", 0.0).With("m_Duration", 2.0);
-            var track = ScriptableObject.CreateInstance<PlayableTrack>().With("m_Clips", new List<TimelineClip> { clip });
-            var timeline = ScriptableObject.CreateInstance<TimelineAsset>().With("m_Tracks", new List<TrackAsset> { track });
-            var director = Build<PlayableDirector>("Director", d => d.With("m_PlayableAsset", timeline).With("m_PlayOnAwake", false));
+            var director = Build<PlayableDirector>("Director", d => d.With("m_PlayableAsset", Timeline(2.0)).With("m_PlayOnAwake", false));
             var player = new GameObject("Player").AddComponent<Animator>();
             var endSpot = new GameObject("EndSpot").transform;
             endSpot.position = new Vector3(5f, 0f, 5f);
@@ -178,6 +206,33 @@ namespace Game.Tests
             Assert.Equal(PlayState.Paused, director.state);
             Assert.True(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
             Assert.Equal(endSpot.position, player.transform.position);
+        }
+    
+        // J47: pressing ContinueDialog during a cutscene fades it, jumps to the skip point, and fires the "skipped" list, not the "watched" one.
+        [Fact]
+        public void SkippedCutsceneJumpsAheadAndFiresSkippedActivatables()
+        {
+            LoadManagers();
+            var fade = Build<FadeTimelineController>("Fade", f => { f.canvas = new GameObject("Canvas").AddComponent<CanvasGroup>(); f.audioSource = new GameObject("Audio").AddComponent<AudioSource>(); f.fadeSeconds = 0.5f; });
+            var clip = ScriptableObject.CreateInstance<SkipClip>();
+            clip.controller = fade;
+            clip.jumpTo = 9f;
+            GameObject skipped = Shown("Skipped", false), watched = Shown("Watched", false);
+            var director = Build<PlayableDirector>("Cutscene", d => d.With("m_PlayableAsset", Timeline(10.0, clip)).With("m_PlayOnAwake", false));
+            var after = Build<ActivateActivatablesAfterCutscene>("After", a => { a.myDirector = director; a.skippedCutsceneActivatables = new List<Activatable> { Show(skipped) }; a.unskippedCutsceneActivatables = new List<Activatable> { Show(watched) }; });
+            director.Play();
+            EngineLoop.RunSeconds(1f);
+
+            InputFeed.Press("ContinueDialog");
+            EngineLoop.RunFrames(1);
+            InputFeed.Release("ContinueDialog");
+            EngineLoop.RunSeconds(1f);
+            Assert.InRange(director.time, 9.0, 10.0);
+            Assert.Equal(0f, fade.canvas.alpha);
+            EngineLoop.RunSeconds(1.5f);
+            Assert.Equal(PlayState.Paused, director.state);
+            Assert.True(skipped.activeSelf);
+            Assert.False(watched.activeSelf);
         }
     }
 }
