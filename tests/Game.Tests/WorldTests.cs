@@ -138,6 +138,38 @@ namespace Game.Tests
             Assert.True(nodes[2].cratePresent);
         }
 
+        // J44: pressing a stone flips every stone sharing its creature or shape; when all are down the puzzle fires once.
+        [Fact]
+        public void StonePuzzleSolvesWhenAllStonesAreDown()
+        {
+            var manager = new GameObject("StonePuzzle").AddComponent<StonePuzzleManager>();
+            StoneButtonActivatable Stone(string name, StonePuzzleManager.StoneCreatureType creature, StonePuzzleManager.StoneShapeType shape)
+            {
+                var stone = Build<StoneButton>(name, b => { b.myCreatureType = creature; b.myShapeType = shape; b.startUp = true; b.myCol = b.gameObject.AddComponent<BoxCollider>(); b.myPuzzleManager = manager; });
+                manager.myStones.Add(stone);
+                return Build<StoneButtonActivatable>("Press " + name, a => a.myStoneButton = stone);
+            }
+            var landCircle = Stone("LandCircle", StonePuzzleManager.StoneCreatureType.Land, StonePuzzleManager.StoneShapeType.Circle);
+            Stone("SeaCircle", StonePuzzleManager.StoneCreatureType.Sea, StonePuzzleManager.StoneShapeType.Circle);
+            var skySquare = Stone("SkySquare", StonePuzzleManager.StoneCreatureType.Sky, StonePuzzleManager.StoneShapeType.Square);
+            var gate = Shown("Gate", false);
+            manager.myActivatables.Add(Show(gate));
+            KeyActivator(KeyCode.Alpha1, landCircle);
+            KeyActivator(KeyCode.Alpha2, skySquare);
+            EngineLoop.RunFrames(1);
+
+            Press(KeyCode.Alpha1);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(new[] { false, false, true }, manager.myStones.ConvertAll(s => s.inUpPosition));
+            Assert.True(manager.myStones[2].myCol.enabled);
+            Assert.False(gate.activeSelf);
+
+            Press(KeyCode.Alpha2);
+            EngineLoop.RunFrames(1);
+            Assert.True(manager.puzzleComplete);
+            Assert.True(gate.activeSelf);
+        }
+
         // J45: a fog activatable blends the scene fog to its settings over time.
         [Fact]
         public void FogBlendsToActivatedSettings()
