@@ -86,6 +86,31 @@ namespace Game.Tests
             Assert.Equal(0f, noise.m_AmplitudeGain);
         }
 
+        // J42: the player walking into a fixed-camera trigger eases the active camera onto that fixed camera's pose and lens.
+        [Fact]
+        public void FixedCameraTriggerMovesActiveCamera()
+        {
+            var active = new GameObject("Main Camera").AddComponent<Camera>();
+            var fixedCam = new GameObject("Fixed").AddComponent<Camera>();
+            fixedCam.transform.position = new Vector3(10f, 5f, 0f);
+            fixedCam.fieldOfView = 40f;
+            Build<FixedCameraManager>("FixedCameraManager", m => { m.activeCamera = active; m.cameraSwitchSpeed = 5f; });
+            var zone = Build<FixedCameraActivate>("Zone", z => z.activateCamera = fixedCam);
+            zone.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+            var player = new GameObject("Player");
+            player.tag = "Player";
+            player.transform.position = new Vector3(0f, 0f, -5f);
+            player.AddComponent<CapsuleCollider>();
+            player.AddComponent<Rigidbody>().isKinematic = true;
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(Vector3.zero, active.transform.position);
+
+            player.transform.position = Vector3.zero;
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal(fixedCam.transform.position, active.transform.position);
+            Assert.Equal(40f, active.fieldOfView);
+        }
+
         // J43: a falling crate hits the ground in a physics step and plays its collision sound through MasterAudio.
         [Fact]
         public void CollisionPlaysSoundGroup()
