@@ -242,6 +242,24 @@ namespace Game.Tests
             Assert.False(mesh.enabled);
         }
 
+        // J46: objects of a culling group are off until the main camera sees their sphere, and off again when it looks away.
+        [Fact]
+        public void CullingGroupTogglesObjectsByVisibility()
+        {
+            var camera = new GameObject("Main Camera").AddComponent<Camera>();
+            camera.tag = "MainCamera";
+            var hut = Shown("Hut", true);
+            Build<CullingGroupByActiveState>("Culler", c => { c.cullingRadius = 2f; c.objectsToCull = new List<GameObject> { hut }; c.transform.position = new Vector3(0f, 0f, 20f); });
+            Assert.False(hut.activeSelf);
+
+            EngineLoop.RunFrames(2);
+            Assert.True(hut.activeSelf);
+
+            camera.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            EngineLoop.RunFrames(2);
+            Assert.False(hut.activeSelf);
+        }
+
         // J47: an activated cinematic locks controls, plays its timeline, then gives control back and moves the player to its end spot.
         [Fact]
         public void CinematicPlaysTimelineThenReturnsControl()
