@@ -4,6 +4,7 @@ using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Playables;
+using UnityEngine.SceneManagement;
 using UnityEngine.Timeline;
 using Xunit;
 
@@ -214,6 +215,34 @@ namespace Game.Tests
             Assert.Equal(0.2f, RenderSettings.fogDensity, 3);
             Assert.Equal(Color.white, RenderSettings.fogColor);
             Assert.Equal(50f, RenderSettings.fogEndDistance, 3);
+        }
+
+        // J45: a locked door stays shut for the player without the key; with the key flag it unlocks and opens, and locks again on closing.
+        [Fact]
+        public void LockedDoorOpensOnlyWithKeyFlag()
+        {
+            LoadManagers();
+            SceneManager.LoadScene(Scenes.Level, LoadSceneMode.Additive);
+            EngineLoop.RunFrames(3);
+            var player = GameObject.FindWithTag("Player");
+            var animator = new GameObject("Door").AddComponent<Animator>();
+            var door = Build<LockableDoor>("Door", d => { d.myAnimator = animator; d.With("m_Locked", true); d.doorOpenFailSound = "DoorRattle"; });
+            var handle = Build<DoorControl>("Handle", c => { c.myDoor = door; c.lockableSide = true; c.keyFlags = new List<FlagRequierment> { new FlagRequierment { key = "HasCellarKey" } }; });
+            EngineLoop.RunFrames(1);
+
+            handle.Interact(player);
+            Assert.False(door.open);
+            Assert.True(MasterAudio.IsSoundGroupPlaying("DoorRattle"));
+
+            LevelManager.instance.SetLevelFlag("HasCellarKey", true);
+            handle.Interact(player);
+            Assert.True(door.open);
+            Assert.False(door.locked);
+            Assert.True(animator.GetBool("Open"));
+
+            handle.Interact(player);
+            Assert.False(door.open);
+            Assert.True(door.locked);
         }
 
         // J46: renderers hide when the main camera comes close and while force-hidden, and show again when it leaves.
