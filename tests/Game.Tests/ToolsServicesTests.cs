@@ -45,6 +45,30 @@ namespace Game.Tests
             Assert.Contains(particles, tool.renderers);
         }
 
+        // J49: editing PlaceAlongPath in the inspector (OnValidate) fills the path with evenly spaced prefab copies.
+        [Fact]
+        public void PlaceAlongPathSpacesCopiesEvenly()
+        {
+            var path = new GameObject("Path").AddComponent<Cinemachine.CinemachineSmoothPath>();
+            path.m_Waypoints = new[] { new Cinemachine.CinemachineSmoothPath.Waypoint { position = Vector3.zero }, new Cinemachine.CinemachineSmoothPath.Waypoint { position = new Vector3(10f, 0f, 0f) } };
+            var fencePost = new GameObject("FencePost");
+            var tool = new GameObject("Placer").AddComponent<PlaceAlongPath>();
+            tool.myPath = path;
+            tool.prefabToPopulate = fencePost;
+            tool.parentTransform = tool.transform;
+            tool.totalValue = 5;
+            tool.offsetPosition = new Vector3(0f, 1f, 0f);
+
+            tool.OnValidate();
+            Assert.True(tool.isValid);
+            Assert.Equal(5, tool.populatedTransforms.Count);
+            for (int i = 0; i < 5; i++)
+            {
+                Assert.Equal(i * 2f, tool.populatedTransforms[i].position.x, 2);
+                Assert.Equal(1f, tool.populatedTransforms[i].position.y, 2);
+            }
+        }
+
         // J50: loading a scene listed as a debug scene turns debug mode on (cursor shown); a normal scene turns it off.
         [Fact]
         public void DebugModeFollowsDebugScenes()

@@ -211,7 +211,7 @@ public class PlaceAlongPath : MonoBehaviour
     {
         if(isValid && !freezeTransformUpdates) // The class is valid and the coder does not want to update the transforms at the moment
         {
-            for(int i = 0; i < (populatedTransforms.Count - 1); i++)
+            for(int i = 0; i < (populatedTransforms.Count); i++)
             {
                 if(populatedTransforms[i] != null)
                 {
