@@ -112,6 +112,37 @@ namespace Game.Tests
             Assert.Equal(40f, active.fieldOfView);
         }
 
+        // J42: the player camera is given the player to follow; enabling a higher-priority camera takes the brain over, disabling it gives it back.
+        [Fact]
+        public void BrainFollowsPlayerAndYieldsToHigherPriorityCamera()
+        {
+            LoadManagers();
+            SceneManager.LoadScene(Scenes.Level, LoadSceneMode.Additive);
+            EngineLoop.RunFrames(2);
+            var brain = Camera.main.gameObject.AddComponent<CinemachineBrain>();
+            var follow = Build<CinemachineVirtualCamera>("PlayerCam", c => { c.Priority = 10; c.transform.position = new Vector3(0f, 2f, -4f); });
+            Build<CinemachineVCamAutoAssignPlayer>("AutoAssign", a => { a.cmCamera = follow; a.assignFollow = true; });
+            var overlook = Build<CinemachineVirtualCamera>("Overlook", c => { c.Priority = 20; c.transform.position = new Vector3(30f, 10f, 0f); });
+            overlook.gameObject.SetActive(false);
+            var player = PlayerManager.instance.player;
+            Assert.Same(player.transform, follow.Follow);
+            EngineLoop.RunFrames(1);
+
+            player.transform.position += new Vector3(5f, 0f, 0f);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(5f, brain.transform.position.x, 2);
+
+            var toggle = Build<SetObjectActiveStatus>("Toggle", s => s.myGameObjects = new List<GameObject> { overlook.gameObject });
+            KeyActivator(KeyCode.O, toggle);
+            EngineLoop.RunFrames(1);
+            Press(KeyCode.O);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(overlook.transform.position, brain.transform.position);
+            Press(KeyCode.O);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(5f, brain.transform.position.x, 2);
+        }
+
         // J43: a falling crate hits the ground in a physics step and plays its collision sound through MasterAudio.
         [Fact]
         public void CollisionPlaysSoundGroup()
