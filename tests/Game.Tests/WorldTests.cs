@@ -189,7 +189,7 @@ namespace Game.Tests
             Assert.True(MasterAudio.IsSoundGroupPlaying("StepDefault"));
         }
 
-        // J44: a pushed slide crate slides from node to node until the next node is blocked, holding its destination while it slides.
+        // J44: a pushed slide crate slides from node to node until the next node is blocked, holding its destination while it slides; arriving on a lift node carries it up.
         [Fact]
         public void SlideCrateSlidesToTheLastFreeNode()
         {
@@ -206,6 +206,9 @@ namespace Game.Tests
                 if (i > 0) nodes[i].westNode = nodes[i - 1];
             }
             nodes[3].blocker = true;
+            var upper = new GameObject("Upper").AddComponent<SlideCratePuzzleNode>();
+            upper.transform.position = new Vector3(4f, 3f, 0f);
+            nodes[2].activateOnBoxStay = new List<Activatable> { Build<TransferSlideCrateActivatable>("Lift", t => { t.startNode = nodes[2]; t.endNode = upper; t.animationDelay = 0.5f; }) };
             var crate = Build<SlideCrate>("Crate", c => c.startNode = nodes[0]);
             var pusher = new GameObject("Pusher");
             pusher.transform.position = new Vector3(-1f, 0f, 0f);
@@ -216,10 +219,15 @@ namespace Game.Tests
             Assert.True(crate.isMoving);
             Assert.Same(nodes[2], crate.GetCurrentNode());
             Assert.False(nodes[0].cratePresent);
-            EngineLoop.RunSeconds(2.5f);
+            EngineLoop.RunSeconds(2.1f);
             Assert.False(crate.isMoving);
             Assert.Equal(4f, crate.transform.position.x, 3);
-            Assert.True(nodes[2].cratePresent);
+
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Same(upper, crate.GetCurrentNode());
+            Assert.Equal(upper.transform.position, crate.transform.position);
+            Assert.False(nodes[2].cratePresent);
+            Assert.True(upper.cratePresent);
         }
 
         // J44: pressing a stone flips every stone sharing its creature or shape; when all are down the puzzle fires once.
