@@ -1,0 +1,408 @@
+using System.Collections.Generic;
+using Cinemachine;
+using DarkTonic.MasterAudio;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.Playables;
+using UnityEngine.SceneManagement;
+using UnityEngine.Timeline;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class WorldTests : GameTest
+    {
+        // The timeline clip asset that carries the game's skip behaviour (its asset is data in the game's project).
+        class SkipClip : PlayableAsset
+        {
+            public FadeTimelineController controller;
+            public float jumpTo;
+            public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
+            {
+                return ScriptPlayable<SkipTimelineBehaviour>.Create(graph, new SkipTimelineBehaviour { imageContainer = controller, jumpToTime = jumpTo });
+            }
+        }
+
+        static TimelineAsset Timeline(double seconds, Object clipAsset = null)
+        {
+            var clip = new TimelineClip().With("m_Start", 0.0).With("m_Duration", seconds).With("m_Asset", clipAsset);
+            var track = ScriptableObject.CreateInstance<PlayableTrack>().With("m_Clips", new List<TimelineClip> { clip });
+            return ScriptableObject.CreateInstance<TimelineAsset>().With("m_Tracks", new List<TrackAsset> { track });
+        }
+
+        static GameObject Shown(string name, bool active)
+        {
+            var go = new GameObject(name);
+            go.SetActive(active);
+            return go;
+        }
+
+        static SetObjectActiveStatus Show(GameObject target)
+        {
+            return Build<SetObjectActiveStatus>("Show " + target.name, s => { s.myType = SetObjectActiveStatus.Type.SetActive; s.myGameObjects = new List<GameObject> { target }; });
+        }
+
+        // Builds an object inactive, lets the caller set its fields as a scene would, then wakes it.
+        static T Build<T>(string name, System.Action<T> setup = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var c = go.AddComponent<T>();
+            setup?.Invoke(c);
+            go.SetActive(true);
+            return c;
+        }
+
+        static KeyPressActivator KeyActivator(KeyCode key, params Activatable[] targets)
+        {
+            return Build<KeyPressActivator>("Activator " + key, a => { a.myKey = key; a.myActivatables = new List<Activatable>(targets); });
+        }
+
+        static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            EngineLoop.RunFrames(1);
+            Input.SetKey(key, false);
+        }
+
+        // J42: a key-press activator starts a camera shake; the manager drives the registered camera's noise, then stops it.
+        [Fact]
+        public void CameraShakeDrivesRegisteredVirtualCameraNoise()
+        {
+            LoadManagers();
+            var vcamGo = new GameObject("PlayerVCam");
+            var vcam = vcamGo.AddComponent<CinemachineVirtualCamera>();
+            var noise = vcamGo.AddComponent<CinemachineBasicMultiChannelPerlin>();
+            Build<ShakeableVirtualCameras>("Shakeable", s => s.myVirtualCameras = new List<CinemachineVirtualCamera> { vcam });
+            var shake = Build<CameraShakeActivatable>("Shake", s => { s.amplitude = 2f; s.frequency = 3f; s.shakeDuration = 1f; });
+            KeyActivator(KeyCode.K, shake);
+            EngineLoop.RunFrames(1);
+
+            Press(KeyCode.K);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(2f, noise.m_AmplitudeGain);
+            Assert.Equal(3f, noise.m_FrequencyGain);
+
+            EngineLoop.RunSeconds(1.2f);
+            Assert.Equal(0f, noise.m_AmplitudeGain);
+        }
+
+        // J42: the player walking into a fixed-camera trigger eases the active camera onto that fixed camera's pose and lens.
+        [Fact]
+        public void FixedCameraTriggerMovesActiveCamera()
+        {
+            var active = new GameObject("Main Camera").AddComponent<Camera>();
+            var fixedCam = new GameObject("Fixed").AddComponent<Camera>();
+            fixedCam.transform.position = new Vector3(10f, 5f, 0f);
+            fixedCam.fieldOfView = 40f;
+            Build<FixedCameraManager>("FixedCameraManager", m => { m.activeCamera = active; m.cameraSwitchSpeed = 5f; });
+            var zone = Build<FixedCameraActivate>("Zone", z => z.activateCamera = fixedCam);
+            zone.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+            var player = new GameObject("Player");
+            player.tag = "Player";
+            player.transform.position = new Vector3(0f, 0f, -5f);
+            player.AddComponent<CapsuleCollider>();
+            player.AddComponent<Rigidbody>().isKinematic = true;
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(Vector3.zero, active.transform.position);
+
+            player.transform.position = Vector3.zero;
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal(fixedCam.transform.position, active.transform.position);
+            Assert.Equal(40f, active.fieldOfView);
+        }
+
+        // J42: the player camera is given the player to follow; enabling a higher-priority camera takes the brain over, disabling it gives it back.
+        [Fact]
+        public void BrainFollowsPlayerAndYieldsToHigherPriorityCamera()
+        {
+            LoadManagers();
+            SceneManager.LoadScene(Scenes.Level, LoadSceneMode.Additive);
+            EngineLoop.RunFrames(2);
+            var brain = Camera.main.gameObject.AddComponent<CinemachineBrain>();
+            var follow = Build<CinemachineVirtualCamera>("PlayerCam", c => { c.Priority = 10; c.transform.position = new Vector3(0f, 2f, -4f); });
+            Build<CinemachineVCamAutoAssignPlayer>("AutoAssign", a => { a.cmCamera = follow; a.assignFollow = true; });
+            var overlook = Build<CinemachineVirtualCamera>("Overlook", c => { c.Priority = 20; c.transform.position = new Vector3(30f, 10f, 0f); });
+            overlook.gameObject.SetActive(false);
+            var player = PlayerManager.instance.player;
+            Assert.Same(player.transform, follow.Follow);
+            EngineLoop.RunFrames(1);
+
+            player.transform.position += new Vector3(5f, 0f, 0f);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(5f, brain.transform.position.x, 2);
+
+            var toggle = Build<SetObjectActiveStatus>("Toggle", s => s.myGameObjects = new List<GameObject> { overlook.gameObject });
+            KeyActivator(KeyCode.O, toggle);
+            EngineLoop.RunFrames(1);
+            Press(KeyCode.O);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(overlook.transform.position, brain.transform.position);
+            Press(KeyCode.O);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(5f, brain.transform.position.x, 2);
+        }
+
+        // J43: a falling crate hits the ground in a physics step and plays its collision sound through MasterAudio.
+        [Fact]
+        public void CollisionPlaysSoundGroup()
+        {
+            LoadManagers();
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(10f, 1f, 10f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            var crate = Build<PlaySoundOnCollision>("Crate", s => s.collisionSound = "CrateThud");
+            crate.gameObject.AddComponent<BoxCollider>();
+            crate.gameObject.AddComponent<Rigidbody>();
+            crate.transform.position = new Vector3(0f, 1.5f, 0f);
+
+            EngineLoop.RunFrames(5);
+            Assert.False(MasterAudio.IsSoundGroupPlaying("CrateThud"));
+            EngineLoop.RunSeconds(1f);
+            Assert.True(MasterAudio.IsSoundGroupPlaying("CrateThud"));
+        }
+
+        // J43: a footstep (animation event) plays the sound group of the surface under the foot, by its tag; unknown surfaces use the default.
+        [Fact]
+        public void FootstepsPlayTheSurfaceSoundGroup()
+        {
+            LoadManagers();
+            SceneManager.LoadScene(Scenes.Level, LoadSceneMode.Additive);
+            EngineLoop.RunFrames(2);
+            FootStepManager.instance.defaultFootStepGroup = "StepDefault";
+            FootStepManager.instance.With("tagStringAssociations", new List<TagStringAssociation> { new TagStringAssociation { tag = "Gravel Path", terrainTag = TerrainTags.TypeB } })
+                .With("tagAudioClipAssociations", new List<TagInformationAssociation> { new TagInformationAssociation { terrainTag = TerrainTags.TypeB, audioSoundGroupMouse = "StepGravel" } });
+            var gravel = new GameObject("Gravel").AddComponent<BoxCollider>();
+            gravel.tag = "Gravel-Path";
+            gravel.size = new Vector3(2f, 0.2f, 2f);
+            gravel.transform.position = new Vector3(10f, 0.9f, 0f);
+            var mouse = Build<TrailMaker>("Refugee", t => { t.myTrailType = TrailType.Mouse; t.groundlayers = 1; });
+            EngineLoop.RunFrames(1);
+
+            mouse.transform.position = new Vector3(10f, 1f, 0f);
+            mouse.LeftFootBreadcrumb();
+            Assert.True(MasterAudio.IsSoundGroupPlaying("StepGravel"));
+            Assert.False(MasterAudio.IsSoundGroupPlaying("StepDefault"));
+
+            mouse.transform.position = new Vector3(0f, 0f, 5f);
+            mouse.RightFootBreadcrumb();
+            Assert.True(MasterAudio.IsSoundGroupPlaying("StepDefault"));
+        }
+
+        // J44: a pushed slide crate slides from node to node until the next node is blocked, holding its destination while it slides; arriving on a lift node carries it up.
+        [Fact]
+        public void SlideCrateSlidesToTheLastFreeNode()
+        {
+            LoadManagers();
+            var nodes = new SlideCratePuzzleNode[4];
+            for (int i = 0; i < 4; i++)
+            {
+                nodes[i] = new GameObject("Node" + i).AddComponent<SlideCratePuzzleNode>();
+                nodes[i].transform.position = new Vector3(i * 2f, 0f, 0f);
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                if (i < 3) nodes[i].eastNode = nodes[i + 1];
+                if (i > 0) nodes[i].westNode = nodes[i - 1];
+            }
+            nodes[3].blocker = true;
+            var upper = new GameObject("Upper").AddComponent<SlideCratePuzzleNode>();
+            upper.transform.position = new Vector3(4f, 3f, 0f);
+            nodes[2].activateOnBoxStay = new List<Activatable> { Build<TransferSlideCrateActivatable>("Lift", t => { t.startNode = nodes[2]; t.endNode = upper; t.animationDelay = 0.5f; }) };
+            var crate = Build<SlideCrate>("Crate", c => c.startNode = nodes[0]);
+            var pusher = new GameObject("Pusher");
+            pusher.transform.position = new Vector3(-1f, 0f, 0f);
+            EngineLoop.RunFrames(1);
+            Assert.True(crate.CanBeInteractedWith());
+
+            crate.Interact(pusher);
+            Assert.True(crate.isMoving);
+            Assert.Same(nodes[2], crate.GetCurrentNode());
+            Assert.False(nodes[0].cratePresent);
+            EngineLoop.RunSeconds(2.1f);
+            Assert.False(crate.isMoving);
+            Assert.Equal(4f, crate.transform.position.x, 3);
+
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Same(upper, crate.GetCurrentNode());
+            Assert.Equal(upper.transform.position, crate.transform.position);
+            Assert.False(nodes[2].cratePresent);
+            Assert.True(upper.cratePresent);
+        }
+
+        // J44: pressing a stone flips every stone sharing its creature or shape; when all are down the puzzle fires once.
+        [Fact]
+        public void StonePuzzleSolvesWhenAllStonesAreDown()
+        {
+            var manager = new GameObject("StonePuzzle").AddComponent<StonePuzzleManager>();
+            StoneButtonActivatable Stone(string name, StonePuzzleManager.StoneCreatureType creature, StonePuzzleManager.StoneShapeType shape)
+            {
+                var stone = Build<StoneButton>(name, b => { b.myCreatureType = creature; b.myShapeType = shape; b.startUp = true; b.myCol = b.gameObject.AddComponent<BoxCollider>(); b.myPuzzleManager = manager; });
+                manager.myStones.Add(stone);
+                return Build<StoneButtonActivatable>("Press " + name, a => a.myStoneButton = stone);
+            }
+            var landCircle = Stone("LandCircle", StonePuzzleManager.StoneCreatureType.Land, StonePuzzleManager.StoneShapeType.Circle);
+            Stone("SeaCircle", StonePuzzleManager.StoneCreatureType.Sea, StonePuzzleManager.StoneShapeType.Circle);
+            var skySquare = Stone("SkySquare", StonePuzzleManager.StoneCreatureType.Sky, StonePuzzleManager.StoneShapeType.Square);
+            var gate = Shown("Gate", false);
+            manager.myActivatables.Add(Show(gate));
+            KeyActivator(KeyCode.Alpha1, landCircle);
+            KeyActivator(KeyCode.Alpha2, skySquare);
+            EngineLoop.RunFrames(1);
+
+            Press(KeyCode.Alpha1);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(new[] { false, false, true }, manager.myStones.ConvertAll(s => s.inUpPosition));
+            Assert.True(manager.myStones[2].myCol.enabled);
+            Assert.False(gate.activeSelf);
+
+            Press(KeyCode.Alpha2);
+            EngineLoop.RunFrames(1);
+            Assert.True(manager.puzzleComplete);
+            Assert.True(gate.activeSelf);
+        }
+
+        // J45: a fog activatable blends the scene fog to its settings over time.
+        [Fact]
+        public void FogBlendsToActivatedSettings()
+        {
+            RenderSettings.fogDensity = 0f;
+            RenderSettings.fogColor = Color.black;
+            var fog = Build<FogSettingsActivatable>("Fog", f => f.With("fogColor", Color.white).With("fogMode", FogMode.Linear)
+                .With("fogDensity", 0.2f).With("fogEndDistance", 50f).With("changeOverTime", true).With("timeToChange", 1f));
+            KeyActivator(KeyCode.G, fog);
+            EngineLoop.RunFrames(1);
+
+            Press(KeyCode.G);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(FogMode.Linear, RenderSettings.fogMode);
+            Assert.InRange(RenderSettings.fogDensity, 0.05f, 0.15f);
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(0.2f, RenderSettings.fogDensity, 3);
+            Assert.Equal(Color.white, RenderSettings.fogColor);
+            Assert.Equal(50f, RenderSettings.fogEndDistance, 3);
+        }
+
+        // J45: a locked door stays shut for the player without the key; with the key flag it unlocks and opens, and locks again on closing.
+        [Fact]
+        public void LockedDoorOpensOnlyWithKeyFlag()
+        {
+            LoadManagers();
+            SceneManager.LoadScene(Scenes.Level, LoadSceneMode.Additive);
+            EngineLoop.RunFrames(3);
+            var player = GameObject.FindWithTag("Player");
+            var animator = new GameObject("Door").AddComponent<Animator>();
+            var door = Build<LockableDoor>("Door", d => { d.myAnimator = animator; d.With("m_Locked", true); d.doorOpenFailSound = "DoorRattle"; });
+            var handle = Build<DoorControl>("Handle", c => { c.myDoor = door; c.lockableSide = true; c.keyFlags = new List<FlagRequierment> { new FlagRequierment { key = "HasCellarKey" } }; });
+            EngineLoop.RunFrames(1);
+
+            handle.Interact(player);
+            Assert.False(door.open);
+            Assert.True(MasterAudio.IsSoundGroupPlaying("DoorRattle"));
+
+            LevelManager.instance.SetLevelFlag("HasCellarKey", true);
+            handle.Interact(player);
+            Assert.True(door.open);
+            Assert.False(door.locked);
+            Assert.True(animator.GetBool("Open"));
+
+            handle.Interact(player);
+            Assert.False(door.open);
+            Assert.True(door.locked);
+        }
+
+        // J46: renderers hide when the main camera comes close and while force-hidden, and show again when it leaves.
+        [Fact]
+        public void RendererTogglesByCameraDistance()
+        {
+            var camera = new GameObject("Main Camera").AddComponent<Camera>();
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 0f, -20f);
+            var rendererGo = new GameObject("Bush");
+            var mesh = rendererGo.AddComponent<MeshRenderer>();
+            var toggle = Build<ToggleRendererByDistance>("Toggle", t => { t.minimumDistance = 5f; t.myRenderers = new List<Renderer> { mesh }; });
+            EngineLoop.RunFrames(2);
+            Assert.True(mesh.enabled);
+
+            camera.transform.position = new Vector3(0f, 0f, -2f);
+            EngineLoop.RunFrames(1);
+            Assert.False(mesh.enabled);
+
+            camera.transform.position = new Vector3(0f, 0f, -20f);
+            EngineLoop.RunFrames(1);
+            Assert.True(mesh.enabled);
+
+            toggle.ForceHideRenderers(toggle);
+            EngineLoop.RunFrames(1);
+            Assert.False(mesh.enabled);
+        }
+
+        // J46: objects of a culling group are off until the main camera sees their sphere, and off again when it looks away.
+        [Fact]
+        public void CullingGroupTogglesObjectsByVisibility()
+        {
+            var camera = new GameObject("Main Camera").AddComponent<Camera>();
+            camera.tag = "MainCamera";
+            var hut = Shown("Hut", true);
+            Build<CullingGroupByActiveState>("Culler", c => { c.cullingRadius = 2f; c.objectsToCull = new List<GameObject> { hut }; c.transform.position = new Vector3(0f, 0f, 20f); });
+            Assert.False(hut.activeSelf);
+
+            EngineLoop.RunFrames(2);
+            Assert.True(hut.activeSelf);
+
+            camera.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            EngineLoop.RunFrames(2);
+            Assert.False(hut.activeSelf);
+        }
+
+        // J47: an activated cinematic locks controls, plays its timeline, then gives control back and moves the player to its end spot.
+        [Fact]
+        public void CinematicPlaysTimelineThenReturnsControl()
+        {
+            LoadManagers();
+            var director = Build<PlayableDirector>("Director", d => d.With("m_PlayableAsset", Timeline(2.0)).With("m_PlayOnAwake", false));
+            var player = new GameObject("Player").AddComponent<Animator>();
+            var endSpot = new GameObject("EndSpot").transform;
+            endSpot.position = new Vector3(5f, 0f, 5f);
+            var cinematic = Build<PlayCinematic>("Cinematic", c => { c.myDirector = director; c.playerAnimator = player; c.playerEndSpot = endSpot; });
+            KeyActivator(KeyCode.C, cinematic);
+            EngineLoop.RunFrames(1);
+
+            Press(KeyCode.C);
+            Assert.False(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(PlayState.Playing, director.state);
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal(PlayState.Paused, director.state);
+            Assert.True(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.Equal(endSpot.position, player.transform.position);
+        }
+    
+        // J47: pressing ContinueDialog during a cutscene fades it, jumps to the skip point, and fires the "skipped" list, not the "watched" one.
+        [Fact]
+        public void SkippedCutsceneJumpsAheadAndFiresSkippedActivatables()
+        {
+            LoadManagers();
+            var fade = Build<FadeTimelineController>("Fade", f => { f.canvas = new GameObject("Canvas").AddComponent<CanvasGroup>(); f.audioSource = new GameObject("Audio").AddComponent<AudioSource>(); f.fadeSeconds = 0.5f; });
+            var clip = ScriptableObject.CreateInstance<SkipClip>();
+            clip.controller = fade;
+            clip.jumpTo = 9f;
+            GameObject skipped = Shown("Skipped", false), watched = Shown("Watched", false);
+            var director = Build<PlayableDirector>("Cutscene", d => d.With("m_PlayableAsset", Timeline(10.0, clip)).With("m_PlayOnAwake", false));
+            var after = Build<ActivateActivatablesAfterCutscene>("After", a => { a.myDirector = director; a.skippedCutsceneActivatables = new List<Activatable> { Show(skipped) }; a.unskippedCutsceneActivatables = new List<Activatable> { Show(watched) }; });
+            director.Play();
+            EngineLoop.RunSeconds(1f);
+
+            InputFeed.Press("ContinueDialog");
+            EngineLoop.RunFrames(1);
+            InputFeed.Release("ContinueDialog");
+            EngineLoop.RunSeconds(1f);
+            Assert.InRange(director.time, 9.0, 10.0);
+            Assert.Equal(0f, fade.canvas.alpha);
+            EngineLoop.RunSeconds(1.5f);
+            Assert.Equal(PlayState.Paused, director.state);
+            Assert.True(skipped.activeSelf);
+            Assert.False(watched.activeSelf);
+        }
+    }
+}
