@@ -143,6 +143,10 @@ public static class Scenes
         Wired(Add<ObjectiveManager>("ObjectiveManager", root));
         Wired(Add<PlayerManager>("PlayerManager", root));
         var icons = Wired(Add<WorldspaceIconManager>("WorldspaceIconManager", root));
+        icons.myWorldSpaceIconParent = new GameObject("Worldspace Icons").transform;
+        icons.myWorldSpaceIconParent.SetParent(icons.transform, false);
+        icons.myAIAwarenessIconParent = new GameObject("AI Awareness Icons").transform;
+        icons.myAIAwarenessIconParent.SetParent(icons.transform, false);
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
         icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform));
         Wired(Add<SettingsManager>("SettingsManager", root));
@@ -167,6 +171,18 @@ public static class Scenes
         Wired(Add<RumbleManager>("RumbleManager", root));
         Wired(Add<NarrationManager>("NarrationManager", root));
         Wired(Add<CameraShakeManager>("CameraShakeManager", root));
+        Wired(Add<ScoreSheetManager>("ScoreSheetManager", root));
+
+        // One entry per death cause, in the enum's order: the freezing and slough areas take a while, the others are instant.
+        var death = Wired(Add<DeathManager>("DeathManager", root));
+        death.deathAreaTypeData = new List<DeathManager.DeathAreaTypeData>();
+        foreach (DeathManager.PlayerDeathCause cause in System.Enum.GetValues(typeof(DeathManager.PlayerDeathCause)))
+            death.deathAreaTypeData.Add(new DeathManager.DeathAreaTypeData
+            {
+                timeToDeath = cause == DeathManager.PlayerDeathCause.Freezing || cause == DeathManager.PlayerDeathCause.Slough ? 3f : 0f,
+                sophiaStartSound = "Sophia_Freezing", liamStartSound = "Liam_Freezing", finishedSound = "Player_Death",
+            });
+        death.deathCamera.gameObject.AddComponent<DeathCamera>().deathCamera = death.deathCamera;
     }
 
     static void TitleScreen()
@@ -228,16 +244,59 @@ public static class Scenes
         camera.tag = "MainCamera";
         camera.transform.position = new Vector3(0f, 3f, -6f);
 
-        var player = new GameObject("Player");
-        player.tag = "Player";
-        player.transform.position = new Vector3(0f, 0.05f, 0f);
-        player.AddComponent<Rigidbody>();
-        player.AddComponent<CapsuleCollider>();
-        player.AddComponent<Animator>();
-        player.AddComponent<PlayerScoutAudio>();
-        player.AddComponent<PlayerMovement_Scout>();
+        Add<StartLevelOnStart>("Level Start");
+
+        // Both scouts, each as the playable character and as the refugee who follows when the other one is chosen.
+        var selector = Add<CharacterSelector>("Character Selector");
+        selector.sophiaPlayer = Player("Sophia", PlayerManager.Character.Sophia, new Vector3(0f, 0.05f, 0f));
+        selector.liamPlayer = Player("Liam", PlayerManager.Character.Liam, new Vector3(1.5f, 0.05f, 0f));
+        selector.sophiaRefugee = Refugee("Sophia Refugee", new Vector3(0f, 0.05f, -1.5f));
+        selector.liamRefugee = Refugee("Liam Refugee", new Vector3(1.5f, 0.05f, -1.5f));
+        selector.spouseScents = new GameObject("Spouse Scents");
 
         var hud = Add<Canvas>("HUD").transform;
         Label("Level Name", hud, "Hilltop Camp");
+    }
+
+    static PlayerMovement_Base Player(string name, PlayerManager.Character character, Vector3 position)
+    {
+        var player = new GameObject(name);
+        player.tag = "Player";
+        player.transform.position = position;
+        player.AddComponent<Rigidbody>();
+        player.AddComponent<CapsuleCollider>();
+        player.AddComponent<Animator>();
+        var animation = player.AddComponent<PlayerAnimation_Scout>();
+        var movement = player.AddComponent<PlayerMovement_Scout>();
+        movement.myCharacter = character;
+        movement.myPlayerAnimation = animation;
+        movement.myAudio = player.AddComponent<PlayerScoutAudio>();
+        animation.myPlayerMovement = movement;
+        animation.myRigidBody = player.GetComponent<Rigidbody>();
+        animation.myAudio = movement.myAudio;
+        movement.myCoatObject = Add<SkinnedMeshRenderer>("Coat", player.transform);
+        movement.mySatchelObject = Add<SkinnedMeshRenderer>("Satchel", player.transform);
+        foreach (var hat in new[] { "Silver Hat", "Gold Hat" })
+        {
+            var go = new GameObject(hat);
+            go.transform.SetParent(player.transform, false);
+            go.SetActive(false);
+            if (hat == "Silver Hat") movement.mySilverHat = go; else movement.myGoldHat = go;
+        }
+        return movement;
+    }
+
+    static Refugee_AI Refugee(string name, Vector3 position)
+    {
+        var refugee = new GameObject(name);
+        refugee.transform.position = position;
+        refugee.SetActive(false);
+        refugee.AddComponent<Rigidbody>().isKinematic = true;
+        refugee.AddComponent<CapsuleCollider>();
+        var agent = refugee.AddComponent<UnityEngine.AI.NavMeshAgent>();
+        refugee.AddComponent<Animator>();
+        var ai = refugee.AddComponent<Refugee_AI>();
+        ai.myNavMeshAgent = agent;
+        return ai;
     }
 }
