@@ -209,6 +209,7 @@ public static class Scenes
         continueFromSave.loader = continueLoader;
         continueFromSave.specificLevelCheck = "";
         continueButton.onClick.AddListener(continueFromSave.ContinueSave);
+        continueButton.gameObject.AddComponent<CheckForCheckpointData>().myButton = continueButton;
 
         var newGame = MenuButton("New Game", canvas, "New Game");
         var newGameLoader = newGame.gameObject.AddComponent<LoadScene>();
@@ -216,6 +217,24 @@ public static class Scenes
         startNewSave.myButton = newGame;
         startNewSave.loader = newGameLoader;
         startNewSave.characterSetBehavior = StartNewSave.CharacterSetBehavior.Select;
+
+        // The confirm dialog that New Game raises over an existing save.
+        var modal = Add<manageModalPanel>("Modal Panel Manager", canvas);
+        modal.modalPanelObject = new GameObject("Modal Panel");
+        modal.modalPanelObject.transform.SetParent(modal.transform, false);
+        modal.modalNotificationPanel = new GameObject("Notification Panel");
+        modal.modalNotificationPanel.transform.SetParent(modal.modalPanelObject.transform, false);
+        var notice = modal.modalNotificationPanel.transform;
+        modal.bigNotificationTMP = Add<TMPro.TextMeshProUGUI>("Notification Title", notice);
+        modal.smallNotificationTMP = Add<TMPro.TextMeshProUGUI>("Notification Text", notice);
+        var option = Add<Toggle>("Reset All Progress", notice);
+        modal.notificationCheckboxTMP = Add<TMPro.TextMeshProUGUI>("Option Text", option.transform);
+        var confirm = MenuButton("Confirm", notice, "Confirm");
+        var cancel = MenuButton("Cancel", notice, "Cancel");
+        confirm.onClick.AddListener(modal.ChoiceConfirm);
+        cancel.onClick.AddListener(modal.ChoiceCancel);
+        Wired(modal.With("confirmOption_Btn", confirm).With("cancelOption_Btn", cancel).With("option_ChkBx", option));
+        modal.modalPanelObject.SetActive(false);
 
         var selectPanel = new GameObject("Character Select");
         selectPanel.transform.SetParent(canvas, false);
@@ -271,11 +290,17 @@ public static class Scenes
         movement.myCharacter = character;
         movement.myPlayerAnimation = animation;
         movement.myAudio = player.AddComponent<PlayerScoutAudio>();
+        var saveable = player.AddComponent<PlayerMoveScoutSaveable>();
+        saveable.uniqueId = Level + "_" + name;
+        saveable.thePlayer = movement;
+        saveable.thePlayerAnimation = animation;
         animation.myPlayerMovement = movement;
         animation.myRigidBody = player.GetComponent<Rigidbody>();
         animation.myAudio = movement.myAudio;
         movement.myCoatObject = Add<SkinnedMeshRenderer>("Coat", player.transform);
+        movement.myCoatObject.sharedMaterials = new[] { new Material(Shader.Find("Standard")) { name = "Shoelaces" }, new Material(Shader.Find("Standard")) { name = "Coat" } };
         movement.mySatchelObject = Add<SkinnedMeshRenderer>("Satchel", player.transform);
+        movement.mySatchelObject.sharedMaterials = new[] { new Material(Shader.Find("Standard")) { name = "Satchel" } };
         foreach (var hat in new[] { "Silver Hat", "Gold Hat" })
         {
             var go = new GameObject(hat);

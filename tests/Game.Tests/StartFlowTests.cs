@@ -1,11 +1,26 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
     public class StartFlowTests : GameTest
     {
+        // From Splash through the title screen ("press any key", then the save notice) to the main menu.
+        static void StartToMainMenu()
+        {
+            StartGame();
+            EngineLoop.RunSeconds(5.5f);
+            Input.SetKey(KeyCode.Space, true);
+            EngineLoop.RunFrames(1);
+            Input.SetKey(KeyCode.Space, false);
+            EngineLoop.RunSeconds(4.5f);
+            Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+        }
+
+        static GameObject Find(string name) { return GameObject.Find(name); }
+
         // J1: the splash loads the Managers scene additively, then ScreenFade fades into the title scene.
         [Fact]
         public void SplashLoadsManagersThenFadesToTheTitle()
@@ -20,6 +35,57 @@ namespace Game.Tests
             Assert.Equal(Scenes.Title, SceneManager.GetActiveScene().name);
             Assert.True(Singleton<LevelManager>.instance_Initialised);
             Assert.Equal(0f, ScreenFade.FadeColor.a, 3);
+        }
+
+        // J2: the prompt shows after its delay; a key shows the save notice, which stays up before the menu loads.
+        [Fact]
+        public void TitlePromptThenSaveNoticeThenMainMenu()
+        {
+            StartGame();
+            EngineLoop.RunSeconds(3f);
+            var title = Object.FindObjectOfType<TitleScreenManager>();
+            Assert.False(title.pressKeyText.enabled);
+            Input.SetKey(KeyCode.Space, true);
+            EngineLoop.RunFrames(1);
+            Input.SetKey(KeyCode.Space, false);
+            Assert.False(title.savePanel.activeSelf);
+
+            EngineLoop.RunSeconds(2.5f);
+            Assert.True(title.pressKeyText.enabled);
+            Assert.Equal("Press Any Key to continue", title.pressKeyText.text);
+            Input.SetKey(KeyCode.Return, true);
+            EngineLoop.RunFrames(1);
+            Assert.True(title.savePanel.activeSelf);
+            EngineLoop.RunSeconds(2.5f);
+            Assert.Equal(Scenes.Title, SceneManager.GetActiveScene().name);
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+        }
+
+        // J3: over a save, New Game asks first; confirmed, it clears the checkpoint, shows the character choice,
+        // and choosing Liam starts the level with Liam as the player and Sophia as the refugee.
+        [Fact]
+        public void NewGameAsLiamClearsTheCheckpointAndPlaysLiam()
+        {
+            PlayerPrefs.SetString(SaveManager.checkpointSaveKey, "{}");
+            StartToMainMenu();
+            var characterSelect = Object.FindObjectOfType<StartNewSave>().characterSelectPanel;
+            Assert.True(UIScreen.Click("New Game"));
+            EngineLoop.RunFrames(1);
+            Assert.False(characterSelect.activeSelf);
+            Assert.True(UIScreen.Click("Confirm"));
+            EngineLoop.RunFrames(1);
+            Assert.True(characterSelect.activeSelf);
+            Assert.True(UIScreen.Click("Liam"));
+            EngineLoop.RunSeconds(2f);
+
+            Assert.False(Singleton<SaveManager>.instance.HasCheckpointData());
+            Assert.Equal(Scenes.Level, SceneManager.GetActiveScene().name);
+            var manager = Singleton<PlayerManager>.instance;
+            Assert.Equal(PlayerManager.Character.Liam, manager.playerCharacter);
+            Assert.Equal("Liam", manager.player.name);
+            Assert.False(Find("Sophia") != null && Find("Sophia").activeInHierarchy);
+            Assert.True(Find("Sophia Refugee").activeInHierarchy);
         }
     }
 }
