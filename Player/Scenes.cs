@@ -149,6 +149,7 @@ public static class Scenes
         icons.myAIAwarenessIconParent.SetParent(icons.transform, false);
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
         icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform));
+        icons.myGroupIcon = Wired(Add<WSI_GroupIcon>("GroupIcon", icons.transform));
         Wired(Add<SettingsManager>("SettingsManager", root));
         var levelManager = Add<LevelManager>("LevelManager", root);
         levelManager.fallbackLevel = MainMenu;
@@ -160,6 +161,7 @@ public static class Scenes
         Wired(Add<ScentManager>("ScentManager", root));
         Wired(Add<AITargetManager>("AITargetManager", root));
         Wired(Add<AISquawkManager>("AISquawkManager", root));
+        Wired(Add<LevelSaveManager>("LevelSaveManager", root));
         Wired(Add<SaveManager>("SaveManager", root)).startingScene = Level;
         Wired(Add<PauseManager>("PauseManager", root));
         Wired(Add<DialogManager>("DialogManager", root));
@@ -250,7 +252,6 @@ public static class Scenes
 
     static void LevelScene()
     {
-        Add<LevelSaveManager>("LevelSaveManager");
         Add<RefugeeManager>("RefugeeManager");
         Add<TrailManager>("TrailManager");
         Add<NoiseManager>("NoiseManager");

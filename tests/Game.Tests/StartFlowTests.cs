@@ -87,5 +87,34 @@ namespace Game.Tests
             Assert.False(Find("Sophia") != null && Find("Sophia").activeInHierarchy);
             Assert.True(Find("Sophia Refugee").activeInHierarchy);
         }
+    
+
+        // J4: with no save Continue stays disabled; after a checkpoint in the level and a new run of the program,
+        // Continue is enabled and brings back the saved scene, character and position.
+        [Fact]
+        public void ContinueIsEnabledOnlyOverACheckpointAndLoadsIt()
+        {
+            StartToMainMenu();
+            Assert.False(Find("Continue").GetComponent<Button>().interactable);
+            Assert.False(UIScreen.Click("Continue"));
+            UIScreen.Click("New Game");
+            EngineLoop.RunFrames(1);
+            UIScreen.Click("Liam");
+            EngineLoop.RunSeconds(2f);
+            Singleton<PlayerManager>.instance.player.transform.position = new Vector3(4f, 0.05f, 2f);
+            Singleton<SaveManager>.instance.CreateCheckpoint();
+            EngineLoop.RunSeconds(1f);
+
+            EngineLoop.Reset();
+            StartToMainMenu();
+            Assert.True(Find("Continue").GetComponent<Button>().interactable);
+            Assert.True(UIScreen.Click("Continue"));
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal(Scenes.Level, SceneManager.GetActiveScene().name);
+            var player = Singleton<PlayerManager>.instance.player;
+            Assert.Equal("Liam", player.name);
+            Assert.Equal(4f, player.transform.position.x, 2);
+            Assert.Equal(2f, player.transform.position.z, 2);
+        }
     }
 }
