@@ -116,5 +116,42 @@ namespace Game.Tests
             Assert.Equal(4f, player.transform.position.x, 2);
             Assert.Equal(2f, player.transform.position.z, 2);
         }
+
+        // J5: a scene loads the loading screen after its delay (fade out and in); the loading screen loads the level
+        // asynchronously, holds it until its own fade is out, and the level's start announces the level start.
+        [Fact]
+        public void DelayedLoadThroughTheLoadingScreenStartsTheLevel()
+        {
+            LoadManagers();
+            SceneManager.Register("LoadingScene", () =>
+            {
+                var screen = new GameObject("Loading Screen").AddComponent<LoadSceneAsyncLoadingScreen>();
+                screen.loadingSlider = new GameObject("Loading Bar").AddComponent<Slider>();
+                new GameObject("DLC Button").AddComponent<CheckForAssetBundlePresence>().assetBundle = "MissingBundle";
+            });
+            Singleton<LevelManager>.instance.SceneToLoad = Scenes.Level;
+            var delayed = new GameObject("Intro").AddComponent<LoadSceneAfterDelay>();
+            delayed.delay = 1f;
+            delayed.levelName = "LoadingScene";
+            int starts = 0;
+            LevelManager.LevelStartEvent onStart = () => starts++;
+            LevelManager.levelStartEvent += onStart;
+            try
+            {
+                EngineLoop.RunSeconds(1.2f);
+                Assert.True(ScreenFade.FadeColor.a > 0f);
+                Assert.NotEqual("LoadingScene", SceneManager.GetActiveScene().name);
+                EngineLoop.RunSeconds(0.5f);
+                Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
+                Assert.Null(GameObject.Find("DLC Button"));
+                EngineLoop.RunSeconds(1f);
+                Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
+                Assert.True(Object.FindObjectOfType<LoadSceneAsyncLoadingScreen>().p_endFade);
+                EngineLoop.RunSeconds(2f);
+                Assert.Equal(Scenes.Level, SceneManager.GetActiveScene().name);
+                Assert.Equal(1, starts);
+            }
+            finally { LevelManager.levelStartEvent -= onStart; }
+        }
     }
 }
