@@ -153,6 +153,8 @@ public static class Scenes
         Wired(Add<SettingsManager>("SettingsManager", root));
         var levelManager = Add<LevelManager>("LevelManager", root);
         levelManager.fallbackLevel = MainMenu;
+        // The build's one level; when it is complete the game goes on to the main menu.
+        levelManager.sceneAssociations = new List<SceneCompletionAssociation> { new SceneCompletionAssociation { scene = Level, nextScene = MainMenu } };
         Wired(Add<ProgressionManager>("ProgressionManager", root));
         Wired(Add<PlayerDocumentManager>("PlayerDocumentManager", root));
         Wired(Add<PlayerAIGroupManager>("PlayerAIGroupManager", root));
@@ -161,7 +163,7 @@ public static class Scenes
         Wired(Add<ScentManager>("ScentManager", root));
         Wired(Add<AITargetManager>("AITargetManager", root));
         Wired(Add<AISquawkManager>("AISquawkManager", root));
-        Wired(Add<LevelSaveManager>("LevelSaveManager", root));
+        Wired(Add<LevelSaveManager>("LevelSaveManager", root)).With("myLevelData", new[] { new LevelData { name = "Hilltop Camp", sceneName = Level } });
         Wired(Add<SaveManager>("SaveManager", root)).startingScene = Level;
         Wired(Add<PauseManager>("PauseManager", root));
         Wired(Add<DialogManager>("DialogManager", root));
@@ -284,7 +286,7 @@ public static class Scenes
         player.tag = "Player";
         player.transform.position = position;
         player.AddComponent<Rigidbody>();
-        player.AddComponent<CapsuleCollider>();
+        Feet(player.AddComponent<CapsuleCollider>());
         player.AddComponent<Animator>();
         var animation = player.AddComponent<PlayerAnimation_Scout>();
         var movement = player.AddComponent<PlayerMovement_Scout>();
@@ -312,13 +314,21 @@ public static class Scenes
         return movement;
     }
 
+    // A scout's body: a mouse-sized capsule standing on the object's origin.
+    static void Feet(CapsuleCollider body)
+    {
+        body.radius = 0.15f;
+        body.height = 0.6f;
+        body.center = new Vector3(0f, 0.3f, 0f);
+    }
+
     static Refugee_AI Refugee(string name, Vector3 position)
     {
         var refugee = new GameObject(name);
         refugee.transform.position = position;
         refugee.SetActive(false);
         refugee.AddComponent<Rigidbody>().isKinematic = true;
-        refugee.AddComponent<CapsuleCollider>();
+        Feet(refugee.AddComponent<CapsuleCollider>());
         var agent = refugee.AddComponent<UnityEngine.AI.NavMeshAgent>();
         refugee.AddComponent<Animator>();
         var ai = refugee.AddComponent<Refugee_AI>();

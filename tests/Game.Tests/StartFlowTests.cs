@@ -153,5 +153,46 @@ namespace Game.Tests
             }
             finally { LevelManager.levelStartEvent -= onStart; }
         }
+
+        static T Area<T>(Vector3 position) where T : Component
+        {
+            var box = new GameObject(typeof(T).Name).AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(2f, 2f, 2f);
+            box.transform.position = position;
+            return box.gameObject.AddComponent<T>();
+        }
+
+        // J48: a freezing area kills the player after its time and the checkpoint brings the player back;
+        // the level's end trigger completes the level, and the next scene follows.
+        [Fact]
+        public void FreezingRespawnsAtTheCheckpointAndTheEndCompletesTheLevel()
+        {
+            LoadManagers();
+            Singleton<PlayerManager>.instance.playerCharacter = PlayerManager.Character.Sophia;
+            SceneManager.LoadScene(Scenes.Level);
+            EngineLoop.RunFrames(5);
+            Singleton<SaveManager>.instance.CreateCheckpoint();
+            EngineLoop.RunSeconds(1f);
+            var player = Singleton<PlayerManager>.instance.player;
+            Area<PlayerDeathArea>(new Vector3(6f, 0.5f, 0f)).myType = DeathManager.PlayerDeathCause.Freezing;
+            player.transform.position = new Vector3(6f, 0.05f, 0f);
+            EngineLoop.RunSeconds(2f);
+            var deathCamera = Singleton<DeathManager>.instance.deathCamera.gameObject;
+            Assert.True(deathCamera.activeSelf);
+            Assert.Equal(6f, player.transform.position.x, 2);
+            EngineLoop.RunSeconds(2.5f);
+            Assert.Equal(0f, player.transform.position.x, 2);
+            Assert.False(deathCamera.activeSelf);
+
+            EngineLoop.RunSeconds(1f);
+            Area<LevelCompleteTrigger>(new Vector3(0f, 0.5f, 8f));
+            player.transform.position = new Vector3(0f, 0.05f, 8f);
+            EngineLoop.RunFrames(2);
+            Assert.True(Singleton<LevelSaveManager>.instance.GetLevelBySceneName(Scenes.Level).completed);
+            new GameObject("To The Next Level").AddComponent<LoadNextSceneFromLevelManager>().Activate();
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+        }
     }
 }
