@@ -268,6 +268,13 @@ public static class Scenes
 
         Add<StartLevelOnStart>("Level Start");
 
+        // The first checkpoint, a few steps ahead of the start.
+        var checkpoint = Add<BoxCollider>("Checkpoint");
+        checkpoint.isTrigger = true;
+        checkpoint.size = new Vector3(4f, 2f, 1f);
+        checkpoint.transform.position = new Vector3(0f, 1f, 3f);
+        checkpoint.gameObject.AddComponent<TriggerCheckpoint>();
+
         // Both scouts, each as the playable character and as the refugee who follows when the other one is chosen.
         var selector = Add<CharacterSelector>("Character Selector");
         selector.sophiaPlayer = Player("Sophia", PlayerManager.Character.Sophia, new Vector3(0f, 0.05f, 0f));

@@ -89,7 +89,32 @@ namespace Game.Tests
         }
     
 
-        // J4: with no save Continue stays disabled; after a checkpoint in the level and a new run of the program,
+        // New Game over a save: Cancel keeps the save and the menu; Confirm with "Reset All Progress" ticked
+        // also clears the persistent progress before the character choice.
+        [Fact]
+        public void NewGameConfirmCancelKeepsTheSaveAndResetClearsProgress()
+        {
+            PlayerPrefs.SetString(SaveManager.checkpointSaveKey, "{}");
+            StartToMainMenu();
+            Singleton<LevelManager>.instance.SetPersistentFlag("MetTheOwl", 1);
+            var characterSelect = Object.FindObjectOfType<StartNewSave>().characterSelectPanel;
+            UIScreen.Click("New Game");
+            EngineLoop.RunFrames(1);
+            Assert.True(UIScreen.Click("Cancel"));
+            EngineLoop.RunFrames(1);
+            Assert.False(characterSelect.activeSelf);
+            Assert.True(Singleton<SaveManager>.instance.HasCheckpointData());
+
+            UIScreen.Click("New Game");
+            EngineLoop.RunFrames(1);
+            Assert.True(UIScreen.Click("Reset All Progress"));
+            Assert.True(UIScreen.Click("Confirm"));
+            EngineLoop.RunFrames(1);
+            Assert.True(characterSelect.activeSelf);
+            Assert.Equal(0, Singleton<LevelManager>.instance.GetPersistentFlag("MetTheOwl"));
+        }
+
+        // J4: with no save Continue stays disabled; after the level's checkpoint trigger saved and a new run of the program,
         // Continue is enabled and brings back the saved scene, character and position.
         [Fact]
         public void ContinueIsEnabledOnlyOverACheckpointAndLoadsIt()
@@ -101,9 +126,9 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             UIScreen.Click("Liam");
             EngineLoop.RunSeconds(2f);
-            Singleton<PlayerManager>.instance.player.transform.position = new Vector3(4f, 0.05f, 2f);
-            Singleton<SaveManager>.instance.CreateCheckpoint();
+            Singleton<PlayerManager>.instance.player.transform.position = new Vector3(1f, 0.05f, 3f);
             EngineLoop.RunSeconds(1f);
+            Assert.True(Singleton<SaveManager>.instance.HasCheckpointDataForScene(Scenes.Level));
 
             EngineLoop.Reset();
             StartToMainMenu();
@@ -113,8 +138,8 @@ namespace Game.Tests
             Assert.Equal(Scenes.Level, SceneManager.GetActiveScene().name);
             var player = Singleton<PlayerManager>.instance.player;
             Assert.Equal("Liam", player.name);
-            Assert.Equal(4f, player.transform.position.x, 2);
-            Assert.Equal(2f, player.transform.position.z, 2);
+            Assert.Equal(1f, player.transform.position.x, 2);
+            Assert.Equal(3f, player.transform.position.z, 2);
         }
 
         // J5: a scene loads the loading screen after its delay (fade out and in); the loading screen loads the level
