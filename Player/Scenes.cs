@@ -143,11 +143,18 @@ public static class Scenes
         Wired(Add<ObjectiveManager>("ObjectiveManager", root));
         Wired(Add<PlayerManager>("PlayerManager", root));
         var icons = Wired(Add<WorldspaceIconManager>("WorldspaceIconManager", root));
+        icons.myWorldSpaceIconParent = new GameObject("Worldspace Icons").transform;
+        icons.myWorldSpaceIconParent.SetParent(icons.transform, false);
+        icons.myAIAwarenessIconParent = new GameObject("AI Awareness Icons").transform;
+        icons.myAIAwarenessIconParent.SetParent(icons.transform, false);
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
         icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform));
+        icons.myGroupIcon = Wired(Add<WSI_GroupIcon>("GroupIcon", icons.transform));
         Wired(Add<SettingsManager>("SettingsManager", root));
         var levelManager = Add<LevelManager>("LevelManager", root);
         levelManager.fallbackLevel = MainMenu;
+        // The build's one level; when it is complete the game goes on to the main menu.
+        levelManager.sceneAssociations = new List<SceneCompletionAssociation> { new SceneCompletionAssociation { scene = Level, nextScene = MainMenu } };
         Wired(Add<ProgressionManager>("ProgressionManager", root));
         Wired(Add<PlayerDocumentManager>("PlayerDocumentManager", root));
         Wired(Add<PlayerAIGroupManager>("PlayerAIGroupManager", root));
@@ -156,6 +163,7 @@ public static class Scenes
         Wired(Add<ScentManager>("ScentManager", root));
         Wired(Add<AITargetManager>("AITargetManager", root));
         Wired(Add<AISquawkManager>("AISquawkManager", root));
+        Wired(Add<LevelSaveManager>("LevelSaveManager", root)).With("myLevelData", new[] { new LevelData { name = "Hilltop Camp", sceneName = Level } });
         Wired(Add<SaveManager>("SaveManager", root)).startingScene = Level;
         Wired(Add<PauseManager>("PauseManager", root));
         Wired(Add<DialogManager>("DialogManager", root));
@@ -167,6 +175,18 @@ public static class Scenes
         Wired(Add<RumbleManager>("RumbleManager", root));
         Wired(Add<NarrationManager>("NarrationManager", root));
         Wired(Add<CameraShakeManager>("CameraShakeManager", root));
+        Wired(Add<ScoreSheetManager>("ScoreSheetManager", root));
+
+        // One entry per death cause, in the enum's order: the freezing and slough areas take a while, the others are instant.
+        var death = Wired(Add<DeathManager>("DeathManager", root));
+        death.deathAreaTypeData = new List<DeathManager.DeathAreaTypeData>();
+        foreach (DeathManager.PlayerDeathCause cause in System.Enum.GetValues(typeof(DeathManager.PlayerDeathCause)))
+            death.deathAreaTypeData.Add(new DeathManager.DeathAreaTypeData
+            {
+                timeToDeath = cause == DeathManager.PlayerDeathCause.Freezing || cause == DeathManager.PlayerDeathCause.Slough ? 3f : 0f,
+                sophiaStartSound = "Sophia_Freezing", liamStartSound = "Liam_Freezing", finishedSound = "Player_Death",
+            });
+        death.deathCamera.gameObject.AddComponent<DeathCamera>().deathCamera = death.deathCamera;
     }
 
     static void TitleScreen()
@@ -193,6 +213,7 @@ public static class Scenes
         continueFromSave.loader = continueLoader;
         continueFromSave.specificLevelCheck = "";
         continueButton.onClick.AddListener(continueFromSave.ContinueSave);
+        continueButton.gameObject.AddComponent<CheckForCheckpointData>().myButton = continueButton;
 
         var newGame = MenuButton("New Game", canvas, "New Game");
         var newGameLoader = newGame.gameObject.AddComponent<LoadScene>();
@@ -200,6 +221,24 @@ public static class Scenes
         startNewSave.myButton = newGame;
         startNewSave.loader = newGameLoader;
         startNewSave.characterSetBehavior = StartNewSave.CharacterSetBehavior.Select;
+
+        // The confirm dialog that New Game raises over an existing save.
+        var modal = Add<manageModalPanel>("Modal Panel Manager", canvas);
+        modal.modalPanelObject = new GameObject("Modal Panel");
+        modal.modalPanelObject.transform.SetParent(modal.transform, false);
+        modal.modalNotificationPanel = new GameObject("Notification Panel");
+        modal.modalNotificationPanel.transform.SetParent(modal.modalPanelObject.transform, false);
+        var notice = modal.modalNotificationPanel.transform;
+        modal.bigNotificationTMP = Add<TMPro.TextMeshProUGUI>("Notification Title", notice);
+        modal.smallNotificationTMP = Add<TMPro.TextMeshProUGUI>("Notification Text", notice);
+        var option = Add<Toggle>("Reset All Progress", notice);
+        modal.notificationCheckboxTMP = Add<TMPro.TextMeshProUGUI>("Option Text", option.transform);
+        var confirm = MenuButton("Confirm", notice, "Confirm");
+        var cancel = MenuButton("Cancel", notice, "Cancel");
+        confirm.onClick.AddListener(modal.ChoiceConfirm);
+        cancel.onClick.AddListener(modal.ChoiceCancel);
+        Wired(modal.With("confirmOption_Btn", confirm).With("cancelOption_Btn", cancel).With("option_ChkBx", option));
+        modal.modalPanelObject.SetActive(false);
 
         var selectPanel = new GameObject("Character Select");
         selectPanel.transform.SetParent(canvas, false);
@@ -215,7 +254,6 @@ public static class Scenes
 
     static void LevelScene()
     {
-        Add<LevelSaveManager>("LevelSaveManager");
         Add<RefugeeManager>("RefugeeManager");
         Add<TrailManager>("TrailManager");
         Add<NoiseManager>("NoiseManager");
@@ -228,16 +266,80 @@ public static class Scenes
         camera.tag = "MainCamera";
         camera.transform.position = new Vector3(0f, 3f, -6f);
 
-        var player = new GameObject("Player");
-        player.tag = "Player";
-        player.transform.position = new Vector3(0f, 0.05f, 0f);
-        player.AddComponent<Rigidbody>();
-        player.AddComponent<CapsuleCollider>();
-        player.AddComponent<Animator>();
-        player.AddComponent<PlayerScoutAudio>();
-        player.AddComponent<PlayerMovement_Scout>();
+        Add<StartLevelOnStart>("Level Start");
+
+        // The first checkpoint, a few steps ahead of the start.
+        var checkpoint = Add<BoxCollider>("Checkpoint");
+        checkpoint.isTrigger = true;
+        checkpoint.size = new Vector3(4f, 2f, 1f);
+        checkpoint.transform.position = new Vector3(0f, 1f, 3f);
+        checkpoint.gameObject.AddComponent<TriggerCheckpoint>();
+
+        // Both scouts, each as the playable character and as the refugee who follows when the other one is chosen.
+        var selector = Add<CharacterSelector>("Character Selector");
+        selector.sophiaPlayer = Player("Sophia", PlayerManager.Character.Sophia, new Vector3(0f, 0.05f, 0f));
+        selector.liamPlayer = Player("Liam", PlayerManager.Character.Liam, new Vector3(1.5f, 0.05f, 0f));
+        selector.sophiaRefugee = Refugee("Sophia Refugee", new Vector3(0f, 0.05f, -1.5f));
+        selector.liamRefugee = Refugee("Liam Refugee", new Vector3(1.5f, 0.05f, -1.5f));
+        selector.spouseScents = new GameObject("Spouse Scents");
 
         var hud = Add<Canvas>("HUD").transform;
         Label("Level Name", hud, "Hilltop Camp");
+    }
+
+    static PlayerMovement_Base Player(string name, PlayerManager.Character character, Vector3 position)
+    {
+        var player = new GameObject(name);
+        player.tag = "Player";
+        player.transform.position = position;
+        player.AddComponent<Rigidbody>();
+        Feet(player.AddComponent<CapsuleCollider>());
+        player.AddComponent<Animator>();
+        var animation = player.AddComponent<PlayerAnimation_Scout>();
+        var movement = player.AddComponent<PlayerMovement_Scout>();
+        movement.myCharacter = character;
+        movement.myPlayerAnimation = animation;
+        movement.myAudio = player.AddComponent<PlayerScoutAudio>();
+        var saveable = player.AddComponent<PlayerMoveScoutSaveable>();
+        saveable.uniqueId = Level + "_" + name;
+        saveable.thePlayer = movement;
+        saveable.thePlayerAnimation = animation;
+        animation.myPlayerMovement = movement;
+        animation.myRigidBody = player.GetComponent<Rigidbody>();
+        animation.myAudio = movement.myAudio;
+        movement.myCoatObject = Add<SkinnedMeshRenderer>("Coat", player.transform);
+        movement.myCoatObject.sharedMaterials = new[] { new Material(Shader.Find("Standard")) { name = "Shoelaces" }, new Material(Shader.Find("Standard")) { name = "Coat" } };
+        movement.mySatchelObject = Add<SkinnedMeshRenderer>("Satchel", player.transform);
+        movement.mySatchelObject.sharedMaterials = new[] { new Material(Shader.Find("Standard")) { name = "Satchel" } };
+        foreach (var hat in new[] { "Silver Hat", "Gold Hat" })
+        {
+            var go = new GameObject(hat);
+            go.transform.SetParent(player.transform, false);
+            go.SetActive(false);
+            if (hat == "Silver Hat") movement.mySilverHat = go; else movement.myGoldHat = go;
+        }
+        return movement;
+    }
+
+    // A scout's body: a mouse-sized capsule standing on the object's origin.
+    static void Feet(CapsuleCollider body)
+    {
+        body.radius = 0.15f;
+        body.height = 0.6f;
+        body.center = new Vector3(0f, 0.3f, 0f);
+    }
+
+    static Refugee_AI Refugee(string name, Vector3 position)
+    {
+        var refugee = new GameObject(name);
+        refugee.transform.position = position;
+        refugee.SetActive(false);
+        refugee.AddComponent<Rigidbody>().isKinematic = true;
+        Feet(refugee.AddComponent<CapsuleCollider>());
+        var agent = refugee.AddComponent<UnityEngine.AI.NavMeshAgent>();
+        refugee.AddComponent<Animator>();
+        var ai = refugee.AddComponent<Refugee_AI>();
+        ai.myNavMeshAgent = agent;
+        return ai;
     }
 }
