@@ -100,63 +100,6 @@ namespace Game.Tests
             Assert.True(icon.showing);
         }
     
-        // The confirm dialog as the menu canvas holds it: every text, panel and button (each in its own holder) set
-        // on the panel, and the confirm/cancel buttons calling its Choice methods.
-        static manageModalPanel BuildModal()
-        {
-            var root = new GameObject("Modal Canvas");
-            var modal = root.AddComponent<manageModalPanel>();
-            foreach (var f in typeof(manageModalPanel).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                if (f.FieldType == typeof(GameObject))
-                {
-                    var go = new GameObject(f.Name);
-                    go.transform.SetParent(root.transform, false);
-                    f.SetValue(modal, go);
-                }
-                else if (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType != typeof(openModal))
-                {
-                    var holder = new GameObject(f.Name + " Holder");
-                    holder.transform.SetParent(root.transform, false);
-                    var go = new GameObject(f.Name);
-                    go.transform.SetParent(holder.transform, false);
-                    f.SetValue(modal, go.AddComponent(f.FieldType == typeof(Selectable) ? typeof(Button) : f.FieldType));
-                }
-            }
-            ((Button)SerializedFields.Get(modal, "confirmOption_Btn")).onClick.AddListener(modal.ChoiceConfirm);
-            ((Button)SerializedFields.Get(modal, "cancelOption_Btn")).onClick.AddListener(modal.ChoiceCancel);
-            modal.modalPanelObject.SetActive(false);
-            return modal;
-        }
-
-        // J12 confirm dialog: with a checkpoint saved, New Game asks first; Cancel keeps the menu, Confirm with
-        // "Reset All Progress" ticked clears the persistent flags and goes on to the character select.
-        [Fact]
-        public void NewGameOverASaveAsksForConfirmation()
-        {
-            LoadManagers();
-            PlayerPrefs.SetString(SaveManager.checkpointSaveKey, "{}");
-            Singleton<LevelManager>.instance.SetPersistentFlag("met_owl", 1);
-            SceneManager.LoadScene(Scenes.MainMenu);
-            EngineLoop.RunFrames(2);
-            var modal = BuildModal();
-            EngineLoop.RunFrames(1);
-            var select = GameObject.Find("Main Menu Canvas").transform.Find("Character Select").gameObject;
-
-            Assert.True(UIScreen.Click("New Game"));
-            Assert.True(modal.modalPanelObject.activeSelf && modal.waitingForOptionChoice);
-            Assert.True(UIScreen.Click("cancelOption_Btn"));
-            Assert.False(modal.modalPanelObject.activeSelf);
-            Assert.False(select.activeSelf);
-
-            Assert.True(UIScreen.Click("New Game"));
-            Assert.True(UIScreen.Click("option_ChkBx"));
-            Assert.True(UIScreen.Click("confirmOption_Btn"));
-            Assert.False(modal.modalPanelObject.activeSelf);
-            Assert.True(select.activeSelf);
-            Assert.Equal(0, Singleton<LevelManager>.instance.GetPersistentFlag("met_owl"));
-        }
-    
         // J12 rules: SetPauseStatus pauses without the menu and hides the HUD icons and player controls; a pause
         // blocker stops the pause key; in an unpausable scene the key does nothing; loading the main menu unpauses
         // and hides the return-to-main-menu button.

@@ -117,6 +117,7 @@ namespace Game.Tests
         public void BrainFollowsPlayerAndYieldsToHigherPriorityCamera()
         {
             LoadManagers();
+            Singleton<PlayerManager>.instance.playerCharacter = PlayerManager.Character.Sophia;
             SceneManager.LoadScene(Scenes.Level, LoadSceneMode.Additive);
             EngineLoop.RunFrames(2);
             var brain = Camera.main.gameObject.AddComponent<CinemachineBrain>();
