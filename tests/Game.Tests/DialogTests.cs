@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class DialogTests : GameTest
+    {
+        const string Story = @"{ ""variables"": { ""met_owl"": false },
+          ""knots"": { ""Intro"": { ""stitches"": { ""default"": { ""lines"": [
+            { ""text"": ""Hello, scout."", ""tags"": [""s=Owl"", ""act=wave""] },
+            { ""choices"": [ { ""text"": ""Yes"", ""lines"": [ { ""set"": { ""met_owl"": true } }, { ""text"": ""Good."" } ] },
+                             { ""text"": ""No"", ""divert"": ""END"" } ] } ] } } } } }";
+
+        static GameObject Flag(string name)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            return go;
+        }
+
+        static T Sets<T>(GameObject target) where T : Activatable
+        {
+            var a = new GameObject("Set " + target.name).AddComponent<SetObjectActiveStatus>();
+            a.myType = SetObjectActiveStatus.Type.SetActive;
+            a.myGameObjects = new List<GameObject> { target };
+            return a as T;
+        }
+
+        // The level holds a DialogTrigger, an action activator and a variable observer; the dialog manager holds the level's story.
+        static void Level(GameObject waved, GameObject met)
+        {
+            var trigger = new GameObject("Owl Trigger");
+            trigger.AddComponent<BoxCollider>().isTrigger = true;
+            trigger.AddComponent<DialogTrigger>().With("inkChapter", "Intro");
+            var action = new GameObject("Wave").AddComponent<DialogActionActivator>();
+            action.dialogAction = "wave";
+            action.myActivatables = new List<Activatable> { Sets<Activatable>(waved) };
+            new GameObject("Observer").AddComponent<DialogObserveVariable>()
+                .With("myVariable", "met_owl").With("varType", DialogManager.VariableType.boolean)
+                .With("testBool", true).With("myActivation", Sets<Activatable>(met));
+        }
+
+        // J33: walking into a DialogTrigger starts the level's story at its chapter; a line, its tags, a clicked choice,
+        // a variable seen by an observer, and the dialog opens and closes with dialogStarted/dialogStopped.
+        [Fact]
+        public void TriggerPlaysTheStoryThroughAChoice()
+        {
+            LoadManagers();
+            var dm = Singleton<DialogManager>.instance;
+            dm.With("sceneInkAssociations", new List<SceneInkDialogAssociation> {
+                new SceneInkDialogAssociation { scene = "Owl Level", defaultInk = new TextAsset(Story) } });
+            GameObject waved = null, met = null;
+            SceneManager.Register("Owl Level", () => Level(waved = Flag("Waved"), met = Flag("Met")));
+            SceneManager.LoadScene("Owl Level");
+            EngineLoop.RunFrames(2);
+            var choice = new GameObject("Choice", typeof(Button), typeof(DialogChoice));
+            choice.GetComponent<DialogChoice>().choiceText = new GameObject("Text", typeof(Text)).GetComponent<Text>();
+            choice.GetComponent<DialogChoice>().choiceText.transform.SetParent(choice.transform, false);
+            dm.choicePrefab = choice;
+            int started = 0, stopped = 0;
+            DialogManager.dialogStarted += () => started++;
+            DialogManager.dialogStopped += () => stopped++;
+
+            var player = new GameObject("Player", typeof(Rigidbody), typeof(CapsuleCollider)) { tag = "Player" };
+            EngineLoop.RunFrames(2);
+            Assert.Equal(1, started);
+            Assert.Equal("Hello, scout.", dm.message.text);
+            Assert.Equal("Owl", dm.currentSpeakerName);
+            Assert.True(waved.activeSelf);
+            Assert.True(dm.dialogIsShowing);
+
+            EngineLoop.RunSeconds(5.5f);
+            Assert.Equal(2, dm.pCResponse.transform.childCount);
+            dm.pCResponse.transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+            EngineLoop.RunFrames(4);
+            Assert.Equal("Good.", dm.message.text);
+            Assert.True(met.activeSelf);
+            Assert.Equal(0, stopped);
+
+            EngineLoop.RunSeconds(5.5f);
+            Assert.Equal(1, stopped);
+            Assert.False(dm.dialogIsShowing);
+        }
+    }
+}
