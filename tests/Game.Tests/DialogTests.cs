@@ -84,5 +84,38 @@ namespace Game.Tests
             Assert.Equal(1, stopped);
             Assert.False(dm.dialogIsShowing);
         }
+        // J34: the level's story starts on load; a narration line of it shows as a subtitle (no dialog box), its stinger plays through the
+        // NarrationManager; the subtitle hides when the dialog ends.
+        [Fact]
+        public void NarrationLineShowsASubtitleAndPlaysItsStinger()
+        {
+            LoadManagers();
+            var stinger = AudioClip.Create("owl_01", 44100, 1, 44100, false);
+            Resources.Register("Dialog/Owl/owl_01", stinger);
+            Singleton<DialogManager>.instance.With("sceneInkAssociations", new List<SceneInkDialogAssociation> {
+                new SceneInkDialogAssociation { scene = "Owl Level", dialogPath = "Dialog/Owl/", defaultInk = new TextAsset(
+                    @"{ ""knots"": { ""Night"": { ""stitches"": { ""hark"": { ""lines"": [
+                      { ""text"": ""Hark."", ""tags"": [""s=Owl"", ""nar"", ""st=owl_01|sting""] } ] } } } } }") } });
+            SubtitleManager subtitles = null;
+            SceneManager.Register("Owl Level", () =>
+            {
+                subtitles = new GameObject("Subtitles").AddComponent<SubtitleManager>();
+                subtitles.subtitleText = new GameObject("Text").AddComponent<Text>();
+                subtitles.subtitleBackground = new GameObject("Background").AddComponent<Image>();
+                subtitles.subtitleBackground.gameObject.SetActive(false);
+                new GameObject("Start").AddComponent<DialogStartOnStoryLoad>().With("inkChapter", "Night").With("inkParagraph", "hark");
+            });
+            SceneManager.LoadScene("Owl Level");
+            EngineLoop.RunFrames(3);
+            Assert.Equal("Owl: Hark.", subtitles.subtitleText.text);
+            Assert.True(subtitles.subtitleBackground.gameObject.activeSelf);
+            Assert.False(Singleton<DialogManager>.instance.dialogAnimator.gameObject.activeSelf);
+            Assert.Same(stinger, Singleton<NarrationManager>.instance.theSource.clip);
+            Assert.True(Singleton<NarrationManager>.instance.theSource.isPlaying);
+
+            EngineLoop.RunSeconds(5.5f);
+            Assert.Equal("", subtitles.subtitleText.text);
+            Assert.False(subtitles.subtitleBackground.gameObject.activeSelf);
+        }
     }
 }

@@ -331,6 +331,7 @@ public class DialogManager : Singleton<DialogManager> {
             if (x.scene == sceneName)
             {
                 inCutscene = x.scene.StartsWith("cutscene");
+                currentDialogPath = x.dialogPath;
                 switch (character)
                 {
                     case (PlayerManager.Character.None):
@@ -367,7 +368,6 @@ public class DialogManager : Singleton<DialogManager> {
                         break;
 
                 }
-                currentDialogPath = x.dialogPath;
             }
         }
     }
