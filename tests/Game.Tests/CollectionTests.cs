@@ -48,5 +48,64 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Assert.Empty(inventory.playerInventory);
         }
+        static T Doc<T>(string title, DocumentType type) where T : DocumentObj
+        {
+            var doc = ScriptableObject.CreateInstance<T>();
+            doc.title = title;
+            doc.documentType = type;
+            return doc;
+        }
+
+        // A lore page on the ground, picked up through its interactable: the pickup registers it in the level.
+        static PickupDocument LorePage(GameObject model)
+        {
+            var pickup = new GameObject("Lore Page").AddComponent<PickupDocument>();
+            pickup.myDocument = Doc<DocumentObj>("The Old Mill", DocumentType.Lore);
+            pickup.modelGameObject = model;
+            var interactable = new GameObject("Page Interact").AddComponent<ActivateActivatable>();
+            interactable.myActivatables = new List<Activatable> { pickup };
+            pickup.pickupInteractable = interactable;
+            return pickup;
+        }
+
+        // J36: a document picked up is registered, collected, saved with the persistent data and restored in a new run;
+        // mail taken from a mailbox goes to the mail bag and a mailbox at its destination marks it delivered.
+        [Fact]
+        public void DocumentsAndMailAreCollectedSavedAndRestored()
+        {
+            var player = LoadLevel();
+            var model = new GameObject("Page Model");
+            var page = LorePage(model);
+            EngineLoop.RunFrames(2);
+            var documents = Singleton<PlayerDocumentManager>.instance;
+            Assert.Equal(1, documents.NumLoreInLevel());
+            page.pickupInteractable.Interact(player);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(1, documents.NumLoreCollectedInLevel());
+            Assert.False(model.activeSelf);
+
+            var mailbox = new GameObject("Mailbox").AddComponent<MailBox>();
+            mailbox.outgoingMail = new List<MailObj> { Doc<MailObj>("To Hilltop", DocumentType.Mail) };
+            var destination = new GameObject("Hilltop Box").AddComponent<MailBox>();
+            destination.outgoingMail = new List<MailObj> { Doc<MailObj>("Reply", DocumentType.Mail) };
+            EngineLoop.RunFrames(1);
+            mailbox.Interact(player);
+            Assert.False(Assert.Single(documents.mailItems).hasBeenDelivered);
+            destination.Interact(player);
+            Assert.Equal(2, documents.mailItems.Count);
+            Assert.True(documents.mailItems.Find(m => m.title == "To Hilltop").hasBeenDelivered);
+
+            Singleton<SaveManager>.instance.SavePersistentThings();
+            EngineLoop.RunSeconds(1f);
+            EngineLoop.Reset();
+            LoadLevel();
+            model = new GameObject("Page Model");
+            page = LorePage(model);
+            EngineLoop.RunFrames(3);
+            Assert.True(Singleton<PlayerDocumentManager>.instance.IsDocumentCollected(page.myDocument));
+            Assert.Equal(2, Singleton<PlayerDocumentManager>.instance.mailItems.Count);
+            Assert.False(model.activeSelf);
+            Assert.False(page.pickupInteractable.gameObject.activeSelf);
+        }
     }
 }
