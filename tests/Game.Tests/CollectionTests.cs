@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -106,6 +107,61 @@ namespace Game.Tests
             Assert.Equal(2, Singleton<PlayerDocumentManager>.instance.mailItems.Count);
             Assert.False(model.activeSelf);
             Assert.False(page.pickupInteractable.gameObject.activeSelf);
+        }
+        static void Press(string action)
+        {
+            InputFeed.Press(action);
+            EngineLoop.RunFrames(1);
+            InputFeed.Release(action);
+            EngineLoop.RunFrames(5);
+        }
+
+        // The notebook's pages as its scene holds them: a map page and a journal page listing the journal's entries.
+        static JournalGUIManager NotebookPages(NotebookManager notebook)
+        {
+            var pages = new GameObject("Pages").AddComponent<PanelManager>();
+            pages.transform.SetParent(notebook.mainCanvasGroup.transform, false);
+            var map = new GameObject("MapPanel").AddComponent<Panel>();
+            var journalPage = new GameObject("ObjectivesPanel").AddComponent<Panel>();
+            var journal = journalPage.gameObject.AddComponent<JournalGUIManager>();
+            journal.myType = JournalGUIManager.DisplayType.Journal;
+            journal.textDisplay = new GameObject("Entry", typeof(TMPro.TextMeshProUGUI));
+            journal.entryHolder = new GameObject("Entries");
+            journal.entitiyGroupCanvas = journal.entryHolder.AddComponent<CanvasGroup>();
+            foreach (var page in new[] { map, journalPage })
+            {
+                page.transform.SetParent(pages.transform, false);
+                page.gameObject.SetActive(false);
+            }
+            pages.panels = new[] { map, journalPage };
+            notebook.panels = pages;
+            return journal;
+        }
+
+        // J37: a journal entry pops a toast; the objectives key opens the notebook on the journal page listing it;
+        // the notebook key closes it.
+        [Fact]
+        public void NotebookKeysOpenTheJournalPageAndClose()
+        {
+            LoadLevel();
+            var notebook = Singleton<NotebookManager>.instance;
+            var journal = NotebookPages(notebook);
+            EngineLoop.RunFrames(5);
+
+            Singleton<JournalManager>.instance.NewEntry("Find the owl in the old mill.", "New journal entry");
+            EngineLoop.RunFrames(3);
+            Assert.Equal(1, notebook.toastAnimator.GetInteger("PopupStack"));
+
+            Press("ToggleObjectivesPanel");
+            Assert.Equal(1f, notebook.mainCanvasGroup.alpha);
+            Assert.True(notebook.panels.IsPanelActive("ObjectivesPanel"));
+            Assert.False(notebook.panels.IsPanelActive("MapPanel"));
+            Assert.Equal("Find the owl in the old mill.", journal.entryHolder.transform.GetChild(0).GetComponent<TMPro.TMP_Text>().text);
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+
+            Press("ToggleNotebook");
+            Assert.Equal(0f, notebook.mainCanvasGroup.alpha);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
     }
 }
