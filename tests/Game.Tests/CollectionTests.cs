@@ -163,5 +163,40 @@ namespace Game.Tests
             Assert.Equal(0f, notebook.mainCanvasGroup.alpha);
             Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
+        // J38: an objective given (as the story's q tag gives it) shows an icon on its stage's marker; an activatable
+        // advances it to the next stage's marker; completing it hides the icons and counts it.
+        [Fact]
+        public void ObjectiveIconsFollowTheStagesUntilComplete()
+        {
+            LoadLevel();
+            var objectives = Singleton<ObjectiveManager>.instance;
+            objectives.objectiveIconPrefab = new GameObject("Icon").AddComponent<ScreenAlignment>();
+            var owl = new Objective { id = 101, objectiveData = new List<ObjectiveManager.ObjectiveData>() };
+            for (int stage = 0; stage < 2; stage++)
+            {
+                owl.objectiveData.Add(new ObjectiveManager.ObjectiveData { myTransforms = new List<Transform>(), iconPrefabs = new List<ScreenAlignment>() });
+                new GameObject("Marker " + stage).AddComponent<ObjectiveMarker>().With("objectiveID", 101).With("objectiveStage", stage);
+            }
+            objectives.objectives = new List<Objective> { owl };
+            var advance = new GameObject("Advance").AddComponent<AdvanceObjectiveStage>();
+            advance.objectiveId = 101;
+            EngineLoop.RunFrames(1);
+
+            objectives.AddObjective("The owl waits.", "101|Find the owl", "New objective");
+            EngineLoop.RunFrames(1);
+            var firstIcon = Assert.Single(owl.objectiveData[0].iconPrefabs);
+            Assert.True(firstIcon.gameObject.activeSelf);
+            Assert.Equal("Marker 0", firstIcon.myTargetTransform.name);
+
+            advance.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.False(firstIcon.gameObject.activeSelf);
+            Assert.Equal("Marker 1", Assert.Single(owl.objectiveData[1].iconPrefabs).myTargetTransform.name);
+            Assert.True(owl.objectiveData[1].iconPrefabs[0].gameObject.activeSelf);
+
+            objectives.CompleteObjective(101);
+            Assert.False(owl.objectiveData[1].iconPrefabs[0].gameObject.activeSelf);
+            Assert.Equal(1, objectives.numMainObjectivesCompletedInLevel);
+        }
     }
 }
