@@ -198,5 +198,48 @@ namespace Game.Tests
             Assert.False(owl.objectiveData[1].iconPrefabs[0].gameObject.activeSelf);
             Assert.Equal(1, objectives.numMainObjectivesCompletedInLevel);
         }
+        static ActivatableAchievement Unlocks(Achievement.Type type)
+        {
+            var a = new GameObject(type + " Achievement").AddComponent<ActivatableAchievement>();
+            a.myAchievement = type;
+            return a;
+        }
+
+        // J39 (no Steam): a perfect run unlocks its achievement, a spoiled one does not; a multi-step achievement
+        // unlocks when its last step is done; a tracked stat stops at its maximum.
+        [Fact]
+        public void AchievementsUnlockFromRunsStepsAndStats()
+        {
+            LoadLevel();
+            var achievements = Singleton<AchievementManager>.instance;
+            var perfect = new GameObject("Perfect Run").AddComponent<PerfectRunMonitor>();
+            perfect.successActivatables = new List<Activatable> { Unlocks(Achievement.Type.Some_Shortcut) };
+            perfect.failureActivatables = new List<Activatable> { Unlocks(Achievement.Type.The_Beaconing) };
+            var steps = new GameObject("Glamping Steps").AddComponent<MultiStepAchievement>();
+            steps.achievement = Achievement.Type.Glamping;
+            steps.mySteps = new List<MultiStepAchievement.Step> { new MultiStepAchievement.Step("tent"), new MultiStepAchievement.Step("fire") };
+            EngineLoop.RunFrames(1);
+
+            perfect.StartRun();
+            perfect.FailRun();
+            perfect.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.False(achievements.GetAchievementStatus(Achievement.Type.Some_Shortcut));
+            Assert.True(achievements.GetAchievementStatus(Achievement.Type.The_Beaconing));
+            perfect.StartRun();
+            perfect.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.True(achievements.GetAchievementStatus(Achievement.Type.Some_Shortcut));
+
+            steps.UpdateStepByName("tent", true);
+            Assert.False(achievements.GetAchievementStatus(Achievement.Type.Glamping));
+            steps.UpdateStepByName("fire", true);
+            Assert.True(achievements.GetAchievementStatus(Achievement.Type.Glamping));
+
+            achievements.IncrementStatValue(TrackedStat.Stat.boats_destroyed, 30);
+            achievements.IncrementStatValue(TrackedStat.Stat.boats_destroyed, 30);
+            var stats = (List<TrackedStat>)SerializedFields.Get(achievements, "trackedStats");
+            Assert.Equal(40, stats.Find(t => t.stat == TrackedStat.Stat.boats_destroyed).intValue);
+        }
     }
 }
