@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
+using UnityEngine.Timeline;
 using Xunit;
 
 namespace Game.Tests
@@ -240,6 +242,41 @@ namespace Game.Tests
             achievements.IncrementStatValue(TrackedStat.Stat.boats_destroyed, 30);
             var stats = (List<TrackedStat>)SerializedFields.Get(achievements, "trackedStats");
             Assert.Equal(40, stats.Find(t => t.stat == TrackedStat.Stat.boats_destroyed).intValue);
+        }
+        static PickupJam Jam(int id)
+        {
+            var jam = new GameObject("Jam " + id, typeof(BoxCollider), typeof(PlayableDirector)).AddComponent<PickupJam>();
+            jam.jamID = id;
+            jam.myInteractionCollider = jam.GetComponent<BoxCollider>();
+            jam.myTimelineDirector = jam.GetComponent<PlayableDirector>();
+            jam.myTimelineDirector.playableAsset = ScriptableObject.CreateInstance<TimelineAsset>();
+            return jam;
+        }
+
+        // J40: jam picked up counts in the progression and raises the coat rank to silver, then gold; the score sheet
+        // keeps the level's best time.
+        [Fact]
+        public void JamRaisesTheCoatRankAndTheScoreSheetKeepsTheBestTime()
+        {
+            LoadLevel();
+            var ranks = Singleton<RankManager>.instance.With("jamCollectedForSilverUnlockAct1", 100).With("jamCollectedForGoldUnlockAct1", 200);
+            var first = Jam(101);
+            var second = Jam(102);
+            var scores = new GameObject("ScoreSheet").AddComponent<ScoreSheetManager>();
+            EngineLoop.RunFrames(1);
+            scores.StartLevel();
+            Assert.Equal(200, Singleton<ProgressionManager>.instance.numJamInLevel);
+
+            first.JamCollected(); // the signal at the end of the pickup's timeline
+
+            Assert.Equal(RankManager.PlayerRank.Silver, ranks.liamCoatRank);
+            second.JamCollected();
+            Assert.Equal(200, Singleton<ProgressionManager>.instance.numJamCollectedInLevel);
+            Assert.Equal(RankManager.PlayerRank.Gold, ranks.sophiaCoatRank);
+
+            EngineLoop.RunSeconds(2f);
+            scores.ShowScoreScreen();
+            Assert.InRange(PlayerPrefs.GetFloat("BestTime_" + Scenes.Level, -1f), 1.9f, 2.2f);
         }
     }
 }
