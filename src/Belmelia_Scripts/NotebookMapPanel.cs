@@ -118,7 +118,7 @@ public class NotebookMapPanel : MonoBehaviour {
 
 		int count = 0;
 		foreach (MapFog mapFog in hilltopMapFogs) {
-			if (!mapFog.gameObject.activeSelf) {
+			if (mapFog.gameObject.activeSelf) {
 				data["hilltopRevealedMapFogIDs_" + count] = mapFog.fogID.ToString();
 				count += 1;
 			}
@@ -127,7 +127,7 @@ public class NotebookMapPanel : MonoBehaviour {
 
 		count = 0;
 		foreach (MapFog mapFog in approachMapFogs) {
-			if (!mapFog.gameObject.activeSelf) {
+			if (mapFog.gameObject.activeSelf) {
 				data["approachRevealedMapFogIDs_" + count] = mapFog.fogID.ToString();
 				count += 1;
 			}
@@ -136,7 +136,7 @@ public class NotebookMapPanel : MonoBehaviour {
 
 		count = 0;
 		foreach (MapFog mapFog in catacombsMapFogs) {
-			if (!mapFog.gameObject.activeSelf) {
+			if (mapFog.gameObject.activeSelf) {
 				data["catacombsRevealedMapFogIDs_" + count] = mapFog.fogID.ToString();
 				count += 1;
 			}
@@ -145,7 +145,7 @@ public class NotebookMapPanel : MonoBehaviour {
 
 		count = 0;
 		foreach (MapFog mapFog in omcMapFogs) {
-			if (!mapFog.gameObject.activeSelf) {
+			if (mapFog.gameObject.activeSelf) {
 				data["omcRevealedMapFogIDs_" + count] = mapFog.fogID.ToString();
 				count += 1;
 			}
@@ -175,7 +175,7 @@ public class NotebookMapPanel : MonoBehaviour {
 				int mapFogID = data["hilltopRevealedMapFogIDs_" + index].AsInt;
 				foreach (MapFog mapFog in hilltopMapFogs) {
 					if (mapFog.fogID == mapFogID) {
-						mapFog.gameObject.SetActive(false);
+						mapFog.gameObject.SetActive(true);
 					}
 				}
 			}
@@ -186,7 +186,7 @@ public class NotebookMapPanel : MonoBehaviour {
 				int mapFogID = data["approachRevealedMapFogIDs_" + index].AsInt;
 				foreach (MapFog mapFog in approachMapFogs) {
 					if (mapFog.fogID == mapFogID) {
-						mapFog.gameObject.SetActive(false);
+						mapFog.gameObject.SetActive(true);
 					}
 				}
 			}
@@ -197,7 +197,7 @@ public class NotebookMapPanel : MonoBehaviour {
 				int mapFogID = data["catacombsRevealedMapFogIDs_" + index].AsInt;
 				foreach (MapFog mapFog in catacombsMapFogs) {
 					if (mapFog.fogID == mapFogID) {
-						mapFog.gameObject.SetActive(false);
+						mapFog.gameObject.SetActive(true);
 					}
 				}
 			}
@@ -208,7 +208,7 @@ public class NotebookMapPanel : MonoBehaviour {
 				int mapFogID = data["omcRevealedMapFogIDs_" + index].AsInt;
 				foreach (MapFog mapFog in omcMapFogs) {
 					if (mapFog.fogID == mapFogID) {
-						mapFog.gameObject.SetActive(false);
+						mapFog.gameObject.SetActive(true);
 					}
 				}
 			}

@@ -268,7 +268,6 @@ namespace Game.Tests
             Assert.Equal(200, Singleton<ProgressionManager>.instance.numJamInLevel);
 
             first.JamCollected(); // the signal at the end of the pickup's timeline
-
             Assert.Equal(RankManager.PlayerRank.Silver, ranks.liamCoatRank);
             second.JamCollected();
             Assert.Equal(200, Singleton<ProgressionManager>.instance.numJamCollectedInLevel);
@@ -277,6 +276,56 @@ namespace Game.Tests
             EngineLoop.RunSeconds(2f);
             scores.ShowScoreScreen();
             Assert.InRange(PlayerPrefs.GetFloat("BestTime_" + Scenes.Level, -1f), 1.9f, 2.2f);
+        }
+        // The notebook's map page: a fog root per level, the camp's with two map areas.
+        static MapFog[] MapPage(NotebookManager notebook)
+        {
+            var map = new GameObject("Map Page").AddComponent<NotebookMapPanel>();
+            foreach (var root in new[] { "hilltop", "approach", "catacombs", "omc", "silversands" })
+                map.With(root + "MapFogsRoot", new GameObject(root));
+            var fogs = new MapFog[2];
+            for (int i = 0; i < 2; i++)
+            {
+                fogs[i] = new GameObject("Fog " + (i + 1)).AddComponent<MapFog>().With("_fogID", i + 1);
+                fogs[i].gameObject.SetActive(false);
+            }
+            map.hilltopMapFogs = new List<MapFog>(fogs);
+            notebook.With("myMapPanel", map);
+            return fogs;
+        }
+
+        // J41: an activatable reveals a map area of the current level; the reveal survives the notebook's save and load;
+        // a geocache of the level is counted when its pickup is activated.
+        [Fact]
+        public void MapAreasRevealAndGeocachesCount()
+        {
+            LoadLevel();
+            var notebook = Singleton<NotebookManager>.instance;
+            var fogs = MapPage(notebook);
+            var reveal = new GameObject("Reveal").AddComponent<RevealMapAreaActivatable>();
+            reveal.mapFogIDToReveal = 2;
+            var cache = new GameObject("Cache").AddComponent<Geocache>();
+            cache.transform.SetParent(new GameObject("Old Stump").transform);
+            var pickup = new GameObject("Pickup").AddComponent<PickupGeocacheActivatable>();
+            pickup.myGeoCache = cache;
+            EngineLoop.RunFrames(1);
+
+            reveal.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.False(fogs[0].gameObject.activeSelf);
+            Assert.True(fogs[1].gameObject.activeSelf);
+            var saved = notebook.SaveMe();
+            notebook.ResetAllMapRevealProgress();
+            Assert.False(fogs[1].gameObject.activeSelf);
+            notebook.LoadMe(saved);
+            Assert.False(fogs[0].gameObject.activeSelf);
+            Assert.True(fogs[1].gameObject.activeSelf);
+
+            var progression = Singleton<ProgressionManager>.instance;
+            Assert.Equal(1, progression.numGeocachesInLevel);
+            pickup.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(1, progression.numGeocachesCollectedInLevel);
         }
     }
 }
