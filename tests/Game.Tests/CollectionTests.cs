@@ -4,6 +4,7 @@ using UnityEngine.InputSystem;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using UnityEngine.Timeline;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -326,6 +327,36 @@ namespace Game.Tests
             pickup.Activate();
             EngineLoop.RunFrames(1);
             Assert.Equal(1, progression.numGeocachesCollectedInLevel);
+        }
+        // J36, the document UI: the notebook's lore list shows the collected lore, an entry opens its page, and it closes.
+        [Fact]
+        public void LoreListShowsCollectedPagesAndOpensOne()
+        {
+            LoadLevel();
+            var lore = Singleton<NotebookManager>.instance.loreUIManager;
+            var row = new GameObject("Lore Row", typeof(Button), typeof(DocumentEntryUI));
+            row.GetComponent<DocumentEntryUI>().title = row.AddComponent<Text>();
+            row.GetComponent<DocumentEntryUI>().mySelectable = row.GetComponent<Button>();
+            lore.textDisplay = row;
+            lore.myType = DocumentType.Lore;
+            var page = Doc<DocumentObj>("The Old Mill", DocumentType.Lore);
+            page.documentImage = "mill";
+            Singleton<PlayerDocumentManager>.instance.FoundDocument(page, false);
+            Singleton<PlayerDocumentManager>.instance.FoundDocument(Doc<DocumentObj>("Jam Tart", DocumentType.Recipe), false);
+
+            lore.gameObject.SetActive(false);
+            lore.gameObject.SetActive(true);
+            EngineLoop.RunFrames(6);
+            var entry = Assert.Single(lore.entryHolder.GetComponentsInChildren<DocumentEntryUI>(true));
+            Assert.Equal("The Old Mill", entry.title.text);
+            Assert.Equal(1f, lore.entitiyGroupCanvas.alpha);
+
+            entry.GetComponent<Button>().onClick.Invoke();
+            Assert.True(lore.documentImageHolder.activeSelf);
+            Assert.True(Singleton<NotebookManager>.instance.documentShowing);
+            lore.HideDocument();
+            Assert.False(lore.documentImageHolder.activeSelf);
+            Assert.False(Singleton<NotebookManager>.instance.documentShowing);
         }
     }
 }

@@ -14,6 +14,17 @@ public class DocumentEntryIconUI : MonoBehaviour
     public Selectable mySelectable;
     public SelectableDynamicScrollviewElement mySDSE;
 
+    private void Awake()
+    {
+        // The button opens this copy's document (a copy of the prefab must not open the prefab's).
+        Button button = mySelectable as Button;
+        if (button != null)
+        {
+            button.onClick.RemoveAllListeners();
+            button.onClick.AddListener(ShowDocument);
+        }
+    }
+
     // The icon is the document's own image, from the same place DocumentUIManager shows it from.
     public void SetSprite()
     {

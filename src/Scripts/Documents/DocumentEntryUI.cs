@@ -12,6 +12,17 @@ public class DocumentEntryUI : MonoBehaviour
     public Selectable mySelectable;
     public SelectableDynamicScrollviewElement mySDSE;
 
+    private void Awake()
+    {
+        // The button opens this copy's document (a copy of the prefab must not open the prefab's).
+        Button button = mySelectable as Button;
+        if (button != null)
+        {
+            button.onClick.RemoveAllListeners();
+            button.onClick.AddListener(ShowDocument);
+        }
+    }
+
     public void ShowDocument()
     {
         if (myManager != null && myDocument != null)
