@@ -21,12 +21,12 @@ namespace Game.Tests
             return go;
         }
 
-        static T Sets<T>(GameObject target) where T : Activatable
+        static Activatable Sets(GameObject target)
         {
             var a = new GameObject("Set " + target.name).AddComponent<SetObjectActiveStatus>();
             a.myType = SetObjectActiveStatus.Type.SetActive;
             a.myGameObjects = new List<GameObject> { target };
-            return a as T;
+            return a;
         }
 
         // The level holds a DialogTrigger, an action activator and a variable observer; the dialog manager holds the level's story.
@@ -37,10 +37,10 @@ namespace Game.Tests
             trigger.AddComponent<DialogTrigger>().With("inkChapter", "Intro");
             var action = new GameObject("Wave").AddComponent<DialogActionActivator>();
             action.dialogAction = "wave";
-            action.myActivatables = new List<Activatable> { Sets<Activatable>(waved) };
+            action.myActivatables = new List<Activatable> { Sets(waved) };
             new GameObject("Observer").AddComponent<DialogObserveVariable>()
                 .With("myVariable", "met_owl").With("varType", DialogManager.VariableType.boolean)
-                .With("testBool", true).With("myActivation", Sets<Activatable>(met));
+                .With("testBool", true).With("myActivation", Sets(met));
         }
 
         // J33: walking into a DialogTrigger starts the level's story at its chapter; a line, its tags, a clicked choice,
@@ -116,6 +116,41 @@ namespace Game.Tests
             EngineLoop.RunSeconds(5.5f);
             Assert.Equal("", subtitles.subtitleText.text);
             Assert.False(subtitles.subtitleBackground.gameObject.activeSelf);
+        }
+        // J33, the plain dialog box: a DialogTrigger with no chapter shows its text in the DialogBox, which opens and
+        // closes with dialogStarted/dialogStopped; a second line while showing keeps it open for the full time.
+        [Fact]
+        public void TriggerWithoutAChapterShowsTheDialogBox()
+        {
+            LoadManagers();
+            var box = new GameObject("DialogBox").AddComponent<DialogBox>();
+            box.dialogBoxRoot = new GameObject("Box");
+            box.dialogBoxRoot.SetActive(false);
+            box.dialogText = new GameObject("Line").AddComponent<Text>();
+            box.displayTime = 2f;
+            int started = 0, stopped = 0;
+            DialogBox.dialogStarted += () => started++;
+            DialogBox.dialogStopped += () => stopped++;
+            var trigger = new GameObject("Sign", typeof(BoxCollider)).AddComponent<DialogTrigger>();
+            trigger.GetComponent<BoxCollider>().isTrigger = true;
+            trigger.dialogText = "Camp ahead.";
+            trigger.removeOnTrigger = true;
+            trigger.onlyTrigger = true;
+
+            new GameObject("Player", typeof(Rigidbody), typeof(CapsuleCollider)) { tag = "Player" };
+            EngineLoop.RunFrames(2);
+            Assert.True(box.dialogBoxRoot.activeSelf);
+            Assert.Equal("Camp ahead.", box.dialogText.text);
+            Assert.Null(trigger.GetComponent<DialogTrigger>());
+            EngineLoop.RunSeconds(1.5f);
+            box.NewDialog("Mind the owls.");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(box.dialogBoxRoot.activeSelf);
+            Assert.Equal(0, stopped);
+            EngineLoop.RunSeconds(1.1f);
+            Assert.False(box.dialogBoxRoot.activeSelf);
+            Assert.Equal("", box.dialogText.text);
+            Assert.Equal((1, 1), (started, stopped));
         }
     }
 }
