@@ -52,6 +52,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Assert.Empty(inventory.playerInventory);
         }
+
         static T Doc<T>(string title, DocumentType type) where T : DocumentObj
         {
             var doc = ScriptableObject.CreateInstance<T>();
@@ -111,6 +112,7 @@ namespace Game.Tests
             Assert.False(model.activeSelf);
             Assert.False(page.pickupInteractable.gameObject.activeSelf);
         }
+
         static void Press(string action)
         {
             InputFeed.Press(action);
@@ -166,6 +168,7 @@ namespace Game.Tests
             Assert.Equal(0f, notebook.mainCanvasGroup.alpha);
             Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
+
         // J38: an objective given (as the story's q tag gives it) shows an icon on its stage's marker; an activatable
         // advances it to the next stage's marker; completing it hides the icons and counts it.
         [Fact]
@@ -201,6 +204,7 @@ namespace Game.Tests
             Assert.False(owl.objectiveData[1].iconPrefabs[0].gameObject.activeSelf);
             Assert.Equal(1, objectives.numMainObjectivesCompletedInLevel);
         }
+
         static ActivatableAchievement Unlocks(Achievement.Type type)
         {
             var a = new GameObject(type + " Achievement").AddComponent<ActivatableAchievement>();
@@ -244,6 +248,7 @@ namespace Game.Tests
             var stats = (List<TrackedStat>)SerializedFields.Get(achievements, "trackedStats");
             Assert.Equal(40, stats.Find(t => t.stat == TrackedStat.Stat.boats_destroyed).intValue);
         }
+
         static PickupJam Jam(int id)
         {
             var jam = new GameObject("Jam " + id, typeof(BoxCollider), typeof(PlayableDirector)).AddComponent<PickupJam>();
@@ -278,6 +283,7 @@ namespace Game.Tests
             scores.ShowScoreScreen();
             Assert.InRange(PlayerPrefs.GetFloat("BestTime_" + Scenes.Level, -1f), 1.9f, 2.2f);
         }
+
         // The notebook's map page: a fog root per level, the camp's with two map areas.
         static MapFog[] MapPage(NotebookManager notebook)
         {
@@ -328,6 +334,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Assert.Equal(1, progression.numGeocachesCollectedInLevel);
         }
+
         // J36, the document UI: the notebook's lore list shows the collected lore, an entry opens its page, and it closes.
         [Fact]
         public void LoreListShowsCollectedPagesAndOpensOne()

@@ -30,7 +30,7 @@ namespace Game.Tests
         }
 
         // The level holds a DialogTrigger, an action activator and a variable observer; the dialog manager holds the level's story.
-        static void Level(GameObject waved, GameObject met)
+        static void Level(GameObject waved, GameObject met, GameObject chose)
         {
             var trigger = new GameObject("Owl Trigger");
             trigger.AddComponent<BoxCollider>().isTrigger = true;
@@ -38,6 +38,7 @@ namespace Game.Tests
             var action = new GameObject("Wave").AddComponent<DialogActionActivator>();
             action.dialogAction = "wave";
             action.myActivatables = new List<Activatable> { Sets(waved) };
+            new GameObject("Choice Made").AddComponent<DialogChoiceActivator>().myActivatables = new List<Activatable> { Sets(chose) };
             new GameObject("Observer").AddComponent<DialogObserveVariable>()
                 .With("myVariable", "met_owl").With("varType", DialogManager.VariableType.boolean)
                 .With("testBool", true).With("myActivation", Sets(met));
@@ -52,8 +53,8 @@ namespace Game.Tests
             var dm = Singleton<DialogManager>.instance;
             dm.With("sceneInkAssociations", new List<SceneInkDialogAssociation> {
                 new SceneInkDialogAssociation { scene = "Owl Level", defaultInk = new TextAsset(Story) } });
-            GameObject waved = null, met = null;
-            SceneManager.Register("Owl Level", () => Level(waved = Flag("Waved"), met = Flag("Met")));
+            GameObject waved = null, met = null, chose = null;
+            SceneManager.Register("Owl Level", () => Level(waved = Flag("Waved"), met = Flag("Met"), chose = Flag("Chose")));
             SceneManager.LoadScene("Owl Level");
             EngineLoop.RunFrames(2);
             var choice = new GameObject("Choice", typeof(Button), typeof(DialogChoice));
@@ -78,6 +79,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(4);
             Assert.Equal("Good.", dm.message.text);
             Assert.True(met.activeSelf);
+            Assert.True(chose.activeSelf);
             Assert.Equal(0, stopped);
 
             EngineLoop.RunSeconds(5.5f);
@@ -151,6 +153,26 @@ namespace Game.Tests
             Assert.False(box.dialogBoxRoot.activeSelf);
             Assert.Equal("", box.dialogText.text);
             Assert.Equal((1, 1), (started, stopped));
+        }
+        // J33, variables: a DialogSetVariable activated in the level changes which line the story takes.
+        [Fact]
+        public void SetVariableChangesTheStoryBranch()
+        {
+            LoadManagers();
+            var dm = Singleton<DialogManager>.instance;
+            dm.With("sceneInkAssociations", new List<SceneInkDialogAssociation> { new SceneInkDialogAssociation { scene = "Owl Level",
+                defaultInk = new TextAsset(@"{ ""variables"": { ""met_owl"": false }, ""knots"": { ""Gate"": { ""stitches"": { ""default"": { ""lines"": [
+                    { ""if"": { ""met_owl"": true }, ""text"": ""Welcome back."" }, { ""if"": { ""met_owl"": false }, ""text"": ""Who goes there?"" } ] } } } } }") } });
+            SceneManager.Register("Owl Level", () => { });
+            SceneManager.LoadScene("Owl Level");
+            EngineLoop.RunFrames(2);
+            var set = new GameObject("Set").AddComponent<DialogSetVariable>().With("inkVariable", "met_owl").With("inkValue", "true");
+            EngineLoop.RunFrames(1);
+            set.Activate();
+            EngineLoop.RunFrames(1);
+            dm.StartStory("Gate");
+            EngineLoop.RunFrames(1);
+            Assert.Equal("Welcome back.", dm.message.text);
         }
     }
 }
