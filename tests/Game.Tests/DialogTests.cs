@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
+using UnityEngine.Timeline;
 using UnityEngine.UI;
 using Xunit;
 
@@ -173,6 +175,29 @@ namespace Game.Tests
             dm.StartStory("Gate");
             EngineLoop.RunFrames(1);
             Assert.Equal("Welcome back.", dm.message.text);
+        }
+        // J34, cutscene subtitles: a timeline's subtitle clip shows its line in the scene's language while it plays.
+        [Fact]
+        public void TimelineSubtitleClipShowsItsLine()
+        {
+            var subtitles = new GameObject("Subtitles").AddComponent<SubtitleManager>();
+            subtitles.subtitleText = new GameObject("Text").AddComponent<Text>();
+            subtitles.levelSubtitles = new List<Subtitle> { new Subtitle { subtitleCode = "owl_01",
+                languages = new List<Subtitle.Language> { new Subtitle.Language { subtext = "The owl stirs." } } } };
+            var clip = ScriptableObject.CreateInstance<TimelineSubtitle>();
+            clip.levelSubtitle = "owl_01";
+            var track = ScriptableObject.CreateInstance<PlayableTrack>().With("m_Clips", new List<TimelineClip> {
+                new TimelineClip().With("m_Start", 0.5).With("m_Duration", 1.0).With("m_Asset", clip) });
+            var timeline = ScriptableObject.CreateInstance<TimelineAsset>().With("m_Tracks", new List<TrackAsset> { track });
+            var director = new GameObject("Cutscene").AddComponent<PlayableDirector>();
+            director.playableAsset = timeline;
+            EngineLoop.RunFrames(1);
+
+            director.Play();
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal("The owl stirs.", subtitles.subtitleText.text);
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal("", subtitles.subtitleText.text);
         }
     }
 }
