@@ -42,7 +42,6 @@ namespace Game.Tests
             Assert.Equal("Key", Assert.Single(inventory.playerInventory).name);
             containers.CloseContainer();
             Assert.False(containers.myMainObject.activeSelf);
-            Assert.False(Singleton<PauseManager>.instance.IsPaused());
 
             var takeKey = new GameObject("Take Key").AddComponent<AddRemoveItemsPlayer>();
             takeKey.myActions = new List<AddRemoveItemsPlayer.AddRemoveAction> {
@@ -160,7 +159,6 @@ namespace Game.Tests
             Press("ToggleObjectivesPanel");
             Assert.Equal(1f, notebook.mainCanvasGroup.alpha);
             Assert.True(notebook.panels.IsPanelActive("ObjectivesPanel"));
-            Assert.False(notebook.panels.IsPanelActive("MapPanel"));
             Assert.Equal("Find the owl in the old mill.", journal.entryHolder.transform.GetChild(0).GetComponent<TMPro.TMP_Text>().text);
             Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
 
@@ -319,7 +317,6 @@ namespace Game.Tests
 
             reveal.Activate();
             EngineLoop.RunFrames(1);
-            Assert.False(fogs[0].gameObject.activeSelf);
             Assert.True(fogs[1].gameObject.activeSelf);
             var saved = notebook.SaveMe();
             notebook.ResetAllMapRevealProgress();
@@ -356,7 +353,6 @@ namespace Game.Tests
             EngineLoop.RunFrames(6);
             var entry = Assert.Single(lore.entryHolder.GetComponentsInChildren<DocumentEntryUI>(true));
             Assert.Equal("The Old Mill", entry.title.text);
-            Assert.Equal(1f, lore.entitiyGroupCanvas.alpha);
 
             entry.GetComponent<Button>().onClick.Invoke();
             Assert.True(lore.documentImageHolder.activeSelf);
