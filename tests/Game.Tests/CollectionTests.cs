@@ -1,0 +1,365 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.Playables;
+using UnityEngine.SceneManagement;
+using UnityEngine.Timeline;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CollectionTests : GameTest
+    {
+        // The managers and the level scene, with its player.
+        static GameObject LoadLevel()
+        {
+            LoadManagers();
+            SceneManager.LoadScene(Scenes.Level);
+            EngineLoop.RunFrames(2);
+            return GameObject.FindWithTag("Player");
+        }
+
+        // J35: the player opens a container, takes all (the panel's button), closes it; an activatable takes an item back.
+        [Fact]
+        public void ContainerItemsGoToThePlayerInventory()
+        {
+            var player = LoadLevel();
+            var chest = new GameObject("Chest", typeof(BoxCollider)).AddComponent<Container>();
+            chest.contents = new List<Item> {
+                new Item { name = "Berries", type = Item.ItemType.Resource_Food, amount = 2 },
+                new Item { name = "Key", type = Item.ItemType.None } };
+            EngineLoop.RunFrames(1);
+            var containers = Singleton<ContainerInventory>.instance;
+            var inventory = Singleton<PlayerInventory>.instance;
+
+            chest.Interact(player);
+            Assert.True(chest.open);
+            Assert.True(containers.myMainObject.activeSelf);
+            Assert.True(containers.TakeAllItems());
+            Assert.True(chest.IsEmpty());
+            Assert.Equal(2, inventory.playerFood);
+            Assert.Equal("Key", Assert.Single(inventory.playerInventory).name);
+            containers.CloseContainer();
+            Assert.False(containers.myMainObject.activeSelf);
+
+            var takeKey = new GameObject("Take Key").AddComponent<AddRemoveItemsPlayer>();
+            takeKey.myActions = new List<AddRemoveItemsPlayer.AddRemoveAction> {
+                new AddRemoveItemsPlayer.AddRemoveAction { myItem = new Item { name = "Key" }, myType = AddRemoveItemsPlayer.AddRemoveType.Remove } };
+            EngineLoop.RunFrames(1);
+            takeKey.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.Empty(inventory.playerInventory);
+        }
+
+        static T Doc<T>(string title, DocumentType type) where T : DocumentObj
+        {
+            var doc = ScriptableObject.CreateInstance<T>();
+            doc.title = title;
+            doc.documentType = type;
+            return doc;
+        }
+
+        // A lore page on the ground, picked up through its interactable: the pickup registers it in the level.
+        static PickupDocument LorePage(GameObject model)
+        {
+            var pickup = new GameObject("Lore Page").AddComponent<PickupDocument>();
+            pickup.myDocument = Doc<DocumentObj>("The Old Mill", DocumentType.Lore);
+            pickup.modelGameObject = model;
+            var interactable = new GameObject("Page Interact").AddComponent<ActivateActivatable>();
+            interactable.myActivatables = new List<Activatable> { pickup };
+            pickup.pickupInteractable = interactable;
+            return pickup;
+        }
+
+        // J36: a document picked up is registered, collected, saved with the persistent data and restored in a new run;
+        // mail taken from a mailbox goes to the mail bag and a mailbox at its destination marks it delivered.
+        [Fact]
+        public void DocumentsAndMailAreCollectedSavedAndRestored()
+        {
+            var player = LoadLevel();
+            var model = new GameObject("Page Model");
+            var page = LorePage(model);
+            EngineLoop.RunFrames(2);
+            var documents = Singleton<PlayerDocumentManager>.instance;
+            Assert.Equal(1, documents.NumLoreInLevel());
+            page.pickupInteractable.Interact(player);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(1, documents.NumLoreCollectedInLevel());
+            Assert.False(model.activeSelf);
+
+            var mailbox = new GameObject("Mailbox").AddComponent<MailBox>();
+            mailbox.outgoingMail = new List<MailObj> { Doc<MailObj>("To Hilltop", DocumentType.Mail) };
+            var destination = new GameObject("Hilltop Box").AddComponent<MailBox>();
+            destination.outgoingMail = new List<MailObj> { Doc<MailObj>("Reply", DocumentType.Mail) };
+            EngineLoop.RunFrames(1);
+            mailbox.Interact(player);
+            Assert.False(Assert.Single(documents.mailItems).hasBeenDelivered);
+            destination.Interact(player);
+            Assert.Equal(2, documents.mailItems.Count);
+            Assert.True(documents.mailItems.Find(m => m.title == "To Hilltop").hasBeenDelivered);
+
+            Singleton<SaveManager>.instance.SavePersistentThings();
+            EngineLoop.RunSeconds(1f);
+            EngineLoop.Reset();
+            LoadLevel();
+            model = new GameObject("Page Model");
+            page = LorePage(model);
+            EngineLoop.RunFrames(3);
+            Assert.True(Singleton<PlayerDocumentManager>.instance.IsDocumentCollected(page.myDocument));
+            Assert.Equal(2, Singleton<PlayerDocumentManager>.instance.mailItems.Count);
+            Assert.False(model.activeSelf);
+            Assert.False(page.pickupInteractable.gameObject.activeSelf);
+        }
+
+        static void Press(string action)
+        {
+            InputFeed.Press(action);
+            EngineLoop.RunFrames(1);
+            InputFeed.Release(action);
+            EngineLoop.RunFrames(5);
+        }
+
+        // The notebook's pages as its scene holds them: a map page and a journal page listing the journal's entries.
+        static JournalGUIManager NotebookPages(NotebookManager notebook)
+        {
+            var pages = new GameObject("Pages").AddComponent<PanelManager>();
+            pages.transform.SetParent(notebook.mainCanvasGroup.transform, false);
+            var map = new GameObject("MapPanel").AddComponent<Panel>();
+            var journalPage = new GameObject("ObjectivesPanel").AddComponent<Panel>();
+            var journal = journalPage.gameObject.AddComponent<JournalGUIManager>();
+            journal.myType = JournalGUIManager.DisplayType.Journal;
+            journal.textDisplay = new GameObject("Entry", typeof(TMPro.TextMeshProUGUI));
+            journal.entryHolder = new GameObject("Entries");
+            journal.entitiyGroupCanvas = journal.entryHolder.AddComponent<CanvasGroup>();
+            foreach (var page in new[] { map, journalPage })
+            {
+                page.transform.SetParent(pages.transform, false);
+                page.gameObject.SetActive(false);
+            }
+            pages.panels = new[] { map, journalPage };
+            notebook.panels = pages;
+            return journal;
+        }
+
+        // J37: a journal entry pops a toast; the objectives key opens the notebook on the journal page listing it;
+        // the notebook key closes it.
+        [Fact]
+        public void NotebookKeysOpenTheJournalPageAndClose()
+        {
+            LoadLevel();
+            var notebook = Singleton<NotebookManager>.instance;
+            var journal = NotebookPages(notebook);
+            EngineLoop.RunFrames(5);
+
+            Singleton<JournalManager>.instance.NewEntry("Find the owl in the old mill.", "New journal entry");
+            EngineLoop.RunFrames(3);
+            Assert.Equal(1, notebook.toastAnimator.GetInteger("PopupStack"));
+
+            Press("ToggleObjectivesPanel");
+            Assert.Equal(1f, notebook.mainCanvasGroup.alpha);
+            Assert.True(notebook.panels.IsPanelActive("ObjectivesPanel"));
+            Assert.Equal("Find the owl in the old mill.", journal.entryHolder.transform.GetChild(0).GetComponent<TMPro.TMP_Text>().text);
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+
+            Press("ToggleNotebook");
+            Assert.Equal(0f, notebook.mainCanvasGroup.alpha);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+        }
+
+        // J38: an objective given (as the story's q tag gives it) shows an icon on its stage's marker; an activatable
+        // advances it to the next stage's marker; completing it hides the icons and counts it.
+        [Fact]
+        public void ObjectiveIconsFollowTheStagesUntilComplete()
+        {
+            LoadLevel();
+            var objectives = Singleton<ObjectiveManager>.instance;
+            objectives.objectiveIconPrefab = new GameObject("Icon").AddComponent<ScreenAlignment>();
+            var owl = new Objective { id = 101, objectiveData = new List<ObjectiveManager.ObjectiveData>() };
+            for (int stage = 0; stage < 2; stage++)
+            {
+                owl.objectiveData.Add(new ObjectiveManager.ObjectiveData { myTransforms = new List<Transform>(), iconPrefabs = new List<ScreenAlignment>() });
+                new GameObject("Marker " + stage).AddComponent<ObjectiveMarker>().With("objectiveID", 101).With("objectiveStage", stage);
+            }
+            objectives.objectives = new List<Objective> { owl };
+            var advance = new GameObject("Advance").AddComponent<AdvanceObjectiveStage>();
+            advance.objectiveId = 101;
+            EngineLoop.RunFrames(1);
+
+            objectives.AddObjective("The owl waits.", "101|Find the owl", "New objective");
+            EngineLoop.RunFrames(1);
+            var firstIcon = Assert.Single(owl.objectiveData[0].iconPrefabs);
+            Assert.True(firstIcon.gameObject.activeSelf);
+            Assert.Equal("Marker 0", firstIcon.myTargetTransform.name);
+
+            advance.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.False(firstIcon.gameObject.activeSelf);
+            Assert.Equal("Marker 1", Assert.Single(owl.objectiveData[1].iconPrefabs).myTargetTransform.name);
+            Assert.True(owl.objectiveData[1].iconPrefabs[0].gameObject.activeSelf);
+
+            objectives.CompleteObjective(101);
+            Assert.False(owl.objectiveData[1].iconPrefabs[0].gameObject.activeSelf);
+            Assert.Equal(1, objectives.numMainObjectivesCompletedInLevel);
+        }
+
+        static ActivatableAchievement Unlocks(Achievement.Type type)
+        {
+            var a = new GameObject(type + " Achievement").AddComponent<ActivatableAchievement>();
+            a.myAchievement = type;
+            return a;
+        }
+
+        // J39 (no Steam): a perfect run unlocks its achievement, a spoiled one does not; a multi-step achievement
+        // unlocks when its last step is done; a tracked stat stops at its maximum.
+        [Fact]
+        public void AchievementsUnlockFromRunsStepsAndStats()
+        {
+            LoadLevel();
+            var achievements = Singleton<AchievementManager>.instance;
+            var perfect = new GameObject("Perfect Run").AddComponent<PerfectRunMonitor>();
+            perfect.successActivatables = new List<Activatable> { Unlocks(Achievement.Type.Some_Shortcut) };
+            perfect.failureActivatables = new List<Activatable> { Unlocks(Achievement.Type.The_Beaconing) };
+            var steps = new GameObject("Glamping Steps").AddComponent<MultiStepAchievement>();
+            steps.achievement = Achievement.Type.Glamping;
+            steps.mySteps = new List<MultiStepAchievement.Step> { new MultiStepAchievement.Step("tent"), new MultiStepAchievement.Step("fire") };
+            EngineLoop.RunFrames(1);
+
+            perfect.StartRun();
+            perfect.FailRun();
+            perfect.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.False(achievements.GetAchievementStatus(Achievement.Type.Some_Shortcut));
+            Assert.True(achievements.GetAchievementStatus(Achievement.Type.The_Beaconing));
+            perfect.StartRun();
+            perfect.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.True(achievements.GetAchievementStatus(Achievement.Type.Some_Shortcut));
+
+            steps.UpdateStepByName("tent", true);
+            Assert.False(achievements.GetAchievementStatus(Achievement.Type.Glamping));
+            steps.UpdateStepByName("fire", true);
+            Assert.True(achievements.GetAchievementStatus(Achievement.Type.Glamping));
+
+            achievements.IncrementStatValue(TrackedStat.Stat.boats_destroyed, 30);
+            achievements.IncrementStatValue(TrackedStat.Stat.boats_destroyed, 30);
+            var stats = (List<TrackedStat>)SerializedFields.Get(achievements, "trackedStats");
+            Assert.Equal(40, stats.Find(t => t.stat == TrackedStat.Stat.boats_destroyed).intValue);
+        }
+
+        static PickupJam Jam(int id)
+        {
+            var jam = new GameObject("Jam " + id, typeof(BoxCollider), typeof(PlayableDirector)).AddComponent<PickupJam>();
+            jam.jamID = id;
+            jam.myInteractionCollider = jam.GetComponent<BoxCollider>();
+            jam.myTimelineDirector = jam.GetComponent<PlayableDirector>();
+            jam.myTimelineDirector.playableAsset = ScriptableObject.CreateInstance<TimelineAsset>();
+            return jam;
+        }
+
+        // J40: jam picked up counts in the progression and raises the coat rank to silver, then gold; the score sheet
+        // keeps the level's best time.
+        [Fact]
+        public void JamRaisesTheCoatRankAndTheScoreSheetKeepsTheBestTime()
+        {
+            LoadLevel();
+            var ranks = Singleton<RankManager>.instance.With("jamCollectedForSilverUnlockAct1", 100).With("jamCollectedForGoldUnlockAct1", 200);
+            var first = Jam(101);
+            var second = Jam(102);
+            var scores = new GameObject("ScoreSheet").AddComponent<ScoreSheetManager>();
+            EngineLoop.RunFrames(1);
+            scores.StartLevel();
+            Assert.Equal(200, Singleton<ProgressionManager>.instance.numJamInLevel);
+
+            first.JamCollected(); // the signal at the end of the pickup's timeline
+            Assert.Equal(RankManager.PlayerRank.Silver, ranks.liamCoatRank);
+            second.JamCollected();
+            Assert.Equal(200, Singleton<ProgressionManager>.instance.numJamCollectedInLevel);
+            Assert.Equal(RankManager.PlayerRank.Gold, ranks.sophiaCoatRank);
+
+            EngineLoop.RunSeconds(2f);
+            scores.ShowScoreScreen();
+            Assert.InRange(PlayerPrefs.GetFloat("BestTime_" + Scenes.Level, -1f), 1.9f, 2.2f);
+        }
+
+        // The notebook's map page: a fog root per level, the camp's with two map areas.
+        static MapFog[] MapPage(NotebookManager notebook)
+        {
+            var map = new GameObject("Map Page").AddComponent<NotebookMapPanel>();
+            foreach (var root in new[] { "hilltop", "approach", "catacombs", "omc", "silversands" })
+                map.With(root + "MapFogsRoot", new GameObject(root));
+            var fogs = new MapFog[2];
+            for (int i = 0; i < 2; i++)
+            {
+                fogs[i] = new GameObject("Fog " + (i + 1)).AddComponent<MapFog>().With("_fogID", i + 1);
+                fogs[i].gameObject.SetActive(false);
+            }
+            map.hilltopMapFogs = new List<MapFog>(fogs);
+            notebook.With("myMapPanel", map);
+            return fogs;
+        }
+
+        // J41: an activatable reveals a map area of the current level; the reveal survives the notebook's save and load;
+        // a geocache of the level is counted when its pickup is activated.
+        [Fact]
+        public void MapAreasRevealAndGeocachesCount()
+        {
+            LoadLevel();
+            var notebook = Singleton<NotebookManager>.instance;
+            var fogs = MapPage(notebook);
+            var reveal = new GameObject("Reveal").AddComponent<RevealMapAreaActivatable>();
+            reveal.mapFogIDToReveal = 2;
+            var cache = new GameObject("Cache").AddComponent<Geocache>();
+            cache.transform.SetParent(new GameObject("Old Stump").transform);
+            var pickup = new GameObject("Pickup").AddComponent<PickupGeocacheActivatable>();
+            pickup.myGeoCache = cache;
+            EngineLoop.RunFrames(1);
+
+            reveal.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.True(fogs[1].gameObject.activeSelf);
+            var saved = notebook.SaveMe();
+            notebook.ResetAllMapRevealProgress();
+            Assert.False(fogs[1].gameObject.activeSelf);
+            notebook.LoadMe(saved);
+            Assert.False(fogs[0].gameObject.activeSelf);
+            Assert.True(fogs[1].gameObject.activeSelf);
+
+            var progression = Singleton<ProgressionManager>.instance;
+            Assert.Equal(1, progression.numGeocachesInLevel);
+            pickup.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(1, progression.numGeocachesCollectedInLevel);
+        }
+
+        // J36, the document UI: the notebook's lore list shows the collected lore, an entry opens its page, and it closes.
+        [Fact]
+        public void LoreListShowsCollectedPagesAndOpensOne()
+        {
+            LoadLevel();
+            var lore = Singleton<NotebookManager>.instance.loreUIManager;
+            var row = new GameObject("Lore Row", typeof(Button), typeof(DocumentEntryUI));
+            row.GetComponent<DocumentEntryUI>().title = row.AddComponent<Text>();
+            row.GetComponent<DocumentEntryUI>().mySelectable = row.GetComponent<Button>();
+            lore.textDisplay = row;
+            lore.myType = DocumentType.Lore;
+            var page = Doc<DocumentObj>("The Old Mill", DocumentType.Lore);
+            page.documentImage = "mill";
+            Singleton<PlayerDocumentManager>.instance.FoundDocument(page, false);
+            Singleton<PlayerDocumentManager>.instance.FoundDocument(Doc<DocumentObj>("Jam Tart", DocumentType.Recipe), false);
+
+            lore.gameObject.SetActive(false);
+            lore.gameObject.SetActive(true);
+            EngineLoop.RunFrames(6);
+            var entry = Assert.Single(lore.entryHolder.GetComponentsInChildren<DocumentEntryUI>(true));
+            Assert.Equal("The Old Mill", entry.title.text);
+
+            entry.GetComponent<Button>().onClick.Invoke();
+            Assert.True(lore.documentImageHolder.activeSelf);
+            Assert.True(Singleton<NotebookManager>.instance.documentShowing);
+            lore.HideDocument();
+            Assert.False(lore.documentImageHolder.activeSelf);
+            Assert.False(Singleton<NotebookManager>.instance.documentShowing);
+        }
+    }
+}
