@@ -266,7 +266,7 @@ namespace Game.Tests
             var ranks = Singleton<RankManager>.instance.With("jamCollectedForSilverUnlockAct1", 100).With("jamCollectedForGoldUnlockAct1", 200);
             var first = Jam(101);
             var second = Jam(102);
-            var scores = new GameObject("ScoreSheet").AddComponent<ScoreSheetManager>();
+            var scores = Singleton<ScoreSheetManager>.instance;
             EngineLoop.RunFrames(1);
             scores.StartLevel();
             Assert.Equal(200, Singleton<ProgressionManager>.instance.numJamInLevel);
