@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SavesTests : GameTest
+    {
+        const string SaveLevel = "Saves_Test_Level";
+
+        // A level of the game's own: the managers it holds, a saveable crate and a checkpoint trigger.
+        static GameObject crate;
+        static void SaveLevelScene()
+        {
+            new GameObject("ScoreSheetManager").AddComponent<ScoreSheetManager>();
+            new GameObject("LevelSaveManager").AddComponent<LevelSaveManager>();
+            crate = new GameObject("Crate");
+            var saveable = crate.AddComponent<GameObjectSaveable>().With("uniqueId", "crate-1");
+            saveable.myGameObjects = new List<GameObject> { crate };
+            saveable.positionSaveType = GameObjectSaveable.SaveType.World;
+            var checkpoint = new GameObject("Checkpoint").AddComponent<BoxCollider>();
+            checkpoint.isTrigger = true;
+            checkpoint.size = new Vector3(2f, 2f, 2f);
+            checkpoint.transform.position = new Vector3(10f, 0f, 0f);
+            checkpoint.gameObject.AddComponent<TriggerCheckpoint>();
+        }
+
+        static GameObject EnterSaveLevel()
+        {
+            LoadManagers();
+            // The managers scene's group icon, which Scenes.cs leaves unset.
+            WorldspaceIconManager.instance.myGroupIcon = new GameObject("GroupIcon").AddComponent<WSI_GroupIcon>();
+            SceneManager.Register(SaveLevel, SaveLevelScene);
+            SceneManager.LoadScene(SaveLevel);
+            EngineLoop.RunFrames(3);
+            var player = new GameObject("Player") { tag = "Player" };
+            player.AddComponent<Rigidbody>().useGravity = false;
+            player.AddComponent<SphereCollider>();
+            return player;
+        }
+
+        // J6: the player walks into a checkpoint trigger, the level's saveables are written as JSON to PlayerPrefs,
+        // and ResetToCheckpoint brings the saved state back after it changed.
+        [Fact]
+        public void CheckpointTriggerSavesAndResetToCheckpointRestoresSaveables()
+        {
+            var player = EnterSaveLevel();
+            crate.transform.position = new Vector3(1f, 2f, 3f);
+            player.transform.position = new Vector3(10f, 0f, 0f);
+            EngineLoop.RunSeconds(1f);
+            Assert.True(Singleton<SaveManager>.instance.HasCheckpointDataForScene(SaveLevel));
+            Assert.Contains("crate-1", PlayerPrefs.GetString(SaveManager.checkpointSaveKey));
+
+            crate.transform.position = new Vector3(-5f, 0f, 0f);
+            new GameObject("Reset").AddComponent<ResetToCheckpoint>().Activate();
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal(new Vector3(1f, 2f, 3f), crate.transform.position);
+        }
+    }
+}
