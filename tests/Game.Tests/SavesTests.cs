@@ -24,6 +24,10 @@ namespace Game.Tests
             checkpoint.size = new Vector3(2f, 2f, 2f);
             checkpoint.transform.position = new Vector3(10f, 0f, 0f);
             checkpoint.gameObject.AddComponent<TriggerCheckpoint>();
+            var jam = new GameObject("Jam").AddComponent<PickupJam>();
+            jam.jamID = 7;
+            jam.myInteractionCollider = jam.gameObject.AddComponent<SphereCollider>();
+            jam.myTimelineDirector = jam.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
         }
 
         static GameObject EnterSaveLevel()
@@ -56,6 +60,23 @@ namespace Game.Tests
             new GameObject("Reset").AddComponent<ResetToCheckpoint>().Activate();
             EngineLoop.RunSeconds(3f);
             Assert.Equal(new Vector3(1f, 2f, 3f), crate.transform.position);
+        }
+
+        // J7: jam collected in a level is written to the persistent save at a checkpoint,
+        // and a new session of the game reads them back when its managers come up.
+        [Fact]
+        public void PersistentProgressSurvivesANewSession()
+        {
+            var player = EnterSaveLevel();
+            Object.FindObjectOfType<PickupJam>().JamCollected();
+            player.transform.position = new Vector3(10f, 0f, 0f);
+            EngineLoop.RunSeconds(1f);
+
+            EngineLoop.Reset();
+            LoadManagers();
+            EngineLoop.RunFrames(5);
+            Assert.True(ProgressionManager.instance.IsJamCollected(7));
+            Assert.Equal(100, ProgressionManager.instance.numJamCollectedInGame);
         }
     }
 }
