@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using CMSimpleJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -68,7 +72,7 @@ namespace Game.Tests
         public void PersistentProgressSurvivesANewSession()
         {
             var player = EnterSaveLevel();
-            Object.FindObjectOfType<PickupJam>().JamCollected();
+            UnityEngine.Object.FindObjectOfType<PickupJam>().JamCollected();
             player.transform.position = new Vector3(10f, 0f, 0f);
             EngineLoop.RunSeconds(1f);
 
@@ -77,6 +81,46 @@ namespace Game.Tests
             EngineLoop.RunFrames(5);
             Assert.True(ProgressionManager.instance.IsJamCollected(7));
             Assert.Equal(100, ProgressionManager.instance.numJamCollectedInGame);
+        }
+
+        // J8: the first act's prefs, in that product's own PlayerPrefs layout, are imported at start: its jam and ranks
+        // count here, and ActivateBasedOnJamPercent fires the threshold that the imported jam reaches.
+        [Fact]
+        public void EarlierActSaveIsImportedAndDrivesJamThresholds()
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(dataDir, "ZalraFen", "Act IV"));
+            EngineLoop.Reset();
+            var act1 = Path.Combine(dataDir, "ZalraFen", "The Lost Legends of Redwall - The Scout");
+            Directory.CreateDirectory(act1);
+            var save = new JSONClass();
+            save["ProgressionData"] = "{\"jamCollected_Count\":\"2\",\"jamCollected_0_Value\":\"400\",\"jamCollected_1_Value\":\"200\"}";
+            save["DocumentSaveData"] = "{}";
+            save["RankSaveData"] = "{\"coatSophia\":\"2\"}";
+            File.WriteAllText(Path.Combine(act1, "PlayerPrefs.json"),
+                JsonSerializer.Serialize(new Dictionary<string, string> { { "PERSISTENT_SAVE_FILE", save.ToString() } }));
+
+            LoadManagers();
+            RankManager.instance.With("jamCollectedForGoldUnlockAct1", 1000);
+            new GameObject("ExternalGameSaveManager").AddComponent<ExternalGameSaveManager>();
+            EngineLoop.RunFrames(10);
+            Assert.Equal(600, ExternalGameSaveManager.instance.jamCollected);
+            Assert.Equal((RankManager.PlayerRank)2, RankManager.instance.sophiaCoatRank);
+
+            var reward = new GameObject("Reward");
+            reward.SetActive(false);
+            var show = new GameObject("Show").AddComponent<SetObjectActiveStatus>();
+            show.myType = SetObjectActiveStatus.Type.SetActive;
+            show.myGameObjects = new List<GameObject> { reward };
+            var percent = new GameObject("JamCheck").AddComponent<ActivateBasedOnJamPercent>();
+            percent.jamThresholds = new List<ActivateBasedOnJamPercent.JamThreshold>
+            {
+                new ActivateBasedOnJamPercent.JamThreshold { jamPercent = 0.9f, activatables = new List<Activatable>() },
+                new ActivateBasedOnJamPercent.JamThreshold { jamPercent = 0.5f, activatables = new List<Activatable> { show } },
+            };
+            EngineLoop.RunFrames(1);
+            percent.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.True(reward.activeSelf);
         }
     }
 }
