@@ -138,7 +138,8 @@ namespace UnityEngine
             c.Stack.Push(routine);
             s_Coroutines.Add(c);
             Advance(c);
-            return c;
+            // As in Unity: a routine that ends within its first step leaves no Coroutine behind (null).
+            return c.Done ? null : c;
         }
 
         internal static void StopCoroutine(MonoBehaviour owner, Func<Coroutine, bool> match)

@@ -75,7 +75,7 @@ public class GraphicsPanel : MonoBehaviour
             {
                 fps = 60;
             }
-            Singleton<SettingsManager>.instance.ChangeSetting(SettingsManager.SettingType.MaxFPS, fpsSliderVal);
+            Singleton<SettingsManager>.instance.ChangeSetting(SettingsManager.SettingType.MaxFPS, fps);
 
             if (fsToggle.myToggle.isOn)
             {

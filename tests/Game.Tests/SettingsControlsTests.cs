@@ -1,0 +1,72 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SettingsControlsTests : GameTest
+    {
+        static T Widget<T>(string name, Transform parent) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go.AddComponent<T>();
+        }
+
+        // The options menu's graphics page as the scene holds it: its dropdowns, slider and toggles, and an Apply button.
+        static GraphicsPanel GraphicsPage(out Button apply)
+        {
+            var panel = new GameObject("Graphics Panel").AddComponent<GraphicsPanel>();
+            panel.resDD = Widget<ResolutionDropdown>("Resolution", panel.transform);
+            panel.resDD.dropdownMenu = panel.resDD.gameObject.AddComponent<Dropdown>();
+            panel.qualDD = Widget<QualityDropdown>("Quality", panel.transform);
+            panel.qualDD.dropdownMenu = panel.qualDD.gameObject.AddComponent<Dropdown>();
+            panel.fpsSlider = Widget<Slider>("FPS", panel.transform);
+            panel.fsToggle = Widget<FullScreenToggle>("Full Screen", panel.transform);
+            panel.fsToggle.myToggle = panel.fsToggle.gameObject.AddComponent<Toggle>();
+            panel.fsToggle.resDropdown = panel.resDD;
+            panel.vsToggle = Widget<VSyncToggle>("VSync", panel.transform);
+            panel.vsToggle.myToggle = panel.vsToggle.gameObject.AddComponent<Toggle>();
+            apply = Widget<Button>("Apply", panel.transform);
+            apply.onClick.AddListener(panel.ApplyGraphicsSettings);
+            EngineLoop.RunFrames(3);
+            return panel;
+        }
+
+        // J9: graphics chosen on the panel are applied and saved; the page's "load previous" brings the saved values back
+        // over unsaved changes, and the Reset Defaults button puts the graphics defaults back and saves them.
+        [Fact]
+        public void GraphicsSettingsAreAppliedSavedRestoredAndReset()
+        {
+            LoadManagers();
+            var panel = GraphicsPage(out var apply);
+            panel.resDD.dropdownMenu.value = 0;
+            panel.qualDD.dropdownMenu.value = 1;
+            panel.fpsSlider.value = 0f;
+            panel.vsToggle.myToggle.isOn = false;
+            apply.onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            Assert.Equal(1280, Screen.width);
+            Assert.Equal(1, QualitySettings.GetQualityLevel());
+            Assert.Equal(30, Application.targetFrameRate);
+
+            var settings = SettingsManager.instance;
+            settings.ChangeSetting(SettingsManager.SettingType.QualitySetting, 3);
+            panel.gameObject.AddComponent<SaveSettings>().LoadPrevious();
+            EngineLoop.RunFrames(30);
+            Assert.Equal(1, settings.GetSetting(SettingsManager.SettingType.QualitySetting));
+            Assert.Equal(30, settings.GetSetting(SettingsManager.SettingType.MaxFPS));
+            Assert.Equal(1280, settings.GetSetting(SettingsManager.SettingType.DisplayResolutionHorizontal));
+            Assert.False(settings.GetSettingAsBool(SettingsManager.SettingType.VerticleSync));
+
+            var reset = Widget<Button>("Reset Defaults", panel.transform);
+            var resetDefaults = reset.gameObject.AddComponent<ResetDefaultsButton>();
+            resetDefaults.mySettingsCategory = ResetDefaultsButton.SettingsCategory.Graphics;
+            reset.onClick.AddListener(resetDefaults.UseMe);
+            reset.onClick.Invoke();
+            EngineLoop.RunFrames(30);
+            Assert.Contains("QualitySetting=\"4\"", PlayerPrefs.GetString("Settings"));
+            Assert.Contains("MaxFPS=\"60\"", PlayerPrefs.GetString("Settings"));
+        }
+    }
+}
