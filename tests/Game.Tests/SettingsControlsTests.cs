@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
 
@@ -67,6 +68,45 @@ namespace Game.Tests
             EngineLoop.RunFrames(30);
             Assert.Contains("QualitySetting=\"4\"", PlayerPrefs.GetString("Settings"));
             Assert.Contains("MaxFPS=\"60\"", PlayerPrefs.GetString("Settings"));
+        }
+
+        // J10: the controls page's rebind button takes the next key pressed for Interact, shows it, plays with it and
+        // saves it; a new session loads the saved keybind; a new game version's keybind check puts the defaults back.
+        [Fact]
+        public void RebindingAKeyIsUsedSavedReloadedAndResetOnANewVersion()
+        {
+            LoadManagers();
+            var row = new GameObject("Rebind Interact");
+            row.SetActive(false);
+            var button = row.AddComponent<Button>();
+            var rebind = row.AddComponent<RebindKeyButton>();
+            rebind.keyName = "Interact";
+            rebind.myLabel = Widget<Text>("Label", row.transform);
+            button.onClick.AddListener(rebind.Rebind);
+            row.SetActive(true);
+            EngineLoop.RunFrames(1);
+            Assert.Equal("E", KeybindsManager.instance.GetActionText("Interact"));
+
+            button.onClick.Invoke();
+            InputFeed.PressControl("<Keyboard>/g");
+            EngineLoop.RunFrames(2);
+            Assert.Equal("G", rebind.myLabel.text);
+            InputFeed.ReleaseControl("<Keyboard>/g");
+            EngineLoop.RunFrames(1);
+            InputFeed.PressControl("<Keyboard>/g");
+            Assert.True(KeybindsManager.instance.GetButtonDown("Interact"));
+            InputFeed.ReleaseControl("<Keyboard>/g");
+
+            EngineLoop.Reset();
+            LoadManagers();
+            Assert.Equal("G", KeybindsManager.instance.GetActionText("Interact"));
+
+            var version = Application.version;
+            PlayerPrefs.SetString("KeybindsVersion", version + "-old");
+            new GameObject("Keybind Check").AddComponent<CheckCurrentKeybinds>().VerifyKeybinds();
+            Assert.Equal("E", KeybindsManager.instance.GetActionText("Interact"));
+            Assert.False(PlayerPrefs.HasKey("InputSystemKeybinds"));
+            Assert.Equal(version, PlayerPrefs.GetString("KeybindsVersion"));
         }
     }
 }

@@ -71,6 +71,15 @@ namespace UnityEngine.InputSystem
             ControlsChanged();
         }
 
-        internal void ControlsChanged() { onControlsChanged?.Invoke(this); }
+        // As the InputSystem does, each listener runs on its own: one that throws is logged and the rest still run.
+        internal void ControlsChanged()
+        {
+            if (onControlsChanged == null) return;
+            foreach (Action<PlayerInput> listener in onControlsChanged.GetInvocationList())
+            {
+                try { listener(this); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
     }
 }
