@@ -108,5 +108,38 @@ namespace Game.Tests
             Assert.False(PlayerPrefs.HasKey("InputSystemKeybinds"));
             Assert.Equal(version, PlayerPrefs.GetString("KeybindsVersion"));
         }
+
+        // J11: control locks count their lockers: a LockControls activatable and a DisableControlsWhileEnabled object both
+        // hold Movement; it comes back only when both let go; ForceUnlockControls clears every lock at once.
+        [Fact]
+        public void ControlLocksHoldUntilEveryLockerLetsGoOrAForceUnlock()
+        {
+            LoadManagers();
+            var controls = ControlManager.instance;
+            var movement = ControlManager.ControlType.Movement;
+            var camera = ControlManager.ControlType.Camera;
+            var cutscene = new GameObject("Cutscene Lock").AddComponent<LockControls>();
+            cutscene.controlsToLock = new[] { movement, camera };
+            var menu = new GameObject("Menu");
+            menu.SetActive(false);
+            menu.AddComponent<DisableControlsWhileEnabled>().controlsToDisable = new[] { movement };
+
+            cutscene.Activate();
+            menu.SetActive(true);
+            Assert.False(controls.IsPlayerControlEnabled(movement));
+            cutscene.Unlock();
+            Assert.True(controls.IsPlayerControlEnabled(camera));
+            Assert.False(controls.IsPlayerControlEnabled(movement));
+            menu.SetActive(false);
+            Assert.True(controls.IsPlayerControlEnabled(movement));
+
+            cutscene.Activate();
+            menu.SetActive(true);
+            var unlock = new GameObject("Force Unlock").AddComponent<ForceUnlockControls>();
+            unlock.SetToUnLockAll();
+            unlock.Activate();
+            Assert.True(controls.IsPlayerControlEnabled(movement));
+            Assert.True(controls.IsPlayerControlEnabled(camera));
+        }
     }
 }
