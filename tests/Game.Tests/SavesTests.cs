@@ -122,5 +122,58 @@ namespace Game.Tests
             EngineLoop.RunFrames(1);
             Assert.True(reward.activeSelf);
         }
+
+        static T Part<T>(string name) where T : Component { return new GameObject(name).AddComponent<T>(); }
+
+        // J16: SetLevelFlag counts a level flag up, ToggleEnabledWithLevelFlag opens the gate when it reaches its value,
+        // and ActivateBasedOnFlagRequirementsMet fires the list for the number of level/persistent requirements met.
+        [Fact]
+        public void LevelAndPersistentFlagsDriveObjectsAndActivations()
+        {
+            LoadManagers();
+            var count = Part<SetLevelFlag>("Lever");
+            count.flagKey = "levers";
+            count.setFlagMethod = SetLevelFlag.SetMethod.AddTo;
+            count.newValue = 1;
+            var gate = new GameObject("Gate");
+            var toggle = Part<ToggleEnabledWithLevelFlag>("Gate Switch");
+            toggle.flagKey = "levers";
+            toggle.desiredValue = 2;
+            toggle.objectsEnabledWhenKeyMatches = new List<GameObject> { gate };
+            toggle.objectsDisabledWhenKeyMatches = new List<GameObject>();
+            var owl = Part<SetPersistentFlag>("Met Owl");
+            owl.flagKey = "met_owl";
+            owl.newValue = 1;
+            var one = Part<SetLevelFlag>("One Met");
+            one.flagKey = "met";
+            one.newValue = 1;
+            var two = Part<SetLevelFlag>("Two Met");
+            two.flagKey = "met";
+            two.newValue = 2;
+            var check = Part<ActivateBasedOnFlagRequirementsMet>("Check");
+            check.flagsRequirements = new List<FlagRequierment>
+            {
+                new FlagRequierment { flagType = FlagRequierment.FlagType.Level, key = "levers", comparisonType = FlagRequierment.ComparisonType.GreaterThanOrEqualTo, value = 2 },
+                new FlagRequierment { flagType = FlagRequierment.FlagType.Persistent, key = "met_owl", comparisonType = FlagRequierment.ComparisonType.IsTrue },
+            };
+            check.requirementsToActivatablesAssociations = new List<ActivateBasedOnFlagRequirementsMet.NumFlagRequirementToActivatablesAssociator>
+            {
+                new ActivateBasedOnFlagRequirementsMet.NumFlagRequirementToActivatablesAssociator { numRequirementsMet = 1, activatables = new List<Activatable> { one } },
+                new ActivateBasedOnFlagRequirementsMet.NumFlagRequirementToActivatablesAssociator { numRequirementsMet = 2, activatables = new List<Activatable> { two } },
+            };
+            EngineLoop.RunFrames(1);
+            Assert.False(gate.activeSelf);
+
+            count.Activate();
+            count.Activate();
+            Assert.True(gate.activeSelf);
+            check.Activate();
+            Assert.Equal(1, LevelManager.instance.GetLevelFlag("met"));
+            owl.Activate();
+            check.Activate();
+            Assert.Equal(2, LevelManager.instance.GetLevelFlag("met"));
+            count.Activate();
+            Assert.False(gate.activeSelf);
+        }
     }
 }
