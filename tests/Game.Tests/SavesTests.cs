@@ -66,13 +66,14 @@ namespace Game.Tests
             Assert.Equal(new Vector3(1f, 2f, 3f), crate.transform.position);
         }
 
-        // J7: jam collected in a level is written to the persistent save at a checkpoint,
+        // J7: jam collected and a persistent flag set in a level are written to the persistent save at a checkpoint,
         // and a new session of the game reads them back when its managers come up.
         [Fact]
         public void PersistentProgressSurvivesANewSession()
         {
             var player = EnterSaveLevel();
             UnityEngine.Object.FindObjectOfType<PickupJam>().JamCollected();
+            LevelManager.instance.SetPersistentFlag("met_owl", 1);
             player.transform.position = new Vector3(10f, 0f, 0f);
             EngineLoop.RunSeconds(1f);
 
@@ -81,6 +82,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(5);
             Assert.True(ProgressionManager.instance.IsJamCollected(7));
             Assert.Equal(100, ProgressionManager.instance.numJamCollectedInGame);
+            Assert.Equal(1, LevelManager.instance.GetPersistentFlag("met_owl"));
         }
 
         // J8: the first act's prefs, in that product's own PlayerPrefs layout, are imported at start: its jam and ranks
