@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
@@ -140,6 +142,47 @@ namespace Game.Tests
             unlock.Activate();
             Assert.True(controls.IsPlayerControlEnabled(movement));
             Assert.True(controls.IsPlayerControlEnabled(camera));
+        }
+
+        // J10: a prompt label shows the short name that the control lookup gives the bound key; the controller scheme
+        // selector wraps round its schemes, saves the choice and the keybinds follow it (the Hyper scheme drops Dash).
+        [Fact]
+        public void ButtonPromptsAndControllerSchemeFollowTheBindings()
+        {
+            LoadManagers();
+            ControlLookupManager.instance.With("bindingMaps", new List<ControlBinding>
+            {
+                new ControlBinding(new List<string> { "E" }, "E Key") { shortName = "[E]" },
+            });
+            var prompt = new GameObject("Talk Prompt");
+            prompt.SetActive(false);
+            var label = prompt.AddComponent<DynamicButtonPromptLabel>();
+            label.label = prompt.AddComponent<TextMeshProUGUI>();
+            label.prefix = "Press ";
+            label.buttonName = "Interact";
+            label.suffix = " to talk";
+            prompt.SetActive(true);
+            Assert.Equal("Press [E] to talk", label.label.text);
+
+            var selector = new GameObject("Scheme Selector");
+            selector.SetActive(false);
+            var schemes = selector.AddComponent<ControllerSchemeSelector>();
+            schemes.schemeDisplays = new List<GameObject>();
+            foreach (var name in new[] { "Default", "Shortcut", "Boomerang", "Hyper" }) schemes.schemeDisplays.Add(new GameObject(name));
+            selector.SetActive(true);
+            schemes.SelectPrevControllerScheme();
+            Assert.True(schemes.schemeDisplays[3].activeSelf);
+            Assert.False(schemes.schemeDisplays[0].activeSelf);
+            Assert.Equal(3, SettingsManager.instance.GetSetting(SettingsManager.SettingType.ControllerScheme));
+            InputFeed.PressControl("<Keyboard>/leftShift");
+            Assert.False(KeybindsManager.instance.GetButtonDown("Dash"));
+            InputFeed.ReleaseControl("<Keyboard>/leftShift");
+
+            schemes.SelectNextControllerScheme();
+            Assert.True(schemes.schemeDisplays[0].activeSelf);
+            EngineLoop.RunFrames(1);
+            InputFeed.PressControl("<Keyboard>/leftShift");
+            Assert.True(KeybindsManager.instance.GetButtonDown("Dash"));
         }
     }
 }
