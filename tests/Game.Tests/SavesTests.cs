@@ -66,6 +66,30 @@ namespace Game.Tests
             Assert.Equal(new Vector3(1f, 2f, 3f), crate.transform.position);
         }
 
+        // J6 rules: a later checkpoint waits out its safety delay; dying inside it (LoadCheckpoint) drops that save and
+        // reloads the last good one; ClearCheckpointActivatable then leaves no checkpoint to continue from.
+        [Fact]
+        public void DeathDuringTheSafetyDelayKeepsTheLastGoodCheckpoint()
+        {
+            var player = EnterSaveLevel();
+            crate.transform.position = new Vector3(1f, 2f, 3f);
+            player.transform.position = new Vector3(10f, 0f, 0f);
+            EngineLoop.RunSeconds(1f);
+            player.transform.position = Vector3.zero;
+            EngineLoop.RunFrames(5);
+
+            crate.transform.position = new Vector3(7f, 7f, 7f);
+            player.transform.position = new Vector3(10f, 0f, 0f);
+            EngineLoop.RunSeconds(1f);
+            new GameObject("Death").AddComponent<LoadCheckpoint>().Activate();
+            EngineLoop.RunSeconds(8f);
+            Assert.Equal(new Vector3(1f, 2f, 3f), crate.transform.position);
+            Assert.DoesNotContain("7:7:7", PlayerPrefs.GetString(SaveManager.checkpointSaveKey));
+
+            new GameObject("Clear").AddComponent<ClearCheckpointActivatable>().Activate();
+            Assert.False(Singleton<SaveManager>.instance.HasCheckpointData());
+        }
+
         // J7: jam collected and a persistent flag set in a level are written to the persistent save at a checkpoint,
         // and a new session of the game reads them back when its managers come up.
         [Fact]
