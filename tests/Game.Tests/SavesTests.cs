@@ -5,6 +5,7 @@ using System.Text.Json;
 using CMSimpleJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -109,15 +110,20 @@ namespace Game.Tests
             Assert.Equal(1, LevelManager.instance.GetPersistentFlag("met_owl"));
         }
 
+        // Our prefs in a company/product folder, as a player keeps them, and another product's folder beside it.
+        string OtherProductFolder(string product)
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(dataDir, "ZalraFen", "Act IV"));
+            EngineLoop.Reset();
+            return Directory.CreateDirectory(Path.Combine(dataDir, "ZalraFen", product)).FullName;
+        }
+
         // J8: the first act's prefs, in that product's own PlayerPrefs layout, are imported at start: its jam and ranks
         // count here, and ActivateBasedOnJamPercent fires the threshold that the imported jam reaches.
         [Fact]
         public void EarlierActSaveIsImportedAndDrivesJamThresholds()
         {
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(dataDir, "ZalraFen", "Act IV"));
-            EngineLoop.Reset();
-            var act1 = Path.Combine(dataDir, "ZalraFen", "The Lost Legends of Redwall - The Scout");
-            Directory.CreateDirectory(act1);
+            var act1 = OtherProductFolder("The Lost Legends of Redwall - The Scout");
             var save = new JSONClass();
             save["ProgressionData"] = "{\"jamCollected_Count\":\"2\",\"jamCollected_0_Value\":\"400\",\"jamCollected_1_Value\":\"200\"}";
             save["DocumentSaveData"] = "{}";
@@ -147,6 +153,44 @@ namespace Game.Tests
             percent.Activate();
             EngineLoop.RunFrames(1);
             Assert.True(reward.activeSelf);
+        }
+
+        // J8 tools: the save readers show another act's pref and our own in their text boxes, and the Mac save reader
+        // lists the keys and values of the Unity plist files it opens.
+        [Fact]
+        public void SaveReadingToolsShowTheSavedPrefs()
+        {
+            var act2 = OtherProductFolder("LLOR The Scout Act II");
+            LoadManagers();
+            File.WriteAllText(Path.Combine(act2, "PlayerPrefs.json"), "{\"CHECKPOINT_SAVE_SCENE\":\"Act2_Marsh\"}");
+            var external = Part<LoadExternalPlayPrefData>("External Pref");
+            external.company = "ZalraFen";
+            external.product = "LLOR The Scout Act II";
+            external.keyName = "CHECKPOINT_SAVE_SCENE";
+            external.displayData = Part<Text>("External Text");
+            var local = Part<LoadSavedPrefToText>("Local Pref");
+            local.saveKey = "Settings";
+            local.textBox = Part<Text>("Local Text");
+            PlayerPrefs.SetString("Settings", "<Settings MaxFPS=\"30\" />");
+            EngineLoop.RunFrames(1);
+            external.LoadPlayerPrefData();
+            local.LoadInputData();
+            Assert.Equal("Act2_Marsh", external.displayData.text);
+            Assert.Equal("LOCAL DATA LOAD:\n<Settings MaxFPS=\"30\" />", local.textBox.text);
+
+            var saves = Directory.CreateDirectory(Path.Combine(dataDir, "Assets", "_Scripts", "ExternalGameSaves")).FullName;
+            foreach (var file in new[] { "unity.DefaultCompany.Redwall_Scout.plist", "test.plist" })
+                File.WriteAllText(Path.Combine(saves, file), "<?xml version=\"1.0\" encoding=\"UTF-8\"?><plist version=\"1.0\"><dict>"
+                    + "<key>CHECKPOINT_SAVE_SCENE</key><string>Act1_Camp</string><key>Jam</key><integer>300</integer></dict></plist>");
+            var cwd = Directory.GetCurrentDirectory();
+            var log = new StringWriter();
+            var stdout = Console.Out;
+            Directory.SetCurrentDirectory(dataDir);
+            Console.SetOut(log);
+            try { ReadMacGameSave.GetCurrentUserSave(); }
+            finally { Console.SetOut(stdout); Directory.SetCurrentDirectory(cwd); }
+            Assert.Contains("....CHECKPOINT_SAVE_SCENE: Act1_Camp", log.ToString());
+            Assert.Contains("....Jam: 300", log.ToString());
         }
 
         static T Part<T>(string name) where T : Component { return new GameObject(name).AddComponent<T>(); }
