@@ -70,6 +70,11 @@ namespace Game.Tests
             EngineLoop.RunFrames(30);
             Assert.Contains("QualitySetting=\"4\"", PlayerPrefs.GetString("Settings"));
             Assert.Contains("MaxFPS=\"60\"", PlayerPrefs.GetString("Settings"));
+            // The stand-in's screen and quality outlive EngineLoop.Reset: put them back for the next test.
+            Screen.SetResolution(1920, 1080, true);
+            QualitySettings.SetQualityLevel(2);
+            QualitySettings.vSyncCount = 1;
+            Application.targetFrameRate = -1;
         }
 
         // J10: the controls page's rebind button takes the next key pressed for Interact, shows it, plays with it and
