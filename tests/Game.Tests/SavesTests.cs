@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using CMSimpleJSON;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SavesTests : GameTest
+    {
+        const string SaveLevel = "Saves_Test_Level";
+
+        // A level of the game's own: the managers it holds, a saveable crate and a checkpoint trigger.
+        static GameObject crate;
+        static void SaveLevelScene()
+        {
+            new GameObject("ScoreSheetManager").AddComponent<ScoreSheetManager>();
+            new GameObject("LevelSaveManager").AddComponent<LevelSaveManager>();
+            crate = new GameObject("Crate");
+            var saveable = crate.AddComponent<GameObjectSaveable>().With("uniqueId", "crate-1");
+            saveable.myGameObjects = new List<GameObject> { crate };
+            saveable.positionSaveType = GameObjectSaveable.SaveType.World;
+            var checkpoint = new GameObject("Checkpoint").AddComponent<BoxCollider>();
+            checkpoint.isTrigger = true;
+            checkpoint.size = new Vector3(2f, 2f, 2f);
+            checkpoint.transform.position = new Vector3(10f, 0f, 0f);
+            checkpoint.gameObject.AddComponent<TriggerCheckpoint>();
+            var jam = new GameObject("Jam").AddComponent<PickupJam>();
+            jam.jamID = 7;
+            jam.myInteractionCollider = jam.gameObject.AddComponent<SphereCollider>();
+            jam.myTimelineDirector = jam.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
+        }
+
+        static GameObject EnterSaveLevel()
+        {
+            LoadManagers();
+            // The managers scene's group icon, which Scenes.cs leaves unset.
+            WorldspaceIconManager.instance.myGroupIcon = new GameObject("GroupIcon").AddComponent<WSI_GroupIcon>();
+            SceneManager.Register(SaveLevel, SaveLevelScene);
+            SceneManager.LoadScene(SaveLevel);
+            EngineLoop.RunFrames(3);
+            var player = new GameObject("Player") { tag = "Player" };
+            player.AddComponent<Rigidbody>().useGravity = false;
+            player.AddComponent<SphereCollider>();
+            return player;
+        }
+
+        // J6: the player walks into a checkpoint trigger, the level's saveables are written as JSON to PlayerPrefs,
+        // and ResetToCheckpoint brings the saved state back after it changed.
+        [Fact]
+        public void CheckpointTriggerSavesAndResetToCheckpointRestoresSaveables()
+        {
+            var player = EnterSaveLevel();
+            crate.transform.position = new Vector3(1f, 2f, 3f);
+            player.transform.position = new Vector3(10f, 0f, 0f);
+            EngineLoop.RunSeconds(1f);
+            Assert.True(Singleton<SaveManager>.instance.HasCheckpointDataForScene(SaveLevel));
+            Assert.Contains("crate-1", PlayerPrefs.GetString(SaveManager.checkpointSaveKey));
+
+            crate.transform.position = new Vector3(-5f, 0f, 0f);
+            new GameObject("Reset").AddComponent<ResetToCheckpoint>().Activate();
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal(new Vector3(1f, 2f, 3f), crate.transform.position);
+        }
+
+        // J6 rules: a later checkpoint waits out its safety delay; dying inside it (LoadCheckpoint) drops that save and
+        // reloads the last good one; ClearCheckpointActivatable then leaves no checkpoint to continue from.
+        [Fact]
+        public void DeathDuringTheSafetyDelayKeepsTheLastGoodCheckpoint()
+        {
+            var player = EnterSaveLevel();
+            crate.transform.position = new Vector3(1f, 2f, 3f);
+            player.transform.position = new Vector3(10f, 0f, 0f);
+            EngineLoop.RunSeconds(1f);
+            player.transform.position = Vector3.zero;
+            EngineLoop.RunFrames(5);
+
+            crate.transform.position = new Vector3(7f, 7f, 7f);
+            player.transform.position = new Vector3(10f, 0f, 0f);
+            EngineLoop.RunSeconds(1f);
+            new GameObject("Death").AddComponent<LoadCheckpoint>().Activate();
+            EngineLoop.RunSeconds(8f);
+            Assert.Equal(new Vector3(1f, 2f, 3f), crate.transform.position);
+            Assert.DoesNotContain("7:7:7", PlayerPrefs.GetString(SaveManager.checkpointSaveKey));
+
+            new GameObject("Clear").AddComponent<ClearCheckpointActivatable>().Activate();
+            Assert.False(Singleton<SaveManager>.instance.HasCheckpointData());
+        }
+
+        // J7: jam collected and a persistent flag set in a level are written to the persistent save at a checkpoint,
+        // and a new session of the game reads them back when its managers come up.
+        [Fact]
+        public void PersistentProgressSurvivesANewSession()
+        {
+            var player = EnterSaveLevel();
+            UnityEngine.Object.FindObjectOfType<PickupJam>().JamCollected();
+            LevelManager.instance.SetPersistentFlag("met_owl", 1);
+            player.transform.position = new Vector3(10f, 0f, 0f);
+            EngineLoop.RunSeconds(1f);
+
+            EngineLoop.Reset();
+            LoadManagers();
+            EngineLoop.RunFrames(5);
+            Assert.True(ProgressionManager.instance.IsJamCollected(7));
+            Assert.Equal(100, ProgressionManager.instance.numJamCollectedInGame);
+            Assert.Equal(1, LevelManager.instance.GetPersistentFlag("met_owl"));
+        }
+
+        // Our prefs in a company/product folder, as a player keeps them, and another product's folder beside it.
+        string OtherProductFolder(string product)
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(dataDir, "ZalraFen", "Act IV"));
+            EngineLoop.Reset();
+            return Directory.CreateDirectory(Path.Combine(dataDir, "ZalraFen", product)).FullName;
+        }
+
+        // J8: the first act's prefs, in that product's own PlayerPrefs layout, are imported at start: its jam and ranks
+        // count here, and ActivateBasedOnJamPercent fires the threshold that the imported jam reaches.
+        [Fact]
+        public void EarlierActSaveIsImportedAndDrivesJamThresholds()
+        {
+            var act1 = OtherProductFolder("The Lost Legends of Redwall - The Scout");
+            var save = new JSONClass();
+            save["ProgressionData"] = "{\"jamCollected_Count\":\"2\",\"jamCollected_0_Value\":\"400\",\"jamCollected_1_Value\":\"200\"}";
+            save["DocumentSaveData"] = "{}";
+            save["RankSaveData"] = "{\"coatSophia\":\"2\"}";
+            File.WriteAllText(Path.Combine(act1, "PlayerPrefs.json"),
+                JsonSerializer.Serialize(new Dictionary<string, string> { { "PERSISTENT_SAVE_FILE", save.ToString() } }));
+
+            LoadManagers();
+            RankManager.instance.With("jamCollectedForGoldUnlockAct1", 1000);
+            new GameObject("ExternalGameSaveManager").AddComponent<ExternalGameSaveManager>();
+            EngineLoop.RunFrames(10);
+            Assert.Equal(600, ExternalGameSaveManager.instance.jamCollected);
+            Assert.Equal((RankManager.PlayerRank)2, RankManager.instance.sophiaCoatRank);
+
+            var reward = new GameObject("Reward");
+            reward.SetActive(false);
+            var show = new GameObject("Show").AddComponent<SetObjectActiveStatus>();
+            show.myType = SetObjectActiveStatus.Type.SetActive;
+            show.myGameObjects = new List<GameObject> { reward };
+            var percent = new GameObject("JamCheck").AddComponent<ActivateBasedOnJamPercent>();
+            percent.jamThresholds = new List<ActivateBasedOnJamPercent.JamThreshold>
+            {
+                new ActivateBasedOnJamPercent.JamThreshold { jamPercent = 0.9f, activatables = new List<Activatable>() },
+                new ActivateBasedOnJamPercent.JamThreshold { jamPercent = 0.5f, activatables = new List<Activatable> { show } },
+            };
+            EngineLoop.RunFrames(1);
+            percent.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.True(reward.activeSelf);
+        }
+
+        // J8 tools: the save readers show another act's pref and our own in their text boxes, and the Mac save reader
+        // lists the keys and values of the Unity plist files it opens.
+        [Fact]
+        public void SaveReadingToolsShowTheSavedPrefs()
+        {
+            var act2 = OtherProductFolder("LLOR The Scout Act II");
+            LoadManagers();
+            File.WriteAllText(Path.Combine(act2, "PlayerPrefs.json"), "{\"CHECKPOINT_SAVE_SCENE\":\"Act2_Marsh\"}");
+            var external = Part<LoadExternalPlayPrefData>("External Pref");
+            external.company = "ZalraFen";
+            external.product = "LLOR The Scout Act II";
+            external.keyName = "CHECKPOINT_SAVE_SCENE";
+            external.displayData = Part<Text>("External Text");
+            var local = Part<LoadSavedPrefToText>("Local Pref");
+            local.saveKey = "Settings";
+            local.textBox = Part<Text>("Local Text");
+            PlayerPrefs.SetString("Settings", "<Settings MaxFPS=\"30\" />");
+            EngineLoop.RunFrames(1);
+            external.LoadPlayerPrefData();
+            local.LoadInputData();
+            Assert.Equal("Act2_Marsh", external.displayData.text);
+            Assert.Equal("LOCAL DATA LOAD:\n<Settings MaxFPS=\"30\" />", local.textBox.text);
+
+            var saves = Directory.CreateDirectory(Path.Combine(dataDir, "Assets", "_Scripts", "ExternalGameSaves")).FullName;
+            foreach (var file in new[] { "unity.DefaultCompany.Redwall_Scout.plist", "test.plist" })
+                File.WriteAllText(Path.Combine(saves, file), "<?xml version=\"1.0\" encoding=\"UTF-8\"?><plist version=\"1.0\"><dict>"
+                    + "<key>CHECKPOINT_SAVE_SCENE</key><string>Act1_Camp</string><key>Jam</key><integer>300</integer></dict></plist>");
+            var cwd = Directory.GetCurrentDirectory();
+            var log = new StringWriter();
+            var stdout = Console.Out;
+            Directory.SetCurrentDirectory(dataDir);
+            Console.SetOut(log);
+            try { ReadMacGameSave.GetCurrentUserSave(); }
+            finally { Console.SetOut(stdout); Directory.SetCurrentDirectory(cwd); }
+            Assert.Contains("....CHECKPOINT_SAVE_SCENE: Act1_Camp", log.ToString());
+            Assert.Contains("....Jam: 300", log.ToString());
+        }
+
+        static T Part<T>(string name) where T : Component { return new GameObject(name).AddComponent<T>(); }
+
+        // J16: SetLevelFlag counts a level flag up, ToggleEnabledWithLevelFlag opens the gate when it reaches its value,
+        // and ActivateBasedOnFlagRequirementsMet fires the list for the number of level/persistent requirements met.
+        [Fact]
+        public void LevelAndPersistentFlagsDriveObjectsAndActivations()
+        {
+            LoadManagers();
+            var count = Part<SetLevelFlag>("Lever");
+            count.flagKey = "levers";
+            count.setFlagMethod = SetLevelFlag.SetMethod.AddTo;
+            count.newValue = 1;
+            var gate = new GameObject("Gate");
+            var toggle = Part<ToggleEnabledWithLevelFlag>("Gate Switch");
+            toggle.flagKey = "levers";
+            toggle.desiredValue = 2;
+            toggle.objectsEnabledWhenKeyMatches = new List<GameObject> { gate };
+            toggle.objectsDisabledWhenKeyMatches = new List<GameObject>();
+            var owl = Part<SetPersistentFlag>("Met Owl");
+            owl.flagKey = "met_owl";
+            owl.newValue = 1;
+            var one = Part<SetLevelFlag>("One Met");
+            one.flagKey = "met";
+            one.newValue = 1;
+            var two = Part<SetLevelFlag>("Two Met");
+            two.flagKey = "met";
+            two.newValue = 2;
+            var check = Part<ActivateBasedOnFlagRequirementsMet>("Check");
+            check.flagsRequirements = new List<FlagRequierment>
+            {
+                new FlagRequierment { flagType = FlagRequierment.FlagType.Level, key = "levers", comparisonType = FlagRequierment.ComparisonType.GreaterThanOrEqualTo, value = 2 },
+                new FlagRequierment { flagType = FlagRequierment.FlagType.Persistent, key = "met_owl", comparisonType = FlagRequierment.ComparisonType.IsTrue },
+            };
+            check.requirementsToActivatablesAssociations = new List<ActivateBasedOnFlagRequirementsMet.NumFlagRequirementToActivatablesAssociator>
+            {
+                new ActivateBasedOnFlagRequirementsMet.NumFlagRequirementToActivatablesAssociator { numRequirementsMet = 1, activatables = new List<Activatable> { one } },
+                new ActivateBasedOnFlagRequirementsMet.NumFlagRequirementToActivatablesAssociator { numRequirementsMet = 2, activatables = new List<Activatable> { two } },
+            };
+            EngineLoop.RunFrames(1);
+            Assert.False(gate.activeSelf);
+
+            count.Activate();
+            count.Activate();
+            Assert.True(gate.activeSelf);
+            check.Activate();
+            Assert.Equal(1, LevelManager.instance.GetLevelFlag("met"));
+            owl.Activate();
+            check.Activate();
+            Assert.Equal(2, LevelManager.instance.GetLevelFlag("met"));
+            count.Activate();
+            Assert.False(gate.activeSelf);
+        }
+    }
+}
