@@ -54,7 +54,7 @@ public static class Scenes
                     var go = new GameObject(f.Name);
                     go.transform.SetParent(component.transform, false);
                     f.SetValue(component, go.AddComponent(f.FieldType));
-                    go.SetActive(false);
+                    if (typeof(UIBehaviour).IsAssignableFrom(f.FieldType)) go.SetActive(false);
                 }
             }
         }
@@ -142,6 +142,7 @@ public static class Scenes
         Wired(Add<JournalManager>("JournalManager", root));
         Wired(Add<ObjectiveManager>("ObjectiveManager", root));
         Wired(Add<PlayerManager>("PlayerManager", root));
+        Wired(Add<SettingsManager>("SettingsManager", root));
         var icons = Wired(Add<WorldspaceIconManager>("WorldspaceIconManager", root));
         icons.myWorldSpaceIconParent = new GameObject("Worldspace Icons").transform;
         icons.myWorldSpaceIconParent.SetParent(icons.transform, false);
@@ -150,7 +151,6 @@ public static class Scenes
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
         icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform));
         icons.myGroupIcon = Wired(Add<WSI_GroupIcon>("GroupIcon", icons.transform));
-        Wired(Add<SettingsManager>("SettingsManager", root));
         var levelManager = Add<LevelManager>("LevelManager", root);
         levelManager.fallbackLevel = MainMenu;
         // The build's one level; when it is complete the game goes on to the main menu.
