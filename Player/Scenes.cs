@@ -49,7 +49,7 @@ public static class Scenes
                     f.SetValue(component, go);
                 }
                 else if (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(Object).Assembly && !f.FieldType.IsAbstract
-                    && f.FieldType != typeof(Transform) && f.FieldType != typeof(Camera))
+                    && f.FieldType != typeof(Transform) && f.FieldType != typeof(Camera) && f.FieldType != typeof(Terrain))
                 {
                     var go = new GameObject(f.Name);
                     go.transform.SetParent(component.transform, false);
