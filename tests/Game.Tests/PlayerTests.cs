@@ -1,0 +1,64 @@
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlayerTests : GameTest
+    {
+        // The level scene's player: a scout on a wide ground box, the main camera behind it, the managers up.
+        static PlayerMovement_Scout Scout()
+        {
+            LoadManagers();
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(200f, 1f, 200f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            var camera = new GameObject("Main Camera").AddComponent<Camera>();
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 3f, -6f);
+            var player = new GameObject("Player");
+            player.tag = "Player";
+            player.transform.position = new Vector3(0f, 0.05f, 0f);
+            player.AddComponent<Rigidbody>();
+            player.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+            player.AddComponent<Animator>();
+            player.AddComponent<PlayerScoutAudio>();
+            var scout = player.AddComponent<PlayerMovement_Scout>();
+            EngineLoop.RunFrames(5);
+            return scout;
+        }
+
+        // J18: holding W walks the scout away from the camera; letting go stops it; space jumps and it lands again.
+        [Fact]
+        public void ScoutWalksWhileInputIsHeldStopsAndJumps()
+        {
+            var scout = Scout();
+            Assert.True(scout.isGrounded);
+
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(scout.transform.position.z > 1f, "z " + scout.transform.position.z);
+            Assert.Equal(PlayerMovement.MovementMode.Normal, ((PlayerMovement)scout).currentMovementMode);
+            InputFeed.PressControl("<Keyboard>/leftShift");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(PlayerMovement.MovementMode.Scurry, ((PlayerMovement)scout).currentMovementMode);
+            Assert.True(scout.forwardSpeed > scout.walkSpeed);
+            InputFeed.ReleaseControl("<Keyboard>/leftShift");
+
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1f);
+            float z = scout.transform.position.z;
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(z, scout.transform.position.z, 2);
+
+            InputFeed.PressControl("<Keyboard>/space");
+            EngineLoop.RunFrames(10);
+            InputFeed.ReleaseControl("<Keyboard>/space");
+            Assert.True(scout.transform.position.y > 0.2f, "y " + scout.transform.position.y);
+            Assert.False(scout.isGrounded);
+            EngineLoop.RunSeconds(2f);
+            Assert.True(scout.isGrounded);
+            Assert.Equal(0f, scout.transform.position.y, 1);
+        }
+    }
+}
