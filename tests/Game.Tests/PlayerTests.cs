@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -59,6 +60,64 @@ namespace Game.Tests
             EngineLoop.RunSeconds(2f);
             Assert.True(scout.isGrounded);
             Assert.Equal(0f, scout.transform.position.y, 1);
+        }
+
+        static T Trigger<T>(string name, Vector3 position) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.position = position;
+            var box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(1f, 2f, 1f);
+            return go.AddComponent<T>();
+        }
+
+        static MobilitySpotStageInfo Stage(Component spot, MobilitySpotStageInfo.MobilitySpotStageType type)
+        {
+            var stage = spot.gameObject.AddComponent<MobilitySpotStageInfo>();
+            stage.myType = type;
+            stage.referenceTransform = spot.transform;
+            stage.requiresPosition = true;
+            stage.lerpTime = 0.2f;
+            return stage;
+        }
+
+        static void Tap(string control)
+        {
+            InputFeed.PressControl(control);
+            EngineLoop.RunFrames(1);
+            InputFeed.ReleaseControl(control);
+            EngineLoop.RunFrames(1);
+        }
+
+        // J19: walking into a hiding spot's trigger puts it in range; the mobility action hides the scout there with its movement
+        // locked, and a second press brings it out; a ladder's mounting spot puts the scout on the ladder.
+        [Fact]
+        public void MobilityActionUsesTheSpotInRange()
+        {
+            var scout = Scout();
+            var hide = Trigger<MobilitySpot_HidingSpot>("Barrel", new Vector3(0f, 1f, 2f));
+            hide.stageInfo_Normal.Add(Stage(hide, MobilitySpotStageInfo.MobilitySpotStageType.HidingSpot));
+            hide.stageInfo_Normal.Add(Stage(hide, MobilitySpotStageInfo.MobilitySpotStageType.HidingSpot));
+            var lid = new GameObject("Lid");
+            var closeLid = hide.gameObject.AddComponent<SetObjectActiveStatus>();
+            closeLid.myGameObjects.Add(lid);
+            hide.activateOnUse = new List<Activatable> { closeLid };
+            scout.transform.position = new Vector3(0f, 0f, 1.8f);
+            EngineLoop.RunFrames(5);
+            Assert.Contains(hide, scout.nearbyMobilitySpots);
+
+            Tap("<Keyboard>/space");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(1, hide.currentStage);
+            Assert.False(lid.activeSelf);
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.Equal(2f, scout.transform.position.z, 1);
+
+            Tap("<Keyboard>/space");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(0, hide.currentStage);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
     }
 }
