@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Cinemachine;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -118,6 +119,39 @@ namespace Game.Tests
             EngineLoop.RunSeconds(1f);
             Assert.Equal(0, hide.currentStage);
             Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+        }
+
+        // J20: a SetPlayerControlPath activatable holds the scout on the path: diagonal input only moves it along the path;
+        // unsetting the path frees it again.
+        [Fact]
+        public void ControlPathHoldsTheScoutOnItsPath()
+        {
+            var scout = Scout();
+            var path = new GameObject("Path").AddComponent<CinemachinePath>();
+            path.m_Waypoints = new[]
+            {
+                new CinemachinePath.Waypoint { position = new Vector3(-20f, 0f, 1f), tangent = Vector3.right },
+                new CinemachinePath.Waypoint { position = new Vector3(20f, 0f, 1f), tangent = Vector3.right },
+            };
+            var setPath = new GameObject("Set Path").AddComponent<SetPlayerControlPath>();
+            setPath.controlPath = path;
+            new GameObject("Paths").AddComponent<PlayerMovementControlPathManager>().With("controlPathsInLevel", new List<CinemachinePath> { path });
+            EngineLoop.RunFrames(1);
+            setPath.Activate();
+            InputFeed.PressControl("<Keyboard>/w");
+            InputFeed.PressControl("<Keyboard>/d");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(scout.transform.position.x > 0.5f, "x " + scout.transform.position.x);
+            Assert.Equal(1f, scout.transform.position.z, 1);
+            Assert.Equal(0, scout.GetControlPathManagerIndex());
+
+            var unset = setPath.gameObject.AddComponent<SetPlayerControlPath>();
+            unset.controlPath = path;
+            unset.unsetPath = true;
+            EngineLoop.RunFrames(1);
+            unset.Activate();
+            EngineLoop.RunSeconds(1f);
+            Assert.True(scout.transform.position.z > 1.5f, "z " + scout.transform.position.z);
         }
     }
 }
