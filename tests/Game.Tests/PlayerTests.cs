@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Cinemachine;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -152,6 +153,75 @@ namespace Game.Tests
             unset.Activate();
             EngineLoop.RunSeconds(1f);
             Assert.True(scout.transform.position.z > 1.5f, "z " + scout.transform.position.z);
+        }
+
+        static GameObject Child(string name, Transform parent)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        // J21: Q takes the slingshot out, the target ahead is locked on, holding F draws and releasing it fires a shot
+        // that strikes the target and fires its activator; the bronze slingshot is the one shown for a bronze rank.
+        [Fact]
+        public void SlingshotAimsFiresAndHitsTheTarget()
+        {
+            var scout = Scout();
+            var manager = new GameObject("SlingshotManager").AddComponent<SlingshotManager>();
+            var reticle = new GameObject("Reticle").AddComponent<TargetAlignment>();
+            reticle.myRectTransform = reticle.gameObject.AddComponent<RectTransform>();
+            reticle.myTargetImage = reticle.gameObject.AddComponent<Image>();
+            reticle.gameObject.SetActive(false);
+            manager.myTargetAlignment = reticle;
+
+            var controller = new RuntimeAnimatorController();
+            controller.AddState(Slingshot.a_slingshotIdle);
+            controller.AddState(Slingshot.a_slingshotDraw, new AnimationClip("Draw", 0.3f));
+            controller.AddState(Slingshot.a_slingshotAim);
+            controller.AddState(Slingshot.a_slingshotFire, new AnimationClip("Fire", 0.3f));
+            controller.AddTransition(Slingshot.a_slingshotDraw, Slingshot.a_slingshotAim);
+            controller.AddTransition(Slingshot.a_slingshotFire, Slingshot.a_slingshotIdle);
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var note = Child("Note", prefabs.transform).AddComponent<ThrownObject>();
+            note.myRigidbody = note.gameObject.AddComponent<Rigidbody>();
+            note.gameObject.AddComponent<SphereCollider>().radius = 0.1f;
+
+            var sling = scout.gameObject.AddComponent<Slingshot>();
+            sling.keyName = "Slingshot";
+            sling.myAnimator = Child("Slingshot Model", scout.transform).AddComponent<Animator>();
+            sling.myAnimator.runtimeAnimatorController = controller;
+            sling.myVirtualCameraGameObject = Child("Slingshot Cam", scout.transform);
+            sling.scoutAudio = scout.GetComponent<PlayerScoutAudio>();
+            sling.bronzeSlingshot = Child("Bronze", scout.transform);
+            sling.silverSlingshot = Child("Silver", scout.transform);
+            sling.goldSlingshot = Child("Gold", scout.transform);
+            sling.ammoObjectPrefab = note;
+
+            var target = new GameObject("Target");
+            target.transform.position = new Vector3(0f, 3f, 10f);
+            target.AddComponent<BoxCollider>();
+            target.AddComponent<SlingshotTarget>();
+            var hit = target.AddComponent<ProjectileCollisionActivator>();
+            var flag = new GameObject("Flag");
+            var raiseFlag = target.AddComponent<SetObjectActiveStatus>();
+            raiseFlag.myGameObjects.Add(flag);
+            hit.myActivatables.Add(raiseFlag);
+
+            Tap("<Keyboard>/q");
+            EngineLoop.RunSeconds(2f);
+            Assert.True(sling.slingshotActive);
+            Assert.True(scout.inSlingshot);
+            Assert.True(sling.bronzeSlingshot.activeSelf);
+            Assert.Equal(target.transform, reticle.myTargetTransform);
+
+            InputFeed.PressControl("<Keyboard>/f");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(Slingshot.SlingshotState.Aiming, sling.State);
+            InputFeed.ReleaseControl("<Keyboard>/f");
+            EngineLoop.RunSeconds(2f);
+            Assert.False(flag.activeSelf);
         }
     }
 }
