@@ -13,6 +13,7 @@ namespace Game.Tests
         static PlayerMovement_Scout Scout()
         {
             LoadManagers();
+            Singleton<WorldspaceIconManager>.instance.myWorldSpaceIconParent = new GameObject("Worldspace Icons").transform;
             var ground = new GameObject("Ground").AddComponent<BoxCollider>();
             ground.size = new Vector3(200f, 1f, 200f);
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
@@ -222,6 +223,46 @@ namespace Game.Tests
             InputFeed.ReleaseControl("<Keyboard>/f");
             EngineLoop.RunSeconds(2f);
             Assert.False(flag.activeSelf);
+        }
+
+        // J22: in a wayglass area the interact key raises the wayglass view (the overlay shows behind a fade, walking is locked),
+        // the view settles on the target ahead and a second press observes it, firing its activatables; Escape leaves the view.
+        [Fact]
+        public void WayglassAreaViewsAndObservesItsTarget()
+        {
+            var scout = Scout();
+            var interact = scout.gameObject.AddComponent<Interact>();
+            interact.keyName = "Interact";
+            var manager = new GameObject("SpyglassManager").AddComponent<SpyglassManager>();
+            manager.wayglassGUI = new GameObject("Wayglass GUI");
+
+            var area = Trigger<WayglassArea>("Lookout", new Vector3(0f, 1f, 0.4f));
+            area.wayglassVirtualCamera = Child("Wayglass Cam", area.transform).AddComponent<CinemachineVirtualCamera>();
+            area.wayglassVirtualCamera.gameObject.AddComponent<CinemachinePOV>();
+            var target = new GameObject("Far Tower").AddComponent<WayglassTarget>();
+            target.transform.position = new Vector3(0f, 3f, 30f);
+            var seen = new GameObject("Seen");
+            var showSeen = target.gameObject.AddComponent<SetObjectActiveStatus>();
+            showSeen.myGameObjects.Add(seen);
+            target.myActivatables = new List<Activatable> { showSeen };
+            area.myWayglassTargetInfo.Add(new WayglassArea.WayglassTargetInfo { myTarget = target });
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/e");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(area.wayglassVirtualCamera.gameObject.activeSelf);
+            Assert.True(manager.activeState);
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+
+            Tap("<Keyboard>/e");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.False(seen.activeSelf);
+
+            Tap("<Keyboard>/escape");
+            EngineLoop.RunSeconds(1f);
+            Assert.False(area.wayglassVirtualCamera.gameObject.activeSelf);
+            Assert.False(manager.activeState);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
     }
 }
