@@ -264,5 +264,36 @@ namespace Game.Tests
             Assert.False(manager.activeState);
             Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
+
+        // J23: out of an interactable's trigger the interact key does nothing; inside it, the key steps the scout to the
+        // interactable's reference point and fires its activatables.
+        [Fact]
+        public void InteractKeyUsesTheInteractableAhead()
+        {
+            var scout = Scout();
+            var interact = scout.gameObject.AddComponent<Interact>();
+            interact.keyName = "Interact";
+            var lever = Trigger<ActivateActivatable>("Lever", new Vector3(0f, 1f, 3f));
+            var door = new GameObject("Door");
+            var openDoor = lever.gameObject.AddComponent<SetObjectActiveStatus>();
+            openDoor.myGameObjects.Add(door);
+            lever.myActivatables.Add(openDoor);
+            lever.referenceTransform = Child("Stand Here", lever.transform).transform;
+            lever.referenceTransform.localPosition = new Vector3(0f, -1f, -0.5f);
+            lever.requiresPosition = true;
+            lever.lerpTime = 0.2f;
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/e");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(door.activeSelf);
+
+            scout.transform.position = new Vector3(0f, 0f, 2.2f);
+            EngineLoop.RunFrames(5);
+            Tap("<Keyboard>/e");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.False(door.activeSelf);
+            Assert.InRange(scout.transform.position.z, 2.35f, 2.5f);
+        }
     }
 }
