@@ -9,8 +9,8 @@ namespace Game.Tests
 {
     public class PlayerTests : GameTest
     {
-        // The level scene's player: a scout on a wide ground box, the main camera behind it, the managers up.
-        static PlayerMovement_Scout Scout()
+        // The level scene's ground and main camera, the managers up.
+        static void World()
         {
             LoadManagers();
             Singleton<WorldspaceIconManager>.instance.myWorldSpaceIconParent = new GameObject("Worldspace Icons").transform;
@@ -20,6 +20,12 @@ namespace Game.Tests
             var camera = new GameObject("Main Camera").AddComponent<Camera>();
             camera.tag = "MainCamera";
             camera.transform.position = new Vector3(0f, 3f, -6f);
+        }
+
+        // The level scene's player: a scout on the ground, the camera behind it.
+        static PlayerMovement_Scout Scout()
+        {
+            World();
             var player = new GameObject("Player");
             player.tag = "Player";
             player.transform.position = new Vector3(0f, 0.05f, 0f);
@@ -294,6 +300,42 @@ namespace Game.Tests
             EngineLoop.RunSeconds(0.5f);
             Assert.False(door.activeSelf);
             Assert.InRange(scout.transform.position.z, 2.35f, 2.5f);
+        }
+
+        // J18/J23, the older character: W turns it toward the camera's forward and feeds the animator's Forward; the Dash
+        // key's NewDash carries it forward its dash distance with movement locked meanwhile.
+        [Fact]
+        public void OlderCharacterTurnsToTheCameraAndDashes()
+        {
+            World();
+            new GameObject("NoiseManager").AddComponent<NoiseManager>();
+            var player = new GameObject("Player");
+            player.tag = "Player";
+            player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            player.AddComponent<Rigidbody>();
+            player.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+            var animator = player.AddComponent<Animator>();
+            var character = player.AddComponent<PlayerCharacter>();
+            player.AddComponent<PlayerCharacterController>();
+            var dash = player.AddComponent<NewDash>();
+            dash.keyName = "Dash";
+            dash.dashDistance = 3f;
+            dash.dashDuration = 0.5f;
+            EngineLoop.RunFrames(5);
+
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            Assert.True(character.m_IsGrounded);
+            Assert.InRange(player.transform.eulerAngles.y, -1f, 1f);
+            Assert.True(animator.GetFloat("Forward") > 0.5f);
+
+            var start = player.transform.position;
+            Tap("<Keyboard>/leftShift");
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(3f, player.transform.position.z - start.z, 1);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
     }
 }
