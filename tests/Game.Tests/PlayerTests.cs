@@ -9,9 +9,10 @@ namespace Game.Tests
 {
     public class PlayerTests : GameTest
     {
-        // The level scene's ground and main camera, the managers up.
+        // The level scene's ground and main camera, the managers up, no key held from an earlier test.
         static void World()
         {
+            InputFeed.Reset();
             LoadManagers();
             Singleton<WorldspaceIconManager>.instance.myWorldSpaceIconParent = new GameObject("Worldspace Icons").transform;
             var ground = new GameObject("Ground").AddComponent<BoxCollider>();
@@ -34,6 +35,9 @@ namespace Game.Tests
             player.AddComponent<Animator>();
             player.AddComponent<PlayerScoutAudio>();
             var scout = player.AddComponent<PlayerMovement_Scout>();
+            var animation = player.AddComponent<PlayerAnimation_Scout>();
+            animation.myPlayerMovement = scout;
+            animation.myRigidBody = player.GetComponent<Rigidbody>();
             EngineLoop.RunFrames(5);
             return scout;
         }
@@ -43,16 +47,19 @@ namespace Game.Tests
         public void ScoutWalksWhileInputIsHeldStopsAndJumps()
         {
             var scout = Scout();
+            var animator = scout.GetComponent<Animator>();
             Assert.True(scout.isGrounded);
 
             InputFeed.PressControl("<Keyboard>/w");
             EngineLoop.RunSeconds(1f);
             Assert.True(scout.transform.position.z > 1f, "z " + scout.transform.position.z);
             Assert.Equal(PlayerMovement.MovementMode.Normal, ((PlayerMovement)scout).currentMovementMode);
+            Assert.True(animator.GetFloat("Forward") > 0.5f);
             InputFeed.PressControl("<Keyboard>/leftShift");
             EngineLoop.RunSeconds(1f);
             Assert.Equal(PlayerMovement.MovementMode.Scurry, ((PlayerMovement)scout).currentMovementMode);
             Assert.True(scout.forwardSpeed > scout.walkSpeed);
+            Assert.True(animator.GetBool("Scurry"));
             InputFeed.ReleaseControl("<Keyboard>/leftShift");
 
             InputFeed.ReleaseControl("<Keyboard>/w");
@@ -66,8 +73,10 @@ namespace Game.Tests
             InputFeed.ReleaseControl("<Keyboard>/space");
             Assert.True(scout.transform.position.y > 0.2f, "y " + scout.transform.position.y);
             Assert.False(scout.isGrounded);
+            Assert.False(animator.GetBool("IsGrounded"));
             EngineLoop.RunSeconds(2f);
             Assert.True(scout.isGrounded);
+            Assert.True(animator.GetBool("IsGrounded"));
             Assert.Equal(0f, scout.transform.position.y, 1);
         }
 
@@ -160,6 +169,8 @@ namespace Game.Tests
             unset.Activate();
             EngineLoop.RunSeconds(1f);
             Assert.True(scout.transform.position.z > 1.5f, "z " + scout.transform.position.z);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            InputFeed.ReleaseControl("<Keyboard>/d");
         }
 
         static GameObject Child(string name, Transform parent)
