@@ -138,6 +138,40 @@ namespace Game.Tests
             Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
 
+        // J18/J19 rules: a spot that is not ready for use is passed over, so the key jumps instead; no second jump in the air;
+        // a use-on-trigger spot is used as soon as the scout walks into it, with no key.
+        [Fact]
+        public void SpotsNotReadyArePassedOverAndTriggerSpotsNeedNoKey()
+        {
+            var scout = Scout();
+            var crate = Trigger<MobilitySpot>("Crate", new Vector3(0f, 1f, 0.4f));
+            crate.stageInfo_Normal.Add(Stage(crate, MobilitySpotStageInfo.MobilitySpotStageType.Vault));
+            crate.readyForUse = false;
+            EngineLoop.RunFrames(5);
+            Assert.Contains(crate, scout.nearbyMobilitySpots);
+
+            Tap("<Keyboard>/space");
+            EngineLoop.RunFrames(5);
+            Assert.False(scout.usingMobilitySpot);
+            Assert.True(scout.isJumping);
+            float vy = scout.myRB.velocity.y;
+            Tap("<Keyboard>/space");
+            Assert.True(scout.myRB.velocity.y < vy);
+            EngineLoop.RunSeconds(2f);
+            Assert.True(scout.isGrounded);
+
+            var hole = Trigger<MobilitySpot_HidingSpot>("Hole", new Vector3(0f, 1f, 3f));
+            hole.stageInfo_Normal.Add(Stage(hole, MobilitySpotStageInfo.MobilitySpotStageType.HidingSpot));
+            hole.stageInfo_Normal.Add(Stage(hole, MobilitySpotStageInfo.MobilitySpotStageType.HidingSpot));
+            hole.useOnTrigger = true;
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1.5f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(1, hole.currentStage);
+            Assert.Equal(3f, scout.transform.position.z, 1);
+        }
+
         // J20: a SetPlayerControlPath activatable holds the scout on the path: diagonal input only moves it along the path;
         // unsetting the path frees it again.
         [Fact]
@@ -180,12 +214,9 @@ namespace Game.Tests
             return go;
         }
 
-        // J21: Q takes the slingshot out, the target ahead is locked on, holding F draws and releasing it fires a shot
-        // that strikes the target and fires its activator; the bronze slingshot is the one shown for a bronze rank.
-        [Fact]
-        public void SlingshotAimsFiresAndHitsTheTarget()
+        // The scout's slingshot as the player prefab holds it: the reticle, the model's animator (draw, then aim), the note shot.
+        static Slingshot Sling(PlayerMovement_Scout scout)
         {
-            var scout = Scout();
             var manager = new GameObject("SlingshotManager").AddComponent<SlingshotManager>();
             var reticle = new GameObject("Reticle").AddComponent<TargetAlignment>();
             reticle.myRectTransform = reticle.gameObject.AddComponent<RectTransform>();
@@ -216,6 +247,17 @@ namespace Game.Tests
             sling.silverSlingshot = Child("Silver", scout.transform);
             sling.goldSlingshot = Child("Gold", scout.transform);
             sling.ammoObjectPrefab = note;
+            return sling;
+        }
+
+        // J21: Q takes the slingshot out, the target ahead is locked on, holding F draws and releasing it fires a shot
+        // that strikes the target and fires its activator; the bronze slingshot is the one shown for a bronze rank.
+        [Fact]
+        public void SlingshotAimsFiresAndHitsTheTarget()
+        {
+            var scout = Scout();
+            var sling = Sling(scout);
+            var reticle = SlingshotManager.instance.myTargetAlignment;
 
             var target = new GameObject("Target");
             target.transform.position = new Vector3(0f, 3f, 10f);
@@ -240,6 +282,36 @@ namespace Game.Tests
             InputFeed.ReleaseControl("<Keyboard>/f");
             EngineLoop.RunSeconds(2f);
             Assert.False(flag.activeSelf);
+        }
+
+        // J21 rules: releasing Fire before the draw reaches the aim cancels the pull; aiming with no target in view and
+        // releasing shoots nothing; either way the slingshot comes back ready; a dialog starting puts it away.
+        [Fact]
+        public void SlingshotCancelsEarlyReleaseAndNeverShootsWithoutATarget()
+        {
+            var scout = Scout();
+            var sling = Sling(scout);
+            Tap("<Keyboard>/q");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Null(SlingshotManager.instance.myTargetAlignment.myTargetTransform);
+
+            InputFeed.PressControl("<Keyboard>/f");
+            EngineLoop.RunFrames(3);
+            Assert.Equal(Slingshot.SlingshotState.PullingBack, sling.State);
+            InputFeed.ReleaseControl("<Keyboard>/f");
+            EngineLoop.RunFrames(1);
+            Assert.Equal(Slingshot.SlingshotState.CancelingPull, sling.State);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(Slingshot.SlingshotState.ReadyToFire, sling.State);
+
+            InputFeed.PressControl("<Keyboard>/f");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(Slingshot.SlingshotState.Aiming, sling.State);
+            InputFeed.ReleaseControl("<Keyboard>/f");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Empty(Object.FindObjectsOfType<ThrownObject>());
+            Assert.Equal(Slingshot.SlingshotState.ReadyToFire, sling.State);
+            Assert.True(sling.slingshotActive);
         }
 
         // J22: in a wayglass area the interact key raises the wayglass view (the overlay shows behind a fade, walking is locked),
