@@ -172,6 +172,41 @@ namespace Game.Tests
             Assert.Equal(3f, scout.transform.position.z, 1);
         }
 
+        // J19, ledges: jumping up into a hangable ledge hangs the scout on it (held by the parent constraint, gravity off);
+        // the drop key lets go and the scout falls back to the ground.
+        [Fact]
+        public void ScoutHangsOnALedgeAndDropsOff()
+        {
+            var scout = Scout();
+            scout.myParentConstraint = scout.gameObject.AddComponent<UnityEngine.Animations.ParentConstraint>();
+            var ledge = Trigger<HangArea>("Ledge", new Vector3(0f, 2.6f, 0.4f));
+            ledge.tag = "Hangable";
+            ledge.GetComponent<BoxCollider>().size = new Vector3(4f, 0.4f, 0.4f);
+            ledge.hangPath = Child("Hang Path", ledge.transform).AddComponent<CinemachinePath>();
+            ledge.hangPath.m_Waypoints = new[]
+            {
+                new CinemachinePath.Waypoint { position = new Vector3(-2f, 0f, 0f), tangent = Vector3.right },
+                new CinemachinePath.Waypoint { position = new Vector3(2f, 0f, 0f), tangent = Vector3.right },
+            };
+            ledge.myCart = new GameObject("Cart").AddComponent<CinemachineDollyCart>();
+            ledge.myCart.m_Path = ledge.hangPath;
+            EngineLoop.RunFrames(2);
+
+            InputFeed.PressControl("<Keyboard>/space");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/space");
+            Assert.True(scout.onLedge);
+            Assert.False(scout.myRB.useGravity);
+            float y = scout.transform.position.y;
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(y, scout.transform.position.y, 2);
+
+            Tap("<Keyboard>/c");
+            EngineLoop.RunSeconds(2f);
+            Assert.False(scout.onLedge);
+            Assert.True(scout.isGrounded);
+        }
+
         // J20: a SetPlayerControlPath activatable holds the scout on the path: diagonal input only moves it along the path;
         // unsetting the path frees it again.
         [Fact]

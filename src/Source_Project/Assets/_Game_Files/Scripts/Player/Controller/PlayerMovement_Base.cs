@@ -123,6 +123,7 @@ public class PlayerMovement_Base : PlayerMovement
         if (myRB == null) myRB = GetComponent<Rigidbody>();
         if (myCol == null) myCol = GetComponent<Collider>();
         if (myPlayerAnimation == null) myPlayerAnimation = GetComponent<PlayerAnimation_Base>();
+        if (myAudio == null) myAudio = GetComponent<PlayerBaseAudio>();
         if (myParentConstraint == null) myParentConstraint = GetComponent<ParentConstraint>();
         if (myScentObject == null) myScentObject = GetComponentInChildren<ScentObject>();
         mySmell = GetComponent<Smell>();
