@@ -207,6 +207,58 @@ namespace Game.Tests
             Assert.True(scout.isGrounded);
         }
 
+        // J19, ladders: the mobility action at a ladder's foot mounts it; the mount animation's end hands the move input to the
+        // rungs, W climbs rung by rung (the climb clip's events) and past the top rung the scout dismounts.
+        [Fact]
+        public void ScoutMountsClimbsAndLeavesALadder()
+        {
+            var scout = Scout();
+            var clips = new RuntimeAnimatorController();
+            clips.AddState("Normal");
+            var mount = new AnimationClip("Mount", 0.4f);
+            mount.AddEvent(new AnimationEvent { time = 0.35f, functionName = "BeginClimbingLadder" });
+            clips.AddState("Bottom_Mount_Manual", mount);
+            clips.AddState("Ladder_Idle_Manual");
+            var climb = new AnimationClip("Climb Up", 0.4f);
+            climb.AddEvent(new AnimationEvent { time = 0.05f, functionName = "AlignLadderRung" });
+            climb.AddEvent(new AnimationEvent { time = 0.3f, functionName = "IncrementLadderRung", intParameter = 1 });
+            clips.AddState("Climb_Up_Ladder_Manual", climb);
+            var dismount = new AnimationClip("Dismount", 0.4f);
+            dismount.AddEvent(new AnimationEvent { time = 0.35f, functionName = "DismountingLadderAnimationEnded" });
+            clips.AddState("Top_Dismount_Manual", dismount);
+            scout.GetComponent<Animator>().runtimeAnimatorController = clips;
+
+            var ladder = new GameObject("Ladder").AddComponent<Ladder>();
+            ladder.rungs = new List<Transform>();
+            for (int i = 0; i < 5; i++)
+            {
+                var rung = Child("Rung " + i, ladder.transform).transform;
+                rung.position = new Vector3(0f, 0.5f * i, 0.6f);
+                ladder.rungs.Add(rung);
+            }
+            var foot = Trigger<MobilitySpot_Climb>("Ladder Foot", new Vector3(0f, 1f, 0.4f));
+            foot.stageInfo_Normal.Add(Stage(foot, MobilitySpotStageInfo.MobilitySpotStageType.Climb_Begin));
+            foot.stageInfo_Normal[0].requiresPosition = false;
+            foot.ladderMountingPoint = true;
+            foot.bottomOfLadder = true;
+            foot.myLadder = ladder;
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/space");
+            Assert.True(scout.onLadder);
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(0.9f);
+            Assert.Equal(2, scout.currentLadderRungIndex);
+            Assert.InRange(scout.transform.position.y, 0.45f, 1.05f);
+            EngineLoop.RunSeconds(2f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            Assert.False(scout.onLadder);
+        }
+
         // J20: a SetPlayerControlPath activatable holds the scout on the path: diagonal input only moves it along the path;
         // unsetting the path frees it again.
         [Fact]

@@ -190,11 +190,14 @@ namespace UnityEngine
         void Advance(float dt)
         {
             float scaled = dt * speed;
-            foreach (var l in m_Layers)
+            foreach (var l in m_Layers.ToArray())
             {
                 if (l.State == null) continue;
+                var state = l.State;
+                float before = l.Time;
                 l.Time += scaled;
                 l.TransitionLeft = Mathf.Max(0f, l.TransitionLeft - scaled);
+                FireEvents(state, before, l.Time);
             }
             for (int i = 0; i < m_Layers.Count; i++) TryTransitions(i);
             m_DeltaPosition = Vector3.zero;
@@ -217,6 +220,34 @@ namespace UnityEngine
             foreach (var c in gameObject.GetComponents<MonoBehaviour>())
                 if (c.isActiveAndEnabled && EngineLoop.FindMethod(c.GetType(), "OnAnimatorMove", 0) != null) { handled = true; EngineLoop.Message(c, "OnAnimatorMove"); }
             if (!handled && applyRootMotion) ApplyBuiltinRootMotion();
+        }
+
+        // The clip's events whose time the state passed in (from, to], the clip looping; each goes to the object's scripts
+        // with the parameter its method takes (none, an int, a float, a string or an object).
+        void FireEvents(RuntimeAnimatorController.State state, float from, float to)
+        {
+            var clip = state.Clip;
+            if (clip == null || clip.length <= 0f || to <= from) return;
+            foreach (var evt in clip.events)
+            {
+                if (string.IsNullOrEmpty(evt.functionName)) continue;
+                for (float t = (float)Math.Floor(from / clip.length) * clip.length + evt.time; t <= to; t += clip.length)
+                {
+                    if (t <= from) continue;
+                    foreach (var c in gameObject.GetComponents<MonoBehaviour>())
+                    {
+                        if (!c.isActiveAndEnabled) continue;
+                        var m = EngineLoop.FindMethod(c.GetType(), evt.functionName, 1);
+                        object arg = null;
+                        if (m != null)
+                        {
+                            var pt = m.GetParameters()[0].ParameterType;
+                            arg = pt == typeof(int) ? evt.intParameter : pt == typeof(float) ? evt.floatParameter : pt == typeof(string) ? (object)evt.stringParameter : evt.objectReferenceParameter;
+                        }
+                        EngineLoop.Message(c, evt.functionName, arg);
+                    }
+                }
+            }
         }
 
         // Root motion that brings the object to the matched target: a share of what remains, by progress and weight.

@@ -31,6 +31,16 @@ namespace UnityEngine
 
     public class Motion : Object { }
 
+    public sealed class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
+        public int intParameter { get; set; }
+        public float floatParameter { get; set; }
+        public string stringParameter { get; set; }
+        public Object objectReferenceParameter { get; set; }
+    }
+
     public class AnimationClip : Motion
     {
         float m_Length;
@@ -39,6 +49,10 @@ namespace UnityEngine
         public AnimationClip(string name, float length) { this.name = name; m_Length = length; }
 
         public float length { get { return m_Length; } }
+        // The clip's animation events: the animator sends each to its object's scripts as its state's time passes the event's time.
+        public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); } }
+        public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
+        List<AnimationEvent> m_Events = new List<AnimationEvent>();
         // A clip here carries no curves, so sampling it leaves the object as it is.
         public void SampleAnimation(GameObject go, float time) { }
     }
