@@ -23,7 +23,8 @@ namespace Game.Tests
             camera.transform.position = new Vector3(0f, 3f, -6f);
         }
 
-        // The level scene's player: a scout on the ground, the camera behind it.
+        // The level scene's player (a scout on the ground, the camera behind it), with its animation script as the prefab has it
+        // and its capsule standing on its feet (centre raised by half its height).
         static PlayerMovement_Scout Scout()
         {
             World();
@@ -42,7 +43,8 @@ namespace Game.Tests
             return scout;
         }
 
-        // J18: holding W walks the scout away from the camera; letting go stops it; space jumps and it lands again.
+        // J18: holding W walks the scout away from the camera, Shift makes it scurry, letting go stops it; space jumps and it
+        // lands again; the animator follows (Forward, Scurry, IsGrounded).
         [Fact]
         public void ScoutWalksWhileInputIsHeldStopsAndJumps()
         {
@@ -109,7 +111,7 @@ namespace Game.Tests
         }
 
         // J19: walking into a hiding spot's trigger puts it in range; the mobility action hides the scout there with its movement
-        // locked, and a second press brings it out; a ladder's mounting spot puts the scout on the ladder.
+        // locked (the spot's activatables fire), and a second press brings it out.
         [Fact]
         public void MobilityActionUsesTheSpotInRange()
         {
