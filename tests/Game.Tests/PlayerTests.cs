@@ -380,9 +380,13 @@ namespace Game.Tests
         {
             var scout = Scout();
             var sling = Sling(scout);
+            Singleton<PlayerManager>.instance.playerCharacter = PlayerManager.Character.Liam;
+            Singleton<RankManager>.instance.liamSlingshotRank = RankManager.PlayerRank.Gold;
             Tap("<Keyboard>/q");
             EngineLoop.RunSeconds(0.5f);
             Assert.Null(SlingshotManager.instance.myTargetAlignment.myTargetTransform);
+            Assert.True(sling.goldSlingshot.activeSelf);
+            Assert.False(sling.bronzeSlingshot.activeSelf);
 
             InputFeed.PressControl("<Keyboard>/f");
             EngineLoop.RunFrames(3);
