@@ -1,0 +1,517 @@
+using System.Collections.Generic;
+using Cinemachine;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlayerTests : GameTest
+    {
+        // The level scene's ground and main camera, the managers up, no key held from an earlier test.
+        static void World()
+        {
+            InputFeed.Reset();
+            LoadManagers();
+            Singleton<WorldspaceIconManager>.instance.myWorldSpaceIconParent = new GameObject("Worldspace Icons").transform;
+            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(200f, 1f, 200f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            var camera = new GameObject("Main Camera").AddComponent<Camera>();
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 3f, -6f);
+        }
+
+        // The level scene's player (a scout on the ground, the camera behind it), with its animation script as the prefab has it
+        // and its capsule standing on its feet (centre raised by half its height).
+        static PlayerMovement_Scout Scout()
+        {
+            World();
+            var player = new GameObject("Player");
+            player.tag = "Player";
+            player.transform.position = new Vector3(0f, 0.05f, 0f);
+            player.AddComponent<Rigidbody>();
+            player.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+            player.AddComponent<Animator>();
+            player.AddComponent<PlayerScoutAudio>();
+            var scout = player.AddComponent<PlayerMovement_Scout>();
+            var animation = player.AddComponent<PlayerAnimation_Scout>();
+            animation.myPlayerMovement = scout;
+            animation.myRigidBody = player.GetComponent<Rigidbody>();
+            EngineLoop.RunFrames(5);
+            return scout;
+        }
+
+        // J18: holding W walks the scout away from the camera, Shift makes it scurry, letting go stops it; space jumps and it
+        // lands again; the animator follows (Forward, Scurry, IsGrounded).
+        [Fact]
+        public void ScoutWalksWhileInputIsHeldStopsAndJumps()
+        {
+            var scout = Scout();
+            var animator = scout.GetComponent<Animator>();
+            Assert.True(scout.isGrounded);
+
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(scout.transform.position.z > 1f, "z " + scout.transform.position.z);
+            Assert.Equal(PlayerMovement.MovementMode.Normal, ((PlayerMovement)scout).currentMovementMode);
+            Assert.True(animator.GetFloat("Forward") > 0.5f);
+            InputFeed.PressControl("<Keyboard>/leftShift");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(PlayerMovement.MovementMode.Scurry, ((PlayerMovement)scout).currentMovementMode);
+            Assert.True(scout.forwardSpeed > scout.walkSpeed);
+            Assert.True(animator.GetBool("Scurry"));
+            InputFeed.ReleaseControl("<Keyboard>/leftShift");
+
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1f);
+            float z = scout.transform.position.z;
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(z, scout.transform.position.z, 2);
+
+            InputFeed.PressControl("<Keyboard>/space");
+            EngineLoop.RunFrames(10);
+            InputFeed.ReleaseControl("<Keyboard>/space");
+            Assert.True(scout.transform.position.y > 0.2f, "y " + scout.transform.position.y);
+            Assert.False(scout.isGrounded);
+            Assert.False(animator.GetBool("IsGrounded"));
+            EngineLoop.RunSeconds(2f);
+            Assert.True(scout.isGrounded);
+            Assert.True(animator.GetBool("IsGrounded"));
+            Assert.Equal(0f, scout.transform.position.y, 1);
+        }
+
+        static T Trigger<T>(string name, Vector3 position) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.position = position;
+            var box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(1f, 2f, 1f);
+            return go.AddComponent<T>();
+        }
+
+        static MobilitySpotStageInfo Stage(Component spot, MobilitySpotStageInfo.MobilitySpotStageType type)
+        {
+            var stage = spot.gameObject.AddComponent<MobilitySpotStageInfo>();
+            stage.myType = type;
+            stage.referenceTransform = spot.transform;
+            stage.requiresPosition = true;
+            stage.lerpTime = 0.2f;
+            return stage;
+        }
+
+        static void Tap(string control)
+        {
+            InputFeed.PressControl(control);
+            EngineLoop.RunFrames(1);
+            InputFeed.ReleaseControl(control);
+            EngineLoop.RunFrames(1);
+        }
+
+        // J19: walking into a hiding spot's trigger puts it in range; the mobility action hides the scout there with its movement
+        // locked (the spot's activatables fire), and a second press brings it out.
+        [Fact]
+        public void MobilityActionUsesTheSpotInRange()
+        {
+            var scout = Scout();
+            var hide = Trigger<MobilitySpot_HidingSpot>("Barrel", new Vector3(0f, 1f, 2f));
+            hide.stageInfo_Normal.Add(Stage(hide, MobilitySpotStageInfo.MobilitySpotStageType.HidingSpot));
+            hide.stageInfo_Normal.Add(Stage(hide, MobilitySpotStageInfo.MobilitySpotStageType.HidingSpot));
+            var lid = new GameObject("Lid");
+            var closeLid = hide.gameObject.AddComponent<SetObjectActiveStatus>();
+            closeLid.myGameObjects.Add(lid);
+            hide.activateOnUse = new List<Activatable> { closeLid };
+            scout.transform.position = new Vector3(0f, 0f, 1.8f);
+            EngineLoop.RunFrames(5);
+            Assert.Contains(hide, scout.nearbyMobilitySpots);
+
+            Tap("<Keyboard>/space");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(1, hide.currentStage);
+            Assert.False(lid.activeSelf);
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.Equal(2f, scout.transform.position.z, 1);
+
+            Tap("<Keyboard>/space");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(0, hide.currentStage);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+        }
+
+        // J18/J19 rules: a spot that is not ready for use is passed over, so the key jumps instead; no second jump in the air;
+        // a use-on-trigger spot is used as soon as the scout walks into it, with no key.
+        [Fact]
+        public void SpotsNotReadyArePassedOverAndTriggerSpotsNeedNoKey()
+        {
+            var scout = Scout();
+            var crate = Trigger<MobilitySpot>("Crate", new Vector3(0f, 1f, 0.4f));
+            crate.stageInfo_Normal.Add(Stage(crate, MobilitySpotStageInfo.MobilitySpotStageType.Vault));
+            crate.readyForUse = false;
+            EngineLoop.RunFrames(5);
+            Assert.Contains(crate, scout.nearbyMobilitySpots);
+
+            Tap("<Keyboard>/space");
+            EngineLoop.RunFrames(5);
+            Assert.False(scout.usingMobilitySpot);
+            Assert.True(scout.isJumping);
+            float vy = scout.myRB.velocity.y;
+            Tap("<Keyboard>/space");
+            Assert.True(scout.myRB.velocity.y < vy);
+            EngineLoop.RunSeconds(2f);
+            Assert.True(scout.isGrounded);
+
+            var hole = Trigger<MobilitySpot_HidingSpot>("Hole", new Vector3(0f, 1f, 3f));
+            hole.stageInfo_Normal.Add(Stage(hole, MobilitySpotStageInfo.MobilitySpotStageType.HidingSpot));
+            hole.stageInfo_Normal.Add(Stage(hole, MobilitySpotStageInfo.MobilitySpotStageType.HidingSpot));
+            hole.useOnTrigger = true;
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1.5f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(1, hole.currentStage);
+            Assert.Equal(3f, scout.transform.position.z, 1);
+        }
+
+        // J19, ledges: jumping up into a hangable ledge hangs the scout on it (held by the parent constraint, gravity off);
+        // the drop key lets go and the scout falls back to the ground.
+        [Fact]
+        public void ScoutHangsOnALedgeAndDropsOff()
+        {
+            var scout = Scout();
+            scout.myParentConstraint = scout.gameObject.AddComponent<UnityEngine.Animations.ParentConstraint>();
+            var ledge = Trigger<HangArea>("Ledge", new Vector3(0f, 2.6f, 0.4f));
+            ledge.tag = "Hangable";
+            ledge.GetComponent<BoxCollider>().size = new Vector3(4f, 0.4f, 0.4f);
+            ledge.hangPath = Child("Hang Path", ledge.transform).AddComponent<CinemachinePath>();
+            ledge.hangPath.m_Waypoints = new[]
+            {
+                new CinemachinePath.Waypoint { position = new Vector3(-2f, 0f, 0f), tangent = Vector3.right },
+                new CinemachinePath.Waypoint { position = new Vector3(2f, 0f, 0f), tangent = Vector3.right },
+            };
+            ledge.myCart = new GameObject("Cart").AddComponent<CinemachineDollyCart>();
+            ledge.myCart.m_Path = ledge.hangPath;
+            EngineLoop.RunFrames(2);
+
+            InputFeed.PressControl("<Keyboard>/space");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/space");
+            Assert.True(scout.onLedge);
+            Assert.False(scout.myRB.useGravity);
+            float y = scout.transform.position.y;
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(y, scout.transform.position.y, 2);
+
+            Tap("<Keyboard>/c");
+            EngineLoop.RunSeconds(2f);
+            Assert.False(scout.onLedge);
+            Assert.True(scout.isGrounded);
+        }
+
+        // J19, ladders: the mobility action at a ladder's foot mounts it; the mount animation's end hands the move input to the
+        // rungs, W climbs rung by rung (the climb clip's events) and past the top rung the scout dismounts.
+        [Fact]
+        public void ScoutMountsClimbsAndLeavesALadder()
+        {
+            var scout = Scout();
+            var clips = new RuntimeAnimatorController();
+            clips.AddState("Normal");
+            var mount = new AnimationClip("Mount", 0.4f);
+            mount.AddEvent(new AnimationEvent { time = 0.35f, functionName = "BeginClimbingLadder" });
+            clips.AddState("Bottom_Mount_Manual", mount);
+            clips.AddState("Ladder_Idle_Manual");
+            var climb = new AnimationClip("Climb Up", 0.4f);
+            climb.AddEvent(new AnimationEvent { time = 0.05f, functionName = "AlignLadderRung" });
+            climb.AddEvent(new AnimationEvent { time = 0.3f, functionName = "IncrementLadderRung", intParameter = 1 });
+            clips.AddState("Climb_Up_Ladder_Manual", climb);
+            var dismount = new AnimationClip("Dismount", 0.4f);
+            dismount.AddEvent(new AnimationEvent { time = 0.35f, functionName = "DismountingLadderAnimationEnded" });
+            clips.AddState("Top_Dismount_Manual", dismount);
+            scout.GetComponent<Animator>().runtimeAnimatorController = clips;
+
+            var ladder = new GameObject("Ladder").AddComponent<Ladder>();
+            ladder.rungs = new List<Transform>();
+            for (int i = 0; i < 5; i++)
+            {
+                var rung = Child("Rung " + i, ladder.transform).transform;
+                rung.position = new Vector3(0f, 0.5f * i, 0.6f);
+                ladder.rungs.Add(rung);
+            }
+            var foot = Trigger<MobilitySpot_Climb>("Ladder Foot", new Vector3(0f, 1f, 0.4f));
+            foot.stageInfo_Normal.Add(Stage(foot, MobilitySpotStageInfo.MobilitySpotStageType.Climb_Begin));
+            foot.stageInfo_Normal[0].requiresPosition = false;
+            foot.ladderMountingPoint = true;
+            foot.bottomOfLadder = true;
+            foot.myLadder = ladder;
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/space");
+            Assert.True(scout.onLadder);
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(0.9f);
+            Assert.Equal(2, scout.currentLadderRungIndex);
+            Assert.InRange(scout.transform.position.y, 0.45f, 1.05f);
+            EngineLoop.RunSeconds(2f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            Assert.False(scout.onLadder);
+        }
+
+        // J20: a SetPlayerControlPath activatable holds the scout on the path: diagonal input only moves it along the path;
+        // unsetting the path frees it again.
+        [Fact]
+        public void ControlPathHoldsTheScoutOnItsPath()
+        {
+            var scout = Scout();
+            var path = new GameObject("Path").AddComponent<CinemachinePath>();
+            path.m_Waypoints = new[]
+            {
+                new CinemachinePath.Waypoint { position = new Vector3(-20f, 0f, 1f), tangent = Vector3.right },
+                new CinemachinePath.Waypoint { position = new Vector3(20f, 0f, 1f), tangent = Vector3.right },
+            };
+            var setPath = new GameObject("Set Path").AddComponent<SetPlayerControlPath>();
+            setPath.controlPath = path;
+            new GameObject("Paths").AddComponent<PlayerMovementControlPathManager>().With("controlPathsInLevel", new List<CinemachinePath> { path });
+            EngineLoop.RunFrames(1);
+            setPath.Activate();
+            InputFeed.PressControl("<Keyboard>/w");
+            InputFeed.PressControl("<Keyboard>/d");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(scout.transform.position.x > 0.5f, "x " + scout.transform.position.x);
+            Assert.Equal(1f, scout.transform.position.z, 1);
+            Assert.Equal(0, scout.GetControlPathManagerIndex());
+
+            var unset = setPath.gameObject.AddComponent<SetPlayerControlPath>();
+            unset.controlPath = path;
+            unset.unsetPath = true;
+            EngineLoop.RunFrames(1);
+            unset.Activate();
+            EngineLoop.RunSeconds(1f);
+            Assert.True(scout.transform.position.z > 1.5f, "z " + scout.transform.position.z);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            InputFeed.ReleaseControl("<Keyboard>/d");
+        }
+
+        static GameObject Child(string name, Transform parent)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        // The scout's slingshot as the player prefab holds it: the reticle, the model's animator (draw, then aim), the note shot.
+        static Slingshot Sling(PlayerMovement_Scout scout)
+        {
+            var manager = new GameObject("SlingshotManager").AddComponent<SlingshotManager>();
+            var reticle = new GameObject("Reticle").AddComponent<TargetAlignment>();
+            reticle.myRectTransform = reticle.gameObject.AddComponent<RectTransform>();
+            reticle.myTargetImage = reticle.gameObject.AddComponent<Image>();
+            reticle.gameObject.SetActive(false);
+            manager.myTargetAlignment = reticle;
+
+            var controller = new RuntimeAnimatorController();
+            controller.AddState(Slingshot.a_slingshotIdle);
+            controller.AddState(Slingshot.a_slingshotDraw, new AnimationClip("Draw", 0.3f));
+            controller.AddState(Slingshot.a_slingshotAim);
+            controller.AddState(Slingshot.a_slingshotFire, new AnimationClip("Fire", 0.3f));
+            controller.AddTransition(Slingshot.a_slingshotDraw, Slingshot.a_slingshotAim);
+            controller.AddTransition(Slingshot.a_slingshotFire, Slingshot.a_slingshotIdle);
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var note = Child("Note", prefabs.transform).AddComponent<ThrownObject>();
+            note.myRigidbody = note.gameObject.AddComponent<Rigidbody>();
+            note.gameObject.AddComponent<SphereCollider>().radius = 0.1f;
+
+            var sling = scout.gameObject.AddComponent<Slingshot>();
+            sling.keyName = "Slingshot";
+            sling.myAnimator = Child("Slingshot Model", scout.transform).AddComponent<Animator>();
+            sling.myAnimator.runtimeAnimatorController = controller;
+            sling.myVirtualCameraGameObject = Child("Slingshot Cam", scout.transform);
+            sling.scoutAudio = scout.GetComponent<PlayerScoutAudio>();
+            sling.bronzeSlingshot = Child("Bronze", scout.transform);
+            sling.silverSlingshot = Child("Silver", scout.transform);
+            sling.goldSlingshot = Child("Gold", scout.transform);
+            sling.ammoObjectPrefab = note;
+            return sling;
+        }
+
+        // J21: Q takes the slingshot out, the target ahead is locked on, holding F draws and releasing it fires a shot
+        // that strikes the target and fires its activator; the bronze slingshot is the one shown for a bronze rank.
+        [Fact]
+        public void SlingshotAimsFiresAndHitsTheTarget()
+        {
+            var scout = Scout();
+            var sling = Sling(scout);
+            var reticle = SlingshotManager.instance.myTargetAlignment;
+
+            var target = new GameObject("Target");
+            target.transform.position = new Vector3(0f, 3f, 10f);
+            target.AddComponent<BoxCollider>();
+            target.AddComponent<SlingshotTarget>();
+            var hit = target.AddComponent<ProjectileCollisionActivator>();
+            var flag = new GameObject("Flag");
+            var raiseFlag = target.AddComponent<SetObjectActiveStatus>();
+            raiseFlag.myGameObjects.Add(flag);
+            hit.myActivatables.Add(raiseFlag);
+
+            Tap("<Keyboard>/q");
+            EngineLoop.RunSeconds(2f);
+            Assert.True(sling.slingshotActive);
+            Assert.True(scout.inSlingshot);
+            Assert.True(sling.bronzeSlingshot.activeSelf);
+            Assert.Equal(target.transform, reticle.myTargetTransform);
+
+            InputFeed.PressControl("<Keyboard>/f");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(Slingshot.SlingshotState.Aiming, sling.State);
+            InputFeed.ReleaseControl("<Keyboard>/f");
+            EngineLoop.RunSeconds(2f);
+            Assert.False(flag.activeSelf);
+        }
+
+        // J21 rules: releasing Fire before the draw reaches the aim cancels the pull; aiming with no target in view and
+        // releasing shoots nothing; either way the slingshot comes back ready; a dialog starting puts it away.
+        [Fact]
+        public void SlingshotCancelsEarlyReleaseAndNeverShootsWithoutATarget()
+        {
+            var scout = Scout();
+            var sling = Sling(scout);
+            Singleton<PlayerManager>.instance.playerCharacter = PlayerManager.Character.Liam;
+            Singleton<RankManager>.instance.liamSlingshotRank = RankManager.PlayerRank.Gold;
+            Tap("<Keyboard>/q");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Null(SlingshotManager.instance.myTargetAlignment.myTargetTransform);
+            Assert.True(sling.goldSlingshot.activeSelf);
+            Assert.False(sling.bronzeSlingshot.activeSelf);
+
+            InputFeed.PressControl("<Keyboard>/f");
+            EngineLoop.RunFrames(3);
+            Assert.Equal(Slingshot.SlingshotState.PullingBack, sling.State);
+            InputFeed.ReleaseControl("<Keyboard>/f");
+            EngineLoop.RunFrames(1);
+            Assert.Equal(Slingshot.SlingshotState.CancelingPull, sling.State);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(Slingshot.SlingshotState.ReadyToFire, sling.State);
+
+            InputFeed.PressControl("<Keyboard>/f");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(Slingshot.SlingshotState.Aiming, sling.State);
+            InputFeed.ReleaseControl("<Keyboard>/f");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Empty(Object.FindObjectsOfType<ThrownObject>());
+            Assert.Equal(Slingshot.SlingshotState.ReadyToFire, sling.State);
+            Assert.True(sling.slingshotActive);
+        }
+
+        // J22: in a wayglass area the interact key raises the wayglass view (the overlay shows behind a fade, walking is locked),
+        // the view settles on the target ahead and a second press observes it, firing its activatables; Escape leaves the view.
+        [Fact]
+        public void WayglassAreaViewsAndObservesItsTarget()
+        {
+            var scout = Scout();
+            var interact = scout.gameObject.AddComponent<Interact>();
+            interact.keyName = "Interact";
+            var manager = new GameObject("SpyglassManager").AddComponent<SpyglassManager>();
+            manager.wayglassGUI = new GameObject("Wayglass GUI");
+
+            var area = Trigger<WayglassArea>("Lookout", new Vector3(0f, 1f, 0.4f));
+            area.wayglassVirtualCamera = Child("Wayglass Cam", area.transform).AddComponent<CinemachineVirtualCamera>();
+            area.wayglassVirtualCamera.gameObject.AddComponent<CinemachinePOV>();
+            var target = new GameObject("Far Tower").AddComponent<WayglassTarget>();
+            target.transform.position = new Vector3(0f, 3f, 30f);
+            var seen = new GameObject("Seen");
+            var showSeen = target.gameObject.AddComponent<SetObjectActiveStatus>();
+            showSeen.myGameObjects.Add(seen);
+            target.myActivatables = new List<Activatable> { showSeen };
+            area.myWayglassTargetInfo.Add(new WayglassArea.WayglassTargetInfo { myTarget = target });
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/e");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(area.wayglassVirtualCamera.gameObject.activeSelf);
+            Assert.True(manager.activeState);
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+
+            Tap("<Keyboard>/e");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.False(seen.activeSelf);
+
+            Tap("<Keyboard>/escape");
+            EngineLoop.RunSeconds(1f);
+            Assert.False(area.wayglassVirtualCamera.gameObject.activeSelf);
+            Assert.False(manager.activeState);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+        }
+
+        // J23: out of an interactable's trigger the interact key does nothing; inside it, the key steps the scout to the
+        // interactable's reference point and fires its activatables.
+        [Fact]
+        public void InteractKeyUsesTheInteractableAhead()
+        {
+            var scout = Scout();
+            var interact = scout.gameObject.AddComponent<Interact>();
+            interact.keyName = "Interact";
+            var lever = Trigger<ActivateActivatable>("Lever", new Vector3(0f, 1f, 3f));
+            var door = new GameObject("Door");
+            var openDoor = lever.gameObject.AddComponent<SetObjectActiveStatus>();
+            openDoor.myGameObjects.Add(door);
+            lever.myActivatables.Add(openDoor);
+            lever.referenceTransform = Child("Stand Here", lever.transform).transform;
+            lever.referenceTransform.localPosition = new Vector3(0f, -1f, -0.5f);
+            lever.requiresPosition = true;
+            lever.lerpTime = 0.2f;
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/e");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(door.activeSelf);
+
+            scout.transform.position = new Vector3(0f, 0f, 2.2f);
+            EngineLoop.RunFrames(5);
+            Tap("<Keyboard>/e");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.False(door.activeSelf);
+            Assert.InRange(scout.transform.position.z, 2.35f, 2.5f);
+        }
+
+        // J18/J23, the older character: W turns it toward the camera's forward and feeds the animator's Forward; the Dash
+        // key's NewDash carries it forward its dash distance with movement locked meanwhile.
+        [Fact]
+        public void OlderCharacterTurnsToTheCameraAndDashes()
+        {
+            World();
+            new GameObject("NoiseManager").AddComponent<NoiseManager>();
+            var player = new GameObject("Player");
+            player.tag = "Player";
+            player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            player.AddComponent<Rigidbody>();
+            player.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+            var animator = player.AddComponent<Animator>();
+            var character = player.AddComponent<PlayerCharacter>();
+            player.AddComponent<PlayerCharacterController>();
+            var dash = player.AddComponent<NewDash>();
+            dash.keyName = "Dash";
+            dash.dashDistance = 3f;
+            dash.dashDuration = 0.5f;
+            EngineLoop.RunFrames(5);
+
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            Assert.True(character.m_IsGrounded);
+            Assert.InRange(player.transform.eulerAngles.y, -1f, 1f);
+            Assert.True(animator.GetFloat("Forward") > 0.5f);
+
+            var start = player.transform.position;
+            Tap("<Keyboard>/leftShift");
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(3f, player.transform.position.z - start.z, 1);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+        }
+    }
+}
