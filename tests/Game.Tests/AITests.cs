@@ -21,10 +21,11 @@ namespace Game.Tests
             var go = new GameObject(name);
             go.transform.position = at;
             var agent = go.AddComponent<NavMeshAgent>();
-            go.AddComponent<Rigidbody>();
+            go.AddComponent<Rigidbody>().isKinematic = true;
             go.AddComponent<CapsuleCollider>();
             var ai = go.AddComponent<T>();
             ai.myNavMeshAgent = agent;
+            ai.targetReachedDistance = 0.5f;
             return ai;
         }
 
@@ -70,6 +71,38 @@ namespace Game.Tests
                 PlayerAIGroupManager.characterAddedToGroup -= added;
                 PlayerAIGroupManager.characterRemovedFromGroup -= removed;
             }
+        }
+
+        // J27: an aggrivated rat that sees another chases it and starts a fight; a second aggrivated rat joins the fight;
+        // when it ends the strongest wins and the others are knocked out.
+        [Fact]
+        public void RatFightStartsASecondRatJoinsAndTheStrongestWins()
+        {
+            LoadManagers();
+            new GameObject("NoiseManager").AddComponent<NoiseManager>();
+            var a = MakeAI<Rat_AI>("RatA", Vector3.zero);
+            var b = MakeAI<Rat_AI>("RatB", new Vector3(2f, 0f, 0f));
+            var c = MakeAI<Rat_AI>("RatC", new Vector3(6f, 0f, 0f));
+            c.strength = 5;
+            EngineLoop.RunFrames(2);
+
+            a.aggrivated = true;
+            a.RatSeen(b);
+            EngineLoop.RunFrames(60);
+            var fight = UnityEngine.Object.FindObjectOfType<RatFight>();
+            Assert.Equal(new[] { a, b }, fight.participants);
+            c.aggrivated = true;
+            c.RatSeen(b);
+            EngineLoop.RunFrames(60);
+            Assert.Equal(new[] { a, b, c }, fight.participants);
+            Assert.Equal(AIEnum.AIState.fightingWithRats, c.myState);
+
+            EngineLoop.RunSeconds(3f);
+            Assert.False(fight);
+            Assert.Equal(new[] { a, b }, c.ratFightVictories);
+            Assert.Equal(new[] { c }, a.ratFightDefeats);
+            Assert.True(a.isIncapacitated() && b.isIncapacitated() && !c.isIncapacitated());
+            AssertNoExceptions();
         }
     }
 }
