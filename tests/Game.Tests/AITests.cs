@@ -25,6 +25,8 @@ namespace Game.Tests
             go.AddComponent<CapsuleCollider>();
             var ai = go.AddComponent<T>();
             ai.myNavMeshAgent = agent;
+            ai.myNavMeshObstacle = go.AddComponent<NavMeshObstacle>();
+            ai.myNavMeshObstacle.enabled = false;
             ai.targetReachedDistance = 0.5f;
             return ai;
         }
@@ -102,6 +104,33 @@ namespace Game.Tests
             Assert.Equal(new[] { a, b }, c.ratFightVictories);
             Assert.Equal(new[] { c }, a.ratFightDefeats);
             Assert.True(a.isIncapacitated() && b.isIncapacitated() && !c.isIncapacitated());
+            AssertNoExceptions();
+        }
+
+        // J30: the target manager makes a target; a refugee that cares for its type hears of it, walks to it, and the
+        // squawk manager plays the squawk set for the refugee's new state.
+        [Fact]
+        public void CreatedTargetDrawsTheRefugeeAndItSquawks()
+        {
+            LoadManagers();
+            var prefab = new GameObject("AITarget prefab");
+            prefab.transform.position = new Vector3(0f, -100f, 0f);
+            prefab.AddComponent<AITarget>();
+            AITargetManager.instance.aiTargetPrefab = prefab;
+            AISquawkManager.instance.aiSquawkAssociations = new List<SquawkAssociation> { new SquawkAssociation {
+                race = AIEnum.AIRace.Mouse, state = AIEnum.AIState.travelToTarget, behaviour = AIEnum.AIBehaviours.setTravelTarget,
+                defaultSquawkSound = "RefugeeOnMyWay" } };
+            var refugee = MakeAI<Refugee_AI>("Refugee", Vector3.zero);
+            refugee.aIRace = AIEnum.AIRace.Mouse;
+            refugee.myRelevantTargetTypes = new List<AITargetManager.AITargetType> { AITargetManager.AITargetType.TravelTo };
+            EngineLoop.RunFrames(2);
+
+            var target = AITargetManager.instance.CreateTarget(new Vector3(4f, 0f, 0f), AITargetManager.AITargetType.TravelTo);
+            EngineLoop.RunSeconds(1.5f);
+            Assert.Equal(target, refugee.currentTarget);
+            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsSoundGroupPlaying("RefugeeOnMyWay"));
+            EngineLoop.RunSeconds(5f);
+            Assert.True(Vector3.Distance(refugee.transform.position, target.transform.position) < 1f);
             AssertNoExceptions();
         }
     }

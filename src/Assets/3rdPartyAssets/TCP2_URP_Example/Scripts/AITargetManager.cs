@@ -212,7 +212,7 @@ public class AITargetManager : Singleton<AITargetManager>
 			Debug.LogError("Cannot create AITarget because the prefab is null!", this);
 		}
 
-		if (!notify)
+		if (notify)
 		{
 			if (targetCreated != null)
 				targetCreated(newTarget);
