@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ScentTests : GameTest
+    {
+        readonly StringWriter log = new StringWriter();
+        public ScentTests() { Console.SetOut(log); }
+        void AssertNoExceptions() { Assert.DoesNotContain("Exception: ", log.ToString()); }
+
+        // The player as the physics sees it: tagged, a body and a capsule.
+        static GameObject MakePlayer(Vector3 at)
+        {
+            var player = new GameObject("Player") { tag = "Player" };
+            player.transform.position = at;
+            var body = player.AddComponent<Rigidbody>();
+            body.useGravity = false;
+            player.AddComponent<CapsuleCollider>();
+            return player;
+        }
+
+        // J24: the player walks into a scent source's trigger: the close scent shows, the far one stops, the scent is learned once.
+        [Fact]
+        public void WalkingIntoAScentLearnsIt()
+        {
+            LoadManagers();
+            var scents = ScentManager.instance;
+            scents.scentTypeNotes = new List<ScentManager.ScentObjectData> {
+                new ScentManager.ScentObjectData { myType = ScentManager.ScentObjectType.Cheese } };
+            var learned = new List<ScentManager.ScentObjectType>();
+            ScentManager.ScentLearned onLearned = t => learned.Add(t);
+            ScentManager.scentLearned += onLearned;
+            try
+            {
+                var source = new GameObject("Cheese");
+                source.AddComponent<SphereCollider>().isTrigger = true;
+                source.GetComponent<SphereCollider>().radius = 2f;
+                var emitter = source.AddComponent<ScentEmitter>();
+                emitter.myScentType = ScentManager.ScentObjectType.Cheese;
+                emitter.myFarParticleSystem = new GameObject("Far").AddComponent<ParticleSystem>();
+                emitter.myCloseParticleSystem = new GameObject("Close").AddComponent<ParticleSystem>();
+                var player = MakePlayer(new Vector3(10f, 0f, 0f));
+                EngineLoop.RunFrames(3);
+                Assert.False(scents.ScentKnown(ScentManager.ScentObjectType.Cheese));
+                Assert.False(emitter.myCloseParticleSystem.emission.enabled);
+
+                player.transform.position = Vector3.zero;
+                EngineLoop.RunFrames(3);
+                Assert.True(scents.ScentKnown(ScentManager.ScentObjectType.Cheese));
+                Assert.True(emitter.myCloseParticleSystem.emission.enabled);
+                Assert.False(emitter.myFarParticleSystem.emission.enabled);
+
+                player.transform.position = new Vector3(10f, 0f, 0f);
+                EngineLoop.RunFrames(3);
+                player.transform.position = Vector3.zero;
+                EngineLoop.RunFrames(3);
+                Assert.Equal(new[] { ScentManager.ScentObjectType.Cheese }, learned);
+                AssertNoExceptions();
+            }
+            finally { ScentManager.scentLearned -= onLearned; }
+        }
+    }
+}
