@@ -16,7 +16,7 @@ namespace Game.Tests
         void AssertNoExceptions() { Assert.DoesNotContain("Exception: ", log.ToString()); }
 
         // An AI as a level holds one: a NavMeshAgent, a Rigidbody and the AI script wired to its agent.
-        static T MakeAI<T>(string name, Vector3 at) where T : Base_Sense_AI
+        internal static T MakeAI<T>(string name, Vector3 at) where T : Base_Sense_AI
         {
             var go = new GameObject(name);
             go.transform.position = at;
@@ -107,16 +107,22 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // The level's AITarget prefab, which the target manager copies.
+        internal static void GiveTargetPrefab()
+        {
+            var prefab = new GameObject("AITarget prefab");
+            prefab.transform.position = new Vector3(0f, -100f, 0f);
+            prefab.AddComponent<AITarget>();
+            AITargetManager.instance.aiTargetPrefab = prefab;
+        }
+
         // J30: the target manager makes a target; a refugee that cares for its type hears of it, walks to it, and the
         // squawk manager plays the squawk set for the refugee's new state.
         [Fact]
         public void CreatedTargetDrawsTheRefugeeAndItSquawks()
         {
             LoadManagers();
-            var prefab = new GameObject("AITarget prefab");
-            prefab.transform.position = new Vector3(0f, -100f, 0f);
-            prefab.AddComponent<AITarget>();
-            AITargetManager.instance.aiTargetPrefab = prefab;
+            GiveTargetPrefab();
             AISquawkManager.instance.aiSquawkAssociations = new List<SquawkAssociation> { new SquawkAssociation {
                 race = AIEnum.AIRace.Mouse, state = AIEnum.AIState.travelToTarget, behaviour = AIEnum.AIBehaviours.setTravelTarget,
                 defaultSquawkSound = "RefugeeOnMyWay" } };

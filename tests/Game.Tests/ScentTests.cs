@@ -63,5 +63,30 @@ namespace Game.Tests
             }
             finally { ScentManager.scentLearned -= onLearned; }
         }
+
+        // J26: a rat that walks into a stinking area turns to a spot outside it; the stink ends after its duration.
+        [Fact]
+        public void RatEnteringAStinkAreaIsSentAway()
+        {
+            LoadManagers();
+            AITests.GiveTargetPrefab();
+            new GameObject("NoiseManager").AddComponent<NoiseManager>();
+            var stink = new GameObject("Stink").AddComponent<StinkArea>();
+            stink.myCollider = stink.gameObject.AddComponent<SphereCollider>();
+            stink.myCollider.isTrigger = true;
+            ((SphereCollider)stink.myCollider).radius = 2f;
+            stink.duration = 5f;
+            stink.stinkOnStart = true;
+            var rat = AITests.MakeAI<Rat_AI>("Rat", new Vector3(6f, 0f, 0f));
+            rat.gameObject.tag = "AI";
+            EngineLoop.RunFrames(2);
+
+            rat.transform.position = new Vector3(1f, 0f, 0f);
+            EngineLoop.RunFrames(2);
+            Assert.Contains(rat.targets, t => t.myType == AITargetManager.AITargetType.AIWander && t.transform.position.x > 2f);
+            EngineLoop.RunSeconds(5f);
+            Assert.False(stink.myCollider.enabled);
+            AssertNoExceptions();
+        }
     }
 }
