@@ -107,11 +107,20 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // A prefab: out of play (under an inactive holder), its copies come out active.
+        internal static GameObject Prefab(string name)
+        {
+            var holder = new GameObject("Prefabs");
+            holder.SetActive(false);
+            var prefab = new GameObject(name);
+            prefab.transform.SetParent(holder.transform, false);
+            return prefab;
+        }
+
         // The level's AITarget prefab, which the target manager copies.
         internal static void GiveTargetPrefab()
         {
-            var prefab = new GameObject("AITarget prefab");
-            prefab.transform.position = new Vector3(0f, -100f, 0f);
+            var prefab = Prefab("AITarget prefab");
             prefab.AddComponent<AITarget>();
             AITargetManager.instance.aiTargetPrefab = prefab;
         }

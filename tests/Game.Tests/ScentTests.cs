@@ -88,5 +88,43 @@ namespace Game.Tests
             Assert.False(stink.myCollider.enabled);
             AssertNoExceptions();
         }
+
+        // J25: each footstep of the player on tagged ground starts its trail, plays the ground's step sound and leaves
+        // a scent print that lasts its lifetime times the ground's scent modifier.
+        [Fact]
+        public void FootstepsLeaveScentPrintsThatFade()
+        {
+            LoadManagers();
+            new GameObject("TrailManager").AddComponent<TrailManager>();
+            FootStepManager.instance
+                .With("tagStringAssociations", new List<TagStringAssociation> { new TagStringAssociation { tag = "Dirt", terrainTag = TerrainTags.TypeA } })
+                .With("tagAudioClipAssociations", new List<TagInformationAssociation> {
+                    new TagInformationAssociation { terrainTag = TerrainTags.TypeA, audioSoundGroup = "StepDirt", scentLifeModifier = 2f } });
+            var ground = new GameObject("Ground") { tag = "Dirt" };
+            ground.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            var printPrefab = AITests.Prefab("ScentPrint prefab");
+            printPrefab.AddComponent<ScentPrint>().printLifetime = 1f;
+            var player = MakePlayer(Vector3.zero);
+            var maker = player.AddComponent<TrailMaker>();
+            maker.myTrailType = TrailType.Player;
+            maker.scentPrintPrefab = printPrefab;
+            maker.groundlayers = ~0;
+            EngineLoop.RunFrames(10);
+            Assert.Single(TrailManager.instance.myTrails);
+
+            player.transform.position = new Vector3(3f, 0f, 0f);
+            maker.RightFootBreadcrumb();
+            EngineLoop.RunFrames(1);
+            var prints = FootStepManager.instance.GetCurrentScentPrints();
+            Assert.Equal(2, prints.Count);
+            Assert.True(Vector3.Distance(new Vector3(3f, 0f, 0f), prints[1].transform.position) < 0.01f);
+            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsSoundGroupPlaying("StepDirt"));
+            EngineLoop.RunSeconds(1.5f);
+            Assert.Equal(2, prints.Count);
+            EngineLoop.RunSeconds(1f);
+            Assert.Empty(FootStepManager.instance.GetCurrentScentPrints());
+            AssertNoExceptions();
+        }
     }
 }
