@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using CMSimpleJSON;
 using UnityEngine;
 using UnityEngine.AI;
@@ -146,6 +147,48 @@ namespace Game.Tests
             Assert.True(DarkTonic.MasterAudio.MasterAudio.IsSoundGroupPlaying("RefugeeOnMyWay"));
             EngineLoop.RunSeconds(5f);
             Assert.True(Vector3.Distance(refugee.transform.position, target.transform.position) < 1f);
+            AssertNoExceptions();
+        }
+
+        // J32: the boss announces an attack, the player dodges it with the arrow key shown for it and the streak grows;
+        // each DamageBoss hurts the boss and the fifth fells it and opens the exit.
+        [Fact]
+        public void BossAttackIsDodgedAndFiveBlowsFellTheBoss()
+        {
+            LoadManagers();
+            var box = new GameObject("DialogBox").AddComponent<DialogBox>();
+            box.dialogBoxRoot = new GameObject("Root");
+            box.dialogText = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
+            var boss = new GameObject("Boss").AddComponent<Boss>();
+            boss.timeBetweenAttacks = 2f;
+            boss.attackTime = 1f;
+            boss.exitBlocker = new GameObject("ExitBlocker");
+            var dodge = new GameObject("BossDodge").AddComponent<BossDodge>();
+            var images = new Dictionary<string, UnityEngine.UI.Image>();
+            foreach (var f in new[] { "bossAttackHigh", "bossAttackLow", "bossAttackLeft", "bossAttackRight" })
+                dodge.With(f, images[f] = new GameObject(f).AddComponent<UnityEngine.UI.Image>());
+            dodge.dodgeStreakLabel = new GameObject("Streak").AddComponent<UnityEngine.UI.Text>();
+            var damage = new GameObject("DamageBoss").AddComponent<DamageBoss>();
+            damage.myBoss = boss;
+            EngineLoop.RunSeconds(2.2f);
+
+            // Duck a high blow, jump a low one, step away from a side blow.
+            var shown = images.Single(i => i.Value.enabled).Key;
+            var key = new Dictionary<string, KeyCode> { { "bossAttackHigh", KeyCode.DownArrow }, { "bossAttackLow", KeyCode.UpArrow },
+                { "bossAttackLeft", KeyCode.RightArrow }, { "bossAttackRight", KeyCode.LeftArrow } }[shown];
+            Input.SetKey(key, true);
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal("1", dodge.dodgeStreakLabel.text);
+            Assert.False(images[shown].enabled);
+
+            for (int i = 0; i < 4; i++) damage.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.True(boss.gameObject.activeSelf);
+            Assert.Equal("<Scumsnout is hurt.>", box.dialogText.text);
+            damage.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.False(boss.gameObject.activeSelf);
+            Assert.False(boss.exitBlocker.activeSelf);
             AssertNoExceptions();
         }
     }
