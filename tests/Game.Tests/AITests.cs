@@ -191,5 +191,61 @@ namespace Game.Tests
             Assert.False(boss.exitBlocker.activeSelf);
             AssertNoExceptions();
         }
+
+        // J29: the owl swoops on two rats: at the grab (its clip's event) both are taken, the second is scattered by the
+        // victim management; its last attack here sends it, once back to circling, into its next transport, which the
+        // transport timeline's end closes.
+        [Fact]
+        public void OwlGrabsRatsThenStartsItsTransport()
+        {
+            LoadManagers();
+            var owl = new GameObject("Owl").AddComponent<Owl_AI>();
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Circling");
+            controller.AddState("Swoop Attack", new AnimationClip("Swoop", 1f));
+            controller.AddTransition("Swoop Attack", "Circling");
+            owl.myAnimator = owl.gameObject.AddComponent<Animator>();
+            owl.myAnimator.runtimeAnimatorController = controller;
+            owl.attackRange = 3f;
+            owl.attackLayerMask = ~0;
+            owl.maxAttacksPerLocation = 1;
+            owl.myVictimManagement = new GameObject("Victims").AddComponent<OwlVictimManagement>();
+            var thrownRat = new GameObject("Thrown rat");
+            thrownRat.SetActive(false);
+            thrownRat.AddComponent<Animator>();
+            var thrown = thrownRat.AddComponent<ThrownRatAnimatorOperator>();
+            owl.myVictimManagement.extraRats = new List<ThrownRatAnimatorOperator> { thrown };
+            var transport = new GameObject("Transport").AddComponent<OwlTransportActivatable>();
+            transport.transitionTimeline = transport.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
+            transport.transitionGameObject = new GameObject("Transition");
+            transport.transitionGameObject.SetActive(false);
+            owl.owlTransportActivatables = new List<Activatable> { transport };
+            var helper = new GameObject("Helper").AddComponent<OwlTransportHelper>();
+            helper.myOwlManager = helper.gameObject.AddComponent<CaptSnowDialogManager>();
+            helper.myOwlManager.captSnow = owl;
+            var rats = new[] { new Vector3(1f, 0f, 0f), new Vector3(-1f, 0f, 1f) }.Select(p =>
+            {
+                var rat = new GameObject("Rat") { tag = "AI" };
+                rat.transform.position = p;
+                rat.AddComponent<CapsuleCollider>();
+                return rat;
+            }).ToArray();
+            EngineLoop.RunFrames(2);
+
+            owl.AttackPosition(Vector3.zero);
+            EngineLoop.RunSeconds(0.5f);
+            owl.GrabAttack();
+            Assert.All(rats, r => Assert.False(r.activeSelf));
+            Assert.True(thrown.gameObject.activeSelf);
+            Assert.Equal(rats[1].transform.position, thrown.transform.position);
+            Assert.False(transport.transitionGameObject.activeSelf);
+
+            EngineLoop.RunSeconds(1f);
+            Assert.True(transport.transitionGameObject.activeSelf);
+            Assert.Equal(1, owl.currentActivatableIndex);
+            helper.EndTransition();
+            Assert.False(transport.transitionGameObject.activeSelf);
+            AssertNoExceptions();
+        }
     }
 }
