@@ -24,6 +24,7 @@ namespace Game.Tests
             var agent = go.AddComponent<NavMeshAgent>();
             go.AddComponent<Rigidbody>().isKinematic = true;
             go.AddComponent<CapsuleCollider>();
+            go.AddComponent<Animator>();
             var ai = go.AddComponent<T>();
             ai.myNavMeshAgent = agent;
             ai.myNavMeshObstacle = go.AddComponent<NavMeshObstacle>();
@@ -245,6 +246,40 @@ namespace Game.Tests
             Assert.Equal(1, owl.currentActivatableIndex);
             helper.EndTransition();
             Assert.False(transport.transitionGameObject.activeSelf);
+            AssertNoExceptions();
+        }
+
+        // J28: a loud distraction makes Scumsnout charge at his target; he runs into a crate on the way, which counts
+        // the hit, and he stays stunned for his stun time.
+        [Fact]
+        public void ScumsnoutChargesIntoACrateAndIsStunned()
+        {
+            LoadManagers();
+            GiveTargetPrefab();
+            new GameObject("NoiseManager").AddComponent<NoiseManager>();
+            var scumsnout = MakeAI<Scumsnout_AI>("Scumsnout", Vector3.zero);
+            scumsnout.myRigidbody = scumsnout.GetComponent<Rigidbody>();
+            scumsnout.myRigidbody.isKinematic = false;
+            scumsnout.myRigidbody.useGravity = false;
+            scumsnout.timeStunned = 2f;
+            var crate = new GameObject("Crate");
+            crate.transform.position = new Vector3(0f, 0f, 4f);
+            crate.AddComponent<BoxCollider>();
+            var hits = crate.AddComponent<ActivateBasedOnCounter>();
+            hits.activations = 3;
+            var noise = new GameObject("Horn").AddComponent<NoiseMaker>();
+            noise.noiseType = NoiseManager.NoiseType.LoudRatDistraction;
+            noise.volume = 50;
+            EngineLoop.RunFrames(2);
+            scumsnout.ReceiveTarget(AITargetManager.instance.CreateTarget(new Vector3(0f, 0f, 10f), AITargetManager.AITargetType.TravelTo));
+            EngineLoop.RunSeconds(1.5f);
+
+            noise.makeNoise = true;
+            EngineLoop.RunSeconds(1.5f);
+            Assert.True(scumsnout.stunned);
+            Assert.Equal(2, hits.activations);
+            EngineLoop.RunSeconds(2.5f);
+            Assert.False(scumsnout.stunned);
             AssertNoExceptions();
         }
     }
