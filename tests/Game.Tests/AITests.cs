@@ -282,5 +282,49 @@ namespace Game.Tests
             Assert.False(scumsnout.stunned);
             AssertNoExceptions();
         }
+
+        // J27 (spawning): an activatable sends a spare rat out of the level's pool to its spawn point with its first
+        // target; the rat's containers reach it while it is out, so a WarpNavMeshAgent through the container moves it.
+        [Fact]
+        public void PoolRatIsSentOutAndReachedThroughItsContainers()
+        {
+            LoadManagers();
+            GiveTargetPrefab();
+            new GameObject("NoiseManager").AddComponent<NoiseManager>();
+            var aiBox = ScriptableObject.CreateInstance<Base_AIContainer>();
+            var agentBox = ScriptableObject.CreateInstance<NavmeshAgentContainer>();
+            var rat = MakeAI<Rat_AI>("Pool rat", Vector3.zero);
+            rat.myContainer = aiBox;
+            rat.navAgentContainer = agentBox;
+            rat.gameObject.SetActive(false);
+            new GameObject("RatManager").AddComponent<RatManager>().ratPool = new List<GameObject> { rat.gameObject };
+            var spawn = new GameObject("Spawn");
+            spawn.transform.position = new Vector3(10f, 0f, 0f);
+            var send = new GameObject("Send").AddComponent<GenerateRandomRatFromPool>();
+            send.spawnLocation = spawn;
+            send.firstTarget = AITargetManager.instance.CreateTarget(new Vector3(10f, 0f, 6f), AITargetManager.AITargetType.TravelTo);
+            EngineLoop.RunFrames(2);
+            Assert.Null(aiBox.ai);
+
+            send.Activate();
+            EngineLoop.RunSeconds(1f);
+            Assert.True(rat.gameObject.activeSelf);
+            Assert.Null(RatManager.instance.GetARat());
+            Assert.Equal(rat, aiBox.ai);
+            Assert.Contains(send.firstTarget, rat.targets.Append(rat.currentTarget));
+            Assert.Equal(10f, rat.transform.position.x, 2);
+
+            var warp = new GameObject("Warp").AddComponent<WarpNavMeshAgent>();
+            warp.container = agentBox;
+            warp.newPositionTransform = new GameObject("There").transform;
+            warp.newPositionTransform.position = new Vector3(-5f, 0f, 0f);
+            warp.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(-5f, rat.transform.position.x, 2);
+            rat.gameObject.SetActive(false);
+            Assert.Null(aiBox.ai);
+            Assert.Null(agentBox.agent);
+            AssertNoExceptions();
+        }
     }
 }
