@@ -326,5 +326,42 @@ namespace Game.Tests
             Assert.Null(agentBox.agent);
             AssertNoExceptions();
         }
+
+        // J31 (party orders): a waypoint the player places reaches the party's members only, and the recall takes it
+        // back; down the player picks up warms the party's refugees; the party sneaks while the player does.
+        [Fact]
+        public void PartyWaypointsWarmthAndSneakingReachOnlyMembers()
+        {
+            LoadManagers();
+            GiveTargetPrefab();
+            var member = MakeAI<Refugee_AI>("Member", Vector3.zero);
+            var stranger = MakeAI<Refugee_AI>("Stranger", new Vector3(5f, 0f, 0f));
+            foreach (var r in new[] { member, stranger })
+            {
+                r.myRelevantTargetTypes = new List<AITargetManager.AITargetType> { AITargetManager.AITargetType.TravelTo };
+                r.warmth = 10f;
+                r.warmthReductionRate = 0f;
+            }
+            EngineLoop.RunFrames(2);
+            var group = PlayerAIGroupManager.instance;
+            group.AddToGroup(member);
+
+            group.CreateAiTargetsForGroup(new Vector3(0f, 0f, 3f), 1f, AITargetManager.AITargetType.TravelTo);
+            EngineLoop.RunFrames(1);
+            var waypoint = member.targets.Append(member.currentTarget).Where(t => t != null).Distinct().Single();
+            Assert.True(waypoint.groupMade);
+            Assert.DoesNotContain(waypoint, stranger.targets.Append(stranger.currentTarget));
+            group.RemoveCurrentGroupAbilityAITargets();
+            EngineLoop.RunFrames(1);
+            Assert.DoesNotContain(waypoint, member.targets.Append(member.currentTarget));
+
+            PlayerInventory.instance.AddItem(new Item { type = Item.ItemType.Resource_Down, amount = 6 });
+            Assert.Equal(16, group.GetPartyWarmth());
+            Assert.Equal(10f, stranger.warmth);
+            group.SneakEvent(true);
+            Assert.True(member.sneaking);
+            Assert.False(stranger.sneaking);
+            AssertNoExceptions();
+        }
     }
 }

@@ -153,7 +153,8 @@ public class PlayerAIGroupManager : Singleton<PlayerAIGroupManager>
         AITargetManager targetManager = Singleton<AITargetManager>.instance;
         foreach (Base_Sense_AI member in playerGroup)
         {
-            AITarget target = targetManager.CreateTarget(hit.position, targetManager.ImportanceValueForType(type), type, true, true);
+            // Handed to the member alone: no notice, so AIs outside the group don't answer the player's waypoint
+            AITarget target = targetManager.CreateTarget(hit.position, targetManager.ImportanceValueForType(type), type, false, true);
             if (target != null)
             {
                 target.groupMade = true;
