@@ -64,6 +64,43 @@ namespace Game.Tests
             finally { ScentManager.scentLearned -= onLearned; }
         }
 
+        // J24 (in range): the scent a source gives off drifts onto the player's nose, which registers it with a
+        // strength that grows with each whiff and fades when the source is gone.
+        [Fact]
+        public void ScentDriftingOntoTheNoseIsSmelled()
+        {
+            LoadManagers();
+            ScentManager.instance.scentColors = new List<Color>(new Color[Enum.GetValues(typeof(ScentManager.ScentObjectType)).Length]);
+            var source = new GameObject("Cheese").AddComponent<ScentEmitter>();
+            source.myScentType = ScentManager.ScentObjectType.Cheese;
+            var far = new GameObject("Far").AddComponent<ParticleSystem>();
+            far.transform.SetParent(source.transform, false);
+            far.startSpeed = 3f;
+            var collision = far.collision;
+            collision.enabled = true;
+            collision.sendCollisionMessages = true;
+            source.myFarParticleSystem = far;
+            var player = MakePlayer(new Vector3(0f, 0f, 3f));
+            var smell = player.AddComponent<Smell>();
+            smell.scentStrengthPerDetection = 1f;
+            smell.scentStrengthMaximum = 5f;
+            smell.scentStrengthDecay = 0.05f;
+            var nose = new GameObject("Nose").AddComponent<ScentDetection>();
+            nose.transform.SetParent(player.transform, false);
+            nose.gameObject.AddComponent<SphereCollider>();
+            nose.myNose = smell;
+
+            EngineLoop.RunSeconds(3f);
+            var cheese = Assert.Single(smell.myScentData);
+            Assert.Equal(ScentManager.ScentObjectType.Cheese, cheese.type);
+            Assert.Equal(source.gameObject, cheese.sourceObject);
+            Assert.True(cheese.strength > 1f);
+            UnityEngine.Object.Destroy(source.gameObject);
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal(0f, cheese.strength);
+            AssertNoExceptions();
+        }
+
         // J26: a rat that walks into a stinking area turns to a spot outside it; the stink ends after its duration.
         [Fact]
         public void RatEnteringAStinkAreaIsSentAway()
