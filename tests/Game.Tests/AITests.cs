@@ -1,0 +1,367 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CMSimpleJSON;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class AITests : GameTest
+    {
+        // The player's log: a job that throws inside the frame loop shows here.
+        readonly StringWriter log = new StringWriter();
+        public AITests() { Console.SetOut(log); }
+        void AssertNoExceptions() { Assert.DoesNotContain("Exception: ", log.ToString()); }
+
+        // An AI as a level holds one: a NavMeshAgent, a Rigidbody and the AI script wired to its agent.
+        internal static T MakeAI<T>(string name, Vector3 at) where T : Base_Sense_AI
+        {
+            var go = new GameObject(name);
+            go.transform.position = at;
+            var agent = go.AddComponent<NavMeshAgent>();
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            go.AddComponent<CapsuleCollider>();
+            go.AddComponent<Animator>();
+            var ai = go.AddComponent<T>();
+            ai.myNavMeshAgent = agent;
+            ai.myNavMeshObstacle = go.AddComponent<NavMeshObstacle>();
+            ai.myNavMeshObstacle.enabled = false;
+            ai.targetReachedDistance = 0.5f;
+            return ai;
+        }
+
+        // J31: a GroupActivatable adds a refugee to the party and takes it out, the events fire; the party is saved and restored.
+        [Fact]
+        public void RefugeeJoinsAndLeavesThePartyAndThePartyIsRestored()
+        {
+            LoadManagers();
+            var refugee = MakeAI<Refugee_AI>("Refugee", Vector3.zero);
+            var saveable = refugee.gameObject.AddComponent<AISenseSaveable>();
+            saveable.uniqueId = "refugee-1";
+            var join = new GameObject("Join").AddComponent<GroupActivatable>();
+            join.refugees = new List<Refugee_AI> { refugee };
+            join.setGroupState = true;
+            var leave = new GameObject("Leave").AddComponent<GroupActivatable>();
+            leave.refugees = new List<Refugee_AI> { refugee };
+            EngineLoop.RunFrames(2);
+
+            var events = new List<string>();
+            PlayerAIGroupManager.GroupChanged added = ai => events.Add("added " + ai.name);
+            PlayerAIGroupManager.GroupChanged removed = ai => events.Add("removed " + ai.name);
+            PlayerAIGroupManager.characterAddedToGroup += added;
+            PlayerAIGroupManager.characterRemovedFromGroup += removed;
+            try
+            {
+                var group = PlayerAIGroupManager.instance;
+                join.Activate();
+                EngineLoop.RunFrames(1);
+                Assert.True(group.InGroup(refugee));
+                string saved = group.SaveMe().ToString();
+
+                leave.Activate();
+                EngineLoop.RunFrames(1);
+                Assert.False(group.InGroup(refugee));
+                Assert.Equal(new[] { "added Refugee", "removed Refugee" }, events);
+
+                group.LoadMe(JSON.Parse(saved));
+                Assert.True(group.InGroup(refugee));
+                AssertNoExceptions();
+            }
+            finally
+            {
+                PlayerAIGroupManager.characterAddedToGroup -= added;
+                PlayerAIGroupManager.characterRemovedFromGroup -= removed;
+            }
+        }
+
+        // J27: an aggrivated rat that sees another chases it and starts a fight; a second aggrivated rat joins the fight;
+        // when it ends the strongest wins and the others are knocked out.
+        [Fact]
+        public void RatFightStartsASecondRatJoinsAndTheStrongestWins()
+        {
+            LoadManagers();
+            new GameObject("NoiseManager").AddComponent<NoiseManager>();
+            var a = MakeAI<Rat_AI>("RatA", Vector3.zero);
+            var b = MakeAI<Rat_AI>("RatB", new Vector3(2f, 0f, 0f));
+            var c = MakeAI<Rat_AI>("RatC", new Vector3(6f, 0f, 0f));
+            c.strength = 5;
+            EngineLoop.RunFrames(2);
+
+            a.aggrivated = true;
+            a.RatSeen(b);
+            EngineLoop.RunFrames(60);
+            var fight = UnityEngine.Object.FindObjectOfType<RatFight>();
+            Assert.Equal(new[] { a, b }, fight.participants);
+            c.aggrivated = true;
+            c.RatSeen(b);
+            EngineLoop.RunFrames(60);
+            Assert.Equal(new[] { a, b, c }, fight.participants);
+            Assert.Equal(AIEnum.AIState.fightingWithRats, c.myState);
+
+            EngineLoop.RunSeconds(3f);
+            Assert.False(fight);
+            Assert.Equal(new[] { a, b }, c.ratFightVictories);
+            Assert.Equal(new[] { c }, a.ratFightDefeats);
+            Assert.True(a.isIncapacitated() && b.isIncapacitated() && !c.isIncapacitated());
+            AssertNoExceptions();
+        }
+
+        // A prefab: out of play (under an inactive holder), its copies come out active.
+        internal static GameObject Prefab(string name)
+        {
+            var holder = new GameObject("Prefabs");
+            holder.SetActive(false);
+            var prefab = new GameObject(name);
+            prefab.transform.SetParent(holder.transform, false);
+            return prefab;
+        }
+
+        // The level's AITarget prefab, which the target manager copies.
+        internal static void GiveTargetPrefab()
+        {
+            var prefab = Prefab("AITarget prefab");
+            prefab.AddComponent<AITarget>();
+            AITargetManager.instance.aiTargetPrefab = prefab;
+        }
+
+        // J30: the target manager makes a target; a refugee that cares for its type hears of it, walks to it, and the
+        // squawk manager plays the squawk set for the refugee's new state.
+        [Fact]
+        public void CreatedTargetDrawsTheRefugeeAndItSquawks()
+        {
+            LoadManagers();
+            GiveTargetPrefab();
+            AISquawkManager.instance.aiSquawkAssociations = new List<SquawkAssociation> { new SquawkAssociation {
+                race = AIEnum.AIRace.Mouse, state = AIEnum.AIState.travelToTarget, behaviour = AIEnum.AIBehaviours.setTravelTarget,
+                defaultSquawkSound = "RefugeeOnMyWay" } };
+            var refugee = MakeAI<Refugee_AI>("Refugee", Vector3.zero);
+            refugee.aIRace = AIEnum.AIRace.Mouse;
+            refugee.myRelevantTargetTypes = new List<AITargetManager.AITargetType> { AITargetManager.AITargetType.TravelTo };
+            EngineLoop.RunFrames(2);
+
+            var target = AITargetManager.instance.CreateTarget(new Vector3(4f, 0f, 0f), AITargetManager.AITargetType.TravelTo);
+            EngineLoop.RunSeconds(1.5f);
+            Assert.Equal(target, refugee.currentTarget);
+            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsSoundGroupPlaying("RefugeeOnMyWay"));
+            EngineLoop.RunSeconds(5f);
+            Assert.True(Vector3.Distance(refugee.transform.position, target.transform.position) < 1f);
+            AssertNoExceptions();
+        }
+
+        // J32: the boss announces an attack, the player dodges it with the arrow key shown for it and the streak grows;
+        // each DamageBoss hurts the boss and the fifth fells it and opens the exit.
+        [Fact]
+        public void BossAttackIsDodgedAndFiveBlowsFellTheBoss()
+        {
+            LoadManagers();
+            var box = new GameObject("DialogBox").AddComponent<DialogBox>();
+            box.dialogBoxRoot = new GameObject("Root");
+            box.dialogText = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
+            var boss = new GameObject("Boss").AddComponent<Boss>();
+            boss.timeBetweenAttacks = 2f;
+            boss.attackTime = 1f;
+            boss.exitBlocker = new GameObject("ExitBlocker");
+            var dodge = new GameObject("BossDodge").AddComponent<BossDodge>();
+            var images = new Dictionary<string, UnityEngine.UI.Image>();
+            foreach (var f in new[] { "bossAttackHigh", "bossAttackLow", "bossAttackLeft", "bossAttackRight" })
+                dodge.With(f, images[f] = new GameObject(f).AddComponent<UnityEngine.UI.Image>());
+            dodge.dodgeStreakLabel = new GameObject("Streak").AddComponent<UnityEngine.UI.Text>();
+            var damage = new GameObject("DamageBoss").AddComponent<DamageBoss>();
+            damage.myBoss = boss;
+            EngineLoop.RunSeconds(2.2f);
+
+            // Duck a high blow, jump a low one, step away from a side blow.
+            var shown = images.Single(i => i.Value.enabled).Key;
+            var key = new Dictionary<string, KeyCode> { { "bossAttackHigh", KeyCode.DownArrow }, { "bossAttackLow", KeyCode.UpArrow },
+                { "bossAttackLeft", KeyCode.RightArrow }, { "bossAttackRight", KeyCode.LeftArrow } }[shown];
+            Input.SetKey(key, true);
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal("1", dodge.dodgeStreakLabel.text);
+            Assert.False(images[shown].enabled);
+
+            for (int i = 0; i < 4; i++) damage.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.True(boss.gameObject.activeSelf);
+            Assert.Equal("<Scumsnout is hurt.>", box.dialogText.text);
+            damage.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.False(boss.gameObject.activeSelf);
+            Assert.False(boss.exitBlocker.activeSelf);
+            AssertNoExceptions();
+        }
+
+        // J29: the owl swoops on two rats: at the grab (its clip's event) both are taken, the second is scattered by the
+        // victim management; its last attack here sends it, once back to circling, into its next transport, which the
+        // transport timeline's end closes.
+        [Fact]
+        public void OwlGrabsRatsThenStartsItsTransport()
+        {
+            LoadManagers();
+            var owl = new GameObject("Owl").AddComponent<Owl_AI>();
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Circling");
+            controller.AddState("Swoop Attack", new AnimationClip("Swoop", 1f));
+            controller.AddTransition("Swoop Attack", "Circling");
+            owl.myAnimator = owl.gameObject.AddComponent<Animator>();
+            owl.myAnimator.runtimeAnimatorController = controller;
+            owl.attackRange = 3f;
+            owl.attackLayerMask = ~0;
+            owl.maxAttacksPerLocation = 1;
+            owl.myVictimManagement = new GameObject("Victims").AddComponent<OwlVictimManagement>();
+            var thrownRat = new GameObject("Thrown rat");
+            thrownRat.SetActive(false);
+            thrownRat.AddComponent<Animator>();
+            var thrown = thrownRat.AddComponent<ThrownRatAnimatorOperator>();
+            owl.myVictimManagement.extraRats = new List<ThrownRatAnimatorOperator> { thrown };
+            var transport = new GameObject("Transport").AddComponent<OwlTransportActivatable>();
+            transport.transitionTimeline = transport.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
+            transport.transitionGameObject = new GameObject("Transition");
+            transport.transitionGameObject.SetActive(false);
+            owl.owlTransportActivatables = new List<Activatable> { transport };
+            var helper = new GameObject("Helper").AddComponent<OwlTransportHelper>();
+            helper.myOwlManager = helper.gameObject.AddComponent<CaptSnowDialogManager>();
+            helper.myOwlManager.captSnow = owl;
+            var rats = new[] { new Vector3(1f, 0f, 0f), new Vector3(-1f, 0f, 1f) }.Select(p =>
+            {
+                var rat = new GameObject("Rat") { tag = "AI" };
+                rat.transform.position = p;
+                rat.AddComponent<CapsuleCollider>();
+                return rat;
+            }).ToArray();
+            EngineLoop.RunFrames(2);
+
+            owl.AttackPosition(Vector3.zero);
+            EngineLoop.RunSeconds(0.5f);
+            owl.GrabAttack();
+            Assert.All(rats, r => Assert.False(r.activeSelf));
+            Assert.True(thrown.gameObject.activeSelf);
+            Assert.Equal(rats[1].transform.position, thrown.transform.position);
+            Assert.False(transport.transitionGameObject.activeSelf);
+
+            EngineLoop.RunSeconds(1f);
+            Assert.True(transport.transitionGameObject.activeSelf);
+            Assert.Equal(1, owl.currentActivatableIndex);
+            helper.EndTransition();
+            Assert.False(transport.transitionGameObject.activeSelf);
+            AssertNoExceptions();
+        }
+
+        // J28: a loud distraction makes Scumsnout charge at his target; he runs into a crate on the way, which counts
+        // the hit, and he stays stunned for his stun time.
+        [Fact]
+        public void ScumsnoutChargesIntoACrateAndIsStunned()
+        {
+            LoadManagers();
+            GiveTargetPrefab();
+            new GameObject("NoiseManager").AddComponent<NoiseManager>();
+            var scumsnout = MakeAI<Scumsnout_AI>("Scumsnout", Vector3.zero);
+            scumsnout.myRigidbody = scumsnout.GetComponent<Rigidbody>();
+            scumsnout.myRigidbody.isKinematic = false;
+            scumsnout.myRigidbody.useGravity = false;
+            scumsnout.timeStunned = 2f;
+            var crate = new GameObject("Crate");
+            crate.transform.position = new Vector3(0f, 0f, 4f);
+            crate.AddComponent<BoxCollider>();
+            var hits = crate.AddComponent<ActivateBasedOnCounter>();
+            hits.activations = 3;
+            var noise = new GameObject("Horn").AddComponent<NoiseMaker>();
+            noise.noiseType = NoiseManager.NoiseType.LoudRatDistraction;
+            noise.volume = 50;
+            EngineLoop.RunFrames(2);
+            scumsnout.ReceiveTarget(AITargetManager.instance.CreateTarget(new Vector3(0f, 0f, 10f), AITargetManager.AITargetType.TravelTo));
+            EngineLoop.RunSeconds(1.5f);
+
+            noise.makeNoise = true;
+            EngineLoop.RunSeconds(1.5f);
+            Assert.True(scumsnout.stunned);
+            Assert.Equal(2, hits.activations);
+            EngineLoop.RunSeconds(2.5f);
+            Assert.False(scumsnout.stunned);
+            AssertNoExceptions();
+        }
+
+        // J27 (spawning): an activatable sends a spare rat out of the level's pool to its spawn point with its first
+        // target; the rat's containers reach it while it is out, so a WarpNavMeshAgent through the container moves it.
+        [Fact]
+        public void PoolRatIsSentOutAndReachedThroughItsContainers()
+        {
+            LoadManagers();
+            GiveTargetPrefab();
+            new GameObject("NoiseManager").AddComponent<NoiseManager>();
+            var aiBox = ScriptableObject.CreateInstance<Base_AIContainer>();
+            var agentBox = ScriptableObject.CreateInstance<NavmeshAgentContainer>();
+            var rat = MakeAI<Rat_AI>("Pool rat", Vector3.zero);
+            rat.myContainer = aiBox;
+            rat.navAgentContainer = agentBox;
+            rat.gameObject.SetActive(false);
+            new GameObject("RatManager").AddComponent<RatManager>().ratPool = new List<GameObject> { rat.gameObject };
+            var spawn = new GameObject("Spawn");
+            spawn.transform.position = new Vector3(10f, 0f, 0f);
+            var send = new GameObject("Send").AddComponent<GenerateRandomRatFromPool>();
+            send.spawnLocation = spawn;
+            send.firstTarget = AITargetManager.instance.CreateTarget(new Vector3(10f, 0f, 6f), AITargetManager.AITargetType.TravelTo);
+            EngineLoop.RunFrames(2);
+            Assert.Null(aiBox.ai);
+
+            send.Activate();
+            EngineLoop.RunSeconds(1f);
+            Assert.True(rat.gameObject.activeSelf);
+            Assert.Null(RatManager.instance.GetARat());
+            Assert.Equal(rat, aiBox.ai);
+            Assert.Contains(send.firstTarget, rat.targets.Append(rat.currentTarget));
+            Assert.Equal(10f, rat.transform.position.x, 2);
+
+            var warp = new GameObject("Warp").AddComponent<WarpNavMeshAgent>();
+            warp.container = agentBox;
+            warp.newPositionTransform = new GameObject("There").transform;
+            warp.newPositionTransform.position = new Vector3(-5f, 0f, 0f);
+            warp.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(-5f, rat.transform.position.x, 2);
+            rat.gameObject.SetActive(false);
+            Assert.Null(aiBox.ai);
+            Assert.Null(agentBox.agent);
+            AssertNoExceptions();
+        }
+
+        // J31 (party orders): a waypoint the player places reaches the party's members only, and the recall takes it
+        // back; down the player picks up warms the party's refugees; the party sneaks while the player does.
+        [Fact]
+        public void PartyWaypointsWarmthAndSneakingReachOnlyMembers()
+        {
+            LoadManagers();
+            GiveTargetPrefab();
+            var member = MakeAI<Refugee_AI>("Member", Vector3.zero);
+            var stranger = MakeAI<Refugee_AI>("Stranger", new Vector3(5f, 0f, 0f));
+            foreach (var r in new[] { member, stranger })
+            {
+                r.myRelevantTargetTypes = new List<AITargetManager.AITargetType> { AITargetManager.AITargetType.TravelTo };
+                r.warmth = 10f;
+                r.warmthReductionRate = 0f;
+            }
+            EngineLoop.RunFrames(2);
+            var group = PlayerAIGroupManager.instance;
+            group.AddToGroup(member);
+
+            group.CreateAiTargetsForGroup(new Vector3(0f, 0f, 3f), 1f, AITargetManager.AITargetType.TravelTo);
+            EngineLoop.RunFrames(1);
+            var waypoint = member.targets.Append(member.currentTarget).Where(t => t != null).Distinct().Single();
+            Assert.True(waypoint.groupMade);
+            Assert.DoesNotContain(waypoint, stranger.targets.Append(stranger.currentTarget));
+            group.RemoveCurrentGroupAbilityAITargets();
+            EngineLoop.RunFrames(1);
+            Assert.DoesNotContain(waypoint, member.targets.Append(member.currentTarget));
+
+            PlayerInventory.instance.AddItem(new Item { type = Item.ItemType.Resource_Down, amount = 6 });
+            Assert.Equal(16, group.GetPartyWarmth());
+            Assert.Equal(10f, stranger.warmth);
+            group.SneakEvent(true);
+            Assert.True(member.sneaking);
+            Assert.False(stranger.sneaking);
+            AssertNoExceptions();
+        }
+    }
+}
