@@ -199,5 +199,40 @@ namespace Game.Tests
             EngineLoop.RunSeconds(1f);
             Assert.Equal("", subtitles.subtitleText.text);
         }
+
+        // J34, voiced lines: a key through a KeyPressActivator plays a PlayDialogList: each line's sound group on its speaker
+        // through MasterAudio with the speaker's talking animation, the next line when the sound ends, then the follow-ups.
+        [Fact]
+        public void DialogListPlaysItsLinesInTurnWithTheSpeakersAnimation()
+        {
+            LoadManagers();
+            var wren = AITests.MakeAI<Refugee_AI>("Wren", Vector3.zero).GetComponent<Animator>();
+            var pip = AITests.MakeAI<Refugee_AI>("Pip", new Vector3(2f, 0f, 0f)).GetComponent<Animator>();
+            var done = Flag("Done");
+            var list = new GameObject("Banter").AddComponent<PlayDialogList>();
+            list.myDialogLines = new List<AudioInteractions> {
+                new AudioInteractions { speaker = wren.gameObject, audioGroup = "WrenLine", animationType = AudioInteractions.AnimationType.Talk },
+                new AudioInteractions { speaker = pip.gameObject, audioGroup = "PipLine", animationType = AudioInteractions.AnimationType.Laugh } };
+            list.onFinishActivatables = new List<Activatable> { Sets(done) };
+            var keys = new GameObject("Keys").AddComponent<KeyPressActivator>();
+            keys.myKey = KeyCode.G;
+            keys.myActivatables = new List<Activatable> { list };
+            EngineLoop.RunFrames(1);
+
+            Input.SetKey(KeyCode.G, true);
+            EngineLoop.RunFrames(1);
+            Input.SetKey(KeyCode.G, false);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsSoundGroupPlaying("WrenLine"));
+            Assert.True(wren.GetBool("Talking"));
+            EngineLoop.RunSeconds(0.8f);
+            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsSoundGroupPlaying("PipLine"));
+            Assert.False(wren.GetBool("Talking"));
+            Assert.True(pip.GetBool("Laughing"));
+            Assert.False(done.activeSelf);
+            EngineLoop.RunSeconds(1f);
+            Assert.False(pip.GetBool("Laughing"));
+            Assert.True(done.activeSelf);
+        }
     }
 }
