@@ -186,5 +186,44 @@ namespace Game.Tests
             dialog.ShowUI();
             Assert.True(UIManager.instance.IsUITypeShowing(UIManager.UIType.InteractIcons));
         }
+
+        // J13, AI state icons: an AI deciding its state in the frame loop (Base_AI through WorldspaceIconManager.NewAIState)
+        // shows the scene's state icon over itself with its name, state and behaviour; a second AI gets a copy of the icon;
+        // an icon whose AI is gone hides.
+        [Fact]
+        public void AIStateIconFollowsItsAIAndHidesWhenItIsGone()
+        {
+            LoadManagers();
+            var icons = WorldspaceIconManager.instance;
+            var label = new GameObject("AI State");
+            label.transform.SetParent(icons.transform, false);
+            var text = new GameObject("Text").AddComponent<Text>();
+            text.transform.SetParent(label.transform, false);
+            var state = label.AddComponent<WSI_AIState>().With("myText", text);
+            label.SetActive(false);
+            icons.permanentAIState = state;
+            icons.With("myAI_States", new List<WSI_AIState> { state });
+            var rat = new GameObject("Rat").AddComponent<Base_AI>();
+            rat.AIName = "Rat 1";
+            rat.transform.position = new Vector3(3f, 0f, 0f);
+
+            EngineLoop.RunSeconds(1.5f);
+            Assert.True(label.activeSelf && text.gameObject.activeSelf);
+            Assert.Equal("Rat 1\nwander\nwander", text.text);
+            rat.transform.position = new Vector3(5f, 0f, 2f);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(rat.transform.position + new Vector3(0f, 1.5f, 0f), label.transform.position);
+            Assert.True(label.transform.position.x > 4f);
+
+            var other = new GameObject("Other").AddComponent<Base_AI>();
+            EngineLoop.RunSeconds(1.5f);
+            var copy = (List<WSI_AIState>)SerializedFields.Get(icons, "myAI_States");
+            Assert.Equal(2, copy.Count);
+            Assert.Same(other.transform, copy[1].targetTransform);
+            Object.Destroy(rat.gameObject);
+            EngineLoop.RunFrames(2);
+            Assert.False(label.activeSelf);
+            Assert.True(copy[1].gameObject.activeSelf);
+        }
     }
 }
