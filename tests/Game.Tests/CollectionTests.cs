@@ -361,5 +361,45 @@ namespace Game.Tests
             Assert.False(lore.documentImageHolder.activeSelf);
             Assert.False(Singleton<NotebookManager>.instance.documentShowing);
         }
+
+        // J38, patrols: each Patrol registers with the PatrolManager as it is enabled; a patrolling guard takes the route with
+        // the waypoint nearest it and walks on from its nearest waypoint; a route disabled is no longer handed out.
+        [Fact]
+        public void GuardPatrolsTheNearestRegisteredRoute()
+        {
+            new GameObject("PatrolManager").AddComponent<PatrolManager>();
+            Patrol Route(string name, params Vector3[] points)
+            {
+                var route = new GameObject(name).AddComponent<Patrol>();
+                route.myWaypoints = new List<Transform>();
+                foreach (var p in points)
+                {
+                    var waypoint = new GameObject(name + " Waypoint").transform;
+                    waypoint.position = p;
+                    route.myWaypoints.Add(waypoint);
+                }
+                return route;
+            }
+            DumbNavMeshAI Guard()
+            {
+                var go = new GameObject("Guard");
+                go.transform.position = new Vector3(3.5f, 0f, -2f);
+                var guard = go.AddComponent<DumbNavMeshAI>();
+                (guard.patrol, guard.patrolSpeed, guard.arrivalDistance, guard.thinkHowOften) = (true, 2f, 0.5f, 0.1f);
+                return guard;
+            }
+            var north = Route("North", new Vector3(0f, 0f, 20f), new Vector3(5f, 0f, 20f));
+            var south = Route("South", new Vector3(0f, 0f, -3f), new Vector3(4f, 0f, -3f), new Vector3(8f, 0f, -3f));
+            var first = Guard();
+            EngineLoop.RunSeconds(1f);
+            Assert.Same(south, first.myPatrol);
+            Assert.Equal(south.myWaypoints[2].position, first.myAgent.destination);
+            Assert.True(first.transform.position.x > 4.5f, "x " + first.transform.position.x);
+
+            south.gameObject.SetActive(false);
+            var second = Guard();
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Same(north, second.myPatrol);
+        }
     }
 }
