@@ -513,5 +513,60 @@ namespace Game.Tests
             Assert.Equal(3f, player.transform.position.z - start.z, 1);
             Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
+
+        // J23, lantern: the scout's lantern (out from the start) is stowed while it scurries and comes back when it walks again.
+        [Fact]
+        public void LanternIsStowedWhileScurryingAndReturns()
+        {
+            var scout = Scout();
+            var lantern = scout.gameObject.AddComponent<ToggleLantern>();
+            lantern.lantern = Child("Lantern", scout.transform);
+            lantern.startValue = true;
+            EngineLoop.RunFrames(1);
+            Assert.True(lantern.lantern.activeSelf);
+
+            InputFeed.PressControl("<Keyboard>/w");
+            InputFeed.PressControl("<Keyboard>/leftShift");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(PlayerMovement_Enum.MovementMode.Scurrying, scout.currentMovementMode);
+            Assert.False(lantern.lantern.activeSelf);
+            InputFeed.ReleaseControl("<Keyboard>/leftShift");
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(lantern.lantern.activeSelf);
+        }
+
+        // J23, torch: a character's TorchToggle lights its torch and the animator's Torch bool at the start; the animation's
+        // events put the torch away (a clip that needs both paws) and light it again.
+        [Fact]
+        public void TorchFollowsItsAnimationEvents()
+        {
+            var controller = new RuntimeAnimatorController();
+            controller.AddParameter("Torch", AnimatorControllerParameterType.Bool);
+            controller.AddParameter("Climbing", AnimatorControllerParameterType.Bool);
+            var walk = new AnimationClip("Torch Walk", 1f);
+            walk.AddEvent(new AnimationEvent { time = 0.1f, functionName = "ActivateTorch" });
+            var climb = new AnimationClip("Climb", 1f);
+            climb.AddEvent(new AnimationEvent { time = 0.1f, functionName = "DeactivateTorch" });
+            controller.AddState("Torch Walk", walk);
+            controller.AddState("Climb", climb);
+            controller.AddTransition("Torch Walk", "Climb", "Climbing", true);
+            controller.AddTransition("Climb", "Torch Walk", "Climbing", false);
+            var rat = new GameObject("Rat");
+            var animator = rat.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            var torch = rat.AddComponent<TorchToggle>().With("torchIsActive", true);
+            torch.myTorch = Child("Torch", rat.transform);
+            torch.myTorch.SetActive(false);
+            EngineLoop.RunFrames(2);
+            Assert.True(torch.myTorch.activeSelf && animator.GetBool("Torch"));
+
+            animator.SetBool("Climbing", true);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.False(torch.myTorch.activeSelf);
+            animator.SetBool("Climbing", false);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(torch.myTorch.activeSelf);
+        }
     }
 }
