@@ -136,9 +136,7 @@ public static class Scenes
         Wired(Add<ControlManager>("ControlManager", root));
         Wired(Add<ControlLookupManager>("ControlLookupManager", root));
         var inventory = Wired(Add<PlayerInventory>("PlayerInventory", root));
-        var notebook = Wired(Add<NotebookManager>("NotebookManager", root));
-        notebook.playerInv = inventory;
-        notebook.loreUIManager = Wired(Add<DocumentUIManager>("LoreUIManager", notebook.transform));
+        Notebook(root).playerInv = inventory;
         Wired(Add<JournalManager>("JournalManager", root));
         Wired(Add<ObjectiveManager>("ObjectiveManager", root));
         Wired(Add<PlayerManager>("PlayerManager", root));
@@ -165,7 +163,7 @@ public static class Scenes
         Wired(Add<AISquawkManager>("AISquawkManager", root));
         Wired(Add<LevelSaveManager>("LevelSaveManager", root)).With("myLevelData", new[] { new LevelData { name = "Hilltop Camp", sceneName = Level } });
         Wired(Add<SaveManager>("SaveManager", root)).startingScene = Level;
-        Wired(Add<PauseManager>("PauseManager", root));
+        PauseMenu(root);
         Wired(Add<DialogManager>("DialogManager", root));
         Wired(Add<MailBag>("MailBag", root));
         Wired(Add<ContainerInventory>("ContainerInventory", root));
@@ -187,6 +185,91 @@ public static class Scenes
                 sophiaStartSound = "Sophia_Freezing", liamStartSound = "Liam_Freezing", finishedSound = "Player_Death",
             });
         death.deathCamera.gameObject.AddComponent<DeathCamera>().deathCamera = death.deathCamera;
+    }
+
+    // The pause menu: a root panel with the pause buttons and a settings panel, shown by PauseManager over any pausable scene.
+    static void PauseMenu(Transform root)
+    {
+        var pause = Add<PauseManager>("PauseManager", root);
+        pause.unpausableScenes = new List<string> { First, Title };
+        pause.baseMenu = Add<Canvas>("Pause Menu", pause.transform).gameObject;
+        pause.baseMenu.SetActive(false);
+        var panels = Add<BreadcrumbPanelManager>("Pause Panels", pause.baseMenu.transform);
+        pause.rootPanelManager = panels;
+        var main = Add<Panel>("Pause Panel", panels.transform);
+        var resume = MenuButton("Resume", main.transform, "Resume");
+        resume.onClick.AddListener(pause.Unpause);
+        MenuButton("Settings", main.transform, "Settings").onClick.AddListener(() => panels.LoadPanel("Settings Panel"));
+        var toMenu = MenuButton("Return To Main Menu", main.transform, "Return to Main Menu");
+        toMenu.onClick.AddListener(toMenu.gameObject.AddComponent<ReturnToMainMenuAnalyticsCaller>().MakeAnalyticsCall);
+        var loader = toMenu.gameObject.AddComponent<LoadScene>();
+        loader.levelName = MainMenu;
+        toMenu.onClick.AddListener(loader.LoadMyScene);
+        pause.returnToMainMenuButton = toMenu.gameObject;
+        pause.initialSelection = resume;
+
+        var settings = Add<Panel>("Settings Panel", panels.transform);
+        foreach (var type in new[] { SettingsManager.SettingType.ShowSubtitles, SettingsManager.SettingType.InvertMouseY })
+        {
+            var setting = Add<AutoLoadToggle>(type.ToString(), settings.transform);
+            setting.saveToggle = type;
+            setting.myToggle = setting.gameObject.AddComponent<Toggle>();
+            setting.myToggle.onValueChanged.AddListener(_ => setting.ChangeToggleSetting());
+        }
+        MenuButton("Back", settings.transform, "Back").onClick.AddListener(panels.Backtrace);
+        settings.gameObject.SetActive(false);
+        panels.panels = new[] { main, settings };
+        Wired(pause);
+    }
+
+    // The notebook: a canvas group holding a tab (the toggle the manager selects) and a page per NotebookPanel, each page
+    // with the game's component that fills it; the panel keys switch the pages.
+    static NotebookManager Notebook(Transform root)
+    {
+        var notebook = Add<NotebookManager>("NotebookManager", root);
+        notebook.mainCanvasGroup = Add<CanvasGroup>("Notebook", notebook.transform);
+        var book = notebook.mainCanvasGroup.gameObject;
+        book.SetActive(false);
+        var prefabs = new GameObject("Entry Prefabs");
+        prefabs.transform.SetParent(notebook.transform, false);
+        prefabs.SetActive(false);
+        notebook.panels = book.AddComponent<PanelManager>();
+        var pages = notebook.panels.panels = new Panel[6];
+        var tabFields = new[] { "map", "objective", "progress", "documents", "scents", "biographies" };
+        var names = new[] { "Map", "Objectives", "Progress", "Documents", "Scents", "Biographies" };
+        for (int i = 0; i < pages.Length; i++)
+        {
+            notebook.With(tabFields[i] + "PanelButton", Add<Toggle>(names[i] + " Tab", book.transform));
+            pages[i] = Add<Panel>(names[i] + "Panel", book.transform);
+            Label(names[i] + " Title", pages[i].transform, names[i]);
+            pages[i].gameObject.SetActive(false);
+        }
+        notebook.With("myMapPanel", Wired(pages[0].gameObject.AddComponent<NotebookMapPanel>()));
+
+        var journal = pages[1].gameObject.AddComponent<JournalGUIManager>();
+        journal.myType = JournalGUIManager.DisplayType.Journal;
+        journal.textDisplay = Add<TMPro.TextMeshProUGUI>("Journal Entry", prefabs.transform).gameObject;
+        journal.entryHolder = new GameObject("Journal Entries");
+        journal.entryHolder.transform.SetParent(pages[1].transform, false);
+        journal.entitiyGroupCanvas = journal.entryHolder.AddComponent<CanvasGroup>();
+
+        var progress = pages[2].gameObject.AddComponent<NotebookProgressPanel>().With("myPanel", pages[2]);
+        foreach (var kind in new[] { "Lore", "Riddles", "Memoirs", "Jam", "Scents", "Biographies" })
+            progress.With("level" + kind + "Text", Label(kind + " In Level", pages[2].transform)).With("game" + kind + "Text", Label(kind + " In Game", pages[2].transform));
+        Wired(progress);
+
+        var lore = notebook.loreUIManager = Add<DocumentUIManager>("LoreUIManager", pages[3].transform);
+        lore.myType = DocumentType.Lore;
+        var entry = MenuButton("Lore Entry", prefabs.transform, "");
+        var entryUI = entry.gameObject.AddComponent<DocumentEntryUI>();
+        entryUI.title = entry.GetComponentInChildren<Text>(true);
+        entryUI.mySelectable = entry;
+        lore.textDisplay = entry.gameObject;
+        Wired(lore);
+
+        Wired(pages[4].gameObject.AddComponent<KnownScentsIconDisplay>());
+        Wired(pages[5].gameObject.AddComponent<NotebookBiographyPanel>());
+        return Wired(notebook);
     }
 
     static void TitleScreen()

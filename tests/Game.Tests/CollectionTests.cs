@@ -120,28 +120,6 @@ namespace Game.Tests
             EngineLoop.RunFrames(5);
         }
 
-        // The notebook's pages as its scene holds them: a map page and a journal page listing the journal's entries.
-        static JournalGUIManager NotebookPages(NotebookManager notebook)
-        {
-            var pages = new GameObject("Pages").AddComponent<PanelManager>();
-            pages.transform.SetParent(notebook.mainCanvasGroup.transform, false);
-            var map = new GameObject("MapPanel").AddComponent<Panel>();
-            var journalPage = new GameObject("ObjectivesPanel").AddComponent<Panel>();
-            var journal = journalPage.gameObject.AddComponent<JournalGUIManager>();
-            journal.myType = JournalGUIManager.DisplayType.Journal;
-            journal.textDisplay = new GameObject("Entry", typeof(TMPro.TextMeshProUGUI));
-            journal.entryHolder = new GameObject("Entries");
-            journal.entitiyGroupCanvas = journal.entryHolder.AddComponent<CanvasGroup>();
-            foreach (var page in new[] { map, journalPage })
-            {
-                page.transform.SetParent(pages.transform, false);
-                page.gameObject.SetActive(false);
-            }
-            pages.panels = new[] { map, journalPage };
-            notebook.panels = pages;
-            return journal;
-        }
-
         // J37: a journal entry pops a toast; the objectives key opens the notebook on the journal page listing it;
         // the notebook key closes it.
         [Fact]
@@ -149,8 +127,7 @@ namespace Game.Tests
         {
             LoadLevel();
             var notebook = Singleton<NotebookManager>.instance;
-            var journal = NotebookPages(notebook);
-            EngineLoop.RunFrames(5);
+            var journal = notebook.panels.panels[1].GetComponent<JournalGUIManager>();
 
             Singleton<JournalManager>.instance.NewEntry("Find the owl in the old mill.", "New journal entry");
             EngineLoop.RunFrames(3);
@@ -338,18 +315,12 @@ namespace Game.Tests
         {
             LoadLevel();
             var lore = Singleton<NotebookManager>.instance.loreUIManager;
-            var row = new GameObject("Lore Row", typeof(Button), typeof(DocumentEntryUI));
-            row.GetComponent<DocumentEntryUI>().title = row.AddComponent<Text>();
-            row.GetComponent<DocumentEntryUI>().mySelectable = row.GetComponent<Button>();
-            lore.textDisplay = row;
-            lore.myType = DocumentType.Lore;
             var page = Doc<DocumentObj>("The Old Mill", DocumentType.Lore);
             page.documentImage = "mill";
             Singleton<PlayerDocumentManager>.instance.FoundDocument(page, false);
             Singleton<PlayerDocumentManager>.instance.FoundDocument(Doc<DocumentObj>("Jam Tart", DocumentType.Recipe), false);
 
-            lore.gameObject.SetActive(false);
-            lore.gameObject.SetActive(true);
+            Press("ToggleDocumentsPanel");
             EngineLoop.RunFrames(6);
             var entry = Assert.Single(lore.entryHolder.GetComponentsInChildren<DocumentEntryUI>(true));
             Assert.Equal("The Old Mill", entry.title.text);

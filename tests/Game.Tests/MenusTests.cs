@@ -10,13 +10,6 @@ namespace Game.Tests
 {
     public class MenusTests : GameTest
     {
-        static Panel MakePanel(string name, Transform parent)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<Panel>();
-        }
-
         static void Tap(string action)
         {
             InputFeed.Press(action);
@@ -31,23 +24,17 @@ namespace Game.Tests
         public void PauseKeyShowsTheMenuPanelsAndUnpauses()
         {
             LoadManagers();
-            var menu = new GameObject("Pause Menu");
-            var main = MakePanel("Main", menu.transform);
-            var options = MakePanel("Options", menu.transform);
-            var breadcrumbs = menu.AddComponent<BreadcrumbPanelManager>().With("panels", new[] { main, options });
-            menu.SetActive(false);
-            var pause = PauseManager.instance.With("rootPanelManager", breadcrumbs);
-            var optionsButton = new GameObject("Options Button").AddComponent<Button>();
-            optionsButton.transform.SetParent(main.transform, false);
-            optionsButton.onClick.AddListener(() => breadcrumbs.LoadPanel("Options"));
+            var pause = PauseManager.instance;
+            var breadcrumbs = (BreadcrumbPanelManager)pause.rootPanelManager;
+            Panel main = breadcrumbs.panels[0], options = breadcrumbs.panels[1];
 
             Tap("TogglePause");
             Assert.True(pause.IsPaused());
             Assert.Equal(0f, Time.timeScale);
             Assert.True(Cursor.visible);
-            Assert.True(menu.activeSelf && main.amShowing && !options.amShowing);
+            Assert.True(pause.baseMenu.activeSelf && main.amShowing && !options.amShowing);
 
-            Assert.True(UIScreen.Click("Options Button"));
+            Assert.True(UIScreen.Click("Settings"));
             Assert.True(options.amShowing && !main.amShowing);
             Tap("TogglePause");
             Assert.True(pause.IsPaused());
@@ -100,20 +87,16 @@ namespace Game.Tests
             Assert.True(icon.showing);
         }
     
-        // J12 rules: SetPauseStatus pauses without the menu and hides the HUD icons and player controls; a pause
-        // blocker stops the pause key; in an unpausable scene the key does nothing; loading the main menu unpauses
+        // J12 rules: SetPauseStatus pauses without the menu and hides the HUD icons and player controls (off the menu
+        // the pause key leaves it paused; SetPauseStatus unpauses); a pause blocker stops the pause key; in an unpausable scene the key does nothing; loading the main menu unpauses
         // and hides the return-to-main-menu button.
         [Fact]
         public void PauseFollowsActivatablesBlockersAndScenes()
         {
             LoadManagers();
             var pause = PauseManager.instance;
-            pause.unpausableScenes = new List<string> { Scenes.Title };
-            var baseMenu = pause.baseMenu = new GameObject("Base Menu");
-            baseMenu.transform.SetParent(pause.transform, false);
-            baseMenu.SetActive(false);
-            var returnButton = pause.returnToMainMenuButton = new GameObject("Return To Main Menu");
-            returnButton.transform.SetParent(baseMenu.transform, false);
+            var baseMenu = pause.baseMenu;
+            var returnButton = pause.returnToMainMenuButton;
             var setPause = new GameObject("Pause Cutscene").AddComponent<SetPauseStatus>();
             setPause.myType = SetObjectActiveStatus.Type.SetActive;
 
@@ -123,7 +106,11 @@ namespace Game.Tests
             Assert.False(baseMenu.activeSelf);
             Assert.False(UIManager.instance.IsUITypeShowing(UIManager.UIType.InteractIcons));
             Assert.False(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
-            Tap("TogglePause");
+            Tap("TogglePause"); // off the menu's root panel the key does not unpause; the activatable does
+            Assert.True(pause.IsPaused());
+            setPause.myType = SetObjectActiveStatus.Type.SetInactive;
+            setPause.Activate();
+            EngineLoop.RunFrames(2);
             Assert.False(pause.IsPaused());
             Assert.True(UIManager.instance.IsUITypeShowing(UIManager.UIType.InteractIcons));
             Assert.True(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
