@@ -9,11 +9,9 @@ public class DialogChoice : MonoBehaviour
 
     private void Awake()
     {
-        // The button answers for this copy only (a copy of the prefab must not call the prefab's choice).
         Button button = GetComponentInChildren<Button>();
         if (button != null)
         {
-            button.onClick.RemoveAllListeners();
             button.onClick.AddListener(MakeChoice);
         }
     }

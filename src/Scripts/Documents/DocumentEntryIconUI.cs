@@ -2,28 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-// One icon of the notebook's all-documents grid: shows the document's image small and opens it when clicked.
-public class DocumentEntryIconUI : MonoBehaviour
+// One icon of the notebook's all-documents grid: an entry that shows the document's image small and opens it when clicked.
+public class DocumentEntryIconUI : DocumentEntryUI
 {
-    public Text title;
     public Image iconImage;
-
-    public DocumentObj myDocument;
-    public DocumentUIManager myManager;
-
-    public Selectable mySelectable;
-    public SelectableDynamicScrollviewElement mySDSE;
-
-    private void Awake()
-    {
-        // The button opens this copy's document (a copy of the prefab must not open the prefab's).
-        Button button = mySelectable as Button;
-        if (button != null)
-        {
-            button.onClick.RemoveAllListeners();
-            button.onClick.AddListener(ShowDocument);
-        }
-    }
 
     // The icon is the document's own image, from the same place DocumentUIManager shows it from.
     public void SetSprite()
@@ -31,14 +13,6 @@ public class DocumentEntryIconUI : MonoBehaviour
         if (iconImage != null && myDocument != null)
         {
             iconImage.sprite = Resources.Load<Sprite>("Documents/" + ((int)myDocument.documentType).ToString() + "/Images/" + myDocument.documentImage);
-        }
-    }
-
-    public void ShowDocument()
-    {
-        if (myManager != null && myDocument != null)
-        {
-            myManager.ShowDocument(myDocument.documentType, myDocument.documentImage);
         }
     }
 

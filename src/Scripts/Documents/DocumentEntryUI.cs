@@ -14,11 +14,9 @@ public class DocumentEntryUI : MonoBehaviour
 
     private void Awake()
     {
-        // The button opens this copy's document (a copy of the prefab must not open the prefab's).
         Button button = mySelectable as Button;
         if (button != null)
         {
-            button.onClick.RemoveAllListeners();
             button.onClick.AddListener(ShowDocument);
         }
     }

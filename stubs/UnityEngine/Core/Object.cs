@@ -175,20 +175,24 @@ namespace UnityEngine
         static object CopyValue(object v, Dictionary<object, object> map, int depth)
         {
             if (v is Object uo) return map.TryGetValue(uo, out var m) ? m : v;
-            if (depth > 4 || v is string || v is Delegate) return v;
+            // Unity never serializes delegates: a copy holds none of the original's runtime listeners.
+            if (v is Delegate) return null;
+            if (depth > 4 || v is string) return v;
             var type = v.GetType();
             if (type.IsArray)
             {
                 var arr = (Array)v;
                 if (arr.Rank > 1) return arr.Clone();
-                var copy = Array.CreateInstance(type.GetElementType(), arr.Length);
-                for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map, depth + 1), i);
+                bool delegates = typeof(Delegate).IsAssignableFrom(type.GetElementType());
+                var copy = Array.CreateInstance(type.GetElementType(), delegates ? 0 : arr.Length);
+                for (int i = 0; i < copy.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map, depth + 1), i);
                 return copy;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(type);
-                foreach (var item in (IList)v) list.Add(CopyValue(item, map, depth + 1));
+                if (!typeof(Delegate).IsAssignableFrom(type.GetGenericArguments()[0]))
+                    foreach (var item in (IList)v) list.Add(CopyValue(item, map, depth + 1));
                 return list;
             }
             if (!type.IsValueType && type.IsSerializable && type.Namespace != "System" && !(v is IEnumerable))
