@@ -30,18 +30,29 @@ namespace UnityEngine.UI
             }
         }
 
-        // Clicks the active Button or Toggle with this name, as a pointer does: selects it, then presses it.
+        // Clicks the active Button or Toggle with this name, else the one whose caption (its first text) reads this, as a pointer
+        // does: selects it, then presses it.
         public static bool Click(string name)
         {
-            foreach (var s in Object.FindObjectsOfType<Selectable>())
-            {
-                if (s.name != name || !s.IsActive() || !(s is Button || s is Toggle)) continue;
-                if (!s.IsInteractable()) return false;
-                s.Select();
-                s.Press();
-                return true;
-            }
+            var selectables = Object.FindObjectsOfType<Selectable>();
+            foreach (bool byCaption in new[] { false, true })
+                foreach (var s in selectables)
+                {
+                    if ((byCaption ? Caption(s) : s.name) != name || !s.IsActive() || !(s is Button || s is Toggle)) continue;
+                    if (!s.IsInteractable()) return false;
+                    s.Select();
+                    s.Press();
+                    return true;
+                }
             return false;
+        }
+
+        static string Caption(Selectable s)
+        {
+            var text = s.GetComponentInChildren<Text>();
+            if (text != null) return text.text;
+            var tmp = s.GetComponentInChildren<TMP_Text>();
+            return tmp != null ? tmp.text : null;
         }
 
         // Sends a navigation move to the selected object, as the input module does for arrows and sticks.
