@@ -246,12 +246,14 @@ public static class Scenes
         }
         notebook.With("myMapPanel", Wired(pages[0].gameObject.AddComponent<NotebookMapPanel>()));
 
-        var journal = pages[1].gameObject.AddComponent<JournalGUIManager>();
-        journal.myType = JournalGUIManager.DisplayType.Journal;
-        journal.textDisplay = Add<TMPro.TextMeshProUGUI>("Journal Entry", prefabs.transform).gameObject;
-        journal.entryHolder = new GameObject("Journal Entries");
-        journal.entryHolder.transform.SetParent(pages[1].transform, false);
-        journal.entitiyGroupCanvas = journal.entryHolder.AddComponent<CanvasGroup>();
+        var objectives = pages[1].gameObject.AddComponent<NotebookObjectivePanel>();
+        objectives.entryPrefab = Add<NotebookObjectiveEntry>("Objective Entry", prefabs.transform);
+        objectives.entryPrefab.icon = Add<Image>("Objective Icon", objectives.entryPrefab.transform);
+        objectives.entryPrefab.text = Add<TMPro.TextMeshProUGUI>("Objective Text", objectives.entryPrefab.transform);
+        objectives.entryPrefab.layoutGroup = objectives.entryPrefab.gameObject.AddComponent<HorizontalLayoutGroup>();
+        objectives.entryHolder = new GameObject("Objective Entries");
+        objectives.entryHolder.transform.SetParent(pages[1].transform, false);
+        objectives.entitiyGroupCanvas = objectives.entryHolder.AddComponent<CanvasGroup>();
 
         var progress = pages[2].gameObject.AddComponent<NotebookProgressPanel>().With("myPanel", pages[2]);
         foreach (var kind in new[] { "Lore", "Riddles", "Memoirs", "Jam", "Scents", "Biographies" })

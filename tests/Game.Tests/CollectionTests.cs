@@ -120,23 +120,21 @@ namespace Game.Tests
             EngineLoop.RunFrames(5);
         }
 
-        // J37: a journal entry pops a toast; the objectives key opens the notebook on the journal page listing it;
-        // the notebook key closes it.
+        // J37: an objective given (as the story's q tag gives it) pops a toast; the objectives key opens the notebook on the
+        // Objectives page, which shows it; the notebook key closes it.
         [Fact]
-        public void NotebookKeysOpenTheJournalPageAndClose()
+        public void NotebookKeysOpenTheObjectivesPageAndClose()
         {
             LoadLevel();
             var notebook = Singleton<NotebookManager>.instance;
-            var journal = notebook.panels.panels[1].GetComponent<JournalGUIManager>();
-
-            Singleton<JournalManager>.instance.NewEntry("Find the owl in the old mill.", "New journal entry");
+            Singleton<ObjectiveManager>.instance.AddObjective("", "101|Find the owl in the old mill", "New objective");
             EngineLoop.RunFrames(3);
             Assert.Equal(1, notebook.toastAnimator.GetInteger("PopupStack"));
 
             Press("ToggleObjectivesPanel");
             Assert.Equal(1f, notebook.mainCanvasGroup.alpha);
             Assert.True(notebook.panels.IsPanelActive("ObjectivesPanel"));
-            Assert.Equal("Find the owl in the old mill.", journal.entryHolder.transform.GetChild(0).GetComponent<TMPro.TMP_Text>().text);
+            Assert.Contains("[Objective Text] Find the owl in the old mill", UIScreen.ActiveTexts());
             Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
 
             Press("ToggleNotebook");
