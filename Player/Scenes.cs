@@ -1,6 +1,7 @@
 // The build's scenes as the host's builders: each creates the scene's objects, adds the game's components
 // and sets their serialized fields, as Unity does when it loads the scene. No game logic lives here.
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using DarkTonic.MasterAudio;
 using UnityEngine;
@@ -164,7 +165,7 @@ public static class Scenes
         Wired(Add<LevelSaveManager>("LevelSaveManager", root)).With("myLevelData", new[] { new LevelData { name = "Hilltop Camp", sceneName = Level } });
         Wired(Add<SaveManager>("SaveManager", root)).startingScene = Level;
         PauseMenu(root);
-        Wired(Add<DialogManager>("DialogManager", root));
+        Dialog(root);
         Wired(Add<MailBag>("MailBag", root));
         Wired(Add<ContainerInventory>("ContainerInventory", root));
         Wired(Add<GameSaveManager>("GameSaveManager", root));
@@ -220,6 +221,35 @@ public static class Scenes
         settings.gameObject.SetActive(false);
         panels.panels = new[] { main, settings };
         Wired(pause);
+    }
+
+    // The dialog box (the animator's object) with the speakers' names and portraits, the line and the responses; a response is
+    // the game's DialogChoice on a button. The level's story is Player/Dialog/HilltopCamp.json, in the Ink stand-in's format.
+    static void Dialog(Transform root)
+    {
+        var dialog = Add<DialogManager>("DialogManager", root);
+        dialog.With("sceneInkAssociations", new List<SceneInkDialogAssociation> { new SceneInkDialogAssociation { scene = Level,
+            defaultInk = new TextAsset(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Dialog", "HilltopCamp.json"))) } });
+        var box = dialog.dialogAnimator = Add<Animator>("Dialog Box", dialog.transform);
+        dialog.nPCLabel = Label("NPC Name", box.transform);
+        dialog.nPCPortrait = Add<Image>("NPC Portrait", box.transform);
+        dialog.pCLabel = Label("PC Name", box.transform);
+        dialog.pCPortrait = Add<Image>("PC Portrait", box.transform);
+        dialog.message = Label("Message", box.transform);
+        dialog.pCResponse = Add<GridLayoutGroup>("Responses", box.transform);
+        var prefabs = new GameObject("Dialog Prefabs");
+        prefabs.transform.SetParent(dialog.transform, false);
+        prefabs.SetActive(false);
+        dialog.choicePrefab = Choice("Response", prefabs.transform);
+        dialog.mvpChoicePrefab = Choice("MVP Response", prefabs.transform);
+        Wired(dialog);
+    }
+
+    static GameObject Choice(string name, Transform parent)
+    {
+        var button = MenuButton(name, parent, "");
+        button.gameObject.AddComponent<DialogChoice>().choiceText = button.GetComponentInChildren<Text>(true);
+        return button.gameObject;
     }
 
     // The notebook: a canvas group holding a tab (the toggle the manager selects) and a page per NotebookPanel, each page
@@ -359,6 +389,17 @@ public static class Scenes
         checkpoint.size = new Vector3(4f, 2f, 1f);
         checkpoint.transform.position = new Vector3(0f, 1f, 3f);
         checkpoint.gameObject.AddComponent<TriggerCheckpoint>();
+
+        // The camp's lookout: walking on past the checkpoint starts the level's story at its chapter; its narrated lines show as subtitles.
+        var talk = Add<BoxCollider>("Lookout Dialog");
+        talk.isTrigger = true;
+        talk.size = new Vector3(4f, 2f, 1f);
+        talk.transform.position = new Vector3(0f, 1f, 6f);
+        talk.gameObject.AddComponent<DialogTrigger>().With("inkChapter", "Lookout").removeOnTrigger = true;
+        var subtitles = Add<SubtitleManager>("SubtitleManager", Add<Canvas>("Subtitles").transform);
+        subtitles.subtitleBackground = Add<Image>("Subtitle Background", subtitles.transform);
+        subtitles.subtitleBackground.gameObject.SetActive(false);
+        subtitles.subtitleText = Label("Subtitle", subtitles.transform);
 
         // Both scouts, each as the playable character and as the refugee who follows when the other one is chosen.
         var selector = Add<CharacterSelector>("Character Selector");

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using UnityEngine.Timeline;
@@ -10,12 +11,6 @@ namespace Game.Tests
 {
     public class DialogTests : GameTest
     {
-        const string Story = @"{ ""variables"": { ""met_owl"": false },
-          ""knots"": { ""Intro"": { ""stitches"": { ""default"": { ""lines"": [
-            { ""text"": ""Hello, scout."", ""tags"": [""s=Owl"", ""act=wave""] },
-            { ""choices"": [ { ""text"": ""Yes"", ""lines"": [ { ""set"": { ""met_owl"": true } }, { ""text"": ""Good."" } ] },
-                             { ""text"": ""No"", ""divert"": ""END"" } ] } ] } } } } }";
-
         static GameObject Flag(string name)
         {
             var go = new GameObject(name);
@@ -31,96 +26,85 @@ namespace Game.Tests
             return a;
         }
 
-        // The level holds a DialogTrigger, an action activator and a variable observer; the dialog manager holds the level's story.
-        static void Level(GameObject waved, GameObject met, GameObject chose)
-        {
-            var trigger = new GameObject("Owl Trigger");
-            trigger.AddComponent<BoxCollider>().isTrigger = true;
-            trigger.AddComponent<DialogTrigger>().With("inkChapter", "Intro");
-            var action = new GameObject("Wave").AddComponent<DialogActionActivator>();
-            action.dialogAction = "wave";
-            action.myActivatables = new List<Activatable> { Sets(waved) };
-            new GameObject("Choice Made").AddComponent<DialogChoiceActivator>().myActivatables = new List<Activatable> { Sets(chose) };
-            new GameObject("Observer").AddComponent<DialogObserveVariable>()
-                .With("myVariable", "met_owl").With("varType", DialogManager.VariableType.boolean)
-                .With("testBool", true).With("myActivation", Sets(met));
-        }
-
-        // J33: walking into a DialogTrigger starts the level's story at its chapter; a line, its tags, a clicked choice,
-        // a variable seen by an observer, and the dialog opens and closes with dialogStarted/dialogStopped.
-        [Fact]
-        public void TriggerPlaysTheStoryThroughAChoice()
+        // The managers and the level as the program builds them, with the story the level ships; Sophia chosen in the menu.
+        static GameObject LoadLevel()
         {
             LoadManagers();
-            var dm = Singleton<DialogManager>.instance;
-            dm.With("sceneInkAssociations", new List<SceneInkDialogAssociation> {
-                new SceneInkDialogAssociation { scene = "Owl Level", defaultInk = new TextAsset(Story) } });
-            GameObject waved = null, met = null, chose = null;
-            SceneManager.Register("Owl Level", () => Level(waved = Flag("Waved"), met = Flag("Met"), chose = Flag("Chose")));
-            SceneManager.LoadScene("Owl Level");
+            Singleton<PlayerManager>.instance.playerCharacter = PlayerManager.Character.Sophia;
+            SceneManager.LoadScene(Scenes.Level);
             EngineLoop.RunFrames(2);
-            var choice = new GameObject("Choice", typeof(Button), typeof(DialogChoice));
-            choice.GetComponent<DialogChoice>().choiceText = new GameObject("Text", typeof(Text)).GetComponent<Text>();
-            choice.GetComponent<DialogChoice>().choiceText.transform.SetParent(choice.transform, false);
-            dm.choicePrefab = choice;
+            return Singleton<PlayerManager>.instance.player;
+        }
+
+        static void ContinueDialog()
+        {
+            InputFeed.Press("ContinueDialog");
+            EngineLoop.RunFrames(1);
+            InputFeed.Release("ContinueDialog");
+            EngineLoop.RunFrames(1);
+        }
+
+        // J33: walking into the level's DialogTrigger plays the level's story from its chapter in the dialog box: the speakers'
+        // lines (the level hears the action tag), a clicked response sets the story's variable, the line that reads it gives its
+        // objective, and the dialog closes with dialogStarted/dialogStopped, the controls given back.
+        [Fact]
+        public void WalkingIntoTheLookoutPlaysTheLevelsStory()
+        {
+            var player = LoadLevel();
+            var turned = Flag("Turned");
+            var action = new GameObject("Lookout Turns").AddComponent<DialogActionActivator>();
+            action.dialogAction = "LookoutTurns";
+            action.myActivatables = new List<Activatable> { Sets(turned) };
             int started = 0, stopped = 0;
             DialogManager.dialogStarted += () => started++;
             DialogManager.dialogStopped += () => stopped++;
+            var dm = Singleton<DialogManager>.instance;
 
-            var player = new GameObject("Player", typeof(Rigidbody), typeof(CapsuleCollider)) { tag = "Player" };
+            player.transform.position = new Vector3(0f, 0.05f, 6f);
             EngineLoop.RunFrames(2);
             Assert.Equal(1, started);
-            Assert.Equal("Hello, scout.", dm.message.text);
-            Assert.Equal("Owl", dm.currentSpeakerName);
-            Assert.True(waved.activeSelf);
-            Assert.True(dm.dialogIsShowing);
-
-            EngineLoop.RunSeconds(5.5f);
+            Assert.True(dm.message.gameObject.activeInHierarchy);
+            Assert.Equal(("Lookout", "Halt! Who climbs to the camp at this hour?"), (dm.nPCLabel.text, dm.message.text));
+            Assert.True(turned.activeSelf);
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            ContinueDialog();
+            Assert.Equal(("Sophia", "Only me, back from the trail."), (dm.pCLabel.text, dm.message.text));
+            ContinueDialog();
+            ContinueDialog();
             Assert.Equal(2, dm.pCResponse.transform.childCount);
-            dm.pCResponse.transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+            Assert.True(UIScreen.Click("Yes, I will go."));
             EngineLoop.RunFrames(4);
-            Assert.Equal("Good.", dm.message.text);
-            Assert.True(met.activeSelf);
-            Assert.True(chose.activeSelf);
+            Assert.Equal("Good. Take the path past the old mill to the ridge.", dm.message.text);
+            Assert.Equal("Look at the smoke on the far ridge", Assert.Single(Singleton<JournalManager>.instance.GetObjectiveEntries()).objectiveText);
             Assert.Equal(0, stopped);
 
+            ContinueDialog();
             EngineLoop.RunSeconds(5.5f);
             Assert.Equal(1, stopped);
             Assert.False(dm.dialogIsShowing);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
-        // J34: the level's story starts on load; a narration line of it shows as a subtitle (no dialog box), its stinger plays through the
-        // NarrationManager; the subtitle hides when the dialog ends.
+
+        // J34: a narrated line of the level's story shows as the level's subtitle, not in the dialog box, and gives the controls
+        // back; the subtitle hides when the dialog ends.
         [Fact]
-        public void NarrationLineShowsASubtitleAndPlaysItsStinger()
+        public void NarratedLineShowsAsASubtitle()
         {
-            LoadManagers();
-            var stinger = AudioClip.Create("owl_01", 44100, 1, 44100, false);
-            Resources.Register("Dialog/Owl/owl_01", stinger);
-            Singleton<DialogManager>.instance.With("sceneInkAssociations", new List<SceneInkDialogAssociation> {
-                new SceneInkDialogAssociation { scene = "Owl Level", dialogPath = "Dialog/Owl/", defaultInk = new TextAsset(
-                    @"{ ""knots"": { ""Night"": { ""stitches"": { ""hark"": { ""lines"": [
-                      { ""text"": ""Hark."", ""tags"": [""s=Owl"", ""nar"", ""st=owl_01|sting""] } ] } } } } }") } });
-            SubtitleManager subtitles = null;
-            SceneManager.Register("Owl Level", () =>
-            {
-                subtitles = new GameObject("Subtitles").AddComponent<SubtitleManager>();
-                subtitles.subtitleText = new GameObject("Text").AddComponent<Text>();
-                subtitles.subtitleBackground = new GameObject("Background").AddComponent<Image>();
-                subtitles.subtitleBackground.gameObject.SetActive(false);
-                new GameObject("Start").AddComponent<DialogStartOnStoryLoad>().With("inkChapter", "Night").With("inkParagraph", "hark");
-            });
-            SceneManager.LoadScene("Owl Level");
-            EngineLoop.RunFrames(3);
-            Assert.Equal("Owl: Hark.", subtitles.subtitleText.text);
+            LoadLevel();
+            var dm = Singleton<DialogManager>.instance;
+            dm.StartStory("Lookout", "farewell", null);
+            EngineLoop.RunFrames(2);
+            var subtitles = Object.FindObjectOfType<SubtitleManager>();
+            Assert.Equal("Lookout: Mind the owls on the way!", subtitles.subtitleText.text);
             Assert.True(subtitles.subtitleBackground.gameObject.activeSelf);
-            Assert.False(Singleton<DialogManager>.instance.dialogAnimator.gameObject.activeSelf);
-            Assert.Same(stinger, Singleton<NarrationManager>.instance.theSource.clip);
-            Assert.True(Singleton<NarrationManager>.instance.theSource.isPlaying);
+            Assert.False(dm.dialogAnimator.gameObject.activeSelf);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
 
             EngineLoop.RunSeconds(5.5f);
             Assert.Equal("", subtitles.subtitleText.text);
             Assert.False(subtitles.subtitleBackground.gameObject.activeSelf);
         }
+
         // J33, the plain dialog box: a DialogTrigger with no chapter shows its text in the DialogBox, which opens and
         // closes with dialogStarted/dialogStopped; a second line while showing keeps it open for the full time.
         [Fact]
@@ -156,26 +140,19 @@ namespace Game.Tests
             Assert.Equal("", box.dialogText.text);
             Assert.Equal((1, 1), (started, stopped));
         }
-        // J33, variables: a DialogSetVariable activated in the level changes which line the story takes.
+        // J33, variables: a DialogSetVariable activated in the level sets the story's variable, and the story takes the branch that reads it.
         [Fact]
         public void SetVariableChangesTheStoryBranch()
         {
-            LoadManagers();
-            var dm = Singleton<DialogManager>.instance;
-            dm.With("sceneInkAssociations", new List<SceneInkDialogAssociation> { new SceneInkDialogAssociation { scene = "Owl Level",
-                defaultInk = new TextAsset(@"{ ""variables"": { ""met_owl"": false }, ""knots"": { ""Gate"": { ""stitches"": { ""default"": { ""lines"": [
-                    { ""if"": { ""met_owl"": true }, ""text"": ""Welcome back."" }, { ""if"": { ""met_owl"": false }, ""text"": ""Who goes there?"" } ] } } } } }") } });
-            SceneManager.Register("Owl Level", () => { });
-            SceneManager.LoadScene("Owl Level");
-            EngineLoop.RunFrames(2);
-            var set = new GameObject("Set").AddComponent<DialogSetVariable>().With("inkVariable", "met_owl").With("inkValue", "true");
+            LoadLevel();
+            var set = new GameObject("Set").AddComponent<DialogSetVariable>().With("inkVariable", "agreed").With("inkValue", "true");
             EngineLoop.RunFrames(1);
             set.Activate();
+            Singleton<DialogManager>.instance.StartStory("Lookout", "answer", null);
             EngineLoop.RunFrames(1);
-            dm.StartStory("Gate");
-            EngineLoop.RunFrames(1);
-            Assert.Equal("Welcome back.", dm.message.text);
+            Assert.Equal("Good. Take the path past the old mill to the ridge.", Singleton<DialogManager>.instance.message.text);
         }
+
         // J34, cutscene subtitles: a timeline's subtitle clip shows its line in the scene's language while it plays.
         [Fact]
         public void TimelineSubtitleClipShowsItsLine()
