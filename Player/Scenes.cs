@@ -134,7 +134,7 @@ public static class Scenes
         Wired(Add<UIManager>("UIManager", root));
         Wired(Add<CursorManager>("CursorManager", root));
         Wired(Add<ControlManager>("ControlManager", root));
-        Wired(Add<ControlLookupManager>("ControlLookupManager", root));
+        ControlLookup(Wired(Add<ControlLookupManager>("ControlLookupManager", root)));
         var inventory = Wired(Add<PlayerInventory>("PlayerInventory", root));
         Notebook(root).playerInv = inventory;
         Wired(Add<JournalManager>("JournalManager", root));
@@ -156,9 +156,9 @@ public static class Scenes
         Wired(Add<ProgressionManager>("ProgressionManager", root));
         Wired(Add<PlayerDocumentManager>("PlayerDocumentManager", root));
         Wired(Add<PlayerAIGroupManager>("PlayerAIGroupManager", root));
-        Wired(Add<AchievementManager>("AchievementManager", root));
+        Wired(Add<AchievementManager>("AchievementManager", root)).NPCsHit = NPCsToHit();
         Wired(Add<RankManager>("RankManager", root));
-        Wired(Add<ScentManager>("ScentManager", root));
+        Scents(Wired(Add<ScentManager>("ScentManager", root)));
         Wired(Add<AITargetManager>("AITargetManager", root));
         Wired(Add<AISquawkManager>("AISquawkManager", root));
         Wired(Add<LevelSaveManager>("LevelSaveManager", root)).With("myLevelData", new[] { new LevelData { name = "Hilltop Camp", sceneName = Level } });
@@ -166,7 +166,7 @@ public static class Scenes
         PauseMenu(root);
         Wired(Add<DialogManager>("DialogManager", root));
         Wired(Add<MailBag>("MailBag", root));
-        Wired(Add<ContainerInventory>("ContainerInventory", root));
+        Wired(ContainerMenu(Add<ContainerInventory>("ContainerInventory", root)));
         Wired(Add<GameSaveManager>("GameSaveManager", root));
         Wired(Add<AnalyticsManager>("AnalyticsManager", root));
         Wired(Add<FootStepManager>("FootStepManager", root));
@@ -185,6 +185,86 @@ public static class Scenes
                 sophiaStartSound = "Sophia_Freezing", liamStartSound = "Liam_Freezing", finishedSound = "Player_Death",
             });
         death.deathCamera.gameObject.AddComponent<DeathCamera>().deathCamera = death.deathCamera;
+    }
+
+    // The prompts' key names, looked up by the names KeybindsManager gives the bound controls (spaces dropped): every
+    // key and mouse button a key can be bound to, and the pad controls that the actions use, after the pad scheme's name.
+    static void ControlLookup(ControlLookupManager lookup)
+    {
+        var table = new List<ControlBinding>();
+        void Entry(string input, string name) { table.Add(new ControlBinding(new List<string> { input.Replace(" ", "") }, name) { shortName = name }); }
+        for (char c = 'A'; c <= 'Z'; c++) Entry(c.ToString(), c.ToString());
+        for (char c = '0'; c <= '9'; c++) Entry(c.ToString(), c.ToString());
+        foreach (var key in new[] { "Space", "Enter", "Escape", "Tab", "Backspace", "Left Shift", "Right Shift", "Left Ctrl", "Right Ctrl",
+            "Left Alt", "Right Alt", "Caps Lock", "Period", "Comma", "Slash", "Backslash", "Semicolon", "Quote", "Backquote", "Minus",
+            "Equals", "Left Bracket", "Right Bracket", "Up Arrow", "Down Arrow", "Left Arrow", "Right Arrow", "Left Button",
+            "Right Button", "Middle Button" })
+            Entry(key, key);
+        var pad = new[] { "Left Stick/X:Left Stick:Left Stick", "Left Stick/Y:Left Stick:Left Stick", "Left Stick Press:LS:L3",
+            "Left Shoulder:LB:L1", "Right Shoulder:RB:R1", "Left Trigger:LT:L2", "Right Trigger:RT:R2" };
+        foreach (var control in pad)
+        {
+            var names = control.Split(':');
+            Entry("Xbox" + names[0], names[1]);
+            Entry("PS4" + names[0], names[2]);
+        }
+        lookup.With("bindingMaps", table);
+    }
+
+    // One entry for each scent, unknown until the scout learns it, with the serializer's default notes.
+    static void Scents(ScentManager scents)
+    {
+        scents.scentTypeNotes = new List<ScentManager.ScentObjectData>();
+        foreach (ScentManager.ScentObjectType type in System.Enum.GetValues(typeof(ScentManager.ScentObjectType)))
+            scents.scentTypeNotes.Add(new ScentManager.ScentObjectData { name = type.ToString(), myType = type,
+                highNote = new ScentManager.NoteData(), midNote = new ScentManager.NoteData(), lowNote = new ScentManager.NoteData() });
+    }
+
+    // The steps of Slingshot_Shenanigans: the nine refugees that the code names.
+    static List<MultiStepAchievement.Step> NPCsToHit()
+    {
+        var steps = new List<MultiStepAchievement.Step>();
+        foreach (var npc in new[] { "Coyle", "Fraybie", "Laban", "Robin", "Rootsworth", "Tussa", "Ichabod", "Belladora", "Dorabella" })
+            steps.Add(new MultiStepAchievement.Step(npc));
+        return steps;
+    }
+
+    // A page of a menu, hidden until its panel manager shows it.
+    static Panel Page(string name, Transform parent)
+    {
+        var page = new GameObject(name);
+        page.transform.SetParent(parent, false);
+        page.SetActive(false);
+        return page.AddComponent<Panel>();
+    }
+
+    // The container menu: a page listing the opened container's items and one listing the player's, each an ItemList of
+    // the game's ItemListing entries; the contents page has the take-all button, and both switch over and close.
+    static ContainerInventory ContainerMenu(ContainerInventory containers)
+    {
+        containers.myMainObject = Add<Canvas>("Container Menu", containers.transform).gameObject;
+        containers.myMainObject.SetActive(false);
+        var pages = containers.myPanelManager = containers.myMainObject.AddComponent<PanelManager>();
+        var entries = new GameObject("Entry Prefabs");
+        entries.transform.SetParent(containers.transform, false);
+        entries.SetActive(false);
+        Panel ListPage(string name, string other, out ItemList list)
+        {
+            var page = Page(name, pages.transform);
+            list = Add<ItemList>(name + " List", page.transform);
+            var entry = MenuButton(name + " Entry", entries.transform, "");
+            var listing = entry.gameObject.AddComponent<ItemListing>();
+            listing.itemNameLabel = entry.GetComponentInChildren<Text>(true);
+            listing.myButtonSelectable = entry;
+            list.itemListingPrefab = entry.gameObject;
+            MenuButton(other, page.transform, other).onClick.AddListener(containers.SwitchContainerMode);
+            MenuButton("Close", page.transform, "Close").onClick.AddListener(list.CloseContainer);
+            return page;
+        }
+        var contents = ListPage(containers.containerContentsPanelName = "Container Contents", "Put Items", out containers.containerContentsItemList);
+        pages.panels = new[] { contents, ListPage(containers.playerContainerPanelName = "Player Items", "Container Items", out containers.playerContainerItemList) };
+        MenuButton("Take All", contents.transform, "Take All").onClick.AddListener(containers.containerContentsItemList.TakeAllItems);
+        return containers;
     }
 
     // The pause menu: a root panel with the pause buttons and a settings panel, shown by PauseManager over any pausable scene.

@@ -20,7 +20,8 @@ namespace Game.Tests
             return GameObject.FindWithTag("Player");
         }
 
-        // J35: the player opens a container, takes all (the panel's button), closes it; an activatable takes an item back.
+        // J35: the player opens a container: its menu lists the items; the menu's Take All button moves them to the player's
+        // inventory and closes it; an activatable takes an item back.
         [Fact]
         public void ContainerItemsGoToThePlayerInventory()
         {
@@ -35,12 +36,12 @@ namespace Game.Tests
 
             chest.Interact(player);
             Assert.True(chest.open);
-            Assert.True(containers.myMainObject.activeSelf);
-            Assert.True(containers.TakeAllItems());
+            var listed = containers.containerContentsItemList.GetComponentsInChildren<ItemListing>();
+            Assert.Equal(new[] { "Berries", "Key" }, System.Array.ConvertAll(listed, l => l.itemNameLabel.text));
+            Assert.True(UIScreen.Click("Take All"));
             Assert.True(chest.IsEmpty());
             Assert.Equal(2, inventory.playerFood);
             Assert.Equal("Key", Assert.Single(inventory.playerInventory).name);
-            containers.CloseContainer();
             Assert.False(containers.myMainObject.activeSelf);
 
             var takeKey = new GameObject("Take Key").AddComponent<AddRemoveItemsPlayer>();
@@ -222,6 +223,21 @@ namespace Game.Tests
             achievements.IncrementStatValue(TrackedStat.Stat.boats_destroyed, 30);
             var stats = (List<TrackedStat>)SerializedFields.Get(achievements, "trackedStats");
             Assert.Equal(40, stats.Find(t => t.stat == TrackedStat.Stat.boats_destroyed).intValue);
+        }
+
+        // J39, slingshot hits: each refugee that the achievement names, hit (as a thrown stone's hit reports it), is a step of
+        // Slingshot_Shenanigans; a hit on anyone else counts for nothing; the ninth named refugee hit unlocks it.
+        [Fact]
+        public void HittingEveryNamedRefugeeWithTheSlingshotUnlocksItsAchievement()
+        {
+            LoadLevel();
+            var achievements = Singleton<AchievementManager>.instance;
+            var named = new[] { "Coyle", "Fraybie", "Laban", "Robin", "Rootsworth", "Tussa", "Ichabod", "Belladora" };
+            foreach (var npc in named) achievements.NPCHitWithSlingshot(npc);
+            achievements.NPCHitWithSlingshot("Sophia");
+            Assert.False(achievements.GetAchievementStatus(Achievement.Type.Slingshot_Shenanigans));
+            achievements.NPCHitWithSlingshot("Dorabella");
+            Assert.True(achievements.GetAchievementStatus(Achievement.Type.Slingshot_Shenanigans));
         }
 
         static PickupJam Jam(int id)

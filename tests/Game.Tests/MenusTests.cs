@@ -142,10 +142,6 @@ namespace Game.Tests
         public void PromptsNameTheKeyAndHiddenIconsWaitForEveryHider()
         {
             LoadManagers();
-            ControlLookupManager.instance.With("bindingMaps", new List<ControlBinding>
-            {
-                new ControlBinding { name = "E", shortName = "[E]", inputs = new List<string> { "E" }, osxInputs = new List<string>() },
-            });
             var hud = new GameObject("Prompt");
             var display = hud.AddComponent<DynamicPromptDisplay>();
             display.displayRoot = new GameObject("Prompt Root");
@@ -159,7 +155,7 @@ namespace Game.Tests
             Assert.False(display.displayRoot.activeSelf);
             show.Activate();
             Assert.True(display.displayRoot.activeSelf);
-            Assert.Equal("Press [E] to open", display.promptText.text);
+            Assert.Equal("Press E to open", display.promptText.text);
             hidePrompt.Activate();
             Assert.False(display.displayRoot.activeSelf);
 

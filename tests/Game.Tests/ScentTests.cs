@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -23,42 +25,44 @@ namespace Game.Tests
             return player;
         }
 
-        // J24: the player walks into a scent source's trigger: the close scent shows, the far one stops, the scent is learned once.
+        // J24: the level's scout walks through a scent source's trigger: the close scent shows, the far one stops, the scent
+        // is learned once (walking back through it learns nothing new) and the scent manager saves it as known.
         [Fact]
         public void WalkingIntoAScentLearnsIt()
         {
             LoadManagers();
+            SceneManager.LoadScene(Scenes.Level);
+            EngineLoop.RunFrames(2);
+            var scout = GameObject.FindWithTag("Player");
             var scents = ScentManager.instance;
-            scents.scentTypeNotes = new List<ScentManager.ScentObjectData> {
-                new ScentManager.ScentObjectData { myType = ScentManager.ScentObjectType.Cheese } };
             var learned = new List<ScentManager.ScentObjectType>();
             ScentManager.ScentLearned onLearned = t => learned.Add(t);
             ScentManager.scentLearned += onLearned;
             try
             {
                 var source = new GameObject("Cheese");
+                source.transform.position = scout.transform.position + new Vector3(0f, 0.3f, 1.5f);
                 source.AddComponent<SphereCollider>().isTrigger = true;
-                source.GetComponent<SphereCollider>().radius = 2f;
+                source.GetComponent<SphereCollider>().radius = 0.5f;
                 var emitter = source.AddComponent<ScentEmitter>();
                 emitter.myScentType = ScentManager.ScentObjectType.Cheese;
                 emitter.myFarParticleSystem = new GameObject("Far").AddComponent<ParticleSystem>();
                 emitter.myCloseParticleSystem = new GameObject("Close").AddComponent<ParticleSystem>();
-                var player = MakePlayer(new Vector3(10f, 0f, 0f));
                 EngineLoop.RunFrames(3);
                 Assert.False(scents.ScentKnown(ScentManager.ScentObjectType.Cheese));
-                Assert.False(emitter.myCloseParticleSystem.emission.enabled);
 
-                player.transform.position = Vector3.zero;
-                EngineLoop.RunFrames(3);
+                InputFeed.SetValue("MoveVertical", 1f);
+                EngineLoop.RunSeconds(0.7f);
                 Assert.True(scents.ScentKnown(ScentManager.ScentObjectType.Cheese));
                 Assert.True(emitter.myCloseParticleSystem.emission.enabled);
                 Assert.False(emitter.myFarParticleSystem.emission.enabled);
-
-                player.transform.position = new Vector3(10f, 0f, 0f);
-                EngineLoop.RunFrames(3);
-                player.transform.position = Vector3.zero;
-                EngineLoop.RunFrames(3);
+                EngineLoop.RunSeconds(1.5f);
+                InputFeed.SetValue("MoveVertical", -1f);
+                EngineLoop.RunSeconds(2.5f);
+                InputFeed.SetValue("MoveVertical", 0f);
+                Assert.True(scout.transform.position.z < source.transform.position.z - 1f, "z " + scout.transform.position.z);
                 Assert.Equal(new[] { ScentManager.ScentObjectType.Cheese }, learned);
+                Assert.Equal("1", scents.SaveMe()["KnownScentsCount"].Value);
                 AssertNoExceptions();
             }
             finally { ScentManager.scentLearned -= onLearned; }
