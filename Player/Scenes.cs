@@ -267,7 +267,7 @@ public static class Scenes
         return containers;
     }
 
-    // The pause menu: a root panel with the pause buttons and a settings panel, shown by PauseManager over any pausable scene.
+    // The pause menu: a root panel with the pause buttons and the settings pages, shown by PauseManager over any pausable scene.
     static void PauseMenu(Transform root)
     {
         var pause = Add<PauseManager>("PauseManager", root);
@@ -288,18 +288,113 @@ public static class Scenes
         pause.returnToMainMenuButton = toMenu.gameObject;
         pause.initialSelection = resume;
 
-        var settings = Add<Panel>("Settings Panel", panels.transform);
-        foreach (var type in new[] { SettingsManager.SettingType.ShowSubtitles, SettingsManager.SettingType.InvertMouseY })
-        {
-            var setting = Add<AutoLoadToggle>(type.ToString(), settings.transform);
-            setting.saveToggle = type;
-            setting.myToggle = setting.gameObject.AddComponent<Toggle>();
-            setting.myToggle.onValueChanged.AddListener(_ => setting.ChangeToggleSetting());
-        }
-        MenuButton("Back", settings.transform, "Back").onClick.AddListener(panels.Backtrace);
-        settings.gameObject.SetActive(false);
-        panels.panels = new[] { main, settings };
+        panels.panels = SettingsPages(panels, main);
         Wired(pause);
+    }
+
+    // The actions that the keybinds page rebinds: the move keys and every button action that KeybindsManager registers.
+    static readonly string[] Rebindable = { "MoveForward", "MoveBackward", "MoveLeft", "MoveRight", "Interact", "MobilityAction", "Jump",
+        "Dash", "ToggleDash", "Slingshot", "SlingshotCancelPull", "FireSlingshot", "ActiveScent", "DropFromLedge", "ClimbUpLedge",
+        "DescendToLedge", "ExitWayglass", "TogglePause", "ToggleNotebook", "ToggleMapPanel", "ToggleObjectivesPanel", "ToggleProgressPanel",
+        "ToggleDocumentsPanel", "ToggleScentsPanel", "ToggleBiographiesPanel", "NextNotebookTab", "PrevNotebookTab", "MenuConfirm",
+        "CloseMenu", "ContinueDialog", "SkipAllDialog", "MenuViewControls" };
+
+    static AutoLoadToggle SettingToggle(SettingsManager.SettingType type, Transform page)
+    {
+        var setting = Add<AutoLoadToggle>(type.ToString(), page);
+        setting.saveToggle = type;
+        setting.myToggle = setting.gameObject.AddComponent<Toggle>();
+        setting.myToggle.onValueChanged.AddListener(_ => setting.ChangeToggleSetting());
+        return setting;
+    }
+
+    // A settings dropdown, which the game's operator steps with the move keys while it is selected.
+    static T Choice<T>(string name, Transform page) where T : DropdownOperator
+    {
+        var choice = Add<T>(name, page);
+        choice.dropdownMenu = choice.gameObject.AddComponent<Dropdown>();
+        var selection = choice.gameObject.AddComponent<ButtonSelectionEvents>();
+        selection.onSelect.AddListener(choice.Selected);
+        selection.onDeselect.AddListener(choice.Deselected);
+        return choice;
+    }
+
+    // The settings panel opens the graphics, controls and keybinds pages. Each page's Apply button gives modalSettingsControl
+    // the page's apply action, which saves through the page's SaveSettings; its Reset Defaults button resets its category.
+    static Panel[] SettingsPages(BreadcrumbPanelManager panels, Panel main)
+    {
+        var settings = Page("Settings Panel", panels.transform);
+        var modal = settings.gameObject.AddComponent<modalSettingsControl>();
+        var graphics = Page("Graphics Panel", panels.transform);
+        var controls = Page("Controls Panel", panels.transform);
+        var keybinds = Page("Keybinds Panel", panels.transform);
+        var keybindCheck = keybinds.gameObject.AddComponent<CheckCurrentKeybinds>();
+        MenuButton("Graphics", settings.transform, "Graphics").onClick.AddListener(() => panels.LoadPanel(graphics.name));
+        MenuButton("Controls", settings.transform, "Controls").onClick.AddListener(() => panels.LoadPanel(controls.name));
+        var toKeybinds = MenuButton("Keybinds", settings.transform, "Keybinds");
+        toKeybinds.onClick.AddListener(keybindCheck.VerifyKeybinds);
+        toKeybinds.onClick.AddListener(() => panels.LoadPanel(keybinds.name));
+        MenuButton("Back", settings.transform, "Back").onClick.AddListener(panels.Backtrace);
+
+        var video = graphics.gameObject.AddComponent<GraphicsPanel>();
+        modal.videoPanelSave = graphics.gameObject.AddComponent<SaveSettings>();
+        video.resDD = Choice<ResolutionDropdown>("Resolution", graphics.transform);
+        video.qualDD = Choice<QualityDropdown>("Quality", graphics.transform);
+        // The FPS cap: 30, 60 or none; it starts at the default 60.
+        video.fpsSlider = Add<Slider>("FPS Cap", graphics.transform).With("m_MaxValue", 2f).With("m_WholeNumbers", true);
+        video.fpsSlider.value = 1f;
+        video.fsToggle = Add<FullScreenToggle>("Full Screen", graphics.transform);
+        video.fsToggle.resDropdown = video.resDD;
+        video.fsToggle.myToggle = video.fsToggle.gameObject.AddComponent<Toggle>();
+        video.fsToggle.myToggle.isOn = true;
+        video.fsToggle.myToggle.onValueChanged.AddListener(_ => video.fsToggle.Toggled());
+        video.vsToggle = Add<VSyncToggle>("VSync", graphics.transform);
+        video.vsToggle.myToggle = video.vsToggle.gameObject.AddComponent<Toggle>();
+        foreach (var type in new[] { SettingsManager.SettingType.GodRaysEnabled, SettingsManager.SettingType.PostProcessingEnabled,
+            SettingsManager.SettingType.AmbientOcclusionEnabled, SettingsManager.SettingType.ColorGrating })
+            SettingToggle(type, graphics.transform);
+
+        modal.controlPanelSave = controls.gameObject.AddComponent<SaveSettings>();
+        foreach (var type in new[] { SettingsManager.SettingType.InvertMouseY, SettingsManager.SettingType.InvertMouseX,
+            SettingsManager.SettingType.ShowSubtitles, SettingsManager.SettingType.ControlTooltips })
+            SettingToggle(type, controls.transform);
+        var schemes = Add<ControllerSchemeSelector>("Controller Scheme", controls.transform);
+        schemes.schemeNameLabel = Add<TMPro.TextMeshProUGUI>("Controller Scheme Name", schemes.transform);
+        foreach (var scheme in new[] { "Default", "Shortcut", "Boomerang", "Hyper" })
+            schemes.schemeDisplays.Add(Add<Image>(scheme, schemes.transform).gameObject);
+        // The controls overview: the key of each of the scout's main actions.
+        foreach (var action in new[] { "Jump", "Interact", "Dash", "ActiveScent", "Slingshot" })
+        {
+            var prompt = Add<DynamicButtonPromptLabel>(action, controls.transform);
+            prompt.label = prompt.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+            prompt.buttonName = action;
+        }
+
+        modal.keybindPanelSave = keybinds.gameObject.AddComponent<SaveSettings>();
+        var cover = Page("Rebind Cover", keybinds.transform);
+        Label("Rebind Prompt", cover.transform, "Press a key");
+        foreach (var action in Rebindable)
+        {
+            var row = Add<Button>(action, keybinds.transform);
+            row.gameObject.AddComponent<Image>();
+            var rebind = row.gameObject.AddComponent<RebindKeyButton>();
+            rebind.keyName = action;
+            rebind.myLabel = Label(action + " Key", row.transform);
+            rebind.rebindCover = cover;
+            row.onClick.AddListener(rebind.Rebind);
+        }
+
+        foreach (var (page, apply, category) in new[] { (graphics, "applyVideo", ResetDefaultsButton.SettingsCategory.Graphics),
+            (controls, "applyControls", ResetDefaultsButton.SettingsCategory.Controls), (keybinds, "applyKeybinds", ResetDefaultsButton.SettingsCategory.Keybinds) })
+        {
+            MenuButton("Apply", page.transform, "Apply").onClick.AddListener(() => modal.inputModalAction(apply));
+            var reset = MenuButton("Reset Defaults", page.transform, "Reset Defaults");
+            var defaults = reset.gameObject.AddComponent<ResetDefaultsButton>();
+            defaults.mySettingsCategory = category;
+            reset.onClick.AddListener(defaults.UseMe);
+            MenuButton("Back", page.transform, "Back").onClick.AddListener(panels.Backtrace);
+        }
+        return new[] { main, settings, graphics, controls, keybinds };
     }
 
     // The notebook: a canvas group holding a tab (the toggle the manager selects) and a page per NotebookPanel, each page

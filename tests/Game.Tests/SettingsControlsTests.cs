@@ -9,67 +9,51 @@ namespace Game.Tests
 {
     public class SettingsControlsTests : GameTest
     {
-        static T Widget<T>(string name, Transform parent) where T : Component
+        // A page of the pause menu's settings, reached as the player does: the pause key, then the Settings and page buttons.
+        static void OpenSettingsPage(string page)
         {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
-        }
-
-        // The options menu's graphics page as the scene holds it: its dropdowns, slider and toggles, and an Apply button.
-        static GraphicsPanel GraphicsPage(out Button apply)
-        {
-            var panel = new GameObject("Graphics Panel").AddComponent<GraphicsPanel>();
-            panel.resDD = Widget<ResolutionDropdown>("Resolution", panel.transform);
-            panel.resDD.dropdownMenu = panel.resDD.gameObject.AddComponent<Dropdown>();
-            panel.qualDD = Widget<QualityDropdown>("Quality", panel.transform);
-            panel.qualDD.dropdownMenu = panel.qualDD.gameObject.AddComponent<Dropdown>();
-            panel.fpsSlider = Widget<Slider>("FPS", panel.transform);
-            panel.fsToggle = Widget<FullScreenToggle>("Full Screen", panel.transform);
-            panel.fsToggle.myToggle = panel.fsToggle.gameObject.AddComponent<Toggle>();
-            panel.fsToggle.resDropdown = panel.resDD;
-            panel.vsToggle = Widget<VSyncToggle>("VSync", panel.transform);
-            panel.vsToggle.myToggle = panel.vsToggle.gameObject.AddComponent<Toggle>();
-            apply = Widget<Button>("Apply", panel.transform);
-            apply.onClick.AddListener(panel.ApplyGraphicsSettings);
+            EngineLoop.RunFrames(30); // SettingsManager loads the saved settings one a frame
+            InputFeed.Press("TogglePause");
+            EngineLoop.RunFrames(1);
+            InputFeed.Release("TogglePause");
+            EngineLoop.RunFrames(1);
+            Assert.True(UIScreen.Click("Settings"));
+            Assert.True(UIScreen.Click(page));
             EngineLoop.RunFrames(3);
-            return panel;
         }
 
-        // J9: graphics chosen on the panel are applied and saved; the page's "load previous" brings the saved values back
-        // over unsaved changes, and the Reset Defaults button puts the graphics defaults back and saves them.
+        static T Shown<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
+
+        // J9: on the graphics page a resolution, quality, FPS cap and v-sync chosen are applied and saved by Apply; the next
+        // run's page shows them again; Reset Defaults puts the graphics defaults back and saves them.
         [Fact]
         public void GraphicsSettingsAreAppliedSavedRestoredAndReset()
         {
             LoadManagers();
-            var panel = GraphicsPage(out var apply);
-            panel.resDD.dropdownMenu.value = 0;
-            panel.qualDD.dropdownMenu.value = 1;
-            panel.fpsSlider.value = 0f;
-            panel.vsToggle.myToggle.isOn = false;
-            apply.onClick.Invoke();
+            OpenSettingsPage("Graphics");
+            Shown<Dropdown>("Resolution").value = 0;
+            Shown<Dropdown>("Quality").value = 1;
+            Shown<Slider>("FPS Cap").value = 0f;
+            Assert.True(UIScreen.Click("VSync"));
+            Assert.True(UIScreen.Click("Apply"));
             EngineLoop.RunFrames(30);
             Assert.Equal(1280, Screen.width);
             Assert.Equal(1, QualitySettings.GetQualityLevel());
             Assert.Equal(30, Application.targetFrameRate);
 
-            var settings = SettingsManager.instance;
-            settings.ChangeSetting(SettingsManager.SettingType.QualitySetting, 3);
-            panel.gameObject.AddComponent<SaveSettings>().LoadPrevious();
-            EngineLoop.RunFrames(30);
-            Assert.Equal(1, settings.GetSetting(SettingsManager.SettingType.QualitySetting));
-            Assert.Equal(30, settings.GetSetting(SettingsManager.SettingType.MaxFPS));
-            Assert.Equal(1280, settings.GetSetting(SettingsManager.SettingType.DisplayResolutionHorizontal));
-            Assert.False(settings.GetSettingAsBool(SettingsManager.SettingType.VerticleSync));
+            EngineLoop.Reset();
+            LoadManagers();
+            OpenSettingsPage("Graphics");
+            var resolution = Shown<Dropdown>("Resolution");
+            Assert.Equal("1280 x 720", resolution.options[resolution.value].text);
+            Assert.Equal(1, Shown<Dropdown>("Quality").value);
+            Assert.False(Shown<Toggle>("VSync").isOn);
+            Assert.Contains("MaxFPS=\"30\"", PlayerPrefs.GetString("Settings"));
 
-            var reset = Widget<Button>("Reset Defaults", panel.transform);
-            var resetDefaults = reset.gameObject.AddComponent<ResetDefaultsButton>();
-            resetDefaults.mySettingsCategory = ResetDefaultsButton.SettingsCategory.Graphics;
-            reset.onClick.AddListener(resetDefaults.UseMe);
-            reset.onClick.Invoke();
+            Assert.True(UIScreen.Click("Reset Defaults"));
             EngineLoop.RunFrames(30);
             Assert.Contains("QualitySetting=\"4\"", PlayerPrefs.GetString("Settings"));
-            Assert.Contains("MaxFPS=\"60\"", PlayerPrefs.GetString("Settings"));
+            Assert.Contains("VerticleSync=\"1\"", PlayerPrefs.GetString("Settings"));
             // The stand-in's screen and quality outlive EngineLoop.Reset: put them back for the next test.
             Screen.SetResolution(1920, 1080, true);
             QualitySettings.SetQualityLevel(2);
@@ -77,27 +61,18 @@ namespace Game.Tests
             Application.targetFrameRate = -1;
         }
 
-        // J10: the controls page's rebind button takes the next key pressed for Interact, shows it, plays with it and
-        // saves it; a new session loads the saved keybind; a new game version's keybind check puts the defaults back.
+        // J10: the keybinds page's Interact button takes the next key pressed, shows it and plays with it; the next run's page
+        // and the controls page's prompt show it; a new game version's keybind check, as the page opens, puts the defaults back.
         [Fact]
         public void RebindingAKeyIsUsedSavedReloadedAndResetOnANewVersion()
         {
             LoadManagers();
-            var row = new GameObject("Rebind Interact");
-            row.SetActive(false);
-            var button = row.AddComponent<Button>();
-            var rebind = row.AddComponent<RebindKeyButton>();
-            rebind.keyName = "Interact";
-            rebind.myLabel = Widget<Text>("Label", row.transform);
-            button.onClick.AddListener(rebind.Rebind);
-            row.SetActive(true);
-            EngineLoop.RunFrames(1);
-            Assert.Equal("E", KeybindsManager.instance.GetActionText("Interact"));
-
-            button.onClick.Invoke();
+            OpenSettingsPage("Keybinds");
+            Assert.Equal("E", Shown<Text>("Interact Key").text);
+            Assert.True(UIScreen.Click("Interact"));
             InputFeed.PressControl("<Keyboard>/g");
             EngineLoop.RunFrames(2);
-            Assert.Equal("G", rebind.myLabel.text);
+            Assert.Equal("G", Shown<Text>("Interact Key").text);
             InputFeed.ReleaseControl("<Keyboard>/g");
             EngineLoop.RunFrames(1);
             InputFeed.PressControl("<Keyboard>/g");
@@ -106,14 +81,18 @@ namespace Game.Tests
 
             EngineLoop.Reset();
             LoadManagers();
-            Assert.Equal("G", KeybindsManager.instance.GetActionText("Interact"));
+            OpenSettingsPage("Keybinds");
+            Assert.Equal("G", Shown<Text>("Interact Key").text);
+            Assert.True(UIScreen.Click("Back"));
+            Assert.True(UIScreen.Click("Controls"));
+            Assert.Equal("G", Shown<TextMeshProUGUI>("Interact").text);
 
-            var version = Application.version;
-            PlayerPrefs.SetString("KeybindsVersion", version + "-old");
-            new GameObject("Keybind Check").AddComponent<CheckCurrentKeybinds>().VerifyKeybinds();
+            PlayerPrefs.SetString("KeybindsVersion", Application.version + "-old");
+            Assert.True(UIScreen.Click("Back"));
+            Assert.True(UIScreen.Click("Keybinds"));
             Assert.Equal("E", KeybindsManager.instance.GetActionText("Interact"));
             Assert.False(PlayerPrefs.HasKey("InputSystemKeybinds"));
-            Assert.Equal(version, PlayerPrefs.GetString("KeybindsVersion"));
+            Assert.Equal(Application.version, PlayerPrefs.GetString("KeybindsVersion"));
         }
 
         // J11: control locks count their lockers: a LockControls activatable and a DisableControlsWhileEnabled object both
@@ -149,42 +128,30 @@ namespace Game.Tests
             Assert.True(controls.IsPlayerControlEnabled(camera));
         }
 
-        // J10: a prompt label shows the short name that the control lookup gives the bound key; the controller scheme
-        // selector wraps round its schemes, saves the choice and the keybinds follow it (the Hyper scheme drops Dash).
+        // J10: the controls page's prompts name the bound keys; its controller scheme selector, moved left, wraps round to
+        // Hyper, which drops Dash, and Apply saves it; moved right it is back at Default, with Dash.
         [Fact]
         public void ButtonPromptsAndControllerSchemeFollowTheBindings()
         {
             LoadManagers();
-            ControlLookupManager.instance.With("bindingMaps", new List<ControlBinding>
-            {
-                new ControlBinding(new List<string> { "E" }, "E Key") { shortName = "[E]" },
-            });
-            var prompt = new GameObject("Talk Prompt");
-            prompt.SetActive(false);
-            var label = prompt.AddComponent<DynamicButtonPromptLabel>();
-            label.label = prompt.AddComponent<TextMeshProUGUI>();
-            label.prefix = "Press ";
-            label.buttonName = "Interact";
-            label.suffix = " to talk";
-            prompt.SetActive(true);
-            Assert.Equal("Press [E] to talk", label.label.text);
+            OpenSettingsPage("Controls");
+            Assert.Equal("Space", Shown<TextMeshProUGUI>("Jump").text);
+            Assert.Equal("Left Shift", Shown<TextMeshProUGUI>("Dash").text);
 
-            var selector = new GameObject("Scheme Selector");
-            selector.SetActive(false);
-            var schemes = selector.AddComponent<ControllerSchemeSelector>();
-            schemes.schemeDisplays = new List<GameObject>();
-            foreach (var name in new[] { "Default", "Shortcut", "Boomerang", "Hyper" }) schemes.schemeDisplays.Add(new GameObject(name));
-            selector.SetActive(true);
-            schemes.SelectPrevControllerScheme();
-            Assert.True(schemes.schemeDisplays[3].activeSelf);
-            Assert.False(schemes.schemeDisplays[0].activeSelf);
-            Assert.Equal(3, SettingsManager.instance.GetSetting(SettingsManager.SettingType.ControllerScheme));
+            var schemes = Shown<ControllerSchemeSelector>("Controller Scheme");
+            schemes.Select();
+            UIScreen.Move(UnityEngine.EventSystems.MoveDirection.Left);
+            Assert.Equal("Hyper", schemes.schemeNameLabel.text);
             InputFeed.PressControl("<Keyboard>/leftShift");
             Assert.False(KeybindsManager.instance.GetButtonDown("Dash"));
             InputFeed.ReleaseControl("<Keyboard>/leftShift");
+            Assert.True(UIScreen.Click("Apply"));
+            EngineLoop.RunFrames(30);
+            Assert.Contains("ControllerScheme=\"3\"", PlayerPrefs.GetString("Settings"));
 
-            schemes.SelectNextControllerScheme();
-            Assert.True(schemes.schemeDisplays[0].activeSelf);
+            schemes.Select();
+            UIScreen.Move(UnityEngine.EventSystems.MoveDirection.Right);
+            Assert.Equal("Default", schemes.schemeNameLabel.text);
             EngineLoop.RunFrames(1);
             InputFeed.PressControl("<Keyboard>/leftShift");
             Assert.True(KeybindsManager.instance.GetButtonDown("Dash"));
