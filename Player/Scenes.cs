@@ -135,7 +135,7 @@ public static class Scenes
         Wired(Add<UIManager>("UIManager", root));
         Wired(Add<CursorManager>("CursorManager", root));
         Wired(Add<ControlManager>("ControlManager", root));
-        Wired(Add<ControlLookupManager>("ControlLookupManager", root));
+        ControlLookup(Wired(Add<ControlLookupManager>("ControlLookupManager", root)));
         var inventory = Wired(Add<PlayerInventory>("PlayerInventory", root));
         Notebook(root).playerInv = inventory;
         Wired(Add<JournalManager>("JournalManager", root));
@@ -157,9 +157,9 @@ public static class Scenes
         Wired(Add<ProgressionManager>("ProgressionManager", root));
         Wired(Add<PlayerDocumentManager>("PlayerDocumentManager", root));
         Wired(Add<PlayerAIGroupManager>("PlayerAIGroupManager", root));
-        Wired(Add<AchievementManager>("AchievementManager", root));
+        Wired(Add<AchievementManager>("AchievementManager", root)).NPCsHit = NPCsToHit();
         Wired(Add<RankManager>("RankManager", root));
-        Wired(Add<ScentManager>("ScentManager", root));
+        Scents(Wired(Add<ScentManager>("ScentManager", root)));
         Wired(Add<AITargetManager>("AITargetManager", root));
         Wired(Add<AISquawkManager>("AISquawkManager", root));
         Wired(Add<LevelSaveManager>("LevelSaveManager", root)).With("myLevelData", new[] { new LevelData { name = "Hilltop Camp", sceneName = Level } });
@@ -167,7 +167,7 @@ public static class Scenes
         PauseMenu(root);
         Dialog(root);
         Wired(Add<MailBag>("MailBag", root));
-        Wired(Add<ContainerInventory>("ContainerInventory", root));
+        Wired(ContainerMenu(Add<ContainerInventory>("ContainerInventory", root)));
         Wired(Add<GameSaveManager>("GameSaveManager", root));
         Wired(Add<AnalyticsManager>("AnalyticsManager", root));
         Wired(Add<FootStepManager>("FootStepManager", root));
@@ -188,7 +188,87 @@ public static class Scenes
         death.deathCamera.gameObject.AddComponent<DeathCamera>().deathCamera = death.deathCamera;
     }
 
-    // The pause menu: a root panel with the pause buttons and a settings panel, shown by PauseManager over any pausable scene.
+    // The prompts' key names, looked up by the names KeybindsManager gives the bound controls (spaces dropped): every
+    // key and mouse button a key can be bound to, and the pad controls that the actions use, after the pad scheme's name.
+    static void ControlLookup(ControlLookupManager lookup)
+    {
+        var table = new List<ControlBinding>();
+        void Entry(string input, string name) { table.Add(new ControlBinding(new List<string> { input.Replace(" ", "") }, name) { shortName = name }); }
+        for (char c = 'A'; c <= 'Z'; c++) Entry(c.ToString(), c.ToString());
+        for (char c = '0'; c <= '9'; c++) Entry(c.ToString(), c.ToString());
+        foreach (var key in new[] { "Space", "Enter", "Escape", "Tab", "Backspace", "Left Shift", "Right Shift", "Left Ctrl", "Right Ctrl",
+            "Left Alt", "Right Alt", "Caps Lock", "Period", "Comma", "Slash", "Backslash", "Semicolon", "Quote", "Backquote", "Minus",
+            "Equals", "Left Bracket", "Right Bracket", "Up Arrow", "Down Arrow", "Left Arrow", "Right Arrow", "Left Button",
+            "Right Button", "Middle Button" })
+            Entry(key, key);
+        var pad = new[] { "Left Stick/X:Left Stick:Left Stick", "Left Stick/Y:Left Stick:Left Stick", "Left Stick Press:LS:L3",
+            "Left Shoulder:LB:L1", "Right Shoulder:RB:R1", "Left Trigger:LT:L2", "Right Trigger:RT:R2" };
+        foreach (var control in pad)
+        {
+            var names = control.Split(':');
+            Entry("Xbox" + names[0], names[1]);
+            Entry("PS4" + names[0], names[2]);
+        }
+        lookup.With("bindingMaps", table);
+    }
+
+    // One entry for each scent, unknown until the scout learns it, with the serializer's default notes.
+    static void Scents(ScentManager scents)
+    {
+        scents.scentTypeNotes = new List<ScentManager.ScentObjectData>();
+        foreach (ScentManager.ScentObjectType type in System.Enum.GetValues(typeof(ScentManager.ScentObjectType)))
+            scents.scentTypeNotes.Add(new ScentManager.ScentObjectData { name = type.ToString(), myType = type,
+                highNote = new ScentManager.NoteData(), midNote = new ScentManager.NoteData(), lowNote = new ScentManager.NoteData() });
+    }
+
+    // The steps of Slingshot_Shenanigans: the nine refugees that the code names.
+    static List<MultiStepAchievement.Step> NPCsToHit()
+    {
+        var steps = new List<MultiStepAchievement.Step>();
+        foreach (var npc in new[] { "Coyle", "Fraybie", "Laban", "Robin", "Rootsworth", "Tussa", "Ichabod", "Belladora", "Dorabella" })
+            steps.Add(new MultiStepAchievement.Step(npc));
+        return steps;
+    }
+
+    // A page of a menu, hidden until its panel manager shows it.
+    static Panel Page(string name, Transform parent)
+    {
+        var page = new GameObject(name);
+        page.transform.SetParent(parent, false);
+        page.SetActive(false);
+        return page.AddComponent<Panel>();
+    }
+
+    // The container menu: a page listing the opened container's items and one listing the player's, each an ItemList of
+    // the game's ItemListing entries; the contents page has the take-all button, and both switch over and close.
+    static ContainerInventory ContainerMenu(ContainerInventory containers)
+    {
+        containers.myMainObject = Add<Canvas>("Container Menu", containers.transform).gameObject;
+        containers.myMainObject.SetActive(false);
+        var pages = containers.myPanelManager = containers.myMainObject.AddComponent<PanelManager>();
+        var entries = new GameObject("Entry Prefabs");
+        entries.transform.SetParent(containers.transform, false);
+        entries.SetActive(false);
+        Panel ListPage(string name, string other, out ItemList list)
+        {
+            var page = Page(name, pages.transform);
+            list = Add<ItemList>(name + " List", page.transform);
+            var entry = MenuButton(name + " Entry", entries.transform, "");
+            var listing = entry.gameObject.AddComponent<ItemListing>();
+            listing.itemNameLabel = entry.GetComponentInChildren<Text>(true);
+            listing.myButtonSelectable = entry;
+            list.itemListingPrefab = entry.gameObject;
+            MenuButton(other, page.transform, other).onClick.AddListener(containers.SwitchContainerMode);
+            MenuButton("Close", page.transform, "Close").onClick.AddListener(list.CloseContainer);
+            return page;
+        }
+        var contents = ListPage(containers.containerContentsPanelName = "Container Contents", "Put Items", out containers.containerContentsItemList);
+        pages.panels = new[] { contents, ListPage(containers.playerContainerPanelName = "Player Items", "Container Items", out containers.playerContainerItemList) };
+        MenuButton("Take All", contents.transform, "Take All").onClick.AddListener(containers.containerContentsItemList.TakeAllItems);
+        return containers;
+    }
+
+    // The pause menu: a root panel with the pause buttons and the settings pages, shown by PauseManager over any pausable scene.
     static void PauseMenu(Transform root)
     {
         var pause = Add<PauseManager>("PauseManager", root);
@@ -209,17 +289,7 @@ public static class Scenes
         pause.returnToMainMenuButton = toMenu.gameObject;
         pause.initialSelection = resume;
 
-        var settings = Add<Panel>("Settings Panel", panels.transform);
-        foreach (var type in new[] { SettingsManager.SettingType.ShowSubtitles, SettingsManager.SettingType.InvertMouseY })
-        {
-            var setting = Add<AutoLoadToggle>(type.ToString(), settings.transform);
-            setting.saveToggle = type;
-            setting.myToggle = setting.gameObject.AddComponent<Toggle>();
-            setting.myToggle.onValueChanged.AddListener(_ => setting.ChangeToggleSetting());
-        }
-        MenuButton("Back", settings.transform, "Back").onClick.AddListener(panels.Backtrace);
-        settings.gameObject.SetActive(false);
-        panels.panels = new[] { main, settings };
+        panels.panels = SettingsPages(panels, main);
         Wired(pause);
     }
 
@@ -240,16 +310,121 @@ public static class Scenes
         var prefabs = new GameObject("Dialog Prefabs");
         prefabs.transform.SetParent(dialog.transform, false);
         prefabs.SetActive(false);
-        dialog.choicePrefab = Choice("Response", prefabs.transform);
-        dialog.mvpChoicePrefab = Choice("MVP Response", prefabs.transform);
+        dialog.choicePrefab = Response("Response", prefabs.transform);
+        dialog.mvpChoicePrefab = Response("MVP Response", prefabs.transform);
         Wired(dialog);
     }
 
-    static GameObject Choice(string name, Transform parent)
+    static GameObject Response(string name, Transform parent)
     {
         var button = MenuButton(name, parent, "");
         button.gameObject.AddComponent<DialogChoice>().choiceText = button.GetComponentInChildren<Text>(true);
         return button.gameObject;
+    }
+
+    // The actions that the keybinds page rebinds: the move keys and every button action that KeybindsManager registers.
+    static readonly string[] Rebindable = { "MoveForward", "MoveBackward", "MoveLeft", "MoveRight", "Interact", "MobilityAction", "Jump",
+        "Dash", "ToggleDash", "Slingshot", "SlingshotCancelPull", "FireSlingshot", "ActiveScent", "DropFromLedge", "ClimbUpLedge",
+        "DescendToLedge", "ExitWayglass", "TogglePause", "ToggleNotebook", "ToggleMapPanel", "ToggleObjectivesPanel", "ToggleProgressPanel",
+        "ToggleDocumentsPanel", "ToggleScentsPanel", "ToggleBiographiesPanel", "NextNotebookTab", "PrevNotebookTab", "MenuConfirm",
+        "CloseMenu", "ContinueDialog", "SkipAllDialog", "MenuViewControls" };
+
+    static AutoLoadToggle SettingToggle(SettingsManager.SettingType type, Transform page)
+    {
+        var setting = Add<AutoLoadToggle>(type.ToString(), page);
+        setting.saveToggle = type;
+        setting.myToggle = setting.gameObject.AddComponent<Toggle>();
+        setting.myToggle.onValueChanged.AddListener(_ => setting.ChangeToggleSetting());
+        return setting;
+    }
+
+    // A settings dropdown, which the game's operator steps with the move keys while it is selected.
+    static T Choice<T>(string name, Transform page) where T : DropdownOperator
+    {
+        var choice = Add<T>(name, page);
+        choice.dropdownMenu = choice.gameObject.AddComponent<Dropdown>();
+        var selection = choice.gameObject.AddComponent<ButtonSelectionEvents>();
+        selection.onSelect.AddListener(choice.Selected);
+        selection.onDeselect.AddListener(choice.Deselected);
+        return choice;
+    }
+
+    // The settings panel opens the graphics, controls and keybinds pages. Each page's Apply button gives modalSettingsControl
+    // the page's apply action, which saves through the page's SaveSettings; its Reset Defaults button resets its category.
+    static Panel[] SettingsPages(BreadcrumbPanelManager panels, Panel main)
+    {
+        var settings = Page("Settings Panel", panels.transform);
+        var modal = settings.gameObject.AddComponent<modalSettingsControl>();
+        var graphics = Page("Graphics Panel", panels.transform);
+        var controls = Page("Controls Panel", panels.transform);
+        var keybinds = Page("Keybinds Panel", panels.transform);
+        var keybindCheck = keybinds.gameObject.AddComponent<CheckCurrentKeybinds>();
+        MenuButton("Graphics", settings.transform, "Graphics").onClick.AddListener(() => panels.LoadPanel(graphics.name));
+        MenuButton("Controls", settings.transform, "Controls").onClick.AddListener(() => panels.LoadPanel(controls.name));
+        var toKeybinds = MenuButton("Keybinds", settings.transform, "Keybinds");
+        toKeybinds.onClick.AddListener(keybindCheck.VerifyKeybinds);
+        toKeybinds.onClick.AddListener(() => panels.LoadPanel(keybinds.name));
+        MenuButton("Back", settings.transform, "Back").onClick.AddListener(panels.Backtrace);
+
+        var video = graphics.gameObject.AddComponent<GraphicsPanel>();
+        modal.videoPanelSave = graphics.gameObject.AddComponent<SaveSettings>();
+        video.resDD = Choice<ResolutionDropdown>("Resolution", graphics.transform);
+        video.qualDD = Choice<QualityDropdown>("Quality", graphics.transform);
+        // The FPS cap: 30, 60 or none; it starts at the default 60.
+        video.fpsSlider = Add<Slider>("FPS Cap", graphics.transform).With("m_MaxValue", 2f).With("m_WholeNumbers", true);
+        video.fpsSlider.value = 1f;
+        video.fsToggle = Add<FullScreenToggle>("Full Screen", graphics.transform);
+        video.fsToggle.resDropdown = video.resDD;
+        video.fsToggle.myToggle = video.fsToggle.gameObject.AddComponent<Toggle>();
+        video.fsToggle.myToggle.isOn = true;
+        video.fsToggle.myToggle.onValueChanged.AddListener(_ => video.fsToggle.Toggled());
+        video.vsToggle = Add<VSyncToggle>("VSync", graphics.transform);
+        video.vsToggle.myToggle = video.vsToggle.gameObject.AddComponent<Toggle>();
+        foreach (var type in new[] { SettingsManager.SettingType.GodRaysEnabled, SettingsManager.SettingType.PostProcessingEnabled,
+            SettingsManager.SettingType.AmbientOcclusionEnabled, SettingsManager.SettingType.ColorGrating })
+            SettingToggle(type, graphics.transform);
+
+        modal.controlPanelSave = controls.gameObject.AddComponent<SaveSettings>();
+        foreach (var type in new[] { SettingsManager.SettingType.InvertMouseY, SettingsManager.SettingType.InvertMouseX,
+            SettingsManager.SettingType.ShowSubtitles, SettingsManager.SettingType.ControlTooltips })
+            SettingToggle(type, controls.transform);
+        var schemes = Add<ControllerSchemeSelector>("Controller Scheme", controls.transform);
+        schemes.schemeNameLabel = Add<TMPro.TextMeshProUGUI>("Controller Scheme Name", schemes.transform);
+        foreach (var scheme in new[] { "Default", "Shortcut", "Boomerang", "Hyper" })
+            schemes.schemeDisplays.Add(Add<Image>(scheme, schemes.transform).gameObject);
+        // The controls overview: the key of each of the scout's main actions.
+        foreach (var action in new[] { "Jump", "Interact", "Dash", "ActiveScent", "Slingshot" })
+        {
+            var prompt = Add<DynamicButtonPromptLabel>(action, controls.transform);
+            prompt.label = prompt.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+            prompt.buttonName = action;
+        }
+
+        modal.keybindPanelSave = keybinds.gameObject.AddComponent<SaveSettings>();
+        var cover = Page("Rebind Cover", keybinds.transform);
+        Label("Rebind Prompt", cover.transform, "Press a key");
+        foreach (var action in Rebindable)
+        {
+            var row = Add<Button>(action, keybinds.transform);
+            row.gameObject.AddComponent<Image>();
+            var rebind = row.gameObject.AddComponent<RebindKeyButton>();
+            rebind.keyName = action;
+            rebind.myLabel = Label(action + " Key", row.transform);
+            rebind.rebindCover = cover;
+            row.onClick.AddListener(rebind.Rebind);
+        }
+
+        foreach (var (page, apply, category) in new[] { (graphics, "applyVideo", ResetDefaultsButton.SettingsCategory.Graphics),
+            (controls, "applyControls", ResetDefaultsButton.SettingsCategory.Controls), (keybinds, "applyKeybinds", ResetDefaultsButton.SettingsCategory.Keybinds) })
+        {
+            MenuButton("Apply", page.transform, "Apply").onClick.AddListener(() => modal.inputModalAction(apply));
+            var reset = MenuButton("Reset Defaults", page.transform, "Reset Defaults");
+            var defaults = reset.gameObject.AddComponent<ResetDefaultsButton>();
+            defaults.mySettingsCategory = category;
+            reset.onClick.AddListener(defaults.UseMe);
+            MenuButton("Back", page.transform, "Back").onClick.AddListener(panels.Backtrace);
+        }
+        return new[] { main, settings, graphics, controls, keybinds };
     }
 
     // The notebook: a canvas group holding a tab (the toggle the manager selects) and a page per NotebookPanel, each page
