@@ -144,6 +144,17 @@ namespace Game.Tests
             Assert.Equal(5f, brain.transform.position.x, 2);
         }
 
+        // A ray with no maximum distance hits a sphere on its line and misses one off it.
+        [Fact]
+        public void RayWithoutMaximumDistanceMissesASphereOffItsLine()
+        {
+            var ball = new GameObject("Ball").AddComponent<SphereCollider>();
+            ball.transform.position = new Vector3(3f, 0f, 10f);
+            Assert.False(Physics.Raycast(new Ray(Vector3.zero, Vector3.forward), out RaycastHit hit));
+            Assert.True(Physics.Raycast(new Ray(Vector3.zero, ball.transform.position), out hit));
+            Assert.Same(ball, hit.collider);
+        }
+
         // J43: a falling crate hits the ground in a physics step and plays its collision sound through MasterAudio.
         [Fact]
         public void CollisionPlaysSoundGroup()

@@ -127,7 +127,7 @@ namespace UnityEngine
                     }
                 }
             }
-            if (best > maxDistance) return false;
+            if (float.IsPositiveInfinity(best) || best > maxDistance) return false;
             distance = best;
             return true;
         }
