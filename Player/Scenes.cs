@@ -383,6 +383,7 @@ public static class Scenes
         movement.myCharacter = character;
         movement.myPlayerAnimation = animation;
         movement.myAudio = player.AddComponent<PlayerScoutAudio>();
+        player.AddComponent<AITarget>().myType = AITargetManager.AITargetType.Player;
         var saveable = player.AddComponent<PlayerMoveScoutSaveable>();
         saveable.uniqueId = Level + "_" + name;
         saveable.thePlayer = movement;

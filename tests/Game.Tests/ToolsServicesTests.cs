@@ -69,20 +69,42 @@ namespace Game.Tests
             }
         }
 
-        // J50: loading a scene listed as a debug scene turns debug mode on (cursor shown); a normal scene turns it off.
+        // J50: loading a debug scene turns debug mode on (cursor shown) and its window hides the player from the AI: a rat
+        // that sees the scout in the level forgets it and the scout is made hidden. A normal scene turns debug mode off.
         [Fact]
-        public void DebugModeFollowsDebugScenes()
+        public void DebugModeHidesThePlayerFromTheAI()
         {
             LoadManagers();
             DebugMode.instance.debugScenes = new List<string> { "DebugRoom" };
             SceneManager.Register("DebugRoom", () => new GameObject("Room"));
             SceneManager.Register("PlainRoom", () => new GameObject("Room"));
+            PlayerManager.instance.playerCharacter = PlayerManager.Character.Sophia;
+            SceneManager.LoadScene(Scenes.Level);
+            EngineLoop.RunFrames(2);
+            var scout = PlayerManager.instance.playerMovement;
+            var rat = AITests.MakeAI<Rat_AI>("Rat", scout.transform.position + new Vector3(0f, 0f, -2f));
+            rat.visibleLayers = ~0;
+            rat.visualRange = 5f;
+            rat.visualAngle = 60f;
+            rat.playerAwarenessGainCurve = AnimationCurve.Linear(0f, 1f, 5f, 3f);
+            rat.myRelevantTargetTypes = new List<AITargetManager.AITargetType> { AITargetManager.AITargetType.Player };
+            var eyes = new GameObject("Eyes").AddComponent<SphereCollider>();
+            eyes.transform.SetParent(rat.transform, false);
+            eyes.transform.localPosition = new Vector3(0f, 0.3f, 0f);
+            eyes.isTrigger = true;
+            eyes.radius = 4f;
+            eyes.gameObject.AddComponent<AIVision>().myAI = rat;
+            rat.eyes = eyes.transform;
+            EngineLoop.RunFrames(5);
+            Assert.Same(scout.GetComponent<AITarget>(), rat.currentTarget);
             Assert.False(DebugMode.instance.active);
 
             SceneManager.LoadScene("DebugRoom", LoadSceneMode.Additive);
             EngineLoop.RunFrames(2);
             Assert.True(DebugMode.instance.active);
             Assert.True(Cursor.visible);
+            Assert.Null(rat.currentTarget);
+            Assert.True(scout.hidden);
 
             SceneManager.LoadScene("PlainRoom", LoadSceneMode.Additive);
             EngineLoop.RunFrames(2);

@@ -46,6 +46,7 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(Phase.Update);
             Broadcast("LateUpdate");
+            Broadcast("OnGUI");
             ResumeCoroutines(Phase.EndOfFrame);
             ProcessDestroys();
             SceneManagement.SceneManager.ProcessPending();
