@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Cinemachine;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -80,6 +81,33 @@ namespace Game.Tests
             Assert.True(scout.isGrounded);
             Assert.True(animator.GetBool("IsGrounded"));
             Assert.Equal(0f, scout.transform.position.y, 1);
+        }
+
+        // J18, tuning: a ChangeCharacterValue field shows the level scout's scurry speed, and a value typed into it is the
+        // speed at which the scout scurries.
+        [Fact]
+        public void TuningFieldSetsTheSpeedTheScoutScurriesAt()
+        {
+            InputFeed.Reset();
+            LoadManagers();
+            PlayerManager.instance.playerCharacter = PlayerManager.Character.Sophia;
+            SceneManager.LoadScene(Scenes.Level);
+            EngineLoop.RunFrames(2);
+            var scout = PlayerManager.instance.playerMovement;
+            var tuning = new GameObject("Scurry Speed").AddComponent<ChangeCharacterValue>();
+            tuning.myType = ChangeCharacterValue.characterValueType.ScurrySpeed;
+            tuning.pc = scout;
+            tuning.myIF = tuning.gameObject.AddComponent<InputField>();
+            tuning.myIF.onValueChanged.AddListener(text => tuning.CharacterValueChanged());
+            EngineLoop.RunFrames(1);
+            Assert.Equal("5.75", tuning.myIF.text);
+
+            tuning.myIF.text = "8";
+            InputFeed.PressControl("<Keyboard>/w");
+            InputFeed.PressControl("<Keyboard>/leftShift");
+            EngineLoop.RunSeconds(1.5f);
+            InputFeed.Reset();
+            Assert.Equal(8f, scout.forwardSpeed, 1);
         }
 
         static T Trigger<T>(string name, Vector3 position) where T : Component

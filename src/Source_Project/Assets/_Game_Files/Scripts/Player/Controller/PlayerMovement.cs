@@ -84,18 +84,20 @@ public class PlayerMovement : MonoBehaviour
         }
     }
 
-    // The controllers built on this one declare these again with their own types and behaviour (PlayerMovement_Base: the movement mode
-    // and the animation; PlayerMovement_Scout: scurrying, ledges, scrambling, rolling, the tool camera); through a PlayerMovement they read these.
+    // PlayerMovement_Base declares these again with its own types (the movement mode, the animation); through a PlayerMovement they read these.
     public MovementMode currentMovementMode { get; set; }
     public PlayerAnimation myPlayerAnimation { get; set; }
-    public Camera specialCamera { get; set; }
-    public float scurrySpeed { get; set; }
-    public float shimmySpeed { get; set; }
-    public bool onLedge { get; set; }
-    public bool climbingUpLedge { get; set; }
-    public bool droppingOffLedge { get; set; }
-    public bool isScrambling { get; set; }
-    public bool isRolling { get; set; }
+
+    // PlayerMovement_Scout declares these again (scurrying, ledges, scrambling, rolling, the tool camera): through a PlayerMovement they are the scout's.
+    PlayerMovement_Scout scout { get { return this as PlayerMovement_Scout; } }
+    public Camera specialCamera { get { return scout != null ? scout.specialCamera : null; } set { if (scout != null) scout.specialCamera = value; } }
+    public float scurrySpeed { get { return scout != null ? scout.scurrySpeed : 0f; } set { if (scout != null) scout.scurrySpeed = value; } }
+    public float shimmySpeed { get { return scout != null ? scout.shimmySpeed : 0f; } set { if (scout != null) scout.shimmySpeed = value; } }
+    public bool onLedge { get { return scout != null && scout.onLedge; } set { if (scout != null) scout.onLedge = value; } }
+    public bool climbingUpLedge { get { return scout != null && scout.climbingUpLedge; } set { if (scout != null) scout.climbingUpLedge = value; } }
+    public bool droppingOffLedge { get { return scout != null && scout.droppingOffLedge; } set { if (scout != null) scout.droppingOffLedge = value; } }
+    public bool isScrambling { get { return scout != null && scout.isScrambling; } set { if (scout != null) scout.isScrambling = value; } }
+    public bool isRolling { get { return scout != null && scout.isRolling; } set { if (scout != null) scout.isRolling = value; } }
 
     protected Collider currentTrigger;
     protected CinemachinePath currentControlPath;
