@@ -84,7 +84,7 @@ namespace Game.Tests
         }
 
         // J18, tuning: a ChangeCharacterValue field shows the level scout's scurry speed, and a value typed into it is the
-        // speed at which the scout scurries.
+        // speed at which the scout scurries (backwards, away from the level's triggers).
         [Fact]
         public void TuningFieldSetsTheSpeedTheScoutScurriesAt()
         {
@@ -103,7 +103,7 @@ namespace Game.Tests
             Assert.Equal("5.75", tuning.myIF.text);
 
             tuning.myIF.text = "8";
-            InputFeed.PressControl("<Keyboard>/w");
+            InputFeed.PressControl("<Keyboard>/s");
             InputFeed.PressControl("<Keyboard>/leftShift");
             EngineLoop.RunSeconds(1.5f);
             InputFeed.Reset();
