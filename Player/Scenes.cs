@@ -249,7 +249,7 @@ public static class Scenes
         var entries = new GameObject("Entry Prefabs");
         entries.transform.SetParent(containers.transform, false);
         entries.SetActive(false);
-        Panel ListPage(string name, string other, out ItemList list)
+        Panel ListPage(string name, string other, bool take, out ItemList list)
         {
             var page = Page(name, pages.transform);
             list = Add<ItemList>(name + " List", page.transform);
@@ -257,13 +257,14 @@ public static class Scenes
             var listing = entry.gameObject.AddComponent<ItemListing>();
             listing.itemNameLabel = entry.GetComponentInChildren<Text>(true);
             listing.myButtonSelectable = entry;
+            entry.onClick.AddPersistentListener(take ? listing.TakeItem : listing.PutItem);
             list.itemListingPrefab = entry.gameObject;
             MenuButton(other, page.transform, other).onClick.AddListener(containers.SwitchContainerMode);
             MenuButton("Close", page.transform, "Close").onClick.AddListener(list.CloseContainer);
             return page;
         }
-        var contents = ListPage(containers.containerContentsPanelName = "Container Contents", "Put Items", out containers.containerContentsItemList);
-        pages.panels = new[] { contents, ListPage(containers.playerContainerPanelName = "Player Items", "Container Items", out containers.playerContainerItemList) };
+        var contents = ListPage(containers.containerContentsPanelName = "Container Contents", "Put Items", true, out containers.containerContentsItemList);
+        pages.panels = new[] { contents, ListPage(containers.playerContainerPanelName = "Player Items", "Container Items", false, out containers.playerContainerItemList) };
         MenuButton("Take All", contents.transform, "Take All").onClick.AddListener(containers.containerContentsItemList.TakeAllItems);
         return containers;
     }

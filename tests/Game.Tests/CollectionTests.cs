@@ -20,8 +20,8 @@ namespace Game.Tests
             return GameObject.FindWithTag("Player");
         }
 
-        // J35: the player opens a container: its menu lists the items; the menu's Take All button moves them to the player's
-        // inventory and closes it; an activatable takes an item back.
+        // J35: the player opens a container: its menu lists the items; clicking one takes it, the menu's Take All button moves
+        // the rest to the player's inventory and closes it; an activatable takes an item back.
         [Fact]
         public void ContainerItemsGoToThePlayerInventory()
         {
@@ -38,6 +38,8 @@ namespace Game.Tests
             Assert.True(chest.open);
             var listed = containers.containerContentsItemList.GetComponentsInChildren<ItemListing>();
             Assert.Equal(new[] { "Berries", "Key" }, System.Array.ConvertAll(listed, l => l.itemNameLabel.text));
+            Assert.True(UIScreen.Click("Key"));
+            Assert.Equal("Key", Assert.Single(inventory.playerInventory).name);
             Assert.True(UIScreen.Click("Take All"));
             Assert.True(chest.IsEmpty());
             Assert.Equal(2, inventory.playerFood);
