@@ -278,7 +278,8 @@ namespace UnityEngine
                 }
                 else
                 {
-                    if (!m_Params.TryGetValue(tr.Parameter, out var p) || p.IsOn != tr.Value) continue;
+                    if (!m_Params.TryGetValue(tr.Parameter, out var p)) continue;
+                    if (tr.Threshold.HasValue ? (p.m_Float > tr.Threshold.Value) != tr.Value : p.IsOn != tr.Value) continue;
                     if (p.type == AnimatorControllerParameterType.Trigger) p.m_Bool = false;
                 }
                 Enter(tr.To, layer, tr.Duration, 0f, true);

@@ -76,6 +76,7 @@ namespace UnityEngine
             public int Layer;
             public string From, To, Parameter;
             public bool Value;
+            public float? Threshold;
             public float Duration;
         }
 
@@ -97,6 +98,11 @@ namespace UnityEngine
         public void AddTransition(string from, string to, string parameter = null, bool value = true, float duration = 0f, int layer = 0)
         {
             m_Transitions.Add(new Transition { From = from, To = to, Parameter = parameter, Value = value, Duration = duration, Layer = layer });
+        }
+        // A transition on a float parameter: taken while it is above the threshold (above true) or below it (above false).
+        public void AddFloatTransition(string from, string to, string parameter, float threshold, bool above, float duration = 0f, int layer = 0)
+        {
+            m_Transitions.Add(new Transition { From = from, To = to, Parameter = parameter, Value = above, Threshold = threshold, Duration = duration, Layer = layer });
         }
     }
 

@@ -36,7 +36,13 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy { get { return m_ActiveInHierarchy && !m_Destroyed; } }
-        public int layer { get; set; }
+        int m_Layer;
+        // As Unity: a layer outside 0..31 is refused with an error, and the object keeps its layer.
+        public int layer
+        {
+            get { return m_Layer; }
+            set { if (value < 0 || value > 31) Debug.LogError("A game object can only be in one layer. The layer needs to be in the range [0...31]"); else m_Layer = value; }
+        }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
         public Scene scene { get { return transform.root.gameObject.m_Scene; } }
         public bool CompareTag(string tag) { return m_Tag == tag; }
