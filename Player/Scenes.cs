@@ -16,8 +16,16 @@ public static class Scenes
     public const string MainMenu = "Main Menu";
     public const string Level = "Dev_Level_1_HilltopCamp_Combined";
 
+    // The project's own layers (its tag manager): those the game's code names, on free user layers; the numbers the code
+    // writes or compares itself (9 to 12, 14, 22) are left as they are.
+    static readonly Dictionary<int, string> UserLayers = new Dictionary<int, string>
+    {
+        { 8, "Smellprints" }, { 13, "Footprints" }, { 15, "Smell_AI_Emit" }, { 16, "Trail Trigger" }, { 17, "Interaction Trigger" },
+    };
+
     public static void RegisterAll()
     {
+        foreach (var layer in UserLayers) LayerMask.SetUserLayerName(layer.Key, layer.Value);
         SceneManager.Register("Splash", Splash);
         SceneManager.Register("Managers", Managers);
         SceneManager.Register(Title, TitleScreen);
@@ -34,13 +42,15 @@ public static class Scenes
 
     // The scene's plain objects behind a manager's references: every unset engine-type reference (a UI text, an image,
     // an animator, a panel object...) gets a blank object of its own under the manager, as the scene would hold one.
-    static T Wired<T>(T component) where T : Component
+    // A prefab is an asset, not a scene object, and the optional references named in leaveUnset stay empty ("none").
+    static T Wired<T>(T component, params string[] leaveUnset) where T : Component
     {
         for (var t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
         {
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(component) as Object != null) continue;
+                if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(component) as Object != null
+                    || f.Name.EndsWith("Prefab", System.StringComparison.OrdinalIgnoreCase) || System.Array.IndexOf(leaveUnset, f.Name) >= 0) continue;
                 if (f.FieldType == typeof(GameObject))
                 {
                     var go = new GameObject(f.Name);
@@ -147,7 +157,7 @@ public static class Scenes
         icons.myAIAwarenessIconParent = new GameObject("AI Awareness Icons").transform;
         icons.myAIAwarenessIconParent.SetParent(icons.transform, false);
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
-        icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform));
+        icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform), "secondaryAnimator", "secondaryKeybindIcon");
         icons.myGroupIcon = Wired(Add<WSI_GroupIcon>("GroupIcon", icons.transform));
         var levelManager = Add<LevelManager>("LevelManager", root);
         levelManager.fallbackLevel = MainMenu;
@@ -185,6 +195,52 @@ public static class Scenes
                 sophiaStartSound = "Sophia_Freezing", liamStartSound = "Liam_Freezing", finishedSound = "Player_Death",
             });
         death.deathCamera.gameObject.AddComponent<DeathCamera>().deathCamera = death.deathCamera;
+
+        // The slingshot's reticle and the wayglass overlay, the earlier acts' import, the plain dialog box, and the AI targets'
+        // prefab and tables.
+        var slingshot = Add<SlingshotManager>("SlingshotManager", root);
+        var reticle = slingshot.myTargetAlignment = Add<TargetAlignment>("Slingshot Reticle", slingshot.transform);
+        reticle.myRectTransform = reticle.gameObject.AddComponent<RectTransform>();
+        reticle.myTargetImage = reticle.gameObject.AddComponent<Image>();
+        reticle.gameObject.SetActive(false);
+        Wired(Add<SpyglassManager>("SpyglassManager", root));
+        Add<ExternalGameSaveManager>("ExternalGameSaveManager", root);
+        var box = Add<DialogBox>("DialogBox", root);
+        box.dialogBoxRoot = new GameObject("Dialog Box");
+        box.dialogBoxRoot.transform.SetParent(box.transform, false);
+        box.dialogText = Label("Dialog Box Text", box.dialogBoxRoot.transform);
+        box.dialogBoxRoot.SetActive(false);
+
+        // A plain colour for each scent type (the list is indexed by the type's number), as the nose shows what it smells.
+        var scents = root.GetComponentInChildren<ScentManager>(true);
+        scents.scentColors = new List<Color>();
+        foreach (int type in System.Enum.GetValues(typeof(ScentManager.ScentObjectType)))
+            while (scents.scentColors.Count <= type) scents.scentColors.Add(Color.white);
+
+        var targets = root.GetComponentInChildren<AITargetManager>(true);
+        targets.aiTargetPrefab = Add<AITarget>("AITarget", Prefabs(targets.transform)).gameObject;
+        // Highest first: the party's orders, then the player and refugees an AI sees, then what it hears, smells and tracks.
+        var importance = new[] { AITargetManager.AITargetType.TravelTo, AITargetManager.AITargetType.WaitAt, AITargetManager.AITargetType.Player,
+            AITargetManager.AITargetType.Refugee, AITargetManager.AITargetType.Sound, AITargetManager.AITargetType.Scent,
+            AITargetManager.AITargetType.Trail, AITargetManager.AITargetType.Search, AITargetManager.AITargetType.AIWander };
+        targets.typeImportanceList = new List<AITargetTypeImportance>();
+        for (int i = 0; i < importance.Length; i++) targets.typeImportanceList.Add(new AITargetTypeImportance(importance[i], importance.Length - i));
+        // A refugee's squawk as it takes each of the party's targets.
+        root.GetComponentInChildren<AISquawkManager>(true).aiSquawkAssociations = new List<SquawkAssociation>
+        {
+            new SquawkAssociation { race = AIEnum.AIRace.Mouse, state = AIEnum.AIState.travelToTarget, behaviour = AIEnum.AIBehaviours.setTravelTarget, defaultSquawkSound = "RefugeeOnMyWay" },
+            new SquawkAssociation { race = AIEnum.AIRace.Mouse, state = AIEnum.AIState.waitAtTarget, behaviour = AIEnum.AIBehaviours.travelToTarget, defaultSquawkSound = "RefugeeWillWait" },
+            new SquawkAssociation { race = AIEnum.AIRace.Mouse, state = AIEnum.AIState.followPlayer, behaviour = AIEnum.AIBehaviours.followPlayer, defaultSquawkSound = "RefugeeFollowing" },
+        };
+    }
+
+    // A holder for prefabs: out of play itself, so that the copies made of what it holds come out active.
+    static Transform Prefabs(Transform parent)
+    {
+        var holder = new GameObject("Prefabs");
+        holder.transform.SetParent(parent, false);
+        holder.SetActive(false);
+        return holder.transform;
     }
 
     // The pause menu: a root panel with the pause buttons and a settings panel, shown by PauseManager over any pausable scene.
@@ -357,6 +413,7 @@ public static class Scenes
         checkpoint.size = new Vector3(4f, 2f, 1f);
         checkpoint.transform.position = new Vector3(0f, 1f, 3f);
         checkpoint.gameObject.AddComponent<TriggerCheckpoint>();
+        checkpoint.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
 
         // Both scouts, each as the playable character and as the refugee who follows when the other one is chosen.
         var selector = Add<CharacterSelector>("Character Selector");
@@ -378,6 +435,7 @@ public static class Scenes
         player.AddComponent<Rigidbody>();
         Feet(player.AddComponent<CapsuleCollider>());
         player.AddComponent<Animator>();
+        player.AddComponent<UnityEngine.Animations.ParentConstraint>();
         var animation = player.AddComponent<PlayerAnimation_Scout>();
         var movement = player.AddComponent<PlayerMovement_Scout>();
         movement.myCharacter = character;
@@ -401,7 +459,200 @@ public static class Scenes
             go.SetActive(false);
             if (hat == "Silver Hat") movement.mySilverHat = go; else movement.myGoldHat = go;
         }
+        player.GetComponent<Animator>().runtimeAnimatorController = ScoutAnimations();
+        Abilities(movement);
         return movement;
+    }
+
+    static GameObject Child(string name, Transform parent, bool active = true)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        go.SetActive(active);
+        return go;
+    }
+
+    // The scout's animator controller: standing and walking (each step's clip events leave the footprints), and the ladder's
+    // mount, climb and dismount, whose events hand the scout on from rung to rung.
+    static RuntimeAnimatorController ScoutAnimations()
+    {
+        var controller = new RuntimeAnimatorController();
+        controller.AddParameter("Forward", AnimatorControllerParameterType.Float);
+        controller.AddState("Normal");
+        var walk = new AnimationClip("Walk", 0.5f);
+        walk.AddEvent(new AnimationEvent { time = 0.1f, functionName = "RightFootBreadcrumb" });
+        walk.AddEvent(new AnimationEvent { time = 0.35f, functionName = "LeftFootBreadcrumb" });
+        controller.AddState("Walk", walk);
+        controller.AddFloatTransition("Normal", "Walk", "Forward", 0.1f, true, 0.1f);
+        controller.AddFloatTransition("Walk", "Normal", "Forward", 0.1f, false, 0.1f);
+        var mount = new AnimationClip("Mount", 0.4f);
+        mount.AddEvent(new AnimationEvent { time = 0.35f, functionName = "BeginClimbingLadder" });
+        controller.AddState("Bottom_Mount_Manual", mount);
+        controller.AddState("Ladder_Idle_Manual");
+        foreach (var step in new[] { 1, -1 })
+        {
+            var climb = new AnimationClip(step > 0 ? "Climb Up" : "Climb Down", 0.4f);
+            climb.AddEvent(new AnimationEvent { time = 0.05f, functionName = "AlignLadderRung" });
+            climb.AddEvent(new AnimationEvent { time = 0.3f, functionName = "IncrementLadderRung", intParameter = step });
+            controller.AddState(step > 0 ? "Climb_Up_Ladder_Manual" : "Climb_Down_Ladder_Manual", climb);
+        }
+        var dismount = new AnimationClip("Dismount", 0.4f);
+        dismount.AddEvent(new AnimationEvent { time = 0.35f, functionName = "DismountingLadderAnimationEnded" });
+        controller.AddState("Top_Dismount_Manual", dismount);
+        return controller;
+    }
+
+    // The scout's abilities and senses as its prefab holds them, each answering the action that its keyName names; the
+    // names the first commit's KeybindsManager never registers (Spyglass, Lantern, Whistle...) stay as the game's code has them.
+    static void Abilities(PlayerMovement_Scout movement)
+    {
+        var player = movement.gameObject;
+        var body = player.transform;
+        var animator = player.GetComponent<Animator>();
+        var audio = (PlayerScoutAudio)movement.myAudio;
+        var prefabs = Prefabs(body);
+
+        var slingshot = player.AddComponent<Slingshot>();
+        slingshot.keyName = "Slingshot";
+        slingshot.activationType = PlayerAbility.AbilityActivationType.OnPressAndRelease;
+        slingshot.myPlayerMovement = movement;
+        slingshot.scoutAudio = audio;
+        slingshot.myAnimator = Add<Animator>("Slingshot Model", body);
+        var draw = new RuntimeAnimatorController();
+        draw.AddState(Slingshot.a_slingshotIdle);
+        draw.AddState(Slingshot.a_slingshotDraw, new AnimationClip("Draw", 0.3f));
+        draw.AddState(Slingshot.a_slingshotAim);
+        draw.AddState(Slingshot.a_slingshotFire, new AnimationClip("Fire", 0.3f));
+        draw.AddTransition(Slingshot.a_slingshotDraw, Slingshot.a_slingshotAim);
+        draw.AddTransition(Slingshot.a_slingshotFire, Slingshot.a_slingshotIdle);
+        slingshot.myAnimator.runtimeAnimatorController = draw;
+        slingshot.myVirtualCameraGameObject = Child("Slingshot Camera", body, false);
+        slingshot.bronzeSlingshot = Child("Bronze Slingshot", body, false);
+        slingshot.silverSlingshot = Child("Silver Slingshot", body, false);
+        slingshot.goldSlingshot = Child("Gold Slingshot", body, false);
+        slingshot.ammoObjectPrefab = Add<ThrownObject>("Slingshot Note", prefabs);
+        slingshot.ammoObjectPrefab.myRigidbody = slingshot.ammoObjectPrefab.gameObject.AddComponent<Rigidbody>();
+        slingshot.ammoObjectPrefab.gameObject.AddComponent<SphereCollider>().radius = 0.1f;
+
+        var wayglass = player.AddComponent<Wayglass>();
+        wayglass.keyName = "Spyglass";
+        wayglass.myPlayerMovement = movement;
+        wayglass.mySlingshot = slingshot;
+        wayglass.myVirtualCameraGameObject = Child("Wayglass Camera", body, false);
+        slingshot.myWayglass = wayglass;
+
+        var interact = player.AddComponent<Interact>();
+        interact.keyName = "Interact";
+        interact.activationType = PlayerAbility.AbilityActivationType.OnPressAndRelease;
+        interact.myPlayerMovement = movement;
+        interact.myAnimator = animator;
+        interact.mySlingshot = slingshot;
+
+        // The nose takes the scents that drift onto it; the smell range is the sphere the scents show within, a body of its own
+        // so that what it overlaps is not told to the scout's scripts.
+        var smell = player.AddComponent<Smell>();
+        smell.keyName = "ActiveScent";
+        smell.activationType = PlayerAbility.AbilityActivationType.OnPressAndRelease;
+        smell.myPlayerMovement = movement;
+        smell.mySlingshot = slingshot;
+        smell.scentStrengthPerDetection = 1f;
+        smell.scentStrengthMaximum = 5f;
+        smell.scentStrengthDecay = 0.05f;
+        smell.sortInterval = 0.5f;
+        smell.maxScentIndicators = 5;
+        smell.minStrengthToShowIndicators = 1f;
+        smell.indicatorFadeTime = 2f;
+        smell.smellRange = Add<SphereCollider>("Smell Range", body);
+        smell.smellRange.isTrigger = true;
+        smell.smellRange.radius = 10f;
+        smell.smellRange.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+        smell.smellRange.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        smell.scentIndicatorPrefab = Add<ScentIndicator>("Scent Indicator", prefabs);
+        smell.scentIndicatorPrefab.indicatorBar = Child("Indicator Bar", smell.scentIndicatorPrefab.transform, false);
+        smell.scentIndicatorIconPrefab = Add<Image>("Scent Indicator Icon", prefabs);
+        smell.scentIndicatorIconParent = Child("Scent Indicator Icons", body).transform;
+        var nose = Add<ScentDetection>("Nose", body);
+        nose.myNose = smell;
+        nose.transform.localPosition = new Vector3(0f, 0.45f, 0.15f);
+        nose.gameObject.AddComponent<SphereCollider>().radius = 0.1f;
+        nose.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+
+        // Each step leaves a scent print; the footprint marker is the rats' print.
+        var trail = player.AddComponent<TrailMaker>();
+        trail.myTrailType = TrailType.Player;
+        trail.thePlayerMov = movement;
+        trail.groundlayers = LayerMask.GetMask("Default");
+        trail.scentPrintPrefab = Print<ScentPrint>("Scent Print", prefabs, "Smellprints").gameObject;
+        trail.scentPrintPrefab.GetComponent<ScentPrint>().printLifetime = 10f;
+        trail.footstepMarkerPrefab = Print<FootstepMarker>("Footprint", prefabs, "Footprints").gameObject;
+        trail.footstepMarkerPrefab.GetComponent<FootstepMarker>().markerLifetime = 10f;
+
+        var scent = Add<ScentObject>("Scent", body);
+        scent.myType = scent.myCurrentType = ScentManager.ScentObjectType.Player_Character;
+        scent.baseNote = Add<ScentPoolCaller>("Base Note", scent.transform);
+        scent.middleNote = Add<ScentPoolCaller>("Middle Note", scent.transform);
+        scent.highNote = Add<ScentPoolCaller>("High Note", scent.transform);
+        scent.freshnessNote = Add<ScentPoolCaller>("Freshness Note", scent.transform);
+        movement.myScentObject = scent;
+
+        var lantern = player.AddComponent<ToggleLantern>();
+        lantern.keyName = "Lantern";
+        lantern.characterAnimator = animator;
+        lantern.lantern = Child("Lantern", body, false);
+        lantern.handHolder = Child("Hand", body).transform;
+        lantern.tailHolder = Child("Tail", body).transform;
+        lantern.startValue = true;
+
+        var distraction = player.AddComponent<ThrowDistraction>();
+        distraction.keyName = "DistractRat";
+        distraction.activationType = PlayerAbility.AbilityActivationType.OnPressAndRelease;
+        distraction.mySlingshot = slingshot;
+        distraction.startOffset = new Vector3(0f, 0.5f, 0.3f);
+        distraction.throwForce = 300f;
+        var pebble = Add<ThrownObject>("Distraction", prefabs);
+        pebble.myRigidbody = pebble.gameObject.AddComponent<Rigidbody>();
+        pebble.gameObject.AddComponent<SphereCollider>().radius = 0.1f;
+        pebble.makeNoise = true;
+        pebble.resetsPlayer = false;
+        distraction.thrownObjectPrefab = pebble.gameObject;
+
+        // The party: the scout as the AIs' target (they look for its head, which hiding covers), the waypoints it places,
+        // the refugees it calls to follow or to join.
+        var head = Add<SphereCollider>("Head", body);
+        head.isTrigger = true;
+        head.radius = 0.2f;
+        head.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+        movement.myHeadPoint = head.transform;
+        var target = player.AddComponent<AITarget>();
+        target.myType = AITargetManager.AITargetType.Player;
+        target.myCollider = player.GetComponent<Collider>();
+        target.raycastTarget = head.gameObject;
+        var waypoint = player.AddComponent<PlaceRefugeeAITarget>();
+        waypoint.keyName = "PlaceRefugeeWaypoint";
+        waypoint.activationType = PlayerAbility.AbilityActivationType.OnPressAndRelease;
+        waypoint.myTargetType = AITargetManager.AITargetType.TravelTo;
+        waypoint.myLongTargetType = AITargetManager.AITargetType.WaitAt;
+        waypoint.maxSnapDistance = 2f;
+        waypoint.myWayglass = wayglass;
+        waypoint.myAnimator = animator;
+        waypoint.myPlayerAnimationScript = movement.myPlayerAnimation;
+        waypoint.With("scoutAudio", audio);
+        var follow = player.AddComponent<FollowCommand>();
+        follow.keyName = "Whistle";
+        follow.myTarget = target;
+        follow.following = true;
+        player.AddComponent<Group>().keyName = "Group";
+    }
+
+    // A print prefab as the rats' vision takes it: tagged "Marker", on its layer, a small trigger.
+    static T Print<T>(string name, Transform parent, string layer) where T : Component
+    {
+        var print = Add<SphereCollider>(name, parent);
+        print.isTrigger = true;
+        print.radius = 0.1f;
+        print.tag = "Marker";
+        print.gameObject.layer = LayerMask.NameToLayer(layer);
+        return print.gameObject.AddComponent<T>();
     }
 
     // A scout's body: a mouse-sized capsule standing on the object's origin.
@@ -412,9 +663,11 @@ public static class Scenes
         body.center = new Vector3(0f, 0.3f, 0f);
     }
 
+    // The scout who is not chosen: a mouse refugee that joins the player's party when the level brings it out.
     static Refugee_AI Refugee(string name, Vector3 position)
     {
         var refugee = new GameObject(name);
+        refugee.tag = "Refugee";
         refugee.transform.position = position;
         refugee.SetActive(false);
         refugee.AddComponent<Rigidbody>().isKinematic = true;
@@ -423,6 +676,18 @@ public static class Scenes
         refugee.AddComponent<Animator>();
         var ai = refugee.AddComponent<Refugee_AI>();
         ai.myNavMeshAgent = agent;
+        ai.myNavMeshObstacle = refugee.AddComponent<UnityEngine.AI.NavMeshObstacle>();
+        ai.myNavMeshObstacle.enabled = false;
+        ai.aIRace = AIEnum.AIRace.Mouse;
+        ai.targetReachedDistance = 1f;
+        ai.AIName = name;
+        refugee.AddComponent<AITarget>().myType = AITargetManager.AITargetType.Refugee;
+        var join = refugee.AddComponent<GroupActivatable>();
+        join.refugees = new List<Refugee_AI> { ai };
+        join.setGroupState = true;
+        var onStart = refugee.AddComponent<MonoBehaviourEventActivator>();
+        onStart.activateEvent = MonoBehaviourEventActivator.ActivateEvent.OnStart;
+        onStart.myActivatables = new List<Activatable> { join };
         return ai;
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using CMSimpleJSON;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.InputSystem;
 using Xunit;
 
 namespace Game.Tests
@@ -82,11 +83,10 @@ namespace Game.Tests
         [Fact]
         public void RatFightStartsASecondRatJoinsAndTheStrongestWins()
         {
-            LoadManagers();
-            new GameObject("NoiseManager").AddComponent<NoiseManager>();
-            var a = MakeAI<Rat_AI>("RatA", Vector3.zero);
-            var b = MakeAI<Rat_AI>("RatB", new Vector3(2f, 0f, 0f));
-            var c = MakeAI<Rat_AI>("RatC", new Vector3(6f, 0f, 0f));
+            LevelScout();
+            var a = MakeAI<Rat_AI>("RatA", new Vector3(10f, 0f, 0f));
+            var b = MakeAI<Rat_AI>("RatB", new Vector3(12f, 0f, 0f));
+            var c = MakeAI<Rat_AI>("RatC", new Vector3(16f, 0f, 0f));
             c.strength = 5;
             EngineLoop.RunFrames(2);
 
@@ -109,34 +109,12 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
-        // A prefab: out of play (under an inactive holder), its copies come out active.
-        internal static GameObject Prefab(string name)
-        {
-            var holder = new GameObject("Prefabs");
-            holder.SetActive(false);
-            var prefab = new GameObject(name);
-            prefab.transform.SetParent(holder.transform, false);
-            return prefab;
-        }
-
-        // The level's AITarget prefab, which the target manager copies.
-        internal static void GiveTargetPrefab()
-        {
-            var prefab = Prefab("AITarget prefab");
-            prefab.AddComponent<AITarget>();
-            AITargetManager.instance.aiTargetPrefab = prefab;
-        }
-
         // J30: the target manager makes a target; a refugee that cares for its type hears of it, walks to it, and the
         // squawk manager plays the squawk set for the refugee's new state.
         [Fact]
         public void CreatedTargetDrawsTheRefugeeAndItSquawks()
         {
             LoadManagers();
-            GiveTargetPrefab();
-            AISquawkManager.instance.aiSquawkAssociations = new List<SquawkAssociation> { new SquawkAssociation {
-                race = AIEnum.AIRace.Mouse, state = AIEnum.AIState.travelToTarget, behaviour = AIEnum.AIBehaviours.setTravelTarget,
-                defaultSquawkSound = "RefugeeOnMyWay" } };
             var refugee = MakeAI<Refugee_AI>("Refugee", Vector3.zero);
             refugee.aIRace = AIEnum.AIRace.Mouse;
             refugee.myRelevantTargetTypes = new List<AITargetManager.AITargetType> { AITargetManager.AITargetType.TravelTo };
@@ -157,9 +135,7 @@ namespace Game.Tests
         public void BossAttackIsDodgedAndFiveBlowsFellTheBoss()
         {
             LoadManagers();
-            var box = new GameObject("DialogBox").AddComponent<DialogBox>();
-            box.dialogBoxRoot = new GameObject("Root");
-            box.dialogText = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
+            var box = DialogBox.instance;
             var boss = new GameObject("Boss").AddComponent<Boss>();
             boss.timeBetweenAttacks = 2f;
             boss.attackTime = 1f;
@@ -185,6 +161,7 @@ namespace Game.Tests
             for (int i = 0; i < 4; i++) damage.Activate();
             EngineLoop.RunFrames(1);
             Assert.True(boss.gameObject.activeSelf);
+            Assert.True(box.dialogBoxRoot.activeSelf);
             Assert.Equal("<Scumsnout is hurt.>", box.dialogText.text);
             damage.Activate();
             EngineLoop.RunFrames(1);
@@ -254,16 +231,14 @@ namespace Game.Tests
         [Fact]
         public void ScumsnoutChargesIntoACrateAndIsStunned()
         {
-            LoadManagers();
-            GiveTargetPrefab();
-            new GameObject("NoiseManager").AddComponent<NoiseManager>();
-            var scumsnout = MakeAI<Scumsnout_AI>("Scumsnout", Vector3.zero);
+            LevelScout();
+            var scumsnout = MakeAI<Scumsnout_AI>("Scumsnout", new Vector3(10f, 0f, 0f));
             scumsnout.myRigidbody = scumsnout.GetComponent<Rigidbody>();
             scumsnout.myRigidbody.isKinematic = false;
             scumsnout.myRigidbody.useGravity = false;
             scumsnout.timeStunned = 2f;
             var crate = new GameObject("Crate");
-            crate.transform.position = new Vector3(0f, 0f, 4f);
+            crate.transform.position = new Vector3(10f, 0f, 4f);
             crate.AddComponent<BoxCollider>();
             var hits = crate.AddComponent<ActivateBasedOnCounter>();
             hits.activations = 3;
@@ -271,7 +246,7 @@ namespace Game.Tests
             noise.noiseType = NoiseManager.NoiseType.LoudRatDistraction;
             noise.volume = 50;
             EngineLoop.RunFrames(2);
-            scumsnout.ReceiveTarget(AITargetManager.instance.CreateTarget(new Vector3(0f, 0f, 10f), AITargetManager.AITargetType.TravelTo));
+            scumsnout.ReceiveTarget(AITargetManager.instance.CreateTarget(new Vector3(10f, 0f, 10f), AITargetManager.AITargetType.TravelTo));
             EngineLoop.RunSeconds(1.5f);
 
             noise.makeNoise = true;
@@ -288,9 +263,7 @@ namespace Game.Tests
         [Fact]
         public void PoolRatIsSentOutAndReachedThroughItsContainers()
         {
-            LoadManagers();
-            GiveTargetPrefab();
-            new GameObject("NoiseManager").AddComponent<NoiseManager>();
+            LevelScout();
             var aiBox = ScriptableObject.CreateInstance<Base_AIContainer>();
             var agentBox = ScriptableObject.CreateInstance<NavmeshAgentContainer>();
             var rat = MakeAI<Rat_AI>("Pool rat", Vector3.zero);
@@ -333,7 +306,6 @@ namespace Game.Tests
         public void PartyWaypointsWarmthAndSneakingReachOnlyMembers()
         {
             LoadManagers();
-            GiveTargetPrefab();
             var member = MakeAI<Refugee_AI>("Member", Vector3.zero);
             var stranger = MakeAI<Refugee_AI>("Stranger", new Vector3(5f, 0f, 0f));
             foreach (var r in new[] { member, stranger })
@@ -361,6 +333,104 @@ namespace Game.Tests
             group.SneakEvent(true);
             Assert.True(member.sneaking);
             Assert.False(stranger.sneaking);
+            AssertNoExceptions();
+        }
+
+        // A rat as a level holds one: a rat-sized body, eyes, a vision trigger, ears and a nose for the prints it sees.
+        static Rat_AI Rat(Vector3 at, float facing)
+        {
+            var rat = MakeAI<Rat_AI>("Rat", at);
+            rat.tag = "AI";
+            rat.transform.rotation = Quaternion.Euler(0f, facing, 0f);
+            var body = rat.GetComponent<CapsuleCollider>();
+            body.center = new Vector3(0f, 0.3f, 0f);
+            body.height = 0.6f;
+            body.radius = 0.25f;
+            rat.myNavMeshAgent.angularSpeed = 720f;
+            rat.eyes = new GameObject("Eyes").transform;
+            rat.eyes.SetParent(rat.transform, false);
+            rat.eyes.localPosition = new Vector3(0f, 0.4f, 0.3f);
+            rat.visibleLayers = ~LayerMask.GetMask("Ignore Raycast");
+            rat.visualRange = 12f;
+            rat.visualAngle = 100f;
+            rat.hearingModifier = 6f;
+            rat.reactionTimePause = 0.3f;
+            rat.captureDistance = 1f;
+            rat.captureCheckLayerMask = rat.visibleLayers;
+            rat.playerAwarenessGainCurve = AnimationCurve.Linear(0f, 0.5f, 12f, 2f);
+            rat.myRelevantTargetTypes = new List<AITargetManager.AITargetType> { AITargetManager.AITargetType.Player };
+            rat.maxScentMarkerDetectDistance = 8f;
+            var vision = new GameObject("Vision").AddComponent<AIVision>();
+            vision.transform.SetParent(rat.transform, false);
+            var sphere = vision.gameObject.AddComponent<SphereCollider>();
+            sphere.isTrigger = true;
+            sphere.radius = 10f;
+            vision.myAI = rat;
+            vision.myVisionColliders = new List<Collider> { sphere };
+            rat.myAIVision = vision;
+            return rat;
+        }
+
+        // J27: a rat facing away hears the walking scout's steps and follows the sound, turns and sees the scout, grows aware,
+        // chases and captures it: the scout goes back to the checkpoint it passed; nothing throws.
+        [Fact]
+        public void RatHearsSeesChasesAndCapturesTheScout()
+        {
+            var scout = LevelScout();
+            var rat = Rat(new Vector3(0f, 0f, 9f), 0f);
+            var states = new List<AIEnum.AIState>();
+            Base_AI.AiStateChanged record = (ai, state, behaviour) => { if (ai == rat && !states.Contains(state)) states.Add(state); };
+            Base_AI.aiStateChanged += record;
+            try
+            {
+                InputFeed.PressControl("<Keyboard>/w");
+                EngineLoop.RunSeconds(3f);
+                InputFeed.ReleaseControl("<Keyboard>/w");
+                EngineLoop.RunSeconds(3f);
+                var order = new[] { AIEnum.AIState.followSound, AIEnum.AIState.seeingPlayer, AIEnum.AIState.capturePlayer };
+                Assert.Equal(order, states.Where(order.Contains));
+                Assert.True(scout.transform.position.z < 3f, "z " + scout.transform.position.z);
+                AssertNoExceptions();
+            }
+            finally { Base_AI.aiStateChanged -= record; }
+        }
+
+        // J27, smell: a rat that patrols where the scout walked (out of sight and earshot of the scout by then) takes the
+        // scout's scent prints and follows the trail.
+        [Fact]
+        public void RatFollowsTheScoutsScentPrints()
+        {
+            LevelScout();
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(3f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            var rat = Rat(new Vector3(0f, 0f, -7f), 0f);
+            var post = new GameObject("Patrol Point").AddComponent<AITarget>();
+            post.transform.position = rat.transform.position;
+            post.myType = AITargetManager.AITargetType.Patrol;
+            rat.targets.Add(post);
+            EngineLoop.RunSeconds(4f);
+            Assert.Equal(AIEnum.AIState.followTrail, rat.myState);
+            Assert.Contains(rat.currentScentMarker, FootStepManager.instance.GetCurrentScentPrints());
+            Assert.True(rat.transform.position.z > -5f, "z " + rat.transform.position.z);
+            AssertNoExceptions();
+        }
+
+        // J31: the scout who was not chosen comes out as a refugee, joins the party at the level's start and follows the
+        // walking player.
+        [Fact]
+        public void TheOtherScoutJoinsThePartyAndFollowsThePlayer()
+        {
+            var scout = LevelScout(PlayerManager.Character.Liam);
+            var sophia = GameObject.Find("Sophia Refugee").GetComponent<Refugee_AI>();
+            Assert.Null(GameObject.Find("Liam Refugee"));
+            Assert.True(PlayerAIGroupManager.instance.InGroup(sophia));
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(3f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(2f);
+            Assert.True(scout.transform.position.z > 4f, "z " + scout.transform.position.z);
+            Assert.InRange(Vector3.Distance(sophia.transform.position, scout.transform.position), 0.5f, 1.5f);
             AssertNoExceptions();
         }
     }

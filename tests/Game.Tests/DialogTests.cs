@@ -127,11 +127,7 @@ namespace Game.Tests
         public void TriggerWithoutAChapterShowsTheDialogBox()
         {
             LoadManagers();
-            var box = new GameObject("DialogBox").AddComponent<DialogBox>();
-            box.dialogBoxRoot = new GameObject("Box");
-            box.dialogBoxRoot.SetActive(false);
-            box.dialogText = new GameObject("Line").AddComponent<Text>();
-            box.displayTime = 2f;
+            var box = DialogBox.instance;
             int started = 0, stopped = 0;
             DialogBox.dialogStarted += () => started++;
             DialogBox.dialogStopped += () => stopped++;
@@ -146,12 +142,12 @@ namespace Game.Tests
             Assert.True(box.dialogBoxRoot.activeSelf);
             Assert.Equal("Camp ahead.", box.dialogText.text);
             Assert.Null(trigger.GetComponent<DialogTrigger>());
-            EngineLoop.RunSeconds(1.5f);
+            EngineLoop.RunSeconds(3f);
             box.NewDialog("Mind the owls.");
-            EngineLoop.RunSeconds(1f);
+            EngineLoop.RunSeconds(2f);
             Assert.True(box.dialogBoxRoot.activeSelf);
             Assert.Equal(0, stopped);
-            EngineLoop.RunSeconds(1.1f);
+            EngineLoop.RunSeconds(2.1f);
             Assert.False(box.dialogBoxRoot.activeSelf);
             Assert.Equal("", box.dialogText.text);
             Assert.Equal((1, 1), (started, stopped));

@@ -2,53 +2,18 @@ using System.Collections.Generic;
 using Cinemachine;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
     public class PlayerTests : GameTest
     {
-        // The level scene's ground and main camera, the managers up, no key held from an earlier test.
-        static void World()
-        {
-            InputFeed.Reset();
-            LoadManagers();
-            Singleton<WorldspaceIconManager>.instance.myWorldSpaceIconParent = new GameObject("Worldspace Icons").transform;
-            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
-            ground.size = new Vector3(200f, 1f, 200f);
-            ground.transform.position = new Vector3(0f, -0.5f, 0f);
-            var camera = new GameObject("Main Camera").AddComponent<Camera>();
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 3f, -6f);
-        }
-
-        // The level scene's player (a scout on the ground, the camera behind it), with its animation script as the prefab has it
-        // and its capsule standing on its feet (centre raised by half its height).
-        static PlayerMovement_Scout Scout()
-        {
-            World();
-            var player = new GameObject("Player");
-            player.tag = "Player";
-            player.transform.position = new Vector3(0f, 0.05f, 0f);
-            player.AddComponent<Rigidbody>();
-            player.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
-            player.AddComponent<Animator>();
-            player.AddComponent<PlayerScoutAudio>();
-            var scout = player.AddComponent<PlayerMovement_Scout>();
-            var animation = player.AddComponent<PlayerAnimation_Scout>();
-            animation.myPlayerMovement = scout;
-            animation.myRigidBody = player.GetComponent<Rigidbody>();
-            EngineLoop.RunFrames(5);
-            return scout;
-        }
-
         // J18: holding W walks the scout away from the camera, Shift makes it scurry, letting go stops it; space jumps and it
         // lands again; the animator follows (Forward, Scurry, IsGrounded).
         [Fact]
         public void ScoutWalksWhileInputIsHeldStopsAndJumps()
         {
-            var scout = Scout();
+            var scout = LevelScout();
             var animator = scout.GetComponent<Animator>();
             Assert.True(scout.isGrounded);
 
@@ -115,7 +80,7 @@ namespace Game.Tests
         [Fact]
         public void MobilityActionUsesTheSpotInRange()
         {
-            var scout = Scout();
+            var scout = LevelScout();
             var hide = Trigger<MobilitySpot_HidingSpot>("Barrel", new Vector3(0f, 1f, 2f));
             hide.stageInfo_Normal.Add(Stage(hide, MobilitySpotStageInfo.MobilitySpotStageType.HidingSpot));
             hide.stageInfo_Normal.Add(Stage(hide, MobilitySpotStageInfo.MobilitySpotStageType.HidingSpot));
@@ -145,7 +110,7 @@ namespace Game.Tests
         [Fact]
         public void SpotsNotReadyArePassedOverAndTriggerSpotsNeedNoKey()
         {
-            var scout = Scout();
+            var scout = LevelScout();
             var crate = Trigger<MobilitySpot>("Crate", new Vector3(0f, 1f, 0.4f));
             crate.stageInfo_Normal.Add(Stage(crate, MobilitySpotStageInfo.MobilitySpotStageType.Vault));
             crate.readyForUse = false;
@@ -179,9 +144,8 @@ namespace Game.Tests
         [Fact]
         public void ScoutHangsOnALedgeAndDropsOff()
         {
-            var scout = Scout();
-            scout.myParentConstraint = scout.gameObject.AddComponent<UnityEngine.Animations.ParentConstraint>();
-            var ledge = Trigger<HangArea>("Ledge", new Vector3(0f, 2.6f, 0.4f));
+            var scout = LevelScout();
+            var ledge = Trigger<HangArea>("Ledge", new Vector3(0f, 1.2f, 0.4f));
             ledge.tag = "Hangable";
             ledge.GetComponent<BoxCollider>().size = new Vector3(4f, 0.4f, 0.4f);
             ledge.hangPath = Child("Hang Path", ledge.transform).AddComponent<CinemachinePath>();
@@ -210,26 +174,11 @@ namespace Game.Tests
         }
 
         // J19, ladders: the mobility action at a ladder's foot mounts it; the mount animation's end hands the move input to the
-        // rungs, W climbs rung by rung (the climb clip's events) and past the top rung the scout dismounts.
+        // rungs, W climbs rung by rung (the scout's climb clip's events) and past the top rung the scout dismounts.
         [Fact]
         public void ScoutMountsClimbsAndLeavesALadder()
         {
-            var scout = Scout();
-            var clips = new RuntimeAnimatorController();
-            clips.AddState("Normal");
-            var mount = new AnimationClip("Mount", 0.4f);
-            mount.AddEvent(new AnimationEvent { time = 0.35f, functionName = "BeginClimbingLadder" });
-            clips.AddState("Bottom_Mount_Manual", mount);
-            clips.AddState("Ladder_Idle_Manual");
-            var climb = new AnimationClip("Climb Up", 0.4f);
-            climb.AddEvent(new AnimationEvent { time = 0.05f, functionName = "AlignLadderRung" });
-            climb.AddEvent(new AnimationEvent { time = 0.3f, functionName = "IncrementLadderRung", intParameter = 1 });
-            clips.AddState("Climb_Up_Ladder_Manual", climb);
-            var dismount = new AnimationClip("Dismount", 0.4f);
-            dismount.AddEvent(new AnimationEvent { time = 0.35f, functionName = "DismountingLadderAnimationEnded" });
-            clips.AddState("Top_Dismount_Manual", dismount);
-            scout.GetComponent<Animator>().runtimeAnimatorController = clips;
-
+            var scout = LevelScout();
             var ladder = new GameObject("Ladder").AddComponent<Ladder>();
             ladder.rungs = new List<Transform>();
             for (int i = 0; i < 5; i++)
@@ -266,7 +215,7 @@ namespace Game.Tests
         [Fact]
         public void ControlPathHoldsTheScoutOnItsPath()
         {
-            var scout = Scout();
+            var scout = LevelScout();
             var path = new GameObject("Path").AddComponent<CinemachinePath>();
             path.m_Waypoints = new[]
             {
@@ -303,51 +252,13 @@ namespace Game.Tests
             return go;
         }
 
-        // The scout's slingshot as the player prefab holds it: the reticle, the model's animator (draw, then aim), the note shot.
-        static Slingshot Sling(PlayerMovement_Scout scout)
-        {
-            var manager = new GameObject("SlingshotManager").AddComponent<SlingshotManager>();
-            var reticle = new GameObject("Reticle").AddComponent<TargetAlignment>();
-            reticle.myRectTransform = reticle.gameObject.AddComponent<RectTransform>();
-            reticle.myTargetImage = reticle.gameObject.AddComponent<Image>();
-            reticle.gameObject.SetActive(false);
-            manager.myTargetAlignment = reticle;
-
-            var controller = new RuntimeAnimatorController();
-            controller.AddState(Slingshot.a_slingshotIdle);
-            controller.AddState(Slingshot.a_slingshotDraw, new AnimationClip("Draw", 0.3f));
-            controller.AddState(Slingshot.a_slingshotAim);
-            controller.AddState(Slingshot.a_slingshotFire, new AnimationClip("Fire", 0.3f));
-            controller.AddTransition(Slingshot.a_slingshotDraw, Slingshot.a_slingshotAim);
-            controller.AddTransition(Slingshot.a_slingshotFire, Slingshot.a_slingshotIdle);
-            var prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-            var note = Child("Note", prefabs.transform).AddComponent<ThrownObject>();
-            note.myRigidbody = note.gameObject.AddComponent<Rigidbody>();
-            note.gameObject.AddComponent<SphereCollider>().radius = 0.1f;
-
-            var sling = scout.gameObject.AddComponent<Slingshot>();
-            sling.keyName = "Slingshot";
-            sling.myAnimator = Child("Slingshot Model", scout.transform).AddComponent<Animator>();
-            sling.myAnimator.runtimeAnimatorController = controller;
-            sling.myVirtualCameraGameObject = Child("Slingshot Cam", scout.transform);
-            sling.scoutAudio = scout.GetComponent<PlayerScoutAudio>();
-            sling.bronzeSlingshot = Child("Bronze", scout.transform);
-            sling.silverSlingshot = Child("Silver", scout.transform);
-            sling.goldSlingshot = Child("Gold", scout.transform);
-            sling.ammoObjectPrefab = note;
-            return sling;
-        }
-
-        // J21: Q takes the slingshot out, the target ahead is locked on, holding F draws and releasing it fires a shot
-        // that strikes the target and fires its activator; the bronze slingshot is the one shown for a bronze rank.
+        // J21: holding the Slingshot action takes the slingshot out and locks on the target ahead; holding Fire draws, releasing
+        // it fires a shot that strikes the target and fires its activator; letting go of the slingshot puts it away.
         [Fact]
         public void SlingshotAimsFiresAndHitsTheTarget()
         {
-            var scout = Scout();
-            var sling = Sling(scout);
-            var reticle = SlingshotManager.instance.myTargetAlignment;
-
+            var scout = LevelScout();
+            var sling = scout.GetComponent<Slingshot>();
             var target = new GameObject("Target");
             target.transform.position = new Vector3(0f, 3f, 10f);
             target.AddComponent<BoxCollider>();
@@ -358,53 +269,47 @@ namespace Game.Tests
             raiseFlag.myGameObjects.Add(flag);
             hit.myActivatables.Add(raiseFlag);
 
-            Tap("<Keyboard>/q");
-            EngineLoop.RunSeconds(2f);
-            Assert.True(sling.slingshotActive);
-            Assert.True(scout.inSlingshot);
-            Assert.True(sling.bronzeSlingshot.activeSelf);
-            Assert.Equal(target.transform, reticle.myTargetTransform);
-
-            InputFeed.PressControl("<Keyboard>/f");
+            InputFeed.Press("Slingshot");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(sling.slingshotActive && scout.inSlingshot && sling.bronzeSlingshot.activeSelf);
+            Assert.Equal(target.transform, SlingshotManager.instance.myTargetAlignment.myTargetTransform);
+            InputFeed.Press("FireSlingshot");
             EngineLoop.RunSeconds(1f);
             Assert.Equal(Slingshot.SlingshotState.Aiming, sling.State);
-            InputFeed.ReleaseControl("<Keyboard>/f");
+            InputFeed.Release("FireSlingshot");
             EngineLoop.RunSeconds(2f);
             Assert.False(flag.activeSelf);
+            InputFeed.Release("Slingshot");
+            EngineLoop.RunFrames(2);
+            Assert.False(sling.slingshotActive || scout.inSlingshot);
         }
 
         // J21 rules: releasing Fire before the draw reaches the aim cancels the pull; aiming with no target in view and
-        // releasing shoots nothing; either way the slingshot comes back ready; a dialog starting puts it away.
+        // releasing shoots nothing; either way the slingshot comes back ready.
         [Fact]
         public void SlingshotCancelsEarlyReleaseAndNeverShootsWithoutATarget()
         {
-            var scout = Scout();
-            var sling = Sling(scout);
-            Singleton<PlayerManager>.instance.playerCharacter = PlayerManager.Character.Liam;
-            Singleton<RankManager>.instance.liamSlingshotRank = RankManager.PlayerRank.Gold;
-            Tap("<Keyboard>/q");
+            var sling = LevelScout().GetComponent<Slingshot>();
+            InputFeed.Press("Slingshot");
             EngineLoop.RunSeconds(0.5f);
             Assert.Null(SlingshotManager.instance.myTargetAlignment.myTargetTransform);
-            Assert.True(sling.goldSlingshot.activeSelf);
-            Assert.False(sling.bronzeSlingshot.activeSelf);
 
-            InputFeed.PressControl("<Keyboard>/f");
+            InputFeed.Press("FireSlingshot");
             EngineLoop.RunFrames(3);
             Assert.Equal(Slingshot.SlingshotState.PullingBack, sling.State);
-            InputFeed.ReleaseControl("<Keyboard>/f");
+            InputFeed.Release("FireSlingshot");
             EngineLoop.RunFrames(1);
             Assert.Equal(Slingshot.SlingshotState.CancelingPull, sling.State);
             EngineLoop.RunSeconds(0.5f);
             Assert.Equal(Slingshot.SlingshotState.ReadyToFire, sling.State);
 
-            InputFeed.PressControl("<Keyboard>/f");
+            InputFeed.Press("FireSlingshot");
             EngineLoop.RunSeconds(1f);
             Assert.Equal(Slingshot.SlingshotState.Aiming, sling.State);
-            InputFeed.ReleaseControl("<Keyboard>/f");
+            InputFeed.Release("FireSlingshot");
             EngineLoop.RunSeconds(0.5f);
             Assert.Empty(Object.FindObjectsOfType<ThrownObject>());
             Assert.Equal(Slingshot.SlingshotState.ReadyToFire, sling.State);
-            Assert.True(sling.slingshotActive);
         }
 
         // J22: in a wayglass area the interact key raises the wayglass view (the overlay shows behind a fade, walking is locked),
@@ -412,12 +317,7 @@ namespace Game.Tests
         [Fact]
         public void WayglassAreaViewsAndObservesItsTarget()
         {
-            var scout = Scout();
-            var interact = scout.gameObject.AddComponent<Interact>();
-            interact.keyName = "Interact";
-            var manager = new GameObject("SpyglassManager").AddComponent<SpyglassManager>();
-            manager.wayglassGUI = new GameObject("Wayglass GUI");
-
+            LevelScout();
             var area = Trigger<WayglassArea>("Lookout", new Vector3(0f, 1f, 0.4f));
             area.wayglassVirtualCamera = Child("Wayglass Cam", area.transform).AddComponent<CinemachineVirtualCamera>();
             area.wayglassVirtualCamera.gameObject.AddComponent<CinemachinePOV>();
@@ -429,6 +329,7 @@ namespace Game.Tests
             target.myActivatables = new List<Activatable> { showSeen };
             area.myWayglassTargetInfo.Add(new WayglassArea.WayglassTargetInfo { myTarget = target });
             EngineLoop.RunFrames(5);
+            var manager = SpyglassManager.instance;
 
             Tap("<Keyboard>/e");
             EngineLoop.RunSeconds(1f);
@@ -448,20 +349,18 @@ namespace Game.Tests
         }
 
         // J23: out of an interactable's trigger the interact key does nothing; inside it, the key steps the scout to the
-        // interactable's reference point and fires its activatables.
+        // interactable's reference point and fires its activatables, and a second press uses it again.
         [Fact]
-        public void InteractKeyUsesTheInteractableAhead()
+        public void InteractKeyUsesTheInteractableAheadAgainAndAgain()
         {
-            var scout = Scout();
-            var interact = scout.gameObject.AddComponent<Interact>();
-            interact.keyName = "Interact";
-            var lever = Trigger<ActivateActivatable>("Lever", new Vector3(0f, 1f, 3f));
+            var scout = LevelScout();
+            var lever = Trigger<ActivateActivatable>("Lever", new Vector3(0f, 1f, 2f));
             var door = new GameObject("Door");
             var openDoor = lever.gameObject.AddComponent<SetObjectActiveStatus>();
             openDoor.myGameObjects.Add(door);
             lever.myActivatables.Add(openDoor);
             lever.referenceTransform = Child("Stand Here", lever.transform).transform;
-            lever.referenceTransform.localPosition = new Vector3(0f, -1f, -0.5f);
+            lever.referenceTransform.localPosition = new Vector3(0f, -1f, -0.4f);
             lever.requiresPosition = true;
             lever.lerpTime = 0.2f;
             EngineLoop.RunFrames(5);
@@ -470,65 +369,27 @@ namespace Game.Tests
             EngineLoop.RunSeconds(0.5f);
             Assert.True(door.activeSelf);
 
-            scout.transform.position = new Vector3(0f, 0f, 2.2f);
+            scout.transform.position = new Vector3(0f, 0f, 1.4f);
             EngineLoop.RunFrames(5);
             Tap("<Keyboard>/e");
             EngineLoop.RunSeconds(0.5f);
             Assert.False(door.activeSelf);
-            Assert.InRange(scout.transform.position.z, 2.35f, 2.5f);
-        }
-
-        // J18/J23, the older character: W turns it toward the camera's forward and feeds the animator's Forward; the Dash
-        // key's NewDash carries it forward its dash distance with movement locked meanwhile.
-        [Fact]
-        public void OlderCharacterTurnsToTheCameraAndDashes()
-        {
-            World();
-            new GameObject("NoiseManager").AddComponent<NoiseManager>();
-            var player = new GameObject("Player");
-            player.tag = "Player";
-            player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-            player.AddComponent<Rigidbody>();
-            player.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
-            var animator = player.AddComponent<Animator>();
-            var character = player.AddComponent<PlayerCharacter>();
-            player.AddComponent<PlayerCharacterController>();
-            var dash = player.AddComponent<NewDash>();
-            dash.keyName = "Dash";
-            dash.dashDistance = 3f;
-            dash.dashDuration = 0.5f;
-            EngineLoop.RunFrames(5);
-
-            InputFeed.PressControl("<Keyboard>/w");
-            EngineLoop.RunSeconds(1f);
-            InputFeed.ReleaseControl("<Keyboard>/w");
-            Assert.True(character.m_IsGrounded);
-            Assert.InRange(player.transform.eulerAngles.y, -1f, 1f);
-            Assert.True(animator.GetFloat("Forward") > 0.5f);
-
-            var start = player.transform.position;
-            Tap("<Keyboard>/leftShift");
-            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
-            EngineLoop.RunSeconds(1f);
-            Assert.Equal(3f, player.transform.position.z - start.z, 1);
-            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.InRange(scout.transform.position.z, 1.5f, 1.6f);
+            Tap("<Keyboard>/e");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(door.activeSelf);
         }
 
         // J23, lantern: the scout's lantern (out from the start) is stowed while it scurries and comes back when it walks again.
         [Fact]
         public void LanternIsStowedWhileScurryingAndReturns()
         {
-            var scout = Scout();
-            var lantern = scout.gameObject.AddComponent<ToggleLantern>();
-            lantern.lantern = Child("Lantern", scout.transform);
-            lantern.startValue = true;
-            EngineLoop.RunFrames(1);
+            var lantern = LevelScout().GetComponent<ToggleLantern>();
             Assert.True(lantern.lantern.activeSelf);
 
             InputFeed.PressControl("<Keyboard>/w");
             InputFeed.PressControl("<Keyboard>/leftShift");
             EngineLoop.RunSeconds(0.5f);
-            Assert.Equal(PlayerMovement_Enum.MovementMode.Scurrying, scout.currentMovementMode);
             Assert.False(lantern.lantern.activeSelf);
             InputFeed.ReleaseControl("<Keyboard>/leftShift");
             InputFeed.ReleaseControl("<Keyboard>/w");

@@ -133,7 +133,6 @@ namespace Game.Tests
 
             LoadManagers();
             RankManager.instance.With("jamCollectedForGoldUnlockAct1", 1000);
-            new GameObject("ExternalGameSaveManager").AddComponent<ExternalGameSaveManager>();
             EngineLoop.RunFrames(10);
             Assert.Equal(600, ExternalGameSaveManager.instance.jamCollected);
             Assert.Equal((RankManager.PlayerRank)2, RankManager.instance.sophiaCoatRank);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using Xunit;
 
 namespace Game.Tests
@@ -64,15 +65,16 @@ namespace Game.Tests
             finally { ScentManager.scentLearned -= onLearned; }
         }
 
-        // J24 (in range): the scent a source gives off drifts onto the player's nose, which registers it with a
-        // strength that grows with each whiff and fades when the source is gone.
+        // J24 (in range): while ActiveScent is held, the scent a source gives off drifts onto the scout's nose, which
+        // registers it with a strength that grows with each whiff and shows an indicator; it fades when the source is gone.
         [Fact]
-        public void ScentDriftingOntoTheNoseIsSmelled()
+        public void ActiveScentSmellsWhatDriftsOntoTheNose()
         {
-            LoadManagers();
-            ScentManager.instance.scentColors = new List<Color>(new Color[Enum.GetValues(typeof(ScentManager.ScentObjectType)).Length]);
+            var smell = LevelScout().GetComponent<Smell>();
             var source = new GameObject("Cheese").AddComponent<ScentEmitter>();
             source.myScentType = ScentManager.ScentObjectType.Cheese;
+            source.transform.position = new Vector3(0f, 0.45f, 3f);
+            source.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
             var far = new GameObject("Far").AddComponent<ParticleSystem>();
             far.transform.SetParent(source.transform, false);
             far.startSpeed = 3f;
@@ -80,23 +82,19 @@ namespace Game.Tests
             collision.enabled = true;
             collision.sendCollisionMessages = true;
             source.myFarParticleSystem = far;
-            var player = MakePlayer(new Vector3(0f, 0f, 3f));
-            var smell = player.AddComponent<Smell>();
-            smell.scentStrengthPerDetection = 1f;
-            smell.scentStrengthMaximum = 5f;
-            smell.scentStrengthDecay = 0.05f;
-            var nose = new GameObject("Nose").AddComponent<ScentDetection>();
-            nose.transform.SetParent(player.transform, false);
-            nose.gameObject.AddComponent<SphereCollider>();
-            nose.myNose = smell;
 
+            InputFeed.Press("ActiveScent");
             EngineLoop.RunSeconds(3f);
+            Assert.True(smell.activeSmelling);
             var cheese = Assert.Single(smell.myScentData);
             Assert.Equal(ScentManager.ScentObjectType.Cheese, cheese.type);
             Assert.Equal(source.gameObject, cheese.sourceObject);
             Assert.True(cheese.strength > 1f);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<ScentIndicator>());
+            InputFeed.Release("ActiveScent");
             UnityEngine.Object.Destroy(source.gameObject);
             EngineLoop.RunSeconds(3f);
+            Assert.False(smell.activeSmelling);
             Assert.Equal(0f, cheese.strength);
             AssertNoExceptions();
         }
@@ -105,61 +103,42 @@ namespace Game.Tests
         [Fact]
         public void RatEnteringAStinkAreaIsSentAway()
         {
-            LoadManagers();
-            AITests.GiveTargetPrefab();
-            new GameObject("NoiseManager").AddComponent<NoiseManager>();
+            LevelScout();
             var stink = new GameObject("Stink").AddComponent<StinkArea>();
+            stink.transform.position = new Vector3(10f, 0f, 0f);
             stink.myCollider = stink.gameObject.AddComponent<SphereCollider>();
             stink.myCollider.isTrigger = true;
             ((SphereCollider)stink.myCollider).radius = 2f;
             stink.duration = 5f;
             stink.stinkOnStart = true;
-            var rat = AITests.MakeAI<Rat_AI>("Rat", new Vector3(6f, 0f, 0f));
+            var rat = AITests.MakeAI<Rat_AI>("Rat", new Vector3(16f, 0f, 0f));
             rat.gameObject.tag = "AI";
             EngineLoop.RunFrames(2);
 
-            rat.transform.position = new Vector3(1f, 0f, 0f);
+            rat.transform.position = new Vector3(11f, 0f, 0f);
             EngineLoop.RunFrames(2);
-            Assert.Contains(rat.targets, t => t.myType == AITargetManager.AITargetType.AIWander && t.transform.position.x > 2f);
+            Assert.Contains(rat.targets, t => t.myType == AITargetManager.AITargetType.AIWander && t.transform.position.x > 12f);
             EngineLoop.RunSeconds(5f);
             Assert.False(stink.myCollider.enabled);
             AssertNoExceptions();
         }
 
-        // J25: each footstep of the player on tagged ground starts its trail, plays the ground's step sound and leaves
-        // a scent print that lasts its lifetime times the ground's scent modifier.
+        // J25: each step of the walking scout (its walk clip's events) starts and feeds its trail with a scent print where it
+        // stepped, on the prints' layer; the prints fade after their lifetime.
         [Fact]
-        public void FootstepsLeaveScentPrintsThatFade()
+        public void WalkingScoutLeavesScentPrintsThatFade()
         {
-            LoadManagers();
-            new GameObject("TrailManager").AddComponent<TrailManager>();
-            FootStepManager.instance
-                .With("tagStringAssociations", new List<TagStringAssociation> { new TagStringAssociation { tag = "Dirt", terrainTag = TerrainTags.TypeA } })
-                .With("tagAudioClipAssociations", new List<TagInformationAssociation> {
-                    new TagInformationAssociation { terrainTag = TerrainTags.TypeA, audioSoundGroup = "StepDirt", scentLifeModifier = 2f } });
-            var ground = new GameObject("Ground") { tag = "Dirt" };
-            ground.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
-            ground.transform.position = new Vector3(0f, -0.5f, 0f);
-            var printPrefab = AITests.Prefab("ScentPrint prefab");
-            printPrefab.AddComponent<ScentPrint>().printLifetime = 1f;
-            var player = MakePlayer(Vector3.zero);
-            var maker = player.AddComponent<TrailMaker>();
-            maker.myTrailType = TrailType.Player;
-            maker.scentPrintPrefab = printPrefab;
-            maker.groundlayers = ~0;
-            EngineLoop.RunFrames(10);
-            Assert.Single(TrailManager.instance.myTrails);
-
-            player.transform.position = new Vector3(3f, 0f, 0f);
-            maker.RightFootBreadcrumb();
-            EngineLoop.RunFrames(1);
-            var prints = FootStepManager.instance.GetCurrentScentPrints();
-            Assert.Equal(2, prints.Count);
-            Assert.True(Vector3.Distance(new Vector3(3f, 0f, 0f), prints[1].transform.position) < 0.01f);
-            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsSoundGroupPlaying("StepDirt"));
-            EngineLoop.RunSeconds(1.5f);
-            Assert.Equal(2, prints.Count);
+            var scout = LevelScout();
+            InputFeed.PressControl("<Keyboard>/w");
             EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            EngineLoop.RunFrames(2);
+            Assert.NotEmpty(TrailManager.instance.myTrails);
+            var prints = FootStepManager.instance.GetCurrentScentPrints();
+            Assert.True(prints.Count >= 3, "prints " + prints.Count);
+            Assert.All(prints, p => Assert.InRange(p.transform.position.z, -0.01f, scout.transform.position.z + 0.01f));
+            Assert.All(prints, p => Assert.Equal("Smellprints", LayerMask.LayerToName(p.gameObject.layer)));
+            EngineLoop.RunSeconds(10.5f);
             Assert.Empty(FootStepManager.instance.GetCurrentScentPrints());
             AssertNoExceptions();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -35,6 +36,17 @@ namespace Game.Tests
             Scenes.RegisterAll();
             SceneManager.LoadScene("Managers", LoadSceneMode.Additive);
             EngineLoop.RunFrames(2);
+        }
+
+        // The program's level with the managers, the chosen scout as the player (the other one follows as a refugee), no key held.
+        protected static PlayerMovement_Scout LevelScout(PlayerManager.Character character = PlayerManager.Character.Sophia)
+        {
+            InputFeed.Reset();
+            LoadManagers();
+            Singleton<PlayerManager>.instance.playerCharacter = character;
+            SceneManager.LoadScene(Scenes.Level);
+            EngineLoop.RunFrames(5);
+            return (PlayerMovement_Scout)Singleton<PlayerManager>.instance.playerMovement;
         }
 
         public void Dispose()
