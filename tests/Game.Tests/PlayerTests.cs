@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using Cinemachine;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -8,6 +10,10 @@ namespace Game.Tests
 {
     public class PlayerTests : GameTest
     {
+        // The player's log: a job that throws inside the frame loop shows here.
+        readonly StringWriter log = new StringWriter();
+        public PlayerTests() { Console.SetOut(log); }
+
         // J18: holding W walks the scout away from the camera, Shift makes it scurry, letting go stops it; space jumps and it
         // lands again; the animator follows (Forward, Scurry, IsGrounded).
         [Fact]
@@ -103,6 +109,7 @@ namespace Game.Tests
             EngineLoop.RunSeconds(1f);
             Assert.Equal(0, hide.currentStage);
             Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.DoesNotContain("Exception: ", log.ToString());
         }
 
         // J18/J19 rules: a spot that is not ready for use is passed over, so the key jumps instead; no second jump in the air;
@@ -308,7 +315,7 @@ namespace Game.Tests
             Assert.Equal(Slingshot.SlingshotState.Aiming, sling.State);
             InputFeed.Release("FireSlingshot");
             EngineLoop.RunSeconds(0.5f);
-            Assert.Empty(Object.FindObjectsOfType<ThrownObject>());
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<ThrownObject>());
             Assert.Equal(Slingshot.SlingshotState.ReadyToFire, sling.State);
         }
 
