@@ -108,21 +108,27 @@ public static class Scenes
         horizontal.AddBinding("<Gamepad>/leftStick/x", "Xbox;PS4");
         game.AddAction("LookVertical", InputActionType.PassThrough, "<Mouse>/delta/y", "Keyboard");
         game.AddAction("LookHorizontal", InputActionType.PassThrough, "<Mouse>/delta/x", "Keyboard");
-        var buttons = new Dictionary<string, string>
-        {
-            { "Interact", "e" }, { "MobilityAction", "space" }, { "Jump", "space" }, { "Dash", "leftShift" }, { "ToggleDash", "capsLock" },
-            { "Slingshot", "q" }, { "SlingshotCancelPull", "x" }, { "FireSlingshot", "f" }, { "ActiveScent", "r" },
-            { "DropFromLedge", "c" }, { "ClimbUpLedge", "space" }, { "DescendToLedge", "c" }, { "ExitWayglass", "escape" },
-        };
-        foreach (var b in buttons) game.AddAction(b.Key, InputActionType.PassThrough, "<Keyboard>/" + b.Value, "Keyboard");
+        // Each button: its key, and its pad button (the pad schemes' overrides that KeybindsManager applies replace some).
+        foreach (var b in new[] { "Interact:e:buttonWest", "MobilityAction:space:buttonSouth", "Jump:space:buttonSouth", "Dash:leftShift:rightTrigger",
+            "ToggleDash:capsLock:leftStickPress", "Slingshot:q:leftTrigger", "SlingshotCancelPull:x:buttonEast", "FireSlingshot:f:rightTrigger",
+            "ActiveScent:r:rightShoulder", "DropFromLedge:c:buttonEast", "ClimbUpLedge:space:buttonSouth", "DescendToLedge:c:buttonEast", "ExitWayglass:escape:buttonEast" })
+            Button(game, b);
         var toggles = asset.AddActionMap("ToggleActions");
-        foreach (var b in new[] { "TogglePause:escape", "ToggleNotebook:tab", "ToggleMapPanel:m", "ToggleObjectivesPanel:o", "ToggleProgressPanel:p",
-            "ToggleDocumentsPanel:j", "ToggleScentsPanel:k", "ToggleBiographiesPanel:b", "NextNotebookTab:period", "PrevNotebookTab:comma" })
-            toggles.AddAction(b.Split(':')[0], InputActionType.PassThrough, "<Keyboard>/" + b.Split(':')[1], "Keyboard");
+        foreach (var b in new[] { "TogglePause:escape:start", "ToggleNotebook:tab:select", "ToggleMapPanel:m", "ToggleObjectivesPanel:o", "ToggleProgressPanel:p",
+            "ToggleDocumentsPanel:j", "ToggleScentsPanel:k", "ToggleBiographiesPanel:b", "NextNotebookTab:period:rightShoulder", "PrevNotebookTab:comma:leftShoulder" })
+            Button(toggles, b);
         var gui = asset.AddActionMap("GUIActions");
-        foreach (var b in new[] { "MenuConfirm:enter", "CloseMenu:escape", "ContinueDialog:space", "SkipAllDialog:backspace", "MenuViewControls:v" })
-            gui.AddAction(b.Split(':')[0], InputActionType.PassThrough, "<Keyboard>/" + b.Split(':')[1], "Keyboard");
+        foreach (var b in new[] { "MenuConfirm:enter:buttonSouth", "CloseMenu:escape:buttonEast", "ContinueDialog:space:buttonSouth", "SkipAllDialog:backspace:buttonNorth", "MenuViewControls:v:select" })
+            Button(gui, b);
         return asset;
+    }
+
+    // "Name:key[:padButton]"
+    static void Button(InputActionMap map, string binding)
+    {
+        var parts = binding.Split(':');
+        var action = map.AddAction(parts[0], InputActionType.PassThrough, "<Keyboard>/" + parts[1], "Keyboard");
+        if (parts.Length > 2) action.AddBinding("<Gamepad>/" + parts[2], "Xbox;PS4");
     }
 
     // Every manager singleton that the game's code looks up, kept across scene loads. Those that others reach
@@ -159,7 +165,7 @@ public static class Scenes
         icons.myAIAwarenessIconParent.SetParent(icons.transform, false);
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
         icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform), "secondaryAnimator", "secondaryKeybindIcon");
-        icons.myGroupIcon = Wired(Add<WSI_GroupIcon>("GroupIcon", icons.transform));
+        icons.myGroupIcon = Wired(Add<WSI_GroupIcon>("GroupIcon", icons.transform), "keybindIcon");
         var levelManager = Add<LevelManager>("LevelManager", root);
         levelManager.fallbackLevel = MainMenu;
         // The build's one level; when it is complete the game goes on to the main menu.

@@ -128,7 +128,7 @@ namespace Game.Tests
         }
 
         // J10: the controls page's prompts name the bound keys; its controller scheme selector, moved left, wraps round to
-        // Hyper, which drops Dash, and Apply saves it; moved right it is back at Default, with Dash.
+        // Hyper, which drops Dash and puts ActiveScent on the pad's right trigger, and Apply saves it; moved right it is back at Default, with Dash.
         [Fact]
         public void ButtonPromptsAndControllerSchemeFollowTheBindings()
         {
@@ -144,6 +144,9 @@ namespace Game.Tests
             InputFeed.PressControl("<Keyboard>/leftShift");
             Assert.False(KeybindsManager.instance.GetButtonDown("Dash"));
             InputFeed.ReleaseControl("<Keyboard>/leftShift");
+            InputFeed.PressControl("<Gamepad>/rightTrigger");
+            Assert.True(KeybindsManager.instance.GetButtonDown("ActiveScent"));
+            InputFeed.ReleaseControl("<Gamepad>/rightTrigger");
             Assert.True(UIScreen.Click("Apply"));
             EngineLoop.RunFrames(30);
             Assert.Contains("ControllerScheme=\"3\"", PlayerPrefs.GetString("Settings"));
