@@ -170,8 +170,8 @@ namespace Game.Tests
             Assert.Equal(3f, scout.transform.position.z, 1);
         }
 
-        // J19, ledges: jumping up into a hangable ledge hangs the scout on it (held by the parent constraint, gravity off);
-        // the drop key lets go and the scout falls back to the ground.
+        // J19, ledges: jumping up into a hangable ledge hangs the scout on it (held by the parent constraint, gravity off) and
+        // puts its wayglass away (J22); the drop key lets go and the scout falls back to the ground.
         [Fact]
         public void ScoutHangsOnALedgeAndDropsOff()
         {
@@ -187,12 +187,15 @@ namespace Game.Tests
             };
             ledge.myCart = new GameObject("Cart").AddComponent<CinemachineDollyCart>();
             ledge.myCart.m_Path = ledge.hangPath;
+            var wayglass = scout.GetComponent<Wayglass>();
             EngineLoop.RunFrames(2);
+            wayglass.SwitchMode(true, false);
 
             InputFeed.PressControl("<Keyboard>/space");
             EngineLoop.RunSeconds(1f);
             InputFeed.ReleaseControl("<Keyboard>/space");
             Assert.True(scout.onLedge);
+            Assert.False(wayglass.wayglassActive);
             Assert.False(scout.myRB.useGravity);
             float y = scout.transform.position.y;
             EngineLoop.RunSeconds(1f);
