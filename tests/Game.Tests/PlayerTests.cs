@@ -414,6 +414,42 @@ namespace Game.Tests
             Assert.True(door.activeSelf);
         }
 
+        // J18/J23, the older character (a PlayerCharacter with its controller and NewDash, which no scene of the program holds;
+        // placed here in the level beside the scouts): W turns it toward the camera's forward and feeds the animator's Forward;
+        // the Dash key's NewDash carries it forward its dash distance with movement locked meanwhile.
+        [Fact]
+        public void OlderCharacterTurnsToTheCameraAndDashes()
+        {
+            LevelScout();
+            var player = new GameObject("Older Character");
+            player.transform.position = new Vector3(-6f, 0.05f, 0f);
+            player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            player.AddComponent<Rigidbody>();
+            player.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+            var animator = player.AddComponent<Animator>();
+            var character = player.AddComponent<PlayerCharacter>();
+            player.AddComponent<PlayerCharacterController>();
+            var dash = player.AddComponent<NewDash>();
+            dash.keyName = "Dash";
+            dash.dashDistance = 3f;
+            dash.dashDuration = 0.5f;
+            EngineLoop.RunFrames(5);
+
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            Assert.True(character.m_IsGrounded);
+            Assert.InRange(player.transform.eulerAngles.y, -1f, 1f);
+            Assert.True(animator.GetFloat("Forward") > 0.5f);
+
+            var start = player.transform.position;
+            Tap("<Keyboard>/leftShift");
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(3f, player.transform.position.z - start.z, 1);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+        }
+
         // J23, lantern: the scout's lantern (out from the start) is stowed while it scurries and comes back when it walks again.
         [Fact]
         public void LanternIsStowedWhileScurryingAndReturns()
