@@ -28,34 +28,37 @@ namespace Game.Tests
             return ball;
         }
 
-        // J14: a PhysicsEventActivator's trigger collider fires its activatable (after the activatable's delay) when a
-        // Player-tagged Rigidbody falls into it in a physics step; another tag doesn't fire it, and numActivates runs out.
+        // J14: a PhysicsEventActivator's trigger collider fires its activatable (after the activatable's delay) when the level's
+        // scout steps into it in a physics step; a ball (untagged) doesn't fire it, and numActivates runs out.
         [Fact]
         public void PhysicsTriggerFiresItsActivatableAfterTheDelay()
         {
-            LoadManagers();
+            var scout = LevelScout();
             var probe = MakeProbe();
             probe.delay = 0.5f;
             var zone = new GameObject("Trigger Zone");
+            zone.transform.position = new Vector3(-4f, 0.5f, 0f);
             var box = zone.AddComponent<BoxCollider>();
-            box.size = new Vector3(4f, 1f, 4f);
+            box.size = new Vector3(2f, 1f, 2f);
             box.isTrigger = true;
             var activator = zone.AddComponent<PhysicsEventActivator>();
             activator.numActivates = 1;
             activator.myActivatables = new List<Activatable> { probe };
 
-            Ball("Untagged", new Vector3(0f, 0.8f, 0f));
+            Ball("Untagged", new Vector3(-4f, 0.8f, 0f));
             EngineLoop.RunSeconds(2f);
             Assert.Equal(0, probe.count);
 
-            Ball("Player", new Vector3(1f, 0.8f, 0f));
+            scout.transform.position = new Vector3(-4f, 0f, 0f);
             EngineLoop.RunSeconds(0.4f);
             Assert.Equal(0, probe.count);
             EngineLoop.RunSeconds(1f);
             Assert.Equal(1, probe.count);
             Assert.Equal(0, activator.numActivates);
 
-            Ball("Player", new Vector3(-1f, 0.8f, 0f));
+            scout.transform.position = Vector3.zero;
+            EngineLoop.RunSeconds(0.5f);
+            scout.transform.position = new Vector3(-4f, 0f, 0f);
             EngineLoop.RunSeconds(2f);
             Assert.Equal(1, probe.count);
         }
@@ -252,17 +255,15 @@ namespace Game.Tests
             Assert.Equal((0, 1), (sophia.count, liam.count));
         }
     
-        // J14 rules: a pressure plate (PhysicsEventDelayedActivator) fires only once the player has stayed on it for its
+        // J14 rules: a pressure plate (PhysicsEventDelayedActivator) fires only once the scout has stayed on it for its
         // activation time; a collision activator with a force threshold ignores a soft landing and fires on a hard one.
         [Fact]
         public void PlateWaitsForTheStayAndBellWaitsForTheForce()
         {
-            LoadManagers();
-            var ground = new GameObject("Ground").AddComponent<BoxCollider>();
-            ground.size = new Vector3(40f, 1f, 40f);
-            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            var scout = LevelScout();
             var plateHit = MakeProbe();
             var plate = new GameObject("Plate");
+            plate.transform.position = new Vector3(-4f, 0.5f, 0f);
             var plateBox = plate.AddComponent<BoxCollider>();
             plateBox.size = new Vector3(2f, 1f, 2f);
             plateBox.isTrigger = true;
@@ -279,7 +280,7 @@ namespace Game.Tests
             force.forceThreshold = 1000f;
             force.myActivatables = new List<Activatable> { bellHit };
 
-            Ball("Player", new Vector3(0f, 0.3f, 0f));
+            scout.transform.position = new Vector3(-4f, 0f, 0f);
             Ball("Untagged", new Vector3(10f, 1.3f, 0f));
             EngineLoop.RunSeconds(0.8f);
             Assert.Equal((0, 0), (plateHit.count, bellHit.count));

@@ -105,12 +105,12 @@ namespace Game.Tests
             Assert.False(subtitles.subtitleBackground.gameObject.activeSelf);
         }
 
-        // J33, the plain dialog box: a DialogTrigger with no chapter shows its text in the DialogBox, which opens and
-        // closes with dialogStarted/dialogStopped; a second line while showing keeps it open for the full time.
+        // J33, the plain dialog box: the scout stepping into a DialogTrigger with no chapter shows its text in the DialogBox, which
+        // opens and closes with dialogStarted/dialogStopped; a second line while showing keeps it open for the full time.
         [Fact]
         public void TriggerWithoutAChapterShowsTheDialogBox()
         {
-            LoadManagers();
+            var player = LoadLevel();
             var box = DialogBox.instance;
             int started = 0, stopped = 0;
             DialogBox.dialogStarted += () => started++;
@@ -120,8 +120,11 @@ namespace Game.Tests
             trigger.dialogText = "Camp ahead.";
             trigger.removeOnTrigger = true;
             trigger.onlyTrigger = true;
+            trigger.transform.position = new Vector3(-3f, 0.5f, 0f);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(0, started);
 
-            new GameObject("Player", typeof(Rigidbody), typeof(CapsuleCollider)) { tag = "Player" };
+            player.transform.position = new Vector3(-3f, 0f, 0f);
             EngineLoop.RunFrames(2);
             Assert.True(box.dialogBoxRoot.activeSelf);
             Assert.Equal("Camp ahead.", box.dialogText.text);
@@ -136,6 +139,7 @@ namespace Game.Tests
             Assert.Equal("", box.dialogText.text);
             Assert.Equal((1, 1), (started, stopped));
         }
+
         // J33, variables: a DialogSetVariable activated in the level sets the story's variable, and the story takes the branch that reads it.
         [Fact]
         public void SetVariableChangesTheStoryBranch()
@@ -153,8 +157,8 @@ namespace Game.Tests
         [Fact]
         public void TimelineSubtitleClipShowsItsLine()
         {
-            var subtitles = new GameObject("Subtitles").AddComponent<SubtitleManager>();
-            subtitles.subtitleText = new GameObject("Text").AddComponent<Text>();
+            LoadLevel();
+            var subtitles = SubtitleManager.instance;
             subtitles.levelSubtitles = new List<Subtitle> { new Subtitle { subtitleCode = "owl_01",
                 languages = new List<Subtitle.Language> { new Subtitle.Language { subtext = "The owl stirs." } } } };
             var clip = ScriptableObject.CreateInstance<TimelineSubtitle>();

@@ -367,15 +367,14 @@ namespace Game.Tests
             Assert.False(hut.activeSelf);
         }
 
-        // J47: an activated cinematic locks controls, plays its timeline, then gives control back and moves the player to its end spot.
+        // J47: an activated cinematic locks controls, plays its timeline, then gives control back and moves the level's scout to its end spot.
         [Fact]
         public void CinematicPlaysTimelineThenReturnsControl()
         {
-            LoadManagers();
+            var player = LevelScout().GetComponent<Animator>();
             var director = Build<PlayableDirector>("Director", d => d.With("m_PlayableAsset", Timeline(2.0)).With("m_PlayOnAwake", false));
-            var player = new GameObject("Player").AddComponent<Animator>();
             var endSpot = new GameObject("EndSpot").transform;
-            endSpot.position = new Vector3(5f, 0f, 5f);
+            endSpot.position = new Vector3(-4f, 0f, 1f);
             var cinematic = Build<PlayCinematic>("Cinematic", c => { c.myDirector = director; c.playerAnimator = player; c.playerEndSpot = endSpot; });
             KeyActivator(KeyCode.C, cinematic);
             EngineLoop.RunFrames(1);
