@@ -618,6 +618,10 @@ public static class Scenes
         var camera = Add<Camera>("Main Camera");
         camera.tag = "MainCamera";
         camera.transform.position = new Vector3(0f, 3f, -6f);
+        // Eases the main camera onto the fixed camera of the zone the scout walks into.
+        var fixedCameras = Add<FixedCameraManager>("FixedCameraManager");
+        fixedCameras.activeCamera = camera;
+        fixedCameras.cameraSwitchSpeed = 2f;
 
         Add<StartLevelOnStart>("Level Start");
 

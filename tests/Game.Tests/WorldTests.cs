@@ -87,29 +87,28 @@ namespace Game.Tests
             Assert.Equal(0f, noise.m_AmplitudeGain);
         }
 
-        // J42: the player walking into a fixed-camera trigger eases the active camera onto that fixed camera's pose and lens.
+        // J42: the scout walking into a fixed-camera trigger has the level's FixedCameraManager ease the main camera onto that
+        // fixed camera's pose and lens.
         [Fact]
         public void FixedCameraTriggerMovesActiveCamera()
         {
-            var active = new GameObject("Main Camera").AddComponent<Camera>();
+            LevelScout();
+            var main = Camera.main;
+            var start = main.transform.position;
             var fixedCam = new GameObject("Fixed").AddComponent<Camera>();
             fixedCam.transform.position = new Vector3(10f, 5f, 0f);
             fixedCam.fieldOfView = 40f;
-            Build<FixedCameraManager>("FixedCameraManager", m => { m.activeCamera = active; m.cameraSwitchSpeed = 5f; });
-            var zone = Build<FixedCameraActivate>("Zone", z => z.activateCamera = fixedCam);
-            zone.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-            var player = new GameObject("Player");
-            player.tag = "Player";
-            player.transform.position = new Vector3(0f, 0f, -5f);
-            player.AddComponent<CapsuleCollider>();
-            player.AddComponent<Rigidbody>().isKinematic = true;
+            var zone = Build<BoxCollider>("Zone", z => { z.isTrigger = true; z.size = new Vector3(4f, 2f, 1f); z.transform.position = new Vector3(0f, 1f, -1.5f); });
+            zone.gameObject.AddComponent<FixedCameraActivate>().activateCamera = fixedCam;
             EngineLoop.RunSeconds(0.5f);
-            Assert.Equal(Vector3.zero, active.transform.position);
+            Assert.Equal(start, main.transform.position);
 
-            player.transform.position = Vector3.zero;
-            EngineLoop.RunSeconds(3f);
-            Assert.Equal(fixedCam.transform.position, active.transform.position);
-            Assert.Equal(40f, active.fieldOfView);
+            InputFeed.PressControl("<Keyboard>/s");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/s");
+            EngineLoop.RunSeconds(4f);
+            Assert.Equal(fixedCam.transform.position, main.transform.position);
+            Assert.Equal(40f, main.fieldOfView);
         }
 
         // J42: the player camera is given the player to follow; enabling a higher-priority camera takes the brain over, disabling it gives it back.
