@@ -166,6 +166,16 @@ public static class Scenes
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
         icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform), "secondaryAnimator", "secondaryKeybindIcon");
         icons.myGroupIcon = Wired(Add<WSI_GroupIcon>("GroupIcon", icons.transform), "keybindIcon");
+        // Interactables in the scout's detector range each get an icon of their own over them, small until the scout faces one.
+        icons.useWorldSpaceInteractIcons = true;
+        icons.defaultInteractIconSprite = new Sprite { name = "Interact" };
+        icons.defaultUnfocusedInteractionSprite = new Sprite { name = "Interact Unfocused" };
+        var interactIcon = icons.myWorldSpaceInteractionIconPrefab = Add<WSI_WorldspaceInteractIcon>("Worldspace Interact Icon", Prefabs(icons.transform));
+        interactIcon.myAnimator = interactIcon.gameObject.AddComponent<Animator>();
+        interactIcon.iconImage = Add<Image>("Icon", interactIcon.transform);
+        interactIcon.buttonMask = Child("Button Mask", interactIcon.transform, false);
+        interactIcon.keybindIcon = Add<Image>("Keybind Icon", interactIcon.buttonMask.transform);
+        Wired(interactIcon);
         var levelManager = Add<LevelManager>("LevelManager", root);
         levelManager.fallbackLevel = MainMenu;
         // The build's one level; when it is complete the game goes on to the main menu.
@@ -690,6 +700,14 @@ public static class Scenes
         }
         player.GetComponent<Animator>().runtimeAnimatorController = ScoutAnimations();
         Abilities(movement);
+        // The detector: a trigger a few steps wide that tells the icon manager which interactables are near, a body of its own
+        // like the smell range.
+        var detector = Add<SphereCollider>("Interaction Detector", player.transform);
+        detector.isTrigger = true;
+        detector.radius = 2f;
+        detector.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+        detector.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        detector.gameObject.AddComponent<DetectInteractions>().myPlayerMovement = movement;
         return movement;
     }
 

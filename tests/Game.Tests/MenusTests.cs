@@ -46,36 +46,29 @@ namespace Game.Tests
             Assert.Equal(1f, Time.timeScale);
             Assert.False(Cursor.visible);
         }
-            // J13: the player's detector trigger meets an interactable in a physics step and the icon manager puts up a
-        // world-space interact icon; HideUIElements hides interact icons, ShowUIElements brings them back.
+
+        // J13: walking the scout toward an interactable brings it into the scout's detector range, and the icon manager puts up a
+        // world-space interact icon over it; HideUIElements hides interact icons, ShowUIElements brings them back.
         [Fact]
         public void DetectorShowsWorldspaceIconThatHideAndShowUIElementsToggle()
         {
-            LoadManagers();
-            var prefab = new GameObject("WSI Prefab");
-            prefab.SetActive(false);
-            var iconPrefab = prefab.AddComponent<WSI_WorldspaceInteractIcon>();
-            iconPrefab.myAnimator = prefab.AddComponent<Animator>();
-            iconPrefab.iconImage = prefab.AddComponent<Image>();
-            iconPrefab.buttonMask = new GameObject("Mask");
-            var icons = WorldspaceIconManager.instance;
-            icons.useWorldSpaceInteractIcons = true;
-            icons.myWorldSpaceInteractionIconPrefab = iconPrefab;
-            icons.myWorldSpaceIconParent = new GameObject("Icons").transform;
-
-            var player = new GameObject("Player") { tag = "Player" };
-            player.AddComponent<Rigidbody>().isKinematic = true;
-            player.AddComponent<SphereCollider>().isTrigger = true;
-            player.AddComponent<DetectInteractions>();
+            LevelScout();
             var crate = new GameObject("Crate") { tag = "Interactable", layer = 22 };
-            crate.transform.position = new Vector3(0.5f, 0f, 0f);
+            crate.transform.position = new Vector3(0f, 0.5f, -3.2f);
             crate.AddComponent<BoxCollider>().isTrigger = true;
             crate.AddComponent<Interactable>();
+            var icons = WorldspaceIconManager.instance.myWorldSpaceIconParent;
             EngineLoop.RunFrames(3);
+            Assert.Null(icons.GetComponentInChildren<WSI_WorldspaceInteractIcon>());
 
-            var icon = icons.myWorldSpaceIconParent.GetComponentInChildren<WSI_WorldspaceInteractIcon>();
+            InputFeed.PressControl("<Keyboard>/s");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/s");
+            EngineLoop.RunFrames(2);
+            var icon = icons.GetComponentInChildren<WSI_WorldspaceInteractIcon>();
             Assert.NotNull(icon);
             Assert.True(icon.showing);
+            Assert.Equal(crate.transform.position + Vector3.up, icon.transform.position);
             var hide = new GameObject("Hide HUD").AddComponent<HideUIElements>();
             hide.uIToHide = new[] { UIManager.UIType.InteractIcons };
             var show = new GameObject("Show HUD").AddComponent<ShowUIElements>().With("hideUI", hide);

@@ -83,7 +83,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
             var scout = PlayerManager.instance.playerMovement;
             var rat = AITests.MakeAI<Rat_AI>("Rat", scout.transform.position + new Vector3(0f, 0f, -2f));
-            rat.visibleLayers = ~0;
+            rat.visibleLayers = ~LayerMask.GetMask("Ignore Raycast");
             rat.visualRange = 5f;
             rat.visualAngle = 60f;
             rat.playerAwarenessGainCurve = AnimationCurve.Linear(0f, 1f, 5f, 3f);
