@@ -4,7 +4,7 @@ using System.IO;
 using System.Text.Json;
 using CMSimpleJSON;
 using UnityEngine;
-using UnityEngine.SceneManagement;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
 
@@ -12,53 +12,41 @@ namespace Game.Tests
 {
     public class SavesTests : GameTest
     {
-        const string SaveLevel = "Saves_Test_Level";
-
-        // A level of the game's own: the managers it holds, a saveable crate and a checkpoint trigger.
-        static GameObject crate;
-        static void SaveLevelScene()
+        // The program's level and scout, with a saveable crate (returned) and a jam pot placed in it.
+        static GameObject EnterLevel()
         {
-            new GameObject("ScoreSheetManager").AddComponent<ScoreSheetManager>();
-            new GameObject("LevelSaveManager").AddComponent<LevelSaveManager>();
-            crate = new GameObject("Crate");
+            LevelScout();
+            var crate = new GameObject("Crate");
             var saveable = crate.AddComponent<GameObjectSaveable>().With("uniqueId", "crate-1");
             saveable.myGameObjects = new List<GameObject> { crate };
             saveable.positionSaveType = GameObjectSaveable.SaveType.World;
-            var checkpoint = new GameObject("Checkpoint").AddComponent<BoxCollider>();
-            checkpoint.isTrigger = true;
-            checkpoint.size = new Vector3(2f, 2f, 2f);
-            checkpoint.transform.position = new Vector3(10f, 0f, 0f);
-            checkpoint.gameObject.AddComponent<TriggerCheckpoint>();
             var jam = new GameObject("Jam").AddComponent<PickupJam>();
             jam.jamID = 7;
+            jam.transform.position = new Vector3(-3f, 0f, 0f);
             jam.myInteractionCollider = jam.gameObject.AddComponent<SphereCollider>();
             jam.myTimelineDirector = jam.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
+            EngineLoop.RunFrames(1);
+            return crate;
         }
 
-        static GameObject EnterSaveLevel()
+        // The scout walks forward (or back) for a while, then stands.
+        static void Walk(float forward, float seconds)
         {
-            LoadManagers();
-            // The managers scene's group icon, which Scenes.cs leaves unset.
-            WorldspaceIconManager.instance.myGroupIcon = new GameObject("GroupIcon").AddComponent<WSI_GroupIcon>();
-            SceneManager.Register(SaveLevel, SaveLevelScene);
-            SceneManager.LoadScene(SaveLevel);
-            EngineLoop.RunFrames(3);
-            var player = new GameObject("Player") { tag = "Player" };
-            player.AddComponent<Rigidbody>().useGravity = false;
-            player.AddComponent<SphereCollider>();
-            return player;
+            InputFeed.SetValue("MoveVertical", forward);
+            EngineLoop.RunSeconds(seconds);
+            InputFeed.SetValue("MoveVertical", 0f);
+            EngineLoop.RunFrames(2);
         }
 
-        // J6: the player walks into a checkpoint trigger, the level's saveables are written as JSON to PlayerPrefs,
+        // J6: the scout walks into the level's checkpoint, the level's saveables are written as JSON to PlayerPrefs,
         // and ResetToCheckpoint brings the saved state back after it changed.
         [Fact]
         public void CheckpointTriggerSavesAndResetToCheckpointRestoresSaveables()
         {
-            var player = EnterSaveLevel();
+            var crate = EnterLevel();
             crate.transform.position = new Vector3(1f, 2f, 3f);
-            player.transform.position = new Vector3(10f, 0f, 0f);
-            EngineLoop.RunSeconds(1f);
-            Assert.True(Singleton<SaveManager>.instance.HasCheckpointDataForScene(SaveLevel));
+            Walk(1f, 2f);
+            Assert.True(Singleton<SaveManager>.instance.HasCheckpointDataForScene(Scenes.Level));
             Assert.Contains("crate-1", PlayerPrefs.GetString(SaveManager.checkpointSaveKey));
 
             crate.transform.position = new Vector3(-5f, 0f, 0f);
@@ -67,21 +55,17 @@ namespace Game.Tests
             Assert.Equal(new Vector3(1f, 2f, 3f), crate.transform.position);
         }
 
-        // J6 rules: a later checkpoint waits out its safety delay; dying inside it (LoadCheckpoint) drops that save and
-        // reloads the last good one; ClearCheckpointActivatable then leaves no checkpoint to continue from.
+        // J6 rules: a later checkpoint (walking back through it) waits out its safety delay; dying inside it (LoadCheckpoint)
+        // drops that save and reloads the last good one; ClearCheckpointActivatable then leaves no checkpoint to continue from.
         [Fact]
         public void DeathDuringTheSafetyDelayKeepsTheLastGoodCheckpoint()
         {
-            var player = EnterSaveLevel();
+            var crate = EnterLevel();
             crate.transform.position = new Vector3(1f, 2f, 3f);
-            player.transform.position = new Vector3(10f, 0f, 0f);
-            EngineLoop.RunSeconds(1f);
-            player.transform.position = Vector3.zero;
-            EngineLoop.RunFrames(5);
+            Walk(1f, 2f);
 
             crate.transform.position = new Vector3(7f, 7f, 7f);
-            player.transform.position = new Vector3(10f, 0f, 0f);
-            EngineLoop.RunSeconds(1f);
+            Walk(-1f, 2f);
             new GameObject("Death").AddComponent<LoadCheckpoint>().Activate();
             EngineLoop.RunSeconds(8f);
             Assert.Equal(new Vector3(1f, 2f, 3f), crate.transform.position);
@@ -96,11 +80,10 @@ namespace Game.Tests
         [Fact]
         public void PersistentProgressSurvivesANewSession()
         {
-            var player = EnterSaveLevel();
+            EnterLevel();
             UnityEngine.Object.FindObjectOfType<PickupJam>().JamCollected();
             LevelManager.instance.SetPersistentFlag("met_owl", 1);
-            player.transform.position = new Vector3(10f, 0f, 0f);
-            EngineLoop.RunSeconds(1f);
+            Walk(1f, 2f);
 
             EngineLoop.Reset();
             LoadManagers();
