@@ -610,6 +610,7 @@ public static class Scenes
         Add<RefugeeManager>("RefugeeManager");
         Add<TrailManager>("TrailManager");
         Add<NoiseManager>("NoiseManager");
+        Add<PatrolManager>("PatrolManager");
 
         var ground = Add<BoxCollider>("Ground");
         ground.size = new Vector3(200f, 1f, 200f);

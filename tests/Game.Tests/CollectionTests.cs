@@ -349,12 +349,12 @@ namespace Game.Tests
             Assert.False(Singleton<NotebookManager>.instance.documentShowing);
         }
 
-        // J38, patrols: each Patrol registers with the PatrolManager as it is enabled; a patrolling guard takes the route with
-        // the waypoint nearest it and walks on from its nearest waypoint; a route disabled is no longer handed out.
+        // J38, patrols: each Patrol placed in the level registers with its PatrolManager as it is enabled; a patrolling guard takes
+        // the route with the waypoint nearest it and walks on from its nearest waypoint; a route disabled is no longer handed out.
         [Fact]
         public void GuardPatrolsTheNearestRegisteredRoute()
         {
-            new GameObject("PatrolManager").AddComponent<PatrolManager>();
+            LoadLevel();
             Patrol Route(string name, params Vector3[] points)
             {
                 var route = new GameObject(name).AddComponent<Patrol>();
