@@ -186,7 +186,7 @@ public static class Scenes
         Wired(ContainerMenu(Add<ContainerInventory>("ContainerInventory", root)));
         Wired(Add<GameSaveManager>("GameSaveManager", root));
         Wired(Add<AnalyticsManager>("AnalyticsManager", root));
-        Wired(Add<FootStepManager>("FootStepManager", root));
+        FootSteps(Wired(Add<FootStepManager>("FootStepManager", root)));
         Wired(Add<RumbleManager>("RumbleManager", root));
         Wired(Add<NarrationManager>("NarrationManager", root));
         Wired(Add<CameraShakeManager>("CameraShakeManager", root));
@@ -281,6 +281,22 @@ public static class Scenes
         foreach (ScentManager.ScentObjectType type in System.Enum.GetValues(typeof(ScentManager.ScentObjectType)))
             scents.scentTypeNotes.Add(new ScentManager.ScentObjectData { name = type.ToString(), myType = type,
                 highNote = new ScentManager.NoteData(), midNote = new ScentManager.NoteData(), lowNote = new ScentManager.NoteData() });
+    }
+
+    // A surface for each of the generic terrain types, tagged by the type's name, and its step sound; an unknown surface takes
+    // the default steps, and "Terrain" is read from the terrain's textures.
+    static void FootSteps(FootStepManager steps)
+    {
+        steps.defaultFootStepGroup = "Footsteps";
+        var tags = new List<TagStringAssociation>();
+        var sounds = new List<TagInformationAssociation>();
+        foreach (TerrainTags type in System.Enum.GetValues(typeof(TerrainTags)))
+        {
+            if (type == TerrainTags.Unknown || type == TerrainTags.Terrain) continue;
+            tags.Add(new TagStringAssociation { tag = type.ToString(), terrainTag = type });
+            sounds.Add(new TagInformationAssociation { terrainTag = type, audioSoundGroup = "Footsteps_" + type });
+        }
+        steps.With("tagStringAssociations", tags).With("tagAudioClipAssociations", sounds);
     }
 
     // The steps of Slingshot_Shenanigans: the nine refugees that the code names.
@@ -612,7 +628,9 @@ public static class Scenes
         Add<NoiseManager>("NoiseManager");
         Add<PatrolManager>("PatrolManager");
 
+        // The camp's ground: the first of the footstep table's surfaces.
         var ground = Add<BoxCollider>("Ground");
+        ground.tag = "TypeA";
         ground.size = new Vector3(200f, 1f, 200f);
         ground.transform.position = new Vector3(0f, -0.5f, 0f);
 

@@ -126,8 +126,8 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
-        // J25: each step of the walking scout (its walk clip's events) starts and feeds its trail with a scent print where it
-        // stepped, on the prints' layer; the prints fade after their lifetime.
+        // J25: each step of the walking scout (its walk clip's events) plays the ground's step sound and starts and feeds its
+        // trail with a scent print where it stepped, on the prints' layer; the prints fade after their lifetime.
         [Fact]
         public void WalkingScoutLeavesScentPrintsThatFade()
         {
@@ -136,6 +136,7 @@ namespace Game.Tests
             EngineLoop.RunSeconds(1f);
             InputFeed.ReleaseControl("<Keyboard>/w");
             EngineLoop.RunFrames(2);
+            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsSoundGroupPlaying("Footsteps_TypeA"));
             Assert.NotEmpty(TrailManager.instance.myTrails);
             var prints = FootStepManager.instance.GetCurrentScentPrints();
             Assert.True(prints.Count >= 3, "prints " + prints.Count);

@@ -174,31 +174,21 @@ namespace Game.Tests
             Assert.True(MasterAudio.IsSoundGroupPlaying("CrateThud"));
         }
 
-        // J43: a footstep (animation event) plays the sound group of the surface under the foot, by its tag; unknown surfaces use the default.
+        // J43: each of the scout's steps (its walk clip's events) plays the sound group of the surface under it, by the surface's
+        // tag: the camp's ground, then a patch of another surface placed ahead.
         [Fact]
         public void FootstepsPlayTheSurfaceSoundGroup()
         {
-            LoadManagers();
-            SceneManager.LoadScene(Scenes.Level, LoadSceneMode.Additive);
-            EngineLoop.RunFrames(2);
-            FootStepManager.instance.defaultFootStepGroup = "StepDefault";
-            FootStepManager.instance.With("tagStringAssociations", new List<TagStringAssociation> { new TagStringAssociation { tag = "Gravel Path", terrainTag = TerrainTags.TypeB } })
-                .With("tagAudioClipAssociations", new List<TagInformationAssociation> { new TagInformationAssociation { terrainTag = TerrainTags.TypeB, audioSoundGroupMouse = "StepGravel" } });
-            var gravel = new GameObject("Gravel").AddComponent<BoxCollider>();
-            gravel.tag = "Gravel-Path";
-            gravel.size = new Vector3(2f, 0.2f, 2f);
-            gravel.transform.position = new Vector3(10f, 0.9f, 0f);
-            var mouse = Build<TrailMaker>("Refugee", t => { t.myTrailType = TrailType.Mouse; t.groundlayers = 1; });
-            EngineLoop.RunFrames(1);
-
-            mouse.transform.position = new Vector3(10f, 1f, 0f);
-            mouse.LeftFootBreadcrumb();
-            Assert.True(MasterAudio.IsSoundGroupPlaying("StepGravel"));
-            Assert.False(MasterAudio.IsSoundGroupPlaying("StepDefault"));
-
-            mouse.transform.position = new Vector3(0f, 0f, 5f);
-            mouse.RightFootBreadcrumb();
-            Assert.True(MasterAudio.IsSoundGroupPlaying("StepDefault"));
+            LevelScout();
+            var gravel = new GameObject("Gravel") { tag = "TypeB" }.AddComponent<BoxCollider>();
+            gravel.size = new Vector3(4f, 0.1f, 1f);
+            gravel.transform.position = new Vector3(0f, -0.04f, 2f);
+            InputFeed.SetValue("MoveVertical", 1f);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(MasterAudio.IsSoundGroupPlaying("Footsteps_TypeA"));
+            Assert.False(MasterAudio.IsSoundGroupPlaying("Footsteps_TypeB"));
+            EngineLoop.RunSeconds(0.7f);
+            Assert.True(MasterAudio.IsSoundGroupPlaying("Footsteps_TypeB"));
         }
 
         // J44: a pushed slide crate slides from node to node until the next node is blocked, holding its destination while it slides; arriving on a lift node carries it up.
