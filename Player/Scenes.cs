@@ -184,7 +184,10 @@ public static class Scenes
         Wired(Add<PlayerDocumentManager>("PlayerDocumentManager", root));
         Wired(Add<PlayerAIGroupManager>("PlayerAIGroupManager", root));
         Wired(Add<AchievementManager>("AchievementManager", root)).NPCsHit = NPCsToHit();
-        Wired(Add<RankManager>("RankManager", root));
+        // The ranks' thresholds: targets hit and points observed, and each act's jam.
+        var ranks = Wired(Add<RankManager>("RankManager", root)).With("slingshotRankUnlockTargetsHitForSilverUnlock", 3).With("slingshotRankUnlockTargetsHitForGoldUnlock", 6)
+            .With("wayglassPOIsObservedForSilverUnlock", 3).With("wayglassPOIsObservedForGoldUnlock", 6);
+        foreach (var act in new[] { "Act1", "Act2", "Act3" }) ranks.With("jamCollectedForSilverUnlock" + act, 100).With("jamCollectedForGoldUnlock" + act, 200);
         Scents(Wired(Add<ScentManager>("ScentManager", root)));
         Wired(Add<AITargetManager>("AITargetManager", root));
         Wired(Add<AISquawkManager>("AISquawkManager", root));

@@ -256,7 +256,7 @@ namespace Game.Tests
         public void JamRaisesTheCoatRankAndTheScoreSheetKeepsTheBestTime()
         {
             LoadLevel();
-            var ranks = Singleton<RankManager>.instance.With("jamCollectedForSilverUnlockAct1", 100).With("jamCollectedForGoldUnlockAct1", 200);
+            var ranks = Singleton<RankManager>.instance;
             var first = Jam(101);
             var second = Jam(102);
             var scores = Singleton<ScoreSheetManager>.instance;

@@ -108,16 +108,15 @@ namespace Game.Tests
         {
             var act1 = OtherProductFolder("The Lost Legends of Redwall - The Scout");
             var save = new JSONClass();
-            save["ProgressionData"] = "{\"jamCollected_Count\":\"2\",\"jamCollected_0_Value\":\"400\",\"jamCollected_1_Value\":\"200\"}";
+            save["ProgressionData"] = "{\"jamCollected_Count\":\"2\",\"jamCollected_0_Value\":\"200\",\"jamCollected_1_Value\":\"100\"}";
             save["DocumentSaveData"] = "{}";
             save["RankSaveData"] = "{\"coatSophia\":\"2\"}";
             File.WriteAllText(Path.Combine(act1, "PlayerPrefs.json"),
                 JsonSerializer.Serialize(new Dictionary<string, string> { { "PERSISTENT_SAVE_FILE", save.ToString() } }));
 
             LoadManagers();
-            RankManager.instance.With("jamCollectedForGoldUnlockAct1", 1000);
             EngineLoop.RunFrames(10);
-            Assert.Equal(600, ExternalGameSaveManager.instance.jamCollected);
+            Assert.Equal(300, ExternalGameSaveManager.instance.jamCollected);
             Assert.Equal((RankManager.PlayerRank)2, RankManager.instance.sophiaCoatRank);
 
             var reward = new GameObject("Reward");
