@@ -166,6 +166,12 @@ public static class Scenes
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
         icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform), "secondaryAnimator", "secondaryKeybindIcon");
         icons.myGroupIcon = Wired(Add<WSI_GroupIcon>("GroupIcon", icons.transform), "keybindIcon");
+        // The AI state display: the scene's one label over an AI, copied for each further AI.
+        var aiState = Add<WSI_AIState>("AI State", icons.transform);
+        aiState.With("myText", Label("AI State Text", aiState.transform));
+        aiState.gameObject.SetActive(false);
+        icons.permanentAIState = aiState;
+        icons.With("myAI_States", new List<WSI_AIState> { aiState });
         // Interactables in the scout's detector range each get an icon of their own over them, small until the scout faces one.
         icons.useWorldSpaceInteractIcons = true;
         icons.defaultInteractIconSprite = new Sprite { name = "Interact" };

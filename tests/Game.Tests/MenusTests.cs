@@ -171,14 +171,8 @@ namespace Game.Tests
         {
             LoadManagers();
             var icons = WorldspaceIconManager.instance;
-            var label = new GameObject("AI State");
-            label.transform.SetParent(icons.transform, false);
-            var text = new GameObject("Text").AddComponent<Text>();
-            text.transform.SetParent(label.transform, false);
-            var state = label.AddComponent<WSI_AIState>().With("myText", text);
-            label.SetActive(false);
-            icons.permanentAIState = state;
-            icons.With("myAI_States", new List<WSI_AIState> { state });
+            var label = icons.permanentAIState.gameObject;
+            var text = label.GetComponentInChildren<Text>(true);
             var rat = new GameObject("Rat").AddComponent<Base_AI>();
             rat.AIName = "Rat 1";
             rat.transform.position = new Vector3(3f, 0f, 0f);
