@@ -232,10 +232,8 @@ public static class Scenes
         Wired(Add<SpyglassManager>("SpyglassManager", root));
         Add<ExternalGameSaveManager>("ExternalGameSaveManager", root);
         var box = Add<DialogBox>("DialogBox", root);
-        box.dialogBoxRoot = new GameObject("Dialog Box");
-        box.dialogBoxRoot.transform.SetParent(box.transform, false);
+        box.dialogBoxRoot = Child("Dialog Box", box.transform, false);
         box.dialogText = Label("Dialog Box Text", box.dialogBoxRoot.transform);
-        box.dialogBoxRoot.SetActive(false);
 
         // A plain colour for each scent type (the list is indexed by the type's number), as the nose shows what it smells.
         var scents = root.GetComponentInChildren<ScentManager>(true);
@@ -263,10 +261,7 @@ public static class Scenes
     // A holder for prefabs: out of play itself, so that the copies made of what it holds come out active.
     static Transform Prefabs(Transform parent)
     {
-        var holder = new GameObject("Prefabs");
-        holder.transform.SetParent(parent, false);
-        holder.SetActive(false);
-        return holder.transform;
+        return Child("Prefabs", parent, false).transform;
     }
 
     // The prompts' key names, looked up by the names KeybindsManager gives the bound controls (spaces dropped): every
@@ -330,10 +325,7 @@ public static class Scenes
     // A page of a menu, hidden until its panel manager shows it.
     static Panel Page(string name, Transform parent)
     {
-        var page = new GameObject(name);
-        page.transform.SetParent(parent, false);
-        page.SetActive(false);
-        return page.AddComponent<Panel>();
+        return Child(name, parent, false).AddComponent<Panel>();
     }
 
     // The container menu: a page listing the opened container's items and one listing the player's, each an ItemList of
@@ -343,14 +335,12 @@ public static class Scenes
         containers.myMainObject = Add<Canvas>("Container Menu", containers.transform).gameObject;
         containers.myMainObject.SetActive(false);
         var pages = containers.myPanelManager = containers.myMainObject.AddComponent<PanelManager>();
-        var entries = new GameObject("Entry Prefabs");
-        entries.transform.SetParent(containers.transform, false);
-        entries.SetActive(false);
+        var entries = Prefabs(containers.transform);
         Panel ListPage(string name, string other, bool take, out ItemList list)
         {
             var page = Page(name, pages.transform);
             list = Add<ItemList>(name + " List", page.transform);
-            var entry = MenuButton(name + " Entry", entries.transform, "");
+            var entry = MenuButton(name + " Entry", entries, "");
             var listing = entry.gameObject.AddComponent<ItemListing>();
             listing.itemNameLabel = entry.GetComponentInChildren<Text>(true);
             listing.myButtonSelectable = entry;
@@ -405,11 +395,9 @@ public static class Scenes
         dialog.pCPortrait = Add<Image>("PC Portrait", box.transform);
         dialog.message = Label("Message", box.transform);
         dialog.pCResponse = Add<GridLayoutGroup>("Responses", box.transform);
-        var prefabs = new GameObject("Dialog Prefabs");
-        prefabs.transform.SetParent(dialog.transform, false);
-        prefabs.SetActive(false);
-        dialog.choicePrefab = Response("Response", prefabs.transform);
-        dialog.mvpChoicePrefab = Response("MVP Response", prefabs.transform);
+        var prefabs = Prefabs(dialog.transform);
+        dialog.choicePrefab = Response("Response", prefabs);
+        dialog.mvpChoicePrefab = Response("MVP Response", prefabs);
         Wired(dialog);
     }
 
@@ -533,9 +521,7 @@ public static class Scenes
         notebook.mainCanvasGroup = Add<CanvasGroup>("Notebook", notebook.transform);
         var book = notebook.mainCanvasGroup.gameObject;
         book.SetActive(false);
-        var prefabs = new GameObject("Entry Prefabs");
-        prefabs.transform.SetParent(notebook.transform, false);
-        prefabs.SetActive(false);
+        var prefabs = Prefabs(notebook.transform);
         notebook.panels = book.AddComponent<PanelManager>();
         var pages = notebook.panels.panels = new Panel[6];
         var tabFields = new[] { "map", "objective", "progress", "documents", "scents", "biographies" };
@@ -550,12 +536,11 @@ public static class Scenes
         notebook.With("myMapPanel", Wired(pages[0].gameObject.AddComponent<NotebookMapPanel>()));
 
         var objectives = pages[1].gameObject.AddComponent<NotebookObjectivePanel>();
-        objectives.entryPrefab = Add<NotebookObjectiveEntry>("Objective Entry", prefabs.transform);
+        objectives.entryPrefab = Add<NotebookObjectiveEntry>("Objective Entry", prefabs);
         objectives.entryPrefab.icon = Add<Image>("Objective Icon", objectives.entryPrefab.transform);
         objectives.entryPrefab.text = Add<TMPro.TextMeshProUGUI>("Objective Text", objectives.entryPrefab.transform);
         objectives.entryPrefab.layoutGroup = objectives.entryPrefab.gameObject.AddComponent<HorizontalLayoutGroup>();
-        objectives.entryHolder = new GameObject("Objective Entries");
-        objectives.entryHolder.transform.SetParent(pages[1].transform, false);
+        objectives.entryHolder = Child("Objective Entries", pages[1].transform);
         objectives.entitiyGroupCanvas = objectives.entryHolder.AddComponent<CanvasGroup>();
 
         var progress = pages[2].gameObject.AddComponent<NotebookProgressPanel>().With("myPanel", pages[2]);
@@ -565,7 +550,7 @@ public static class Scenes
 
         var lore = notebook.loreUIManager = Add<DocumentUIManager>("LoreUIManager", pages[3].transform);
         lore.myType = DocumentType.Lore;
-        var entry = MenuButton("Lore Entry", prefabs.transform, "");
+        var entry = MenuButton("Lore Entry", prefabs, "");
         var entryUI = entry.gameObject.AddComponent<DocumentEntryUI>();
         entryUI.title = entry.GetComponentInChildren<Text>(true);
         entryUI.mySelectable = entry;
@@ -719,13 +704,8 @@ public static class Scenes
         movement.myCoatObject.sharedMaterials = new[] { new Material(Shader.Find("Standard")) { name = "Shoelaces" }, new Material(Shader.Find("Standard")) { name = "Coat" } };
         movement.mySatchelObject = Add<SkinnedMeshRenderer>("Satchel", player.transform);
         movement.mySatchelObject.sharedMaterials = new[] { new Material(Shader.Find("Standard")) { name = "Satchel" } };
-        foreach (var hat in new[] { "Silver Hat", "Gold Hat" })
-        {
-            var go = new GameObject(hat);
-            go.transform.SetParent(player.transform, false);
-            go.SetActive(false);
-            if (hat == "Silver Hat") movement.mySilverHat = go; else movement.myGoldHat = go;
-        }
+        movement.mySilverHat = Child("Silver Hat", player.transform, false);
+        movement.myGoldHat = Child("Gold Hat", player.transform, false);
         player.GetComponent<Animator>().runtimeAnimatorController = ScoutAnimations();
         Abilities(movement);
         // The detector: a trigger a few steps wide that tells the icon manager which interactables are near, a body of its own
