@@ -11,21 +11,12 @@ namespace Game.Tests
 {
     public class CollectionTests : GameTest
     {
-        // The managers and the level scene, with its player.
-        static GameObject LoadLevel()
-        {
-            LoadManagers();
-            SceneManager.LoadScene(Scenes.Level);
-            EngineLoop.RunFrames(2);
-            return GameObject.FindWithTag("Player");
-        }
-
         // J35: the player opens a container: its menu lists the items; clicking one takes it, the menu's Take All button moves
         // the rest to the player's inventory and closes it; an activatable takes an item back.
         [Fact]
         public void ContainerItemsGoToThePlayerInventory()
         {
-            var player = LoadLevel();
+            var player = LevelScout().gameObject;
             var chest = new GameObject("Chest", typeof(BoxCollider)).AddComponent<Container>();
             chest.contents = new List<Item> {
                 new Item { name = "Berries", type = Item.ItemType.Resource_Food, amount = 2 },
@@ -80,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void DocumentsAndMailAreCollectedSavedAndRestored()
         {
-            var player = LoadLevel();
+            var player = LevelScout().gameObject;
             var model = new GameObject("Page Model");
             var page = LorePage(model);
             EngineLoop.RunFrames(2);
@@ -105,7 +96,7 @@ namespace Game.Tests
             Singleton<SaveManager>.instance.SavePersistentThings();
             EngineLoop.RunSeconds(1f);
             EngineLoop.Reset();
-            LoadLevel();
+            LevelScout();
             model = new GameObject("Page Model");
             page = LorePage(model);
             EngineLoop.RunFrames(3);
@@ -128,7 +119,7 @@ namespace Game.Tests
         [Fact]
         public void NotebookKeysOpenTheObjectivesPageAndClose()
         {
-            LoadLevel();
+            LevelScout();
             var notebook = Singleton<NotebookManager>.instance;
             Singleton<ObjectiveManager>.instance.AddObjective("", "101|Find the owl in the old mill", "New objective");
             EngineLoop.RunFrames(3);
@@ -150,7 +141,7 @@ namespace Game.Tests
         [Fact]
         public void ObjectiveIconsFollowTheStagesUntilComplete()
         {
-            LoadLevel();
+            LevelScout();
             var objectives = Singleton<ObjectiveManager>.instance;
             objectives.objectiveIconPrefab = new GameObject("Icon").AddComponent<ScreenAlignment>();
             var owl = new Objective { id = 101, objectiveData = new List<ObjectiveManager.ObjectiveData>() };
@@ -193,7 +184,7 @@ namespace Game.Tests
         [Fact]
         public void AchievementsUnlockFromRunsStepsAndStats()
         {
-            LoadLevel();
+            LevelScout();
             var achievements = Singleton<AchievementManager>.instance;
             var perfect = new GameObject("Perfect Run").AddComponent<PerfectRunMonitor>();
             perfect.successActivatables = new List<Activatable> { Unlocks(Achievement.Type.Some_Shortcut) };
@@ -230,7 +221,7 @@ namespace Game.Tests
         [Fact]
         public void HittingEveryNamedRefugeeWithTheSlingshotUnlocksItsAchievement()
         {
-            LoadLevel();
+            LevelScout();
             var achievements = Singleton<AchievementManager>.instance;
             var named = new[] { "Coyle", "Fraybie", "Laban", "Robin", "Rootsworth", "Tussa", "Ichabod", "Belladora" };
             foreach (var npc in named) achievements.NPCHitWithSlingshot(npc);
@@ -255,7 +246,7 @@ namespace Game.Tests
         [Fact]
         public void JamRaisesTheCoatRankAndTheScoreSheetKeepsTheBestTime()
         {
-            LoadLevel();
+            LevelScout();
             var ranks = Singleton<RankManager>.instance;
             var first = Jam(101);
             var second = Jam(102);
@@ -297,7 +288,7 @@ namespace Game.Tests
         [Fact]
         public void MapAreasRevealAndGeocachesCount()
         {
-            LoadLevel();
+            LevelScout();
             var notebook = Singleton<NotebookManager>.instance;
             var fogs = MapPage(notebook);
             var reveal = new GameObject("Reveal").AddComponent<RevealMapAreaActivatable>();
@@ -329,7 +320,7 @@ namespace Game.Tests
         [Fact]
         public void LoreListShowsCollectedPagesAndOpensOne()
         {
-            LoadLevel();
+            LevelScout();
             var lore = Singleton<NotebookManager>.instance.loreUIManager;
             var page = Doc<DocumentObj>("The Old Mill", DocumentType.Lore);
             page.documentImage = "mill";
@@ -354,7 +345,7 @@ namespace Game.Tests
         [Fact]
         public void GuardPatrolsTheNearestRegisteredRoute()
         {
-            LoadLevel();
+            LevelScout();
             Patrol Route(string name, params Vector3[] points)
             {
                 var route = new GameObject(name).AddComponent<Patrol>();

@@ -26,16 +26,6 @@ namespace Game.Tests
             return a;
         }
 
-        // The managers and the level as the program builds them, with the story the level ships; Sophia chosen in the menu.
-        static GameObject LoadLevel()
-        {
-            LoadManagers();
-            Singleton<PlayerManager>.instance.playerCharacter = PlayerManager.Character.Sophia;
-            SceneManager.LoadScene(Scenes.Level);
-            EngineLoop.RunFrames(2);
-            return Singleton<PlayerManager>.instance.player;
-        }
-
         static void ContinueDialog()
         {
             InputFeed.Press("ContinueDialog");
@@ -50,7 +40,7 @@ namespace Game.Tests
         [Fact]
         public void WalkingIntoTheLookoutPlaysTheLevelsStory()
         {
-            var player = LoadLevel();
+            var player = LevelScout().gameObject;
             var turned = Flag("Turned");
             var action = new GameObject("Lookout Turns").AddComponent<DialogActionActivator>();
             action.dialogAction = "LookoutTurns";
@@ -90,7 +80,7 @@ namespace Game.Tests
         [Fact]
         public void NarratedLineShowsAsASubtitle()
         {
-            LoadLevel();
+            LevelScout();
             var dm = Singleton<DialogManager>.instance;
             dm.StartStory("Lookout", "farewell", null);
             EngineLoop.RunFrames(2);
@@ -110,7 +100,7 @@ namespace Game.Tests
         [Fact]
         public void TriggerWithoutAChapterShowsTheDialogBox()
         {
-            var player = LoadLevel();
+            var player = LevelScout().gameObject;
             var box = DialogBox.instance;
             int started = 0, stopped = 0;
             DialogBox.dialogStarted += () => started++;
@@ -144,7 +134,7 @@ namespace Game.Tests
         [Fact]
         public void SetVariableChangesTheStoryBranch()
         {
-            LoadLevel();
+            LevelScout();
             var set = new GameObject("Set").AddComponent<DialogSetVariable>().With("inkVariable", "agreed").With("inkValue", "true");
             EngineLoop.RunFrames(1);
             set.Activate();
@@ -157,7 +147,7 @@ namespace Game.Tests
         [Fact]
         public void TimelineSubtitleClipShowsItsLine()
         {
-            LoadLevel();
+            LevelScout();
             var subtitles = SubtitleManager.instance;
             subtitles.levelSubtitles = new List<Subtitle> { new Subtitle { subtitleCode = "owl_01",
                 languages = new List<Subtitle.Language> { new Subtitle.Language { subtext = "The owl stirs." } } } };

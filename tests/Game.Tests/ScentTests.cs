@@ -14,26 +14,12 @@ namespace Game.Tests
         public ScentTests() { Console.SetOut(log); }
         void AssertNoExceptions() { Assert.DoesNotContain("Exception: ", log.ToString()); }
 
-        // The player as the physics sees it: tagged, a body and a capsule.
-        static GameObject MakePlayer(Vector3 at)
-        {
-            var player = new GameObject("Player") { tag = "Player" };
-            player.transform.position = at;
-            var body = player.AddComponent<Rigidbody>();
-            body.useGravity = false;
-            player.AddComponent<CapsuleCollider>();
-            return player;
-        }
-
         // J24: the level's scout walks through a scent source's trigger: the close scent shows, the far one stops, the scent
         // is learned once (walking back through it learns nothing new) and the scent manager saves it as known.
         [Fact]
         public void WalkingIntoAScentLearnsIt()
         {
-            LoadManagers();
-            SceneManager.LoadScene(Scenes.Level);
-            EngineLoop.RunFrames(2);
-            var scout = GameObject.FindWithTag("Player");
+            var scout = LevelScout().gameObject;
             var scents = ScentManager.instance;
             var learned = new List<ScentManager.ScentObjectType>();
             ScentManager.ScentLearned onLearned = t => learned.Add(t);

@@ -193,10 +193,7 @@ namespace Game.Tests
         [Fact]
         public void FreezingRespawnsAtTheCheckpointAndTheEndCompletesTheLevel()
         {
-            LoadManagers();
-            Singleton<PlayerManager>.instance.playerCharacter = PlayerManager.Character.Sophia;
-            SceneManager.LoadScene(Scenes.Level);
-            EngineLoop.RunFrames(5);
+            LevelScout();
             Singleton<SaveManager>.instance.CreateCheckpoint();
             EngineLoop.RunSeconds(1f);
             var player = Singleton<PlayerManager>.instance.player;

@@ -74,14 +74,10 @@ namespace Game.Tests
         [Fact]
         public void DebugModeHidesThePlayerFromTheAI()
         {
-            LoadManagers();
+            var scout = LevelScout();
             DebugMode.instance.debugScenes = new List<string> { "DebugRoom" };
             SceneManager.Register("DebugRoom", () => new GameObject("Room"));
             SceneManager.Register("PlainRoom", () => new GameObject("Room"));
-            PlayerManager.instance.playerCharacter = PlayerManager.Character.Sophia;
-            SceneManager.LoadScene(Scenes.Level);
-            EngineLoop.RunFrames(2);
-            var scout = PlayerManager.instance.playerMovement;
             var rat = AITests.MakeAI<Rat_AI>("Rat", scout.transform.position + new Vector3(0f, 0f, -2f));
             rat.visibleLayers = ~LayerMask.GetMask("Ignore Raycast");
             rat.visualRange = 5f;
