@@ -416,8 +416,8 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
-        // J31: the scout who was not chosen comes out as a refugee, joins the party at the level's start and follows the
-        // walking player.
+        // J31: the scout who was not chosen comes out as a refugee, joins the party at the level's start and, once she has
+        // reached the player, follows him as he walks one way and then another; she walks on to each waypoint the party is given.
         [Fact]
         public void TheOtherScoutJoinsThePartyAndFollowsThePlayer()
         {
@@ -425,12 +425,22 @@ namespace Game.Tests
             var sophia = GameObject.Find("Sophia Refugee").GetComponent<Refugee_AI>();
             Assert.Null(GameObject.Find("Liam Refugee"));
             Assert.True(PlayerAIGroupManager.instance.InGroup(sophia));
-            InputFeed.PressControl("<Keyboard>/w");
             EngineLoop.RunSeconds(3f);
-            InputFeed.ReleaseControl("<Keyboard>/w");
-            EngineLoop.RunSeconds(2f);
-            Assert.True(scout.transform.position.z > 4f, "z " + scout.transform.position.z);
-            Assert.InRange(Vector3.Distance(sophia.transform.position, scout.transform.position), 0.5f, 1.5f);
+            foreach (var key in new[] { "<Keyboard>/w", "<Keyboard>/d" })
+            {
+                InputFeed.PressControl(key);
+                EngineLoop.RunSeconds(2f);
+                InputFeed.ReleaseControl(key);
+                EngineLoop.RunSeconds(2f);
+                Assert.InRange(Vector3.Distance(sophia.transform.position, scout.transform.position), 0.5f, 1.5f);
+            }
+            Assert.True(scout.transform.position.z > 3f && scout.transform.position.x > 4f, "at " + scout.transform.position);
+            foreach (var waypoint in new[] { new Vector3(-3f, 0f, 2f), new Vector3(-3f, 0f, -3f) })
+            {
+                PlayerAIGroupManager.instance.CreateAiTargetsForGroup(waypoint, 1f, AITargetManager.AITargetType.TravelTo);
+                EngineLoop.RunSeconds(5f);
+                Assert.InRange(Vector3.Distance(sophia.transform.position, waypoint), 0f, 1.5f);
+            }
             AssertNoExceptions();
         }
     }

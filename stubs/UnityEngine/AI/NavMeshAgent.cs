@@ -40,7 +40,8 @@ namespace UnityEngine.AI
         public bool updateUpAxis { get; set; } = true;
         public bool isStopped { get; set; }
 
-        public Vector3 destination { get { return m_Destination; } set { SetDestination(value); } }
+        // An agent off the navmesh (a disabled one) has no destination: it reads as infinitely far, as in Unity.
+        public Vector3 destination { get { return isOnNavMesh ? m_Destination : Vector3.one * Mathf.Infinity; } set { SetDestination(value); } }
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
         public Vector3 nextPosition
         {
