@@ -278,7 +278,8 @@ public static class Scenes
             "Right Button", "Middle Button" })
             Entry(key, key);
         var pad = new[] { "Left Stick/X:Left Stick:Left Stick", "Left Stick/Y:Left Stick:Left Stick", "Left Stick Press:LS:L3",
-            "Left Shoulder:LB:L1", "Right Shoulder:RB:R1", "Left Trigger:LT:L2", "Right Trigger:RT:R2" };
+            "Left Shoulder:LB:L1", "Right Shoulder:RB:R1", "Left Trigger:LT:L2", "Right Trigger:RT:R2", "Button South:A:Cross",
+            "Button East:B:Circle", "Button West:X:Square", "Button North:Y:Triangle", "Start:Menu:Options", "Select:View:Share" };
         foreach (var control in pad)
         {
             var names = control.Split(':');
@@ -677,6 +678,14 @@ public static class Scenes
 
         var hud = Add<Canvas>("HUD").transform;
         Label("Level Name", hud, "Hilltop Camp");
+        // The controls hint: the keys of the scout's first moves, named for the control scheme in use as the level starts.
+        foreach (var action in new[] { "Jump", "Interact" })
+        {
+            var hint = Add<DynamicButtonPromptLabel>(action + " Hint", hud);
+            hint.label = hint.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+            hint.prefix = action + ": ";
+            hint.buttonName = action;
+        }
     }
 
     static PlayerMovement_Base Player(string name, PlayerManager.Character character, Vector3 position)

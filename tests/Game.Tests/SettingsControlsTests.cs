@@ -1,6 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -127,13 +128,24 @@ namespace Game.Tests
             Assert.True(controls.IsPlayerControlEnabled(camera));
         }
 
-        // J10: the controls page's prompts name the bound keys; its controller scheme selector, moved left, wraps round to
-        // Hyper, which drops Dash and puts ActiveScent on the pad's right trigger, and Apply saves it; moved right it is back at Default, with Dash.
+        // J10: on the Xbox scheme the level's controls hint and the controls page name the pad's buttons, on the keyboard the
+        // bound keys; the page's controller scheme selector, moved left, wraps round to Hyper, which drops Dash and puts
+        // ActiveScent on the pad's right trigger, and Apply saves it; moved right it is back at Default, with Dash.
         [Fact]
         public void ButtonPromptsAndControllerSchemeFollowTheBindings()
         {
-            LoadManagers();
+            LevelScout();
+            InputFeed.SetControlScheme("Xbox");
+            SceneManager.LoadScene(Scenes.Level);
+            EngineLoop.RunFrames(5);
+            Assert.Equal("Jump: A", Shown<TextMeshProUGUI>("Jump Hint").text);
+            Assert.Equal("Interact: X", Shown<TextMeshProUGUI>("Interact Hint").text);
             OpenSettingsPage("Controls");
+            Assert.Equal("A", Shown<TextMeshProUGUI>("Jump").text);
+            Assert.Equal("X", Shown<TextMeshProUGUI>("Interact").text);
+            InputFeed.SetControlScheme("Keyboard");
+            Assert.True(UIScreen.Click("Back"));
+            Assert.True(UIScreen.Click("Controls"));
             Assert.Equal("Space", Shown<TextMeshProUGUI>("Jump").text);
             Assert.Equal("Left Shift", Shown<TextMeshProUGUI>("Dash").text);
 
