@@ -437,7 +437,7 @@ public static class Scenes
     }
 
     // The settings panel opens the graphics, controls and keybinds pages. Each page's Apply button gives modalSettingsControl
-    // the page's apply action, which saves through the page's SaveSettings; its Reset Defaults button resets its category.
+    // the page's apply action, which saves through the page's SaveSettings; its Reset Defaults button asks to reset its category.
     static Panel[] SettingsPages(BreadcrumbPanelManager panels, Panel main)
     {
         var settings = Page("Settings Panel", panels.transform);
@@ -501,13 +501,27 @@ public static class Scenes
             row.onClick.AddListener(rebind.Rebind);
         }
 
+        // The modal canvas that asks before a reset: its confirm button holds the ResetDefaultsButton, which the asking page
+        // sets to its category; confirm and cancel both close it and give the selection back to the page's button.
+        var ask = Add<ModalCanvasManager>("Modal Canvas", panels.transform.parent);
+        ask.resetDefaultsModal = Child("Reset Defaults Modal", ask.transform, false);
+        ask.resetDefaultsText = Label("Reset Defaults Question", ask.resetDefaultsModal.transform);
+        var confirm = MenuButton("Confirm", ask.resetDefaultsModal.transform, "Confirm");
+        ask.resetDefaultsButton = confirm.gameObject.AddComponent<ResetDefaultsButton>();
+        confirm.onClick.AddListener(ask.resetDefaultsButton.UseMe);
+        confirm.onClick.AddListener(ask.CloseModal);
+        var cancel = MenuButton("Cancel", ask.resetDefaultsModal.transform, "Cancel");
+        cancel.onClick.AddListener(ask.CloseModal);
+        ask.initialSelection = cancel;
+
         foreach (var (page, apply, category) in new[] { (graphics, "applyVideo", ResetDefaultsButton.SettingsCategory.Graphics),
             (controls, "applyControls", ResetDefaultsButton.SettingsCategory.Controls), (keybinds, "applyKeybinds", ResetDefaultsButton.SettingsCategory.Keybinds) })
         {
             MenuButton("Apply", page.transform, "Apply").onClick.AddListener(() => modal.inputModalAction(apply));
             var reset = MenuButton("Reset Defaults", page.transform, "Reset Defaults");
-            var defaults = reset.gameObject.AddComponent<ResetDefaultsButton>();
-            defaults.mySettingsCategory = category;
+            var defaults = reset.gameObject.AddComponent<ActivateModalButton>();
+            defaults.settingsDefaultCategory = category;
+            defaults.returnItem = reset;
             reset.onClick.AddListener(defaults.UseMe);
             MenuButton("Back", page.transform, "Back").onClick.AddListener(panels.Backtrace);
         }

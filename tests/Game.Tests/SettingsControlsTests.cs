@@ -25,7 +25,7 @@ namespace Game.Tests
         static T Shown<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
 
         // J9: on the graphics page a resolution, quality, FPS cap and v-sync chosen are applied and saved by Apply; the next
-        // run's page shows them again; Reset Defaults puts the graphics defaults back and saves them.
+        // run's page shows them again; Reset Defaults asks, and only its confirm puts the graphics defaults back and saves them.
         [Fact]
         public void GraphicsSettingsAreAppliedSavedRestoredAndReset()
         {
@@ -50,7 +50,16 @@ namespace Game.Tests
             Assert.False(Shown<Toggle>("VSync").isOn);
             Assert.Contains("MaxFPS=\"30\"", PlayerPrefs.GetString("Settings"));
 
+            // Reset Defaults asks first: cancel keeps the settings and gives the selection back, confirm resets them.
             Assert.True(UIScreen.Click("Reset Defaults"));
+            Assert.Equal("Reset Graphics settings to defaults?", Shown<Text>("Reset Defaults Question").text);
+            Assert.True(UIScreen.Click("Cancel"));
+            EngineLoop.RunFrames(30);
+            Assert.Null(GameObject.Find("Reset Defaults Question"));
+            Assert.Equal("Reset Defaults", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
+            Assert.Contains("QualitySetting=\"1\"", PlayerPrefs.GetString("Settings"));
+            Assert.True(UIScreen.Click("Reset Defaults"));
+            Assert.True(UIScreen.Click("Confirm"));
             EngineLoop.RunFrames(30);
             Assert.Contains("QualitySetting=\"4\"", PlayerPrefs.GetString("Settings"));
             Assert.Contains("VerticleSync=\"1\"", PlayerPrefs.GetString("Settings"));
