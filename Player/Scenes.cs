@@ -147,7 +147,7 @@ public static class Scenes
         input.defaultControlScheme = "Keyboard";
         Add<KeybindsManager>("KeybindsManager", root).playerInput = input;
 
-        Wired(Add<DebugMode>("DebugMode", root));
+        DebugPrefabs(Wired(Add<DebugMode>("DebugMode", root)));
         Wired(Add<UIManager>("UIManager", root));
         Wired(Add<CursorManager>("CursorManager", root));
         Wired(Add<ControlManager>("ControlManager", root));
@@ -287,6 +287,20 @@ public static class Scenes
             Entry("PS4" + names[0], names[2]);
         }
         lookup.With("bindingMaps", table);
+    }
+
+    // The debug mode's prefabs: the marker that it shows where a noise is made, scaled to the noise, and the fly cam, out of
+    // play until the debug window turns it on: a body that the move axes fly, with a virtual camera over the level's cameras.
+    static void DebugPrefabs(DebugMode debug)
+    {
+        var prefabs = Prefabs(debug.transform);
+        debug.debugIndicatorPrefab = Add<MeshRenderer>("Debug Indicator", prefabs).gameObject;
+        var flyCam = Add<DebugFlyCamBody>("Debug Fly Cam", prefabs);
+        flyCam.gameObject.SetActive(false);
+        flyCam.myCamera = Add<Cinemachine.CinemachineVirtualCamera>("Fly Cam", flyCam.transform);
+        flyCam.myCamera.Priority = 100;
+        flyCam.myPOV = flyCam.myCamera.gameObject.AddComponent<Cinemachine.CinemachinePOV>();
+        debug.debugFlyCamPrefab = flyCam.gameObject;
     }
 
     // One entry for each scent, unknown until the scout learns it, with the serializer's default notes.

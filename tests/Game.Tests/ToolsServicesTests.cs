@@ -70,7 +70,8 @@ namespace Game.Tests
         }
 
         // J50: loading a debug scene turns debug mode on (cursor shown) and its window hides the player from the AI: a rat
-        // that sees the scout in the level forgets it and the scout is made hidden. A normal scene turns debug mode off.
+        // that sees the scout in the level forgets it and the scout is made hidden; a noise shows its indicator and the fly cam
+        // flies. A normal scene turns debug mode off.
         [Fact]
         public void DebugModeHidesThePlayerFromTheAI()
         {
@@ -102,9 +103,25 @@ namespace Game.Tests
             Assert.Null(rat.currentTarget);
             Assert.True(scout.hidden);
 
+            // A noise shows its indicator, sized by its volume, for the indicator's time.
+            Singleton<NoiseManager>.instance.MakeNoiseAt(new Vector3(2f, 0f, 3f), 1.5f);
+            var indicator = DebugMode.instance.transform.Find("Debug Indicator(Clone)");
+            Assert.Equal(new Vector3(2f, 0f, 3f), indicator.position);
+            Assert.Equal(3f, indicator.localScale.x);
+            EngineLoop.RunFrames(55);
+            Assert.True(indicator == null);
+            // The window's Fly Cam toggle: the fly cam holds the scout still and flies on the move axes.
+            DebugMode.instance.flyCamActive = true;
+            var flyCam = UnityEngine.Object.FindObjectOfType<DebugFlyCamBody>();
+            Input.SetAxis("Vertical", 1f);
+            EngineLoop.RunFrames(50);
+            Assert.True(flyCam.transform.position.z > 9f);
+            Assert.False(ControlManager.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+
             SceneManager.LoadScene("PlainRoom", LoadSceneMode.Additive);
             EngineLoop.RunFrames(2);
             Assert.False(DebugMode.instance.active);
+            Assert.False(DebugMode.instance.flyCamActive);
         }
 
         // J51: a vote button submits the Architect task once; the points display updates, greeting without a Steam name.
