@@ -147,7 +147,7 @@ public static class Scenes
         input.defaultControlScheme = "Keyboard";
         Add<KeybindsManager>("KeybindsManager", root).playerInput = input;
 
-        Wired(Add<DebugMode>("DebugMode", root));
+        DebugPrefabs(Wired(Add<DebugMode>("DebugMode", root)));
         Wired(Add<UIManager>("UIManager", root));
         Wired(Add<CursorManager>("CursorManager", root));
         Wired(Add<ControlManager>("ControlManager", root));
@@ -278,7 +278,8 @@ public static class Scenes
             "Right Button", "Middle Button" })
             Entry(key, key);
         var pad = new[] { "Left Stick/X:Left Stick:Left Stick", "Left Stick/Y:Left Stick:Left Stick", "Left Stick Press:LS:L3",
-            "Left Shoulder:LB:L1", "Right Shoulder:RB:R1", "Left Trigger:LT:L2", "Right Trigger:RT:R2" };
+            "Left Shoulder:LB:L1", "Right Shoulder:RB:R1", "Left Trigger:LT:L2", "Right Trigger:RT:R2", "Button South:A:Cross",
+            "Button East:B:Circle", "Button West:X:Square", "Button North:Y:Triangle", "Start:Menu:Options", "Select:View:Share" };
         foreach (var control in pad)
         {
             var names = control.Split(':');
@@ -286,6 +287,20 @@ public static class Scenes
             Entry("PS4" + names[0], names[2]);
         }
         lookup.With("bindingMaps", table);
+    }
+
+    // The debug mode's prefabs: the marker that it shows where a noise is made, scaled to the noise, and the fly cam, out of
+    // play until the debug window turns it on: a body that the move axes fly, with a virtual camera over the level's cameras.
+    static void DebugPrefabs(DebugMode debug)
+    {
+        var prefabs = Prefabs(debug.transform);
+        debug.debugIndicatorPrefab = Add<MeshRenderer>("Debug Indicator", prefabs).gameObject;
+        var flyCam = Add<DebugFlyCamBody>("Debug Fly Cam", prefabs);
+        flyCam.gameObject.SetActive(false);
+        flyCam.myCamera = Add<Cinemachine.CinemachineVirtualCamera>("Fly Cam", flyCam.transform);
+        flyCam.myCamera.Priority = 100;
+        flyCam.myPOV = flyCam.myCamera.gameObject.AddComponent<Cinemachine.CinemachinePOV>();
+        debug.debugFlyCamPrefab = flyCam.gameObject;
     }
 
     // One entry for each scent, unknown until the scout learns it, with the serializer's default notes.
@@ -436,7 +451,7 @@ public static class Scenes
     }
 
     // The settings panel opens the graphics, controls and keybinds pages. Each page's Apply button gives modalSettingsControl
-    // the page's apply action, which saves through the page's SaveSettings; its Reset Defaults button resets its category.
+    // the page's apply action, which saves through the page's SaveSettings; its Reset Defaults button asks to reset its category.
     static Panel[] SettingsPages(BreadcrumbPanelManager panels, Panel main)
     {
         var settings = Page("Settings Panel", panels.transform);
@@ -500,13 +515,27 @@ public static class Scenes
             row.onClick.AddListener(rebind.Rebind);
         }
 
+        // The modal canvas that asks before a reset: its confirm button holds the ResetDefaultsButton, which the asking page
+        // sets to its category; confirm and cancel both close it and give the selection back to the page's button.
+        var ask = Add<ModalCanvasManager>("Modal Canvas", panels.transform.parent);
+        ask.resetDefaultsModal = Child("Reset Defaults Modal", ask.transform, false);
+        ask.resetDefaultsText = Label("Reset Defaults Question", ask.resetDefaultsModal.transform);
+        var confirm = MenuButton("Confirm", ask.resetDefaultsModal.transform, "Confirm");
+        ask.resetDefaultsButton = confirm.gameObject.AddComponent<ResetDefaultsButton>();
+        confirm.onClick.AddListener(ask.resetDefaultsButton.UseMe);
+        confirm.onClick.AddListener(ask.CloseModal);
+        var cancel = MenuButton("Cancel", ask.resetDefaultsModal.transform, "Cancel");
+        cancel.onClick.AddListener(ask.CloseModal);
+        ask.initialSelection = cancel;
+
         foreach (var (page, apply, category) in new[] { (graphics, "applyVideo", ResetDefaultsButton.SettingsCategory.Graphics),
             (controls, "applyControls", ResetDefaultsButton.SettingsCategory.Controls), (keybinds, "applyKeybinds", ResetDefaultsButton.SettingsCategory.Keybinds) })
         {
             MenuButton("Apply", page.transform, "Apply").onClick.AddListener(() => modal.inputModalAction(apply));
             var reset = MenuButton("Reset Defaults", page.transform, "Reset Defaults");
-            var defaults = reset.gameObject.AddComponent<ResetDefaultsButton>();
-            defaults.mySettingsCategory = category;
+            var defaults = reset.gameObject.AddComponent<ActivateModalButton>();
+            defaults.settingsDefaultCategory = category;
+            defaults.returnItem = reset;
             reset.onClick.AddListener(defaults.UseMe);
             MenuButton("Back", page.transform, "Back").onClick.AddListener(panels.Backtrace);
         }
@@ -677,6 +706,14 @@ public static class Scenes
 
         var hud = Add<Canvas>("HUD").transform;
         Label("Level Name", hud, "Hilltop Camp");
+        // The controls hint: the keys of the scout's first moves, named for the control scheme in use as the level starts.
+        foreach (var action in new[] { "Jump", "Interact" })
+        {
+            var hint = Add<DynamicButtonPromptLabel>(action + " Hint", hud);
+            hint.label = hint.gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+            hint.prefix = action + ": ";
+            hint.buttonName = action;
+        }
     }
 
     static PlayerMovement_Base Player(string name, PlayerManager.Character character, Vector3 position)

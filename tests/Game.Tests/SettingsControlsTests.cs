@@ -1,6 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -24,7 +25,7 @@ namespace Game.Tests
         static T Shown<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
 
         // J9: on the graphics page a resolution, quality, FPS cap and v-sync chosen are applied and saved by Apply; the next
-        // run's page shows them again; Reset Defaults puts the graphics defaults back and saves them.
+        // run's page shows them again; Reset Defaults asks, and only its confirm puts the graphics defaults back and saves them.
         [Fact]
         public void GraphicsSettingsAreAppliedSavedRestoredAndReset()
         {
@@ -49,7 +50,16 @@ namespace Game.Tests
             Assert.False(Shown<Toggle>("VSync").isOn);
             Assert.Contains("MaxFPS=\"30\"", PlayerPrefs.GetString("Settings"));
 
+            // Reset Defaults asks first: cancel keeps the settings and gives the selection back, confirm resets them.
             Assert.True(UIScreen.Click("Reset Defaults"));
+            Assert.Equal("Reset Graphics settings to defaults?", Shown<Text>("Reset Defaults Question").text);
+            Assert.True(UIScreen.Click("Cancel"));
+            EngineLoop.RunFrames(30);
+            Assert.Null(GameObject.Find("Reset Defaults Question"));
+            Assert.Equal("Reset Defaults", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
+            Assert.Contains("QualitySetting=\"1\"", PlayerPrefs.GetString("Settings"));
+            Assert.True(UIScreen.Click("Reset Defaults"));
+            Assert.True(UIScreen.Click("Confirm"));
             EngineLoop.RunFrames(30);
             Assert.Contains("QualitySetting=\"4\"", PlayerPrefs.GetString("Settings"));
             Assert.Contains("VerticleSync=\"1\"", PlayerPrefs.GetString("Settings"));
@@ -127,13 +137,24 @@ namespace Game.Tests
             Assert.True(controls.IsPlayerControlEnabled(camera));
         }
 
-        // J10: the controls page's prompts name the bound keys; its controller scheme selector, moved left, wraps round to
-        // Hyper, which drops Dash and puts ActiveScent on the pad's right trigger, and Apply saves it; moved right it is back at Default, with Dash.
+        // J10: on the Xbox scheme the level's controls hint and the controls page name the pad's buttons, on the keyboard the
+        // bound keys; the page's controller scheme selector, moved left, wraps round to Hyper, which drops Dash and puts
+        // ActiveScent on the pad's right trigger, and Apply saves it; moved right it is back at Default, with Dash.
         [Fact]
         public void ButtonPromptsAndControllerSchemeFollowTheBindings()
         {
-            LoadManagers();
+            LevelScout();
+            InputFeed.SetControlScheme("Xbox");
+            SceneManager.LoadScene(Scenes.Level);
+            EngineLoop.RunFrames(5);
+            Assert.Equal("Jump: A", Shown<TextMeshProUGUI>("Jump Hint").text);
+            Assert.Equal("Interact: X", Shown<TextMeshProUGUI>("Interact Hint").text);
             OpenSettingsPage("Controls");
+            Assert.Equal("A", Shown<TextMeshProUGUI>("Jump").text);
+            Assert.Equal("X", Shown<TextMeshProUGUI>("Interact").text);
+            InputFeed.SetControlScheme("Keyboard");
+            Assert.True(UIScreen.Click("Back"));
+            Assert.True(UIScreen.Click("Controls"));
             Assert.Equal("Space", Shown<TextMeshProUGUI>("Jump").text);
             Assert.Equal("Left Shift", Shown<TextMeshProUGUI>("Dash").text);
 
