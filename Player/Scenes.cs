@@ -27,6 +27,8 @@ public static class Scenes
     public static void RegisterAll()
     {
         foreach (var layer in UserLayers) LayerMask.SetUserLayerName(layer.Key, layer.Value);
+        // The build's Resources: the camp's map for the notebook, a blank placeholder.
+        Resources.Register("LevelMaps/HilltopCamp", new Sprite { name = "HilltopCamp" });
         SceneManager.Register("Splash", Splash);
         SceneManager.Register("Managers", Managers);
         SceneManager.Register(Title, TitleScreen);
@@ -155,7 +157,7 @@ public static class Scenes
         var inventory = Wired(Add<PlayerInventory>("PlayerInventory", root));
         Notebook(root).playerInv = inventory;
         Wired(Add<JournalManager>("JournalManager", root));
-        Wired(Add<ObjectiveManager>("ObjectiveManager", root));
+        Objectives(Wired(Add<ObjectiveManager>("ObjectiveManager", root)));
         Wired(Add<PlayerManager>("PlayerManager", root));
         Wired(Add<SettingsManager>("SettingsManager", root));
         var icons = Wired(Add<WorldspaceIconManager>("WorldspaceIconManager", root));
@@ -513,6 +515,25 @@ public static class Scenes
         return new[] { main, settings, graphics, controls, keybinds };
     }
 
+    // The objectives that the level's story gives (Player/Dialog/HilltopCamp.json) and their icons. The lookout's 101 has two
+    // stages, each with the level's ObjectiveMarker of its stage: the old mill on the way, then the far ridge.
+    static void Objectives(ObjectiveManager objectives)
+    {
+        var stages = new List<ObjectiveManager.ObjectiveData>();
+        for (int stage = 0; stage < 2; stage++)
+            stages.Add(new ObjectiveManager.ObjectiveData { myTransforms = new List<Transform>(), iconPrefabs = new List<ScreenAlignment>() });
+        objectives.objectives = new List<Objective> { new Objective { id = 101, objectiveData = stages } };
+        var prefabs = Prefabs(objectives.transform);
+        ScreenAlignment Icon(string name)
+        {
+            var icon = Add<Image>(name, prefabs).gameObject.AddComponent<ScreenAlignment>();
+            icon.distanceScaler = new AnimationCurve(); // no keys: the icon keeps its size at any distance
+            return icon;
+        }
+        objectives.objectiveIconPrefab = Icon("Objective Icon");
+        objectives.optionalObjectiveIconPrefab = Icon("Optional Objective Icon");
+    }
+
     // The notebook: a canvas group holding a tab (the toggle the manager selects) and a page per NotebookPanel, each page
     // with the game's component that fills it; the panel keys switch the pages.
     static NotebookManager Notebook(Transform root)
@@ -533,7 +554,19 @@ public static class Scenes
             Label(names[i] + " Title", pages[i].transform, names[i]);
             pages[i].gameObject.SetActive(false);
         }
-        notebook.With("myMapPanel", Wired(pages[0].gameObject.AddComponent<NotebookMapPanel>()));
+        // The map page: the level's map image and, over it, the camp's areas, each shown once revealed.
+        var map = pages[0].gameObject.AddComponent<NotebookMapPanel>();
+        notebook.sceneMapRelations = new[] { new SceneMapRelation { scene = Level, mapImageName = "HilltopCamp" } };
+        notebook.mapImage = Add<Image>("Map Image", pages[0].transform);
+        map.hilltopMapFogsRoot = Child("Hilltop Map Areas", pages[0].transform, false);
+        foreach (var (id, area) in new[] { (1, "Hilltop Camp"), (2, "Old Mill"), (3, "Far Ridge") })
+        {
+            var fog = Add<Image>(area, map.hilltopMapFogsRoot.transform);
+            Label(area + " Name", fog.transform, area);
+            fog.gameObject.SetActive(false);
+            map.hilltopMapFogs.Add(fog.gameObject.AddComponent<MapFog>().With("_fogID", id));
+        }
+        notebook.With("myMapPanel", Wired(map));
 
         var objectives = pages[1].gameObject.AddComponent<NotebookObjectivePanel>();
         objectives.entryPrefab = Add<NotebookObjectiveEntry>("Objective Entry", prefabs);
@@ -558,8 +591,29 @@ public static class Scenes
         Wired(lore);
 
         Wired(pages[4].gameObject.AddComponent<KnownScentsIconDisplay>());
-        Wired(pages[5].gameObject.AddComponent<NotebookBiographyPanel>());
+        // The biographies page: an entry for each scout, whose button shows the portrait and the name.
+        var biographies = pages[5].gameObject.AddComponent<NotebookBiographyPanel>();
+        var bioEntry = MenuButton("Biography Entry", prefabs, "");
+        var bioEntryUI = bioEntry.gameObject.AddComponent<BiographyEntryUI>();
+        bioEntryUI.title = bioEntry.GetComponentInChildren<Text>(true);
+        bioEntryUI.buttonImage = bioEntry.GetComponent<Image>();
+        bioEntryUI.mySelectable = bioEntry;
+        biographies.biographyEntryPrefab = bioEntry.gameObject;
+        Wired(biographies);
+        notebook.biographyData = new List<BiographyData>
+        {
+            Biography(BiographyData.Character.Sophia_Ryemaid, "A scout of the hilltop camp, with the keenest nose among the mice."),
+            Biography(BiographyData.Character.Liam_Rivermouse, "A scout of the hilltop camp, who knows every path down to the river."),
+        };
         return Wired(notebook);
+    }
+
+    // A biography as the notebook holds it; the scouts' own are always unlocked (NotebookManager.ResetBiographyProgress).
+    static BiographyData Biography(BiographyData.Character character, string text)
+    {
+        return new BiographyData { character = character, biographyText = text, likes = new List<BiographyData.UnlockableSprite>(),
+            dislikes = new List<BiographyData.UnlockableSprite>(), unlockedBiography = true, unlockedTemperament1 = true,
+            unlockedTemperament2 = true, unlockedLoveLanguage = true, unlockedCoreValue1 = true, unlockedCoreValue2 = true };
     }
 
     static void TitleScreen()
@@ -667,6 +721,19 @@ public static class Scenes
         subtitles.subtitleBackground.gameObject.SetActive(false);
         subtitles.subtitleText = Label("Subtitle", subtitles.transform);
 
+        // The path of the lookout's objective (101): its markers at the old mill and the far ridge. Passing the mill advances it
+        // to the ridge and reveals the mill's area on the notebook's map; at the ridge the scout's own line completes it.
+        foreach (var (stage, place, z) in new[] { (0, "Old Mill", 12f), (1, "Far Ridge", 20f) })
+            Add<ObjectiveMarker>(place + " Marker").With("objectiveID", 101).With("objectiveStage", stage).transform.position = new Vector3(0f, 1f, z);
+        var mill = Zone("Old Mill Path", 12f);
+        var advance = mill.gameObject.AddComponent<AdvanceObjectiveStage>();
+        advance.objectiveId = 101;
+        var reveal = mill.gameObject.AddComponent<RevealMapAreaActivatable>();
+        reveal.mapFogIDToReveal = 2;
+        mill.myActivatables.AddRange(new Activatable[] { advance, reveal });
+        var ridge = Zone("Ridge", 20f);
+        ridge.myActivatables.Add(ridge.gameObject.AddComponent<DisplayDialog>().With("inkChapter", "Ridge"));
+
         // Both scouts, each as the playable character and as the refugee who follows when the other one is chosen.
         var selector = Add<CharacterSelector>("Character Selector");
         selector.sophiaPlayer = Player("Sophia", PlayerManager.Character.Sophia, new Vector3(0f, 0.05f, 0f));
@@ -677,6 +744,22 @@ public static class Scenes
 
         var hud = Add<Canvas>("HUD").transform;
         Label("Level Name", hud, "Hilltop Camp");
+    }
+
+    // A zone across the camp's path, that far along it: the scout walking in runs its activatables once, which the checkpoints keep.
+    static PhysicsEventActivator Zone(string name, float z)
+    {
+        var zone = Add<BoxCollider>(name);
+        zone.isTrigger = true;
+        zone.size = new Vector3(4f, 2f, 1f);
+        zone.transform.position = new Vector3(0f, 1f, z);
+        zone.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+        var activator = zone.gameObject.AddComponent<PhysicsEventActivator>();
+        activator.numActivates = 1;
+        var saveable = zone.gameObject.AddComponent<ActivatorSaveable>();
+        saveable.uniqueId = Level + "_" + name;
+        saveable.myActivator = activator;
+        return activator;
     }
 
     static PlayerMovement_Base Player(string name, PlayerManager.Character character, Vector3 position)

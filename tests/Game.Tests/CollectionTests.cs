@@ -115,7 +115,7 @@ namespace Game.Tests
         }
 
         // J37: an objective given (as the story's q tag gives it) pops a toast; the objectives key opens the notebook on the
-        // Objectives page, which shows it; the notebook key closes it.
+        // Objectives page, which shows it; the biographies key turns to the scouts' biographies; the notebook key closes it.
         [Fact]
         public void NotebookKeysOpenTheObjectivesPageAndClose()
         {
@@ -131,44 +131,44 @@ namespace Game.Tests
             Assert.Contains("[Objective Text] Find the owl in the old mill", UIScreen.ActiveTexts());
             Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
 
+            Press("ToggleBiographiesPanel");
+            Assert.Contains("[Biography Entry Text] Sophia\nRyemaid", UIScreen.ActiveTexts());
+            Assert.Contains("[Biography Entry Text] Liam\nRivermouse", UIScreen.ActiveTexts());
+
             Press("ToggleNotebook");
             Assert.Equal(0f, notebook.mainCanvasGroup.alpha);
             Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
 
-        // J38: an objective given (as the story's q tag gives it) shows an icon on its stage's marker; an activatable
-        // advances it to the next stage's marker; completing it hides the icons and counts it.
+        // J38: the objective that the lookout's story gives shows its icon on its first stage's marker, the old mill; passing
+        // the mill advances it to the far ridge's marker; the scout's line at the ridge completes it, hiding the icons, and counts it.
         [Fact]
         public void ObjectiveIconsFollowTheStagesUntilComplete()
         {
-            LevelScout();
+            var scout = LevelScout().transform;
             var objectives = Singleton<ObjectiveManager>.instance;
-            objectives.objectiveIconPrefab = new GameObject("Icon").AddComponent<ScreenAlignment>();
-            var owl = new Objective { id = 101, objectiveData = new List<ObjectiveManager.ObjectiveData>() };
-            for (int stage = 0; stage < 2; stage++)
-            {
-                owl.objectiveData.Add(new ObjectiveManager.ObjectiveData { myTransforms = new List<Transform>(), iconPrefabs = new List<ScreenAlignment>() });
-                new GameObject("Marker " + stage).AddComponent<ObjectiveMarker>().With("objectiveID", 101).With("objectiveStage", stage);
-            }
-            objectives.objectives = new List<Objective> { owl };
-            var advance = new GameObject("Advance").AddComponent<AdvanceObjectiveStage>();
-            advance.objectiveId = 101;
-            EngineLoop.RunFrames(1);
+            var smoke = objectives.GetObjectiveById(101);
+            scout.position = new Vector3(0f, 0.05f, 6f);
+            EngineLoop.RunFrames(2);
+            for (int line = 0; line < 3; line++) Press("ContinueDialog");
+            Assert.True(UIScreen.Click("Yes, I will go."));
+            EngineLoop.RunFrames(4);
+            var first = Assert.Single(smoke.objectiveData[0].iconPrefabs);
+            Assert.True(first.gameObject.activeSelf);
+            Assert.Equal("Old Mill Marker", first.myTargetTransform.name);
 
-            objectives.AddObjective("The owl waits.", "101|Find the owl", "New objective");
-            EngineLoop.RunFrames(1);
-            var firstIcon = Assert.Single(owl.objectiveData[0].iconPrefabs);
-            Assert.True(firstIcon.gameObject.activeSelf);
-            Assert.Equal("Marker 0", firstIcon.myTargetTransform.name);
+            scout.position = new Vector3(0f, 0.05f, 12f);
+            EngineLoop.RunFrames(2);
+            Assert.False(first.gameObject.activeSelf);
+            var second = Assert.Single(smoke.objectiveData[1].iconPrefabs);
+            Assert.True(second.gameObject.activeSelf);
+            Assert.Equal("Far Ridge Marker", second.myTargetTransform.name);
 
-            advance.Activate();
-            EngineLoop.RunFrames(1);
-            Assert.False(firstIcon.gameObject.activeSelf);
-            Assert.Equal("Marker 1", Assert.Single(owl.objectiveData[1].iconPrefabs).myTargetTransform.name);
-            Assert.True(owl.objectiveData[1].iconPrefabs[0].gameObject.activeSelf);
-
-            objectives.CompleteObjective(101);
-            Assert.False(owl.objectiveData[1].iconPrefabs[0].gameObject.activeSelf);
+            Press("ContinueDialog");
+            EngineLoop.RunSeconds(5.5f);
+            scout.position = new Vector3(0f, 0.05f, 20f);
+            EngineLoop.RunFrames(2);
+            Assert.False(second.gameObject.activeSelf);
             Assert.Equal(1, objectives.numMainObjectivesCompletedInLevel);
         }
 
@@ -266,48 +266,29 @@ namespace Game.Tests
             Assert.InRange(PlayerPrefs.GetFloat("BestTime_" + Scenes.Level, -1f), 1.9f, 2.2f);
         }
 
-        // The notebook's map page: a fog root per level, the camp's with two map areas.
-        static MapFog[] MapPage(NotebookManager notebook)
-        {
-            var map = new GameObject("Map Page").AddComponent<NotebookMapPanel>();
-            foreach (var root in new[] { "hilltop", "approach", "catacombs", "omc", "silversands" })
-                map.With(root + "MapFogsRoot", new GameObject(root));
-            var fogs = new MapFog[2];
-            for (int i = 0; i < 2; i++)
-            {
-                fogs[i] = new GameObject("Fog " + (i + 1)).AddComponent<MapFog>().With("_fogID", i + 1);
-                fogs[i].gameObject.SetActive(false);
-            }
-            map.hilltopMapFogs = new List<MapFog>(fogs);
-            notebook.With("myMapPanel", map);
-            return fogs;
-        }
-
-        // J41: an activatable reveals a map area of the current level; the reveal survives the notebook's save and load;
-        // a geocache of the level is counted when its pickup is activated.
+        // J41: the notebook shows the level's map; passing the old mill reveals its area, which survives the notebook's save and
+        // load; a geocache of the level is counted when its pickup is activated.
         [Fact]
         public void MapAreasRevealAndGeocachesCount()
         {
-            LevelScout();
+            var scout = LevelScout().transform;
             var notebook = Singleton<NotebookManager>.instance;
-            var fogs = MapPage(notebook);
-            var reveal = new GameObject("Reveal").AddComponent<RevealMapAreaActivatable>();
-            reveal.mapFogIDToReveal = 2;
+            var areas = notebook.GetComponentsInChildren<MapFog>(true);
             var cache = new GameObject("Cache").AddComponent<Geocache>();
             cache.transform.SetParent(new GameObject("Old Stump").transform);
             var pickup = new GameObject("Pickup").AddComponent<PickupGeocacheActivatable>();
             pickup.myGeoCache = cache;
             EngineLoop.RunFrames(1);
+            Assert.Equal("HilltopCamp", notebook.mapImage.sprite.name);
 
-            reveal.Activate();
-            EngineLoop.RunFrames(1);
-            Assert.True(fogs[1].gameObject.activeSelf);
+            scout.position = new Vector3(0f, 0.05f, 12f);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(2, Assert.Single(areas, a => a.gameObject.activeSelf).fogID);
             var saved = notebook.SaveMe();
             notebook.ResetAllMapRevealProgress();
-            Assert.False(fogs[1].gameObject.activeSelf);
+            Assert.DoesNotContain(areas, a => a.gameObject.activeSelf);
             notebook.LoadMe(saved);
-            Assert.False(fogs[0].gameObject.activeSelf);
-            Assert.True(fogs[1].gameObject.activeSelf);
+            Assert.Equal(2, Assert.Single(areas, a => a.gameObject.activeSelf).fogID);
 
             var progression = Singleton<ProgressionManager>.instance;
             Assert.Equal(1, progression.numGeocachesInLevel);
