@@ -88,27 +88,34 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
-        // J26: a rat that walks into a stinking area turns to a spot outside it; the stink ends after its duration.
+        // J26: the level's scout walks into a mud patch (an OverrideScentArea): its own scent object takes the mud's scent,
+        // keeps it for the patch's duration after the scout walks out, and then goes back to the scout's scent.
         [Fact]
-        public void RatEnteringAStinkAreaIsSentAway()
+        public void ScoutWalkingThroughMudSmellsOfItForItsDuration()
         {
-            LevelScout();
-            var stink = new GameObject("Stink").AddComponent<StinkArea>();
-            stink.transform.position = new Vector3(10f, 0f, 0f);
-            stink.myCollider = stink.gameObject.AddComponent<SphereCollider>();
-            stink.myCollider.isTrigger = true;
-            ((SphereCollider)stink.myCollider).radius = 2f;
-            stink.duration = 5f;
-            stink.stinkOnStart = true;
-            var rat = AITests.MakeAI<Rat_AI>("Rat", new Vector3(16f, 0f, 0f));
-            rat.gameObject.tag = "AI";
+            var scent = LevelScout().myScentObject;
+            var mud = new GameObject("Mud").AddComponent<BoxCollider>();
+            mud.isTrigger = true;
+            mud.size = new Vector3(2f, 1f, 1f);
+            mud.transform.position = new Vector3(0f, 0.5f, 1.5f);
+            var area = mud.gameObject.AddComponent<OverrideScentArea>();
+            area.overrideType = ScentManager.ScentObjectType.Dirt;
+            area.overrideDuration = 2f;
             EngineLoop.RunFrames(2);
+            Assert.Equal(ScentManager.ScentObjectType.Player_Character, scent.myCurrentType);
 
-            rat.transform.position = new Vector3(11f, 0f, 0f);
-            EngineLoop.RunFrames(2);
-            Assert.Contains(rat.targets, t => t.myType == AITargetManager.AITargetType.AIWander && t.transform.position.x > 12f);
-            EngineLoop.RunSeconds(5f);
-            Assert.False(stink.myCollider.enabled);
+            InputFeed.SetValue("MoveVertical", 1f);
+            EngineLoop.RunSeconds(0.8f);
+            InputFeed.SetValue("MoveVertical", 0f);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(ScentManager.ScentObjectType.Dirt, scent.myCurrentType);
+            InputFeed.SetValue("MoveVertical", -1f);
+            EngineLoop.RunSeconds(1f);
+            InputFeed.SetValue("MoveVertical", 0f);
+            Assert.True(scent.transform.position.z < 1f, "z " + scent.transform.position.z);
+            Assert.Equal(ScentManager.ScentObjectType.Dirt, scent.myCurrentType);
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal(ScentManager.ScentObjectType.Player_Character, scent.myCurrentType);
             AssertNoExceptions();
         }
 
