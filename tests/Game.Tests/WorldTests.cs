@@ -284,30 +284,31 @@ namespace Game.Tests
             Assert.Equal(50f, RenderSettings.fogEndDistance, 3);
         }
 
-        // J45: a locked door stays shut for the player without the key; with the key flag it unlocks and opens, and locks again on closing.
+        // J45: the level's scout presses Interact at a locked door's handle: without the key flag the door rattles and stays
+        // shut; with it the door unlocks and opens, and the next press closes and locks it again.
         [Fact]
         public void LockedDoorOpensOnlyWithKeyFlag()
         {
-            LoadManagers();
-            SceneManager.LoadScene(Scenes.Level, LoadSceneMode.Additive);
-            EngineLoop.RunFrames(3);
-            var player = GameObject.FindWithTag("Player");
+            LevelScout();
             var animator = new GameObject("Door").AddComponent<Animator>();
             var door = Build<LockableDoor>("Door", d => { d.myAnimator = animator; d.With("m_Locked", true); d.doorOpenFailSound = "DoorRattle"; });
             var handle = Build<DoorControl>("Handle", c => { c.myDoor = door; c.lockableSide = true; c.keyFlags = new List<FlagRequierment> { new FlagRequierment { key = "HasCellarKey" } }; });
-            EngineLoop.RunFrames(1);
+            handle.transform.position = new Vector3(0f, 0.5f, 0.5f);
+            handle.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+            EngineLoop.RunFrames(3);
+            void Tap(string action) { InputFeed.Press(action); EngineLoop.RunFrames(1); InputFeed.Release(action); EngineLoop.RunFrames(5); }
 
-            handle.Interact(player);
+            Tap("Interact");
             Assert.False(door.open);
             Assert.True(MasterAudio.IsSoundGroupPlaying("DoorRattle"));
 
             LevelManager.instance.SetLevelFlag("HasCellarKey", true);
-            handle.Interact(player);
+            Tap("Interact");
             Assert.True(door.open);
             Assert.False(door.locked);
             Assert.True(animator.GetBool("Open"));
 
-            handle.Interact(player);
+            Tap("Interact");
             Assert.False(door.open);
             Assert.True(door.locked);
         }
