@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -10,6 +11,10 @@ namespace Game.Tests
 {
     public class MenusTests : GameTest
     {
+        // The player's log: a job that throws inside the frame loop shows here.
+        readonly StringWriter log = new StringWriter();
+        public MenusTests() { System.Console.SetOut(log); }
+
         static void Tap(string action)
         {
             InputFeed.Press(action);
@@ -48,15 +53,23 @@ namespace Game.Tests
         }
 
         // J13: walking the scout toward an interactable brings it into the scout's detector range, and the icon manager puts up a
-        // world-space interact icon over it; HideUIElements hides interact icons, ShowUIElements brings them back.
+        // world-space interact icon over it; on the way the scout steps into a mobility spot, whose icon shows until it walks
+        // off again; HideUIElements hides interact icons, ShowUIElements brings them back.
         [Fact]
-        public void DetectorShowsWorldspaceIconThatHideAndShowUIElementsToggle()
+        public void WalkingNearShowsTheIconsThatHideAndShowUIElementsToggle()
         {
             LevelScout();
             var crate = new GameObject("Crate") { tag = "Interactable", layer = 22 };
             crate.transform.position = new Vector3(0f, 0.5f, -3.2f);
             crate.AddComponent<BoxCollider>().isTrigger = true;
             crate.AddComponent<Interactable>();
+            var spot = new GameObject("Log") { tag = "MobilitySpot" };
+            spot.transform.position = new Vector3(0f, 0.5f, -1.5f);
+            spot.AddComponent<BoxCollider>().isTrigger = true;
+            var vault = spot.AddComponent<MobilitySpotStageInfo>();
+            vault.myType = MobilitySpotStageInfo.MobilitySpotStageType.Vault;
+            spot.AddComponent<MobilitySpot>().stageInfo_Normal.Add(vault);
+            var mobilityIcon = WorldspaceIconManager.instance.myMobilityActionIcon;
             var icons = WorldspaceIconManager.instance.myWorldSpaceIconParent;
             EngineLoop.RunFrames(3);
             Assert.Null(icons.GetComponentInChildren<WSI_WorldspaceInteractIcon>());
@@ -69,6 +82,7 @@ namespace Game.Tests
             Assert.NotNull(icon);
             Assert.True(icon.showing);
             Assert.Equal(crate.transform.position + Vector3.up, icon.transform.position);
+            Assert.True(mobilityIcon.gameObject.activeSelf && mobilityIcon.showing);
             var hide = new GameObject("Hide HUD").AddComponent<HideUIElements>();
             hide.uIToHide = new[] { UIManager.UIType.InteractIcons };
             var show = new GameObject("Show HUD").AddComponent<ShowUIElements>().With("hideUI", hide);
@@ -78,6 +92,12 @@ namespace Game.Tests
             show.Activate();
             EngineLoop.RunFrames(2);
             Assert.True(icon.showing);
+
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            Assert.False(mobilityIcon.showing);
+            Assert.DoesNotContain("Exception: ", log.ToString());
         }
     
         // J12 rules: SetPauseStatus pauses without the menu and hides the HUD icons and player controls (off the menu
