@@ -170,17 +170,19 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
-        // J29: the owl swoops on two rats: at the grab (its clip's event) both are taken, the second is scattered by the
-        // victim management; its last attack here sends it, once back to circling, into its next transport, which the
-        // transport timeline's end closes.
+        // J29: the owl swoops on two rats: at the grab (its swoop clip's event) both are taken, the second is scattered by the
+        // victim management; its last attack here sends it, once back to circling, into its next transport, whose flight (the
+        // transition's clip events) drops the level's scout at the destination and then closes the transition.
         [Fact]
-        public void OwlGrabsRatsThenStartsItsTransport()
+        public void OwlGrabsRatsThenCarriesTheScout()
         {
-            LoadManagers();
+            var scout = LevelScout();
             var owl = new GameObject("Owl").AddComponent<Owl_AI>();
             var controller = new RuntimeAnimatorController();
             controller.AddState("Circling");
-            controller.AddState("Swoop Attack", new AnimationClip("Swoop", 1f));
+            var swoop = new AnimationClip("Swoop", 1f);
+            swoop.AddEvent(new AnimationEvent { time = 0.5f, functionName = "GrabAttack" });
+            controller.AddState("Swoop Attack", swoop);
             controller.AddTransition("Swoop Attack", "Circling");
             owl.myAnimator = owl.gameObject.AddComponent<Animator>();
             owl.myAnimator.runtimeAnimatorController = controller;
@@ -193,14 +195,21 @@ namespace Game.Tests
             thrownRat.AddComponent<Animator>();
             var thrown = thrownRat.AddComponent<ThrownRatAnimatorOperator>();
             owl.myVictimManagement.extraRats = new List<ThrownRatAnimatorOperator> { thrown };
+            new GameObject("Capt Snow").AddComponent<CaptSnowDialogManager>().captSnow = owl;
             var transport = new GameObject("Transport").AddComponent<OwlTransportActivatable>();
             transport.transitionTimeline = transport.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
+            transport.destinationLocation = new GameObject("Ridge").transform;
+            transport.destinationLocation.position = new Vector3(20f, 0f, 5f);
             transport.transitionGameObject = new GameObject("Transition");
             transport.transitionGameObject.SetActive(false);
+            transport.transitionGameObject.AddComponent<OwlTransportHelper>();
+            var flight = new AnimationClip("Flight", 2f);
+            flight.AddEvent(new AnimationEvent { time = 1f, functionName = "MouseDropOff", floatParameter = 90f });
+            flight.AddEvent(new AnimationEvent { time = 1.8f, functionName = "EndTransition" });
+            var flightController = new RuntimeAnimatorController();
+            flightController.AddState("Flight", flight);
+            transport.transitionGameObject.AddComponent<Animator>().runtimeAnimatorController = flightController;
             owl.owlTransportActivatables = new List<Activatable> { transport };
-            var helper = new GameObject("Helper").AddComponent<OwlTransportHelper>();
-            helper.myOwlManager = helper.gameObject.AddComponent<CaptSnowDialogManager>();
-            helper.myOwlManager.captSnow = owl;
             var rats = new[] { new Vector3(1f, 0f, 0f), new Vector3(-1f, 0f, 1f) }.Select(p =>
             {
                 var rat = new GameObject("Rat") { tag = "AI" };
@@ -211,8 +220,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
 
             owl.AttackPosition(Vector3.zero);
-            EngineLoop.RunSeconds(0.5f);
-            owl.GrabAttack();
+            EngineLoop.RunSeconds(0.6f);
             Assert.All(rats, r => Assert.False(r.activeSelf));
             Assert.True(thrown.gameObject.activeSelf);
             Assert.Equal(rats[1].transform.position, thrown.transform.position);
@@ -221,7 +229,9 @@ namespace Game.Tests
             EngineLoop.RunSeconds(1f);
             Assert.True(transport.transitionGameObject.activeSelf);
             Assert.Equal(1, owl.currentActivatableIndex);
-            helper.EndTransition();
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal(transport.destinationLocation.position, scout.transform.position);
+            Assert.Equal(90f, scout.transform.eulerAngles.y, 1);
             Assert.False(transport.transitionGameObject.activeSelf);
             AssertNoExceptions();
         }
