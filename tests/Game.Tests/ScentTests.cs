@@ -88,6 +88,30 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J26: a rat that walks into a stinking area turns to a spot outside it; the stink ends after its duration.
+        [Fact]
+        public void RatEnteringAStinkAreaIsSentAway()
+        {
+            LevelScout();
+            var stink = new GameObject("Stink").AddComponent<StinkArea>();
+            stink.transform.position = new Vector3(10f, 0f, 0f);
+            stink.myCollider = stink.gameObject.AddComponent<SphereCollider>();
+            stink.myCollider.isTrigger = true;
+            ((SphereCollider)stink.myCollider).radius = 2f;
+            stink.duration = 5f;
+            stink.stinkOnStart = true;
+            var rat = AITests.MakeAI<Rat_AI>("Rat", new Vector3(16f, 0f, 0f));
+            rat.gameObject.tag = "AI";
+            EngineLoop.RunFrames(2);
+
+            rat.transform.position = new Vector3(11f, 0f, 0f);
+            EngineLoop.RunFrames(2);
+            Assert.Contains(rat.targets, t => t.myType == AITargetManager.AITargetType.AIWander && t.transform.position.x > 12f);
+            EngineLoop.RunSeconds(5f);
+            Assert.False(stink.myCollider.enabled);
+            AssertNoExceptions();
+        }
+
         // J26: the level's scout walks into a mud patch (an OverrideScentArea): its own scent object takes the mud's scent,
         // keeps it for the patch's duration after the scout walks out, and then goes back to the scout's scent.
         [Fact]
