@@ -2,6 +2,7 @@
 // and runs the frame loop while typed lines feed the keyboard and pad, until Application.Quit or end of input.
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -24,7 +25,7 @@ public static class Program
     }
 
     // One typed line: "wait N", "screen", "key W" / "key W up", "press Jump" / "release Jump",
-    // "move X Y" (the move axes), "value Action X [Y]", "scheme Gamepad", "click ButtonName", "quit".
+    // "move X Y" (the move axes), "value Action X [Y]", "scheme Gamepad", "click Name" (a control's name or caption), "quit".
     public static void Command(string line)
     {
         if (line.Length == 0 || line.StartsWith("#")) return;
@@ -42,6 +43,9 @@ public static class Program
                 if (Enum.TryParse(w[1], true, out KeyCode key)) Input.SetKey(key, down);
                 string control = "<Keyboard>/" + char.ToLowerInvariant(w[1][0]) + w[1].Substring(1);
                 if (down) InputFeed.PressControl(control); else InputFeed.ReleaseControl(control);
+                // As the UI input module does, an arrow key sends the selected control its navigation move.
+                int arrow = Array.IndexOf(new[] { "LeftArrow", "UpArrow", "RightArrow", "DownArrow" }, w[1]);
+                if (down && arrow >= 0) UIScreen.Move((MoveDirection)arrow);
                 break;
             case "press":
                 InputFeed.Press(w[1]);

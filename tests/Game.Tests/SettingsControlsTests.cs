@@ -23,29 +23,28 @@ namespace Game.Tests
 
         static T Shown<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
 
-        // J9: on the graphics page a resolution, quality, FPS cap and v-sync chosen are applied and saved by Apply; the next
+        // J9: on the graphics page a resolution, quality, FPS cap and v-sync chosen with typed lines (a dropdown clicked, then
+        // stepped by the move keys; the slider clicked, then stepped by an arrow key) are applied and saved by Apply; the next
         // run's page shows them again; Reset Defaults puts the graphics defaults back and saves them.
         [Fact]
         public void GraphicsSettingsAreAppliedSavedRestoredAndReset()
         {
             LoadManagers();
             OpenSettingsPage("Graphics");
-            Shown<Dropdown>("Resolution").value = 0;
-            Shown<Dropdown>("Quality").value = 1;
-            Shown<Slider>("FPS Cap").value = 0f;
-            Assert.True(UIScreen.Click("VSync"));
-            Assert.True(UIScreen.Click("Apply"));
+            foreach (string line in new[] { "click Resolution", "key A", "key A up", "click Quality", "key D", "key D up",
+                "click FPS Cap", "key LeftArrow", "key LeftArrow up", "click VSync", "click Apply" })
+                Program.Command(line);
             EngineLoop.RunFrames(30);
-            Assert.Equal(1280, Screen.width);
-            Assert.Equal(1, QualitySettings.GetQualityLevel());
+            Assert.Equal(1600, Screen.width);
+            Assert.Equal(0, QualitySettings.GetQualityLevel());
             Assert.Equal(30, Application.targetFrameRate);
 
             EngineLoop.Reset();
             LoadManagers();
             OpenSettingsPage("Graphics");
             var resolution = Shown<Dropdown>("Resolution");
-            Assert.Equal("1280 x 720", resolution.options[resolution.value].text);
-            Assert.Equal(1, Shown<Dropdown>("Quality").value);
+            Assert.Equal("1600 x 900", resolution.options[resolution.value].text);
+            Assert.Equal(0, Shown<Dropdown>("Quality").value);
             Assert.False(Shown<Toggle>("VSync").isOn);
             Assert.Contains("MaxFPS=\"30\"", PlayerPrefs.GetString("Settings"));
 
@@ -138,8 +137,8 @@ namespace Game.Tests
             Assert.Equal("Left Shift", Shown<TextMeshProUGUI>("Dash").text);
 
             var schemes = Shown<ControllerSchemeSelector>("Controller Scheme");
-            schemes.Select();
-            UIScreen.Move(UnityEngine.EventSystems.MoveDirection.Left);
+            Program.Command("click Controller Scheme");
+            Program.Command("key LeftArrow");
             Assert.Equal("Hyper", schemes.schemeNameLabel.text);
             InputFeed.PressControl("<Keyboard>/leftShift");
             Assert.False(KeybindsManager.instance.GetButtonDown("Dash"));
@@ -151,8 +150,8 @@ namespace Game.Tests
             EngineLoop.RunFrames(30);
             Assert.Contains("ControllerScheme=\"3\"", PlayerPrefs.GetString("Settings"));
 
-            schemes.Select();
-            UIScreen.Move(UnityEngine.EventSystems.MoveDirection.Right);
+            Program.Command("click Controller Scheme");
+            Program.Command("key RightArrow");
             Assert.Equal("Default", schemes.schemeNameLabel.text);
             EngineLoop.RunFrames(1);
             InputFeed.PressControl("<Keyboard>/leftShift");

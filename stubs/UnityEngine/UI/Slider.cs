@@ -1,5 +1,7 @@
-// Stand-in for Unity's UnityEngine.UI.Slider and Scrollbar: values kept in range that fire onValueChanged when they change.
+// Stand-in for Unity's UnityEngine.UI.Slider and Scrollbar: values kept in range that fire onValueChanged when they change; a
+// left or right move steps the selected slider.
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
@@ -31,6 +33,15 @@ namespace UnityEngine.UI
         {
             get { return m_MinValue == m_MaxValue ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); }
             set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
+        }
+
+        // A left-to-right slider: left and right step it (one whole number, or a tenth of its range), up and down navigate.
+        public override void OnMove(AxisEventData eventData)
+        {
+            float step = m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
+            if (eventData.moveDir == MoveDirection.Left) value -= step;
+            else if (eventData.moveDir == MoveDirection.Right) value += step;
+            else base.OnMove(eventData);
         }
     }
 

@@ -30,15 +30,15 @@ namespace UnityEngine.UI
             }
         }
 
-        // Clicks the active Button or Toggle with this name, else the one whose caption (its first text) reads this, as a pointer
-        // does: selects it, then presses it.
+        // Clicks the active control (any Selectable) with this name, else the one whose caption (its first text) reads this, as a
+        // pointer does: selects it, then presses it (a Button or Toggle answers).
         public static bool Click(string name)
         {
             var selectables = Object.FindObjectsOfType<Selectable>();
             foreach (bool byCaption in new[] { false, true })
                 foreach (var s in selectables)
                 {
-                    if ((byCaption ? Caption(s) : s.name) != name || !s.IsActive() || !(s is Button || s is Toggle)) continue;
+                    if ((byCaption ? Caption(s) : s.name) != name || !s.IsActive()) continue;
                     if (!s.IsInteractable()) return false;
                     s.Select();
                     s.Press();
