@@ -69,8 +69,9 @@ namespace Game.Tests
             }
         }
 
-        // J50: loading a debug scene turns debug mode on (cursor shown) and its window hides the player from the AI: a rat
-        // that sees the scout in the level forgets it and the scout is made hidden. A normal scene turns debug mode off.
+        // J50: loading a debug scene turns debug mode on (cursor shown); its window, drawn with the player hidden from the AI, takes
+        // the host's clicks: Hide Player From AI clicked off lets a rat see the scout, clicked on again it makes the rat forget the
+        // scout and the scout hidden. A normal scene turns debug mode off.
         [Fact]
         public void DebugModeHidesThePlayerFromTheAI()
         {
@@ -78,6 +79,14 @@ namespace Game.Tests
             DebugMode.instance.debugScenes = new List<string> { "DebugRoom" };
             SceneManager.Register("DebugRoom", () => new GameObject("Room"));
             SceneManager.Register("PlainRoom", () => new GameObject("Room"));
+            SceneManager.LoadScene("DebugRoom", LoadSceneMode.Additive);
+            EngineLoop.RunFrames(2);
+            Assert.True(DebugMode.instance.active);
+            Assert.True(Cursor.visible);
+            Assert.True(scout.hidden);
+            Program.Command("click Hide Player From AI");
+            Assert.False(scout.hidden);
+
             var rat = AITests.MakeAI<Rat_AI>("Rat", scout.transform.position + new Vector3(0f, 0f, -2f));
             rat.visibleLayers = ~LayerMask.GetMask("Ignore Raycast");
             rat.visualRange = 5f;
@@ -93,12 +102,9 @@ namespace Game.Tests
             rat.eyes = eyes.transform;
             EngineLoop.RunFrames(5);
             Assert.Same(scout.GetComponent<AITarget>(), rat.currentTarget);
-            Assert.False(DebugMode.instance.active);
 
-            SceneManager.LoadScene("DebugRoom", LoadSceneMode.Additive);
-            EngineLoop.RunFrames(2);
-            Assert.True(DebugMode.instance.active);
-            Assert.True(Cursor.visible);
+            Program.Command("click Hide Player From AI");
+            EngineLoop.RunFrames(1);
             Assert.Null(rat.currentTarget);
             Assert.True(scout.hidden);
 

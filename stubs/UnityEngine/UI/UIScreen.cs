@@ -31,7 +31,8 @@ namespace UnityEngine.UI
         }
 
         // Clicks the active control (any Selectable) with this name, else the one whose caption (its first text) reads this, as a
-        // pointer does: selects it, then presses it (a Button or Toggle answers).
+        // pointer does: selects it, then presses it (a Button or Toggle answers). Failing those, the IMGUI button or toggle drawn
+        // with this caption in the last frame is pressed on its next draw.
         public static bool Click(string name)
         {
             var selectables = Object.FindObjectsOfType<Selectable>();
@@ -44,7 +45,7 @@ namespace UnityEngine.UI
                     s.Press();
                     return true;
                 }
-            return false;
+            return GUI.Click(name);
         }
 
         static string Caption(Selectable s)
