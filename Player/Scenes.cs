@@ -641,6 +641,8 @@ public static class Scenes
         var camera = Add<Camera>("Main Camera");
         camera.tag = "MainCamera";
         camera.transform.position = new Vector3(0f, 3f, -6f);
+        // The live virtual camera, when there is one, is the view; when none is, the fixed cameras ease it.
+        camera.gameObject.AddComponent<Cinemachine.CinemachineBrain>();
         // Eases the main camera onto the fixed camera of the zone the scout walks into.
         var fixedCameras = Add<FixedCameraManager>("FixedCameraManager");
         fixedCameras.activeCamera = camera;

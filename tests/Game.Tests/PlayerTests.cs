@@ -346,8 +346,9 @@ namespace Game.Tests
             Assert.Equal(Slingshot.SlingshotState.ReadyToFire, sling.State);
         }
 
-        // J22: in a wayglass area the interact key raises the wayglass view (the overlay shows behind a fade, walking is locked),
-        // the view settles on the target ahead and a second press observes it, firing its activatables; Escape leaves the view.
+        // J22: in a wayglass area the interact key raises the wayglass view (the overlay shows behind a fade, walking is locked) and
+        // the level's main camera takes it; the view settles on the target ahead, look input turns it onto a second target and a
+        // second press observes that one, firing its activatables; Escape leaves the view.
         [Fact]
         public void WayglassAreaViewsAndObservesItsTarget()
         {
@@ -355,13 +356,20 @@ namespace Game.Tests
             var area = Trigger<WayglassArea>("Lookout", new Vector3(0f, 1f, 0.4f));
             area.wayglassVirtualCamera = Child("Wayglass Cam", area.transform).AddComponent<CinemachineVirtualCamera>();
             area.wayglassVirtualCamera.gameObject.AddComponent<CinemachinePOV>();
-            var target = new GameObject("Far Tower").AddComponent<WayglassTarget>();
-            target.transform.position = new Vector3(0f, 3f, 30f);
-            var seen = new GameObject("Seen");
-            var showSeen = target.gameObject.AddComponent<SetObjectActiveStatus>();
-            showSeen.myGameObjects.Add(seen);
-            target.myActivatables = new List<Activatable> { showSeen };
-            area.myWayglassTargetInfo.Add(new WayglassArea.WayglassTargetInfo { myTarget = target });
+            area.wayglassVirtualCamera.gameObject.AddComponent<CInputToCMachinePOVInput>();
+            GameObject Target(string name, Vector3 position)
+            {
+                var target = new GameObject(name).AddComponent<WayglassTarget>();
+                target.transform.position = position;
+                var seen = new GameObject(name + " Seen");
+                var showSeen = target.gameObject.AddComponent<SetObjectActiveStatus>();
+                showSeen.myGameObjects.Add(seen);
+                target.myActivatables = new List<Activatable> { showSeen };
+                area.myWayglassTargetInfo.Add(new WayglassArea.WayglassTargetInfo { myTarget = target });
+                return seen;
+            }
+            var towerSeen = Target("Far Tower", new Vector3(0f, 3f, 30f));
+            var millSeen = Target("Mill", new Vector3(20f, 3f, 20.4f));
             EngineLoop.RunFrames(5);
             var manager = SpyglassManager.instance;
 
@@ -370,10 +378,16 @@ namespace Game.Tests
             Assert.True(area.wayglassVirtualCamera.gameObject.activeSelf);
             Assert.True(manager.activeState);
             Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.Equal(area.transform.position, Camera.main.transform.position);
 
+            InputFeed.SetValue("LookHorizontal", 0.2f);
+            EngineLoop.RunFrames(25);
+            InputFeed.SetValue("LookHorizontal", 0f);
+            EngineLoop.RunSeconds(1f);
             Tap("<Keyboard>/e");
             EngineLoop.RunSeconds(0.5f);
-            Assert.False(seen.activeSelf);
+            Assert.False(millSeen.activeSelf);
+            Assert.True(towerSeen.activeSelf);
 
             Tap("<Keyboard>/escape");
             EngineLoop.RunSeconds(1f);

@@ -111,7 +111,8 @@ namespace Game.Tests
             Assert.Equal(40f, main.fieldOfView);
         }
 
-        // J42: the player camera is given the player to follow; enabling a higher-priority camera takes the brain over, disabling it gives it back.
+        // J42: the player camera is given the player to follow and the brain on the level's main camera shows it; a higher-priority
+        // camera enabled takes the brain over, disabled gives it back.
         [Fact]
         public void BrainFollowsPlayerAndYieldsToHigherPriorityCamera()
         {
@@ -119,7 +120,7 @@ namespace Game.Tests
             Singleton<PlayerManager>.instance.playerCharacter = PlayerManager.Character.Sophia;
             SceneManager.LoadScene(Scenes.Level, LoadSceneMode.Additive);
             EngineLoop.RunFrames(2);
-            var brain = Camera.main.gameObject.AddComponent<CinemachineBrain>();
+            var brain = Camera.main.GetComponent<CinemachineBrain>();
             var follow = Build<CinemachineVirtualCamera>("PlayerCam", c => { c.Priority = 10; c.transform.position = new Vector3(0f, 2f, -4f); });
             Build<CinemachineVCamAutoAssignPlayer>("AutoAssign", a => { a.cmCamera = follow; a.assignFollow = true; });
             var overlook = Build<CinemachineVirtualCamera>("Overlook", c => { c.Priority = 20; c.transform.position = new Vector3(30f, 10f, 0f); });
