@@ -69,9 +69,9 @@ namespace Game.Tests
             }
         }
 
-        // J50: loading a debug scene turns debug mode on (cursor shown) and its window hides the player from the AI: a rat
-        // that sees the scout in the level forgets it and the scout is made hidden; a noise shows its indicator and the fly cam
-        // flies. A normal scene turns debug mode off.
+        // J50: loading a debug scene turns debug mode on (cursor shown); its window, drawn with the player hidden from the AI, takes
+        // the host's clicks: Hide Player From AI clicked off lets a rat see the scout, clicked on again it makes the rat forget the
+        // scout and the scout hidden; a noise shows its indicator and the fly cam flies. A normal scene turns debug mode off.
         [Fact]
         public void DebugModeHidesThePlayerFromTheAI()
         {
@@ -79,6 +79,21 @@ namespace Game.Tests
             DebugMode.instance.debugScenes = new List<string> { "DebugRoom" };
             SceneManager.Register("DebugRoom", () => new GameObject("Room"));
             SceneManager.Register("PlainRoom", () => new GameObject("Room"));
+            SceneManager.LoadScene("DebugRoom", LoadSceneMode.Additive);
+            EngineLoop.RunFrames(2);
+            Assert.True(DebugMode.instance.active);
+            Assert.True(Cursor.visible);
+            Assert.True(scout.hidden);
+            Program.Command("click Hide Player From AI");
+            Assert.False(scout.hidden);
+            // A noise shows its indicator, sized by its volume, for the indicator's time.
+            Singleton<NoiseManager>.instance.MakeNoiseAt(new Vector3(2f, 0f, 3f), 1.5f);
+            var indicator = DebugMode.instance.transform.Find("Debug Indicator(Clone)");
+            Assert.Equal(new Vector3(2f, 0f, 3f), indicator.position);
+            Assert.Equal(3f, indicator.localScale.x);
+            EngineLoop.RunFrames(55);
+            Assert.True(indicator == null);
+
             var rat = AITests.MakeAI<Rat_AI>("Rat", scout.transform.position + new Vector3(0f, 0f, -2f));
             rat.visibleLayers = ~LayerMask.GetMask("Ignore Raycast");
             rat.visualRange = 5f;
@@ -94,24 +109,14 @@ namespace Game.Tests
             rat.eyes = eyes.transform;
             EngineLoop.RunFrames(5);
             Assert.Same(scout.GetComponent<AITarget>(), rat.currentTarget);
-            Assert.False(DebugMode.instance.active);
 
-            SceneManager.LoadScene("DebugRoom", LoadSceneMode.Additive);
-            EngineLoop.RunFrames(2);
-            Assert.True(DebugMode.instance.active);
-            Assert.True(Cursor.visible);
+            Program.Command("click Hide Player From AI");
+            EngineLoop.RunFrames(1);
             Assert.Null(rat.currentTarget);
             Assert.True(scout.hidden);
 
-            // A noise shows its indicator, sized by its volume, for the indicator's time.
-            Singleton<NoiseManager>.instance.MakeNoiseAt(new Vector3(2f, 0f, 3f), 1.5f);
-            var indicator = DebugMode.instance.transform.Find("Debug Indicator(Clone)");
-            Assert.Equal(new Vector3(2f, 0f, 3f), indicator.position);
-            Assert.Equal(3f, indicator.localScale.x);
-            EngineLoop.RunFrames(55);
-            Assert.True(indicator == null);
             // The window's Fly Cam toggle: the fly cam holds the scout still and flies on the move axes.
-            DebugMode.instance.flyCamActive = true;
+            Program.Command("click Fly Cam");
             var flyCam = UnityEngine.Object.FindObjectOfType<DebugFlyCamBody>();
             Input.SetAxis("Vertical", 1f);
             EngineLoop.RunFrames(50);
