@@ -903,7 +903,13 @@ public static class Scenes
         draw.AddTransition(Slingshot.a_slingshotDraw, Slingshot.a_slingshotAim);
         draw.AddTransition(Slingshot.a_slingshotFire, Slingshot.a_slingshotIdle);
         slingshot.myAnimator.runtimeAnimatorController = draw;
-        slingshot.myVirtualCameraGameObject = Child("Slingshot Camera", body, false);
+        // The aim view: a virtual camera at the scout's shoulder, facing its way, over the level's cameras; look input turns it.
+        var aim = Child("Slingshot Camera", body, false).AddComponent<Cinemachine.CinemachineVirtualCamera>();
+        aim.Priority = 20;
+        aim.transform.localPosition = new Vector3(0.2f, 0.5f, -0.2f);
+        aim.gameObject.AddComponent<Cinemachine.CinemachinePOV>();
+        aim.gameObject.AddComponent<CInputToCMachinePOVInput>();
+        slingshot.myVirtualCameraGameObject = aim.gameObject;
         slingshot.bronzeSlingshot = Child("Bronze Slingshot", body, false);
         slingshot.silverSlingshot = Child("Silver Slingshot", body, false);
         slingshot.goldSlingshot = Child("Gold Slingshot", body, false);

@@ -286,36 +286,56 @@ namespace Game.Tests
             return go;
         }
 
-        // J21: holding the Slingshot action takes the slingshot out and locks on the target ahead; holding Fire draws, releasing
-        // it fires a shot that strikes the target and fires its activator; letting go of the slingshot puts it away.
+        // J21: holding the Slingshot action takes the slingshot out and the main camera takes the scout's aim view, locked on the
+        // target ahead; look input turns the view onto a target well to the side, which the reticle then locks; holding Fire draws,
+        // releasing it fires a shot that strikes that target and fires its activator; letting go of the slingshot puts it away and
+        // leaves the scout facing the way it aimed.
         [Fact]
         public void SlingshotAimsFiresAndHitsTheTarget()
         {
             var scout = LevelScout();
             var sling = scout.GetComponent<Slingshot>();
-            var target = new GameObject("Target");
-            target.transform.position = new Vector3(0f, 3f, 10f);
-            target.AddComponent<BoxCollider>();
-            target.AddComponent<SlingshotTarget>();
-            var hit = target.AddComponent<ProjectileCollisionActivator>();
-            var flag = new GameObject("Flag");
-            var raiseFlag = target.AddComponent<SetObjectActiveStatus>();
-            raiseFlag.myGameObjects.Add(flag);
-            hit.myActivatables.Add(raiseFlag);
+            Transform Target(string name, Vector3 position, out GameObject flag)
+            {
+                var target = new GameObject(name);
+                target.transform.position = position;
+                target.AddComponent<BoxCollider>();
+                target.AddComponent<SlingshotTarget>();
+                var hit = target.AddComponent<ProjectileCollisionActivator>();
+                flag = new GameObject(name + " Flag");
+                var raiseFlag = target.AddComponent<SetObjectActiveStatus>();
+                raiseFlag.myGameObjects.Add(flag);
+                hit.myActivatables.Add(raiseFlag);
+                return target.transform;
+            }
+            var ahead = Target("Target Ahead", new Vector3(0f, 0.5f, 10f), out var aheadFlag);
+            var side = Target("Target Aside", new Vector3(10f, 0.5f, 8f), out var sideFlag);
 
             InputFeed.Press("Slingshot");
             EngineLoop.RunSeconds(1f);
             Assert.True(sling.slingshotActive && scout.inSlingshot && sling.bronzeSlingshot.activeSelf);
-            Assert.Equal(target.transform, SlingshotManager.instance.myTargetAlignment.myTargetTransform);
+            Assert.Equal(sling.myVirtualCameraGameObject.transform.position, Camera.main.transform.position);
+            Assert.Same(ahead, SlingshotManager.instance.myTargetAlignment.myTargetTransform);
+
+            InputFeed.SetValue("LookHorizontal", 0.1f);
+            EngineLoop.RunFrames(50);
+            InputFeed.SetValue("LookHorizontal", 0f);
+            EngineLoop.RunFrames(5);
+            Assert.Same(side, SlingshotManager.instance.myTargetAlignment.myTargetTransform);
+            float aimYaw = Camera.main.transform.eulerAngles.y;
+            Assert.InRange(aimYaw, 35f, 65f);
+
             InputFeed.Press("FireSlingshot");
             EngineLoop.RunSeconds(1f);
             Assert.Equal(Slingshot.SlingshotState.Aiming, sling.State);
             InputFeed.Release("FireSlingshot");
             EngineLoop.RunSeconds(2f);
-            Assert.False(flag.activeSelf);
+            Assert.False(sideFlag.activeSelf);
+            Assert.True(aheadFlag.activeSelf);
             InputFeed.Release("Slingshot");
             EngineLoop.RunFrames(2);
             Assert.False(sling.slingshotActive || scout.inSlingshot);
+            Assert.InRange(scout.transform.eulerAngles.y, aimYaw - 1f, aimYaw + 1f);
         }
 
         // J21 rules: releasing Fire before the draw reaches the aim cancels the pull; aiming with no target in view and
