@@ -184,6 +184,7 @@ public static class Scenes
         interactIcon.buttonMask = Child("Button Mask", interactIcon.transform, false);
         interactIcon.keybindIcon = Add<Image>("Keybind Icon", interactIcon.buttonMask.transform);
         Wired(interactIcon);
+        icons.myAIAwarenessIconPrefab = AwarenessIcon(interactIcon.transform.parent);
         var levelManager = Add<LevelManager>("LevelManager", root);
         levelManager.fallbackLevel = MainMenu;
         // The build's one level; when it is complete the game goes on to the main menu.
@@ -264,6 +265,23 @@ public static class Scenes
     static Transform Prefabs(Transform parent)
     {
         return Child("Prefabs", parent, false).transform;
+    }
+
+    // A rat's awareness icon, kept over the rat on screen: the warning fill (heard, smelled, tracked), the danger fill (seen) and the
+    // sense's icon, a blank sprite for each AwarenessType.
+    static AIAwarenessIcon AwarenessIcon(Transform prefabs)
+    {
+        var icon = Add<AIAwarenessIcon>("AI Awareness Icon", prefabs);
+        icon.myAnimator = icon.gameObject.AddComponent<Animator>();
+        icon.warningFillSprite = Add<Image>("Warning Fill", icon.transform);
+        icon.dangerFillSprite = Add<Image>("Danger Fill", icon.transform);
+        icon.iconSprite = Add<Image>("Icon", icon.transform);
+        icon.iconSprites = new List<Sprite>();
+        foreach (var type in System.Enum.GetNames(typeof(AIAwarenessIcon.AwarenessType))) icon.iconSprites.Add(new Sprite { name = type });
+        icon.myScreenAlignment = icon.gameObject.AddComponent<ScreenAlignment>();
+        icon.myScreenAlignment.targetTransformOffset = Vector3.up * 1.5f;
+        icon.myScreenAlignment.distanceScaler = new AnimationCurve(); // no keys: the icon keeps its size at any distance
+        return icon;
     }
 
     // The prompts' key names, looked up by the names KeybindsManager gives the bound controls (spaces dropped): every
@@ -710,7 +728,10 @@ public static class Scenes
 
     static void LevelScene()
     {
-        Add<RefugeeManager>("RefugeeManager");
+        // The refugees' manager: the waypoint it puts where a refugee is sent, on the nav mesh found within 2 m of the spot.
+        var refugees = Add<RefugeeManager>("RefugeeManager");
+        refugees.navMeshSampleDistance = 2f;
+        refugees.waypointPrefab = Add<RefugeeWaypoint>("Refugee Waypoint", Prefabs(refugees.transform)).gameObject;
         Add<TrailManager>("TrailManager");
         Add<NoiseManager>("NoiseManager");
         Add<PatrolManager>("PatrolManager");

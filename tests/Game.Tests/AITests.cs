@@ -346,6 +346,45 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J31 (legacy refugees): a BuddyCall in the level warps the refugee to its warp point and has the level's RefugeeManager
+        // make its Approach waypoint; the refugee walks to the waypoint, and the manager removes it once the refugee has reached it.
+        [Fact]
+        public void BuddyCallMakesAWaypointTheRefugeeWalksToAndItIsRemoved()
+        {
+            LevelScout();
+            var refugee = new GameObject("Refugee");
+            refugee.transform.position = new Vector3(-20f, 0f, 0f);
+            refugee.AddComponent<Animator>();
+            refugee.AddComponent<CapsuleCollider>();
+            refugee.AddComponent<Rigidbody>().isKinematic = true;
+            var ai = refugee.AddComponent<Refugee>();
+            ai.myNavMeshAgent = refugee.AddComponent<NavMeshAgent>();
+            ai.maxSightDistance = 10f;
+            var call = new GameObject("Buddy Call").AddComponent<BuddyCall>();
+            call.transform.position = new Vector3(-4f, 0f, 0f);
+            call.waypointPosition = new GameObject("Approach").AddComponent<RefugeeWaypoint>();
+            call.waypointPosition.myWaypointType = RefugeeManager.WaypointType.Approach;
+            call.waypointPosition.transform.position = new Vector3(-4f, 0f, 4f);
+            var warp = new GameObject("Warp Point").transform;
+            warp.position = new Vector3(-6f, 0f, 0f);
+            call.refugeeWarpPoints = new List<Transform> { warp };
+            EngineLoop.RunFrames(2);
+
+            call.Activate();
+            EngineLoop.RunFrames(1);
+            Assert.Equal(warp.position, refugee.transform.position);
+            var waypoint = RefugeeManager.instance.refugeeWaypoints.Single();
+            Assert.Equal(call.waypointPosition.transform.position, waypoint.transform.position);
+            EngineLoop.RunSeconds(2f);
+            Assert.True(waypoint);
+            Assert.InRange(Vector3.Distance(refugee.transform.position, waypoint.transform.position), 1f, 4f);
+            EngineLoop.RunSeconds(4f);
+            Assert.InRange(Vector3.Distance(refugee.transform.position, call.waypointPosition.transform.position), 0f, 1f);
+            Assert.False(waypoint);
+            Assert.Empty(RefugeeManager.instance.refugeeWaypoints);
+            AssertNoExceptions();
+        }
+
         // A rat as a level holds one: a rat-sized body, eyes, a vision trigger, ears and a nose for the prints it sees.
         static Rat_AI Rat(Vector3 at, float facing)
         {
@@ -403,6 +442,43 @@ namespace Game.Tests
                 AssertNoExceptions();
             }
             finally { Base_AI.aiStateChanged -= record; }
+        }
+
+        // J27 (J13): a rat with useAwarenessIcon that sees the scout gets the HUD's awareness icon over it, its danger fill following the
+        // rat's awareness as it grows; once the scout has stepped behind a wall the rat has lost it, the warning fill drains with
+        // the awareness, and when the rat has lost interest the icon goes back to the manager.
+        [Fact]
+        public void RatsAwarenessIconFollowsItsAwarenessAndGoesBack()
+        {
+            LevelScout();
+            var rat = Rat(new Vector3(-5f, 0f, 7f), Mathf.Atan2(5f, -7f) * Mathf.Rad2Deg);
+            rat.useAwarenessIcon = true;
+            var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            wall.size = new Vector3(0.5f, 2f, 1.5f);
+            wall.transform.position = new Vector3(-2.5f, 1f, 4.75f);
+            EngineLoop.RunSeconds(0.1f);
+            var icon = rat.myAwarenessIcon;
+            float seen = icon.dangerFillSprite.fillAmount;
+            EngineLoop.RunSeconds(0.3f);
+            Assert.True(icon.gameObject.activeInHierarchy);
+            Assert.Equal(WorldspaceIconManager.instance.myAIAwarenessIconParent, icon.transform.parent);
+            Assert.Equal(Camera.main.WorldToScreenPoint(rat.transform.position + Vector3.up * 1.5f), icon.transform.position);
+            Assert.Equal("Sight", icon.iconSprite.sprite.name);
+            Assert.Equal(rat.GetPlayerAwareness(), icon.dangerFillSprite.fillAmount);
+            Assert.InRange(icon.dangerFillSprite.fillAmount, seen + 0.1f, 0.9f);
+
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            Assert.Equal("Lost", icon.iconSprite.sprite.name);
+            Assert.Equal(0f, icon.dangerFillSprite.fillAmount);
+            Assert.Equal(rat.GetPlayerAwareness(), icon.warningFillSprite.fillAmount);
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal(0f, rat.GetPlayerAwareness());
+            Assert.Null(rat.myAwarenessIcon);
+            Assert.False(icon.gameObject.activeSelf);
+            Assert.Null(icon.targetTransform);
+            AssertNoExceptions();
         }
 
         // J27, smell: a rat that patrols where the scout walked (out of sight and earshot of the scout by then) takes the
