@@ -619,28 +619,97 @@ public static class Scenes
         lore.textDisplay = entry.gameObject;
         Wired(lore);
 
-        Wired(pages[4].gameObject.AddComponent<KnownScentsIconDisplay>());
-        // The biographies page: an entry for each scout, whose button shows the portrait and the name.
+        // The scents page: a row of up to four entries for each scent, a known one with its name and icon; its button opens the
+        // scent's details (icon, name, the wisps coloured by its notes' trail materials, the note lines), whose Back closes them.
+        var scents = pages[4].gameObject.AddComponent<KnownScentsIconDisplay>();
+        var scentEntry = MenuButton("Scent Entry", prefabs, "");
+        var scentEntryUI = scentEntry.gameObject.AddComponent<ScentEntryUI>();
+        scentEntryUI.title = scentEntry.GetComponentInChildren<Text>(true);
+        scentEntryUI.buttonImage = scentEntry.GetComponent<Image>();
+        scentEntryUI.mySelectable = scentEntry;
+        scentEntry.onClick.AddPersistentListener(scentEntryUI.ShowScent);
+        scents.scentEntry = scentEntry.gameObject;
+        scents.horizontalLayout = Add<HorizontalLayoutGroup>("Scent Row", prefabs).gameObject;
+        scents.scentSprites = new List<Sprite>();
+        for (int i = 0; i <= 63; i++) scents.scentSprites.Add(new Sprite { name = "Scent Icon " + i });
+        scents.scentTrailMaterials = new List<Material>();
+        for (var note = ScentManager.ScentNoteType.Earthy; note <= ScentManager.ScentNoteType.Woody; note++)
+            scents.scentTrailMaterials.Add(new Material(Shader.Find("Standard")) { name = note + " Trail", color = new Color((int)note / 15f, 1f - (int)note / 15f, 0.5f) });
+        var scentDetails = scents.scentDetailsUI = Add<ScentDetailsUI>("Scent Details", pages[4].transform);
+        scents.scentDetailsRoot = scentDetails.gameObject;
+        scentDetails.scentIcon = Add<Image>("Scent Icon", scentDetails.transform);
+        scentDetails.scentLabel = Label("Scent Name", scentDetails.transform);
+        scentDetails.lowWisp = Add<Image>("Low Wisp", scentDetails.transform);
+        scentDetails.midWisp = Add<Image>("Mid Wisp", scentDetails.transform);
+        scentDetails.highWisp = Add<Image>("High Wisp", scentDetails.transform);
+        scentDetails.scentNote1 = Label("Scent Note 1", scentDetails.transform);
+        scentDetails.scentNote2 = Label("Scent Note 2", scentDetails.transform);
+        scentDetails.scentNote3 = Label("Scent Note 3", scentDetails.transform);
+        MenuButton("Scent Details Back", scentDetails.transform, "Back").onClick.AddListener(scents.HideScent);
+        scents.scentDetailsRoot.SetActive(false);
+        Wired(scents);
+        // The biographies page: an entry for each scout, a button reading the scout's name (its row text) that shows the portrait
+        // and the name on two lines, and opens the biography's details.
         var biographies = pages[5].gameObject.AddComponent<NotebookBiographyPanel>();
-        var bioEntry = MenuButton("Biography Entry", prefabs, "");
+        var bioEntry = Add<Button>("Biography Entry", prefabs);
+        bioEntry.gameObject.AddComponent<Text>();
         var bioEntryUI = bioEntry.gameObject.AddComponent<BiographyEntryUI>();
-        bioEntryUI.title = bioEntry.GetComponentInChildren<Text>(true);
-        bioEntryUI.buttonImage = bioEntry.GetComponent<Image>();
+        bioEntryUI.title = Label("Biography Entry Text", bioEntry.transform);
+        bioEntryUI.buttonImage = Add<Image>("Biography Portrait", bioEntry.transform);
         bioEntryUI.mySelectable = bioEntry;
+        bioEntry.onClick.AddPersistentListener(bioEntryUI.ShowDocument);
         biographies.biographyEntryPrefab = bioEntry.gameObject;
+        biographies.biographyEntryParent = Add<RectTransform>("Biography Entries", pages[5].transform);
+        biographies.myCanvasGroup = biographies.biographyEntryParent.gameObject.AddComponent<CanvasGroup>();
+        biographies.biographyDetailsUI = BiographyDetails(pages[5].transform, biographies);
+        biographies.biographyDetailsRoot = biographies.biographyDetailsUI.gameObject;
         Wired(biographies);
         notebook.biographyData = new List<BiographyData>
         {
-            Biography(BiographyData.Character.Sophia_Ryemaid, "A scout of the hilltop camp, with the keenest nose among the mice."),
-            Biography(BiographyData.Character.Liam_Rivermouse, "A scout of the hilltop camp, who knows every path down to the river."),
+            Biography(BiographyData.Character.Sophia_Ryemaid, "A scout of the hilltop camp, with the keenest nose among the mice.",
+                BiographyData.Temperament.Knight, BiographyData.Temperament.Philosopher, BiographyData.LoveLanguage.QualityTime, BiographyData.CoreValue.Sage, BiographyData.CoreValue.Shepherd),
+            Biography(BiographyData.Character.Liam_Rivermouse, "A scout of the hilltop camp, who knows every path down to the river.",
+                BiographyData.Temperament.Jester, BiographyData.Temperament.Warden, BiographyData.LoveLanguage.ActsOfService, BiographyData.CoreValue.Scholar, BiographyData.CoreValue.King),
         };
+        // The biography cards' art and the locked and unknown faces, blank placeholders.
+        foreach (var card in new[] { "unknownPreference", "lockedCardSprite", "jesterSprite", "knightSprite", "philosopherSprite", "wardenSprite",
+            "actsOfServiceSprite", "giftsSprite", "qualityTimeSprite", "wordsOfAffirmationSprite", "kingSprite", "sageSprite", "scholarSprite", "shepherdSprite" })
+            notebook.With(card, new Sprite { name = card });
         return Wired(notebook);
     }
 
-    // A biography as the notebook holds it; the scouts' own are always unlocked (NotebookManager.ResetBiographyProgress).
-    static BiographyData Biography(BiographyData.Character character, string text)
+    // A biography's details over the list: the name, text, portrait and icon, and the five cards (two temperaments, the love
+    // language, two core values), each a button that focuses it; Back closes the details.
+    static BiographyDetailsUI BiographyDetails(Transform page, NotebookBiographyPanel biographies)
     {
-        return new BiographyData { character = character, biographyText = text, likes = new List<BiographyData.UnlockableSprite>(),
+        var details = Add<BiographyDetailsUI>("Biography Details", page);
+        details.nameLabel = Label("Biography Name", details.transform);
+        details.biographyText = Label("Biography Text", details.transform);
+        details.characterPortrait = Add<Image>("Portrait", details.transform);
+        details.characterIcon = Add<Image>("Icon", details.transform);
+        var cards = new[] { "Temperament 1", "Temperament 2", "Love Language", "Core Value 1", "Core Value 2" };
+        var images = new[] { "temperament1Image", "temperament2Image", "loveLanguageImage", "coreValue1Image", "coreValue2Image" };
+        for (int i = 0; i < cards.Length; i++)
+        {
+            var card = Add<Button>(cards[i] + " Card", details.transform);
+            details.With(images[i], card.gameObject.AddComponent<Image>());
+            int number = i + 1;
+            card.onClick.AddListener(() => details.SelectCard(number));
+            if (i == 0) details.startSelectedCard = card;
+        }
+        details.focusedCardImage = Add<Image>("Focused Card", details.transform);
+        details.focusedCardDescription = Label("Focused Card Description", details.transform);
+        MenuButton("Biography Details Back", details.transform, "Back").onClick.AddListener(biographies.HideBiography);
+        details.gameObject.SetActive(false);
+        return details;
+    }
+
+    // A biography as the notebook holds it, with its cards; the scouts' own are always unlocked (NotebookManager.ResetBiographyProgress).
+    static BiographyData Biography(BiographyData.Character character, string text, BiographyData.Temperament temperament1, BiographyData.Temperament temperament2,
+        BiographyData.LoveLanguage loveLanguage, BiographyData.CoreValue coreValue1, BiographyData.CoreValue coreValue2)
+    {
+        return new BiographyData { character = character, biographyText = text, temperament1 = temperament1, temperament2 = temperament2,
+            loveLanguage = loveLanguage, coreValue1 = coreValue1, coreValue2 = coreValue2, likes = new List<BiographyData.UnlockableSprite>(),
             dislikes = new List<BiographyData.UnlockableSprite>(), unlockedBiography = true, unlockedTemperament1 = true,
             unlockedTemperament2 = true, unlockedLoveLanguage = true, unlockedCoreValue1 = true, unlockedCoreValue2 = true };
     }
@@ -764,6 +833,13 @@ public static class Scenes
         mill.myActivatables.AddRange(new Activatable[] { advance, reveal });
         var ridge = Zone("Ridge", 20f);
         ridge.myActivatables.Add(ridge.gameObject.AddComponent<DisplayDialog>().With("inkChapter", "Ridge"));
+
+        // A cheese a few steps behind the start, to the left: the scout walking through its scent learns it.
+        var cheese = Add<SphereCollider>("Cheese");
+        cheese.isTrigger = true;
+        cheese.radius = 0.5f;
+        cheese.transform.position = new Vector3(-4f, 0.3f, -4f);
+        cheese.gameObject.AddComponent<ScentEmitter>().myScentType = ScentManager.ScentObjectType.Cheese;
 
         // Both scouts, each as the playable character and as the refugee who follows when the other one is chosen.
         var selector = Add<CharacterSelector>("Character Selector");

@@ -115,7 +115,8 @@ namespace Game.Tests
         }
 
         // J37: an objective given (as the story's q tag gives it) pops a toast; the objectives key opens the notebook on the
-        // Objectives page, which shows it; the biographies key turns to the scouts' biographies; the notebook key closes it.
+        // Objectives page, which shows it; the biographies key turns to the scouts' biographies, where a click opens one and a
+        // card click focuses that card; the notebook stays open until Back closes the biography, then the notebook key closes it.
         [Fact]
         public void NotebookKeysOpenTheObjectivesPageAndClose()
         {
@@ -134,6 +135,16 @@ namespace Game.Tests
             Press("ToggleBiographiesPanel");
             Assert.Contains("[Biography Entry Text] Sophia\nRyemaid", UIScreen.ActiveTexts());
             Assert.Contains("[Biography Entry Text] Liam\nRivermouse", UIScreen.ActiveTexts());
+            Assert.True(UIScreen.Click("Sophia Ryemaid"));
+            Assert.Contains("[Biography Name] Sophia Ryemaid", UIScreen.ActiveTexts());
+            Assert.Contains("[Biography Text] A scout of the hilltop camp, with the keenest nose among the mice.", UIScreen.ActiveTexts());
+            var details = Object.FindObjectOfType<BiographyDetailsUI>();
+            Assert.True(UIScreen.Click("Love Language Card"));
+            Assert.Equal(notebook.qualityTimeSprite, details.focusedCardImage.sprite);
+            Press("ToggleNotebook");
+            Assert.Equal(1f, notebook.mainCanvasGroup.alpha);
+            Assert.True(UIScreen.Click("Back"));
+            Assert.DoesNotContain("[Biography Name] Sophia Ryemaid", UIScreen.ActiveTexts());
 
             Press("ToggleNotebook");
             Assert.Equal(0f, notebook.mainCanvasGroup.alpha);

@@ -4,6 +4,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -15,7 +16,7 @@ namespace Game.Tests
         void AssertNoExceptions() { Assert.DoesNotContain("Exception: ", log.ToString()); }
 
         // J24: the level's scout walks through a scent source's trigger: the close scent shows, the far one stops, the scent
-        // is learned once (walking back through it learns nothing new) and the scent manager saves it as known.
+        // is learned once (walking back through it learns nothing new), the scent manager saves it as known and the notebook shows it.
         [Fact]
         public void WalkingIntoAScentLearnsIt()
         {
@@ -49,6 +50,19 @@ namespace Game.Tests
                 Assert.True(scout.transform.position.z < source.transform.position.z - 1f, "z " + scout.transform.position.z);
                 Assert.Equal(new[] { ScentManager.ScentObjectType.Cheese }, learned);
                 Assert.Equal("1", scents.SaveMe()["KnownScentsCount"].Value);
+
+                // The notebook's Scents page lists it; a click shows its name and notes, Back returns to the list.
+                InputFeed.Press("ToggleScentsPanel");
+                EngineLoop.RunFrames(1);
+                InputFeed.Release("ToggleScentsPanel");
+                EngineLoop.RunFrames(5);
+                Assert.Contains("[Scent Entry Text] Cheese", UIScreen.ActiveTexts());
+                Assert.True(UIScreen.Click("Cheese"));
+                Assert.Contains("[Scent Name] Cheese", UIScreen.ActiveTexts());
+                Assert.Contains("[Scent Note 1] EARTHY + 3", UIScreen.ActiveTexts());
+                Assert.True(UIScreen.Click("Back"));
+                Assert.DoesNotContain("[Scent Name] Cheese", UIScreen.ActiveTexts());
+                Assert.False(NotebookManager.instance.scentShowing);
                 AssertNoExceptions();
             }
             finally { ScentManager.scentLearned -= onLearned; }
