@@ -55,6 +55,23 @@ namespace Game.Tests
             Assert.Equal(0f, scout.transform.position.y, 1);
         }
 
+        // J18: a wall in the scout's way stops it where it touches the wall, still standing on the ground (it sank through the
+        // ground and fell for ever before).
+        [Fact]
+        public void ScoutWalkingIntoAWallStopsAtItOnTheGround()
+        {
+            var scout = LevelScout();
+            var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            wall.transform.position = new Vector3(2f, 0.5f, 0f);
+
+            InputFeed.PressControl("<Keyboard>/d");
+            EngineLoop.RunSeconds(2f);
+            var position = scout.transform.position;
+            Assert.InRange(position.x, 1.2f, 1.5f);
+            Assert.Equal(0f, position.y, 1);
+            Assert.True(scout.isGrounded);
+        }
+
         // J18, tuning: a ChangeCharacterValue field shows the level scout's scurry speed, and a value typed into it is the
         // speed at which the scout scurries (backwards, away from the level's triggers).
         [Fact]

@@ -91,6 +91,7 @@ namespace UnityEngine
                 rb.Integrate(dt, gravity);
                 float drop = before.y - rb.transform.position.y;
                 if (drop > 0f) StopOnGround(rb, drop, entries, obstacles);
+                StopAtWall(rb, before, drop, entries, obstacles);
                 rb.CheckSleep();
             }
 
@@ -118,6 +119,30 @@ namespace UnityEngine
             }
             t.position = sunk + Vector3.up * hi;
             rb.StopFalling();
+        }
+
+        // A body that has moved into static colliders it could not step onto goes back along its sideways move to where it
+        // touches them, as Unity's solver stops it at a wall; one blocked even without moving sideways stays where it is.
+        static void StopAtWall(Rigidbody rb, Vector3 before, float drop, List<Entry> entries, List<Entry> obstacles)
+        {
+            var own = new List<Collider>();
+            foreach (var e in entries) if (e.body == rb && !e.collider.isTrigger) own.Add(e.collider);
+            var t = rb.transform;
+            var moved = t.position;
+            var side = new Vector3(moved.x - before.x, 0f, moved.z - before.z);
+            if (own.Count == 0 || side == Vector3.zero || !Blocked(own, obstacles)) return;
+            t.position = moved - side;
+            if (drop > 0f) StopOnGround(rb, drop, entries, obstacles);
+            if (Blocked(own, obstacles)) { t.position = moved; return; }
+            var start = t.position;
+            float lo = 0f, hi = 1f;
+            for (int i = 0; i < 16; i++)
+            {
+                float mid = (lo + hi) * 0.5f;
+                t.position = start + side * mid;
+                if (Blocked(own, obstacles)) hi = mid; else lo = mid;
+            }
+            t.position = start + side * lo;
         }
 
         static bool Blocked(List<Collider> own, List<Entry> obstacles)
