@@ -168,6 +168,11 @@ public static class Scenes
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
         icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform), "secondaryAnimator", "secondaryKeybindIcon");
         icons.myGroupIcon = Wired(Add<WSI_GroupIcon>("GroupIcon", icons.transform), "keybindIcon");
+        // The refugees' waypoint marker: a particle on each waypoint a refugee is sent to, the first one in its own colour.
+        var waypointMarker = icons.myWSI_RefugeeWaypoint = Add<WSI_RefugeeWaypoint>("Refugee Waypoint Marker", icons.transform);
+        waypointMarker.myParticleSystem = waypointMarker.gameObject.AddComponent<ParticleSystem>();
+        waypointMarker.targetPositions = new List<Vector3>();
+        waypointMarker.firstColorOverride = Color.yellow;
         // The AI state display: the scene's one label over an AI, copied for each further AI.
         var aiState = Add<WSI_AIState>("AI State", icons.transform);
         aiState.With("myText", Label("AI State Text", aiState.transform));

@@ -347,7 +347,8 @@ namespace Game.Tests
         }
 
         // J31 (legacy refugees): a BuddyCall in the level warps the refugee to its warp point and has the level's RefugeeManager
-        // make its Approach waypoint; the refugee walks to the waypoint, and the manager removes it once the refugee has reached it.
+        // make its Approach waypoint, which the HUD's waypoint marker shows; the refugee walks to the waypoint, and the manager
+        // removes it (and the marker its spot) once the refugee has reached it.
         [Fact]
         public void BuddyCallMakesAWaypointTheRefugeeWalksToAndItIsRemoved()
         {
@@ -375,13 +376,17 @@ namespace Game.Tests
             Assert.Equal(warp.position, refugee.transform.position);
             var waypoint = RefugeeManager.instance.refugeeWaypoints.Single();
             Assert.Equal(call.waypointPosition.transform.position, waypoint.transform.position);
+            var marker = WorldspaceIconManager.instance.myWSI_RefugeeWaypoint;
+            Assert.Equal(waypoint.transform.position, marker.targetPositions.Single());
             EngineLoop.RunSeconds(2f);
+            Assert.True(marker.myParticleSystem.particleCount > 0);
             Assert.True(waypoint);
             Assert.InRange(Vector3.Distance(refugee.transform.position, waypoint.transform.position), 1f, 4f);
             EngineLoop.RunSeconds(4f);
             Assert.InRange(Vector3.Distance(refugee.transform.position, call.waypointPosition.transform.position), 0f, 1f);
             Assert.False(waypoint);
             Assert.Empty(RefugeeManager.instance.refugeeWaypoints);
+            Assert.Empty(marker.targetPositions);
             AssertNoExceptions();
         }
 
