@@ -202,6 +202,13 @@ public static class Scenes
         var ranks = Wired(Add<RankManager>("RankManager", root)).With("slingshotRankUnlockTargetsHitForSilverUnlock", 3).With("slingshotRankUnlockTargetsHitForGoldUnlock", 6)
             .With("wayglassPOIsObservedForSilverUnlock", 3).With("wayglassPOIsObservedForGoldUnlock", 6);
         foreach (var act in new[] { "Act1", "Act2", "Act3" }) ranks.With("jamCollectedForSilverUnlock" + act, 100).With("jamCollectedForGoldUnlock" + act, 200);
+        // Each rank's uniform for each scout and its wayglass ring and lens, blank placeholders.
+        foreach (var rank in new[] { "bronze", "silver", "gold" })
+        {
+            foreach (var scout in new[] { "Sophia", "Liam" })
+                ranks.With(rank + "Uniform" + scout, new Material(Shader.Find("Standard")) { name = rank + " Uniform " + scout });
+            ranks.With(rank + "WayglassRingSprite", new Sprite { name = rank + " Wayglass Ring" }).With(rank + "WayglassLensSprite", new Sprite { name = rank + " Wayglass Lens" });
+        }
         Scents(Wired(Add<ScentManager>("ScentManager", root)));
         Wired(Add<AITargetManager>("AITargetManager", root));
         Wired(Add<AISquawkManager>("AISquawkManager", root));
@@ -627,6 +634,8 @@ public static class Scenes
         objectives.entryPrefab.layoutGroup = objectives.entryPrefab.gameObject.AddComponent<HorizontalLayoutGroup>();
         objectives.entryHolder = Child("Objective Entries", pages[1].transform);
         objectives.entitiyGroupCanvas = objectives.entryHolder.AddComponent<CanvasGroup>();
+        objectives.mainObjectiveSprite = new Sprite { name = "Main Objective" };
+        objectives.optionalObjectiveSprite = new Sprite { name = "Optional Objective" };
 
         var progress = pages[2].gameObject.AddComponent<NotebookProgressPanel>().With("myPanel", pages[2]);
         foreach (var kind in new[] { "Lore", "Riddles", "Memoirs", "Jam", "Scents", "Biographies" })

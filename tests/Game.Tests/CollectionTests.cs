@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Playables;
@@ -252,8 +253,8 @@ namespace Game.Tests
             return jam;
         }
 
-        // J40: jam picked up counts in the progression and raises the coat rank to silver, then gold; the score sheet
-        // keeps the level's best time.
+        // J40: jam picked up counts in the progression and raises the coat rank to silver, then gold, which the scout's coat
+        // wears; the score sheet keeps the level's best time.
         [Fact]
         public void JamRaisesTheCoatRankAndTheScoreSheetKeepsTheBestTime()
         {
@@ -271,6 +272,8 @@ namespace Game.Tests
             second.JamCollected();
             Assert.Equal(200, Singleton<ProgressionManager>.instance.numJamCollectedInLevel);
             Assert.Equal(RankManager.PlayerRank.Gold, ranks.sophiaCoatRank);
+            var coat = ((PlayerMovement_Scout)Singleton<PlayerManager>.instance.playerMovement).myCoatObject;
+            Assert.Equal(new[] { "bronze Uniform Sophia", "gold Uniform Sophia" }, coat.sharedMaterials.Select(m => m.name)); // the satchel, the coat
 
             EngineLoop.RunSeconds(2f);
             scores.ShowScoreScreen();
