@@ -166,7 +166,11 @@ public static class Scenes
         icons.myAIAwarenessIconParent = new GameObject("AI Awareness Icons").transform;
         icons.myAIAwarenessIconParent.SetParent(icons.transform, false);
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
-        icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform), "secondaryAnimator", "secondaryKeybindIcon");
+        var mobilityIcon = icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform), "secondaryAnimator", "secondaryKeybindIcon");
+        // Its second key prompt (a squeeze tunnel's way back), out of sight until a spot names a second key.
+        mobilityIcon.secondaryAnimator = Add<Animator>("Secondary Prompt", mobilityIcon.transform);
+        mobilityIcon.secondaryKeybindIcon = mobilityIcon.secondaryAnimator.gameObject.AddComponent<Image>();
+        mobilityIcon.secondaryAnimator.gameObject.SetActive(false);
         icons.myGroupIcon = Wired(Add<WSI_GroupIcon>("GroupIcon", icons.transform), "keybindIcon");
         // The refugees' waypoint marker: a particle on each waypoint a refugee is sent to, the first one in its own colour.
         var waypointMarker = icons.myWSI_RefugeeWaypoint = Add<WSI_RefugeeWaypoint>("Refugee Waypoint Marker", icons.transform);
