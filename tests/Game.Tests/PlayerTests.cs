@@ -153,6 +153,49 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception: ", log.ToString());
         }
 
+        // J19, squeeze tunnels: the mobility action at a tunnel's mouth takes the scout in behind a fade (as it fades back in, the HUD's
+        // mobility icon puts up its second prompt, which threw while the icon had none, leaving the scout stuck inside); the action
+        // again brings the scout out at the tunnel's other end.
+        [Fact]
+        public void ScoutGoesThroughASqueezeTunnelAndComesOutAtTheOtherEnd()
+        {
+            var scout = LevelScout();
+            var near = Tunnel("Tunnel Near End", new Vector3(5f, 1f, 0f));
+            var far = Tunnel("Tunnel Far End", new Vector3(5f, 1f, 6f));
+            near.otherSide = far;
+            far.otherSide = near;
+            var through = near.stageInfo_Normal[1];
+            through.useNonAnimationMobility = true;
+            through.lerpPoints = new List<Transform> { far.transform };
+            scout.transform.position = new Vector3(5f, 0f, -0.2f);
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/space");
+            EngineLoop.RunSeconds(3f);
+            Assert.True(near.inside);
+            Assert.True(near.hidingCamera.gameObject.activeSelf);
+
+            Tap("<Keyboard>/space");
+            EngineLoop.RunSeconds(2f);
+            Assert.False(near.inside);
+            Assert.True(scout.transform.position.z > 5f, "z " + scout.transform.position.z);
+            Assert.True(scout.isGrounded);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.DoesNotContain("Exception: ", log.ToString());
+        }
+
+        static MobilitySpot_SqueezeTunnel Tunnel(string name, Vector3 position)
+        {
+            var tunnel = Trigger<MobilitySpot_SqueezeTunnel>(name, position);
+            tunnel.stageInfo_Normal.Add(Stage(tunnel, MobilitySpotStageInfo.MobilitySpotStageType.SqueezeTunnel));
+            tunnel.stageInfo_Normal.Add(Stage(tunnel, MobilitySpotStageInfo.MobilitySpotStageType.SqueezeTunnel));
+            tunnel.hidingCamera = Child("Hiding Camera", tunnel.transform).AddComponent<CinemachineVirtualCamera>();
+            tunnel.transitionCamera = Child("Transition Camera", tunnel.transform).AddComponent<CinemachineVirtualCamera>();
+            tunnel.hidingCamera.gameObject.SetActive(false);
+            tunnel.transitionCamera.gameObject.SetActive(false);
+            return tunnel;
+        }
+
         // J18/J19 rules: a spot that is not ready for use is passed over, so the key jumps instead; no second jump in the air;
         // a use-on-trigger spot is used as soon as the scout walks into it, with no key.
         [Fact]

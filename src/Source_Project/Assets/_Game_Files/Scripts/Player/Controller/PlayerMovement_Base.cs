@@ -1115,6 +1115,12 @@ public class PlayerMovement_Base : PlayerMovement
             return true;
         }
 
+        // A spot that holds the player between its stages (inside a squeeze tunnel) goes on to its next stage on the mobility action.
+        if (inUseMobilitySpot != null && inUseMobilitySpot.currentStage > 0 && !aligning && rawMobilityActionInputDownSinceLastFixedUpdate)
+        {
+            TryUseMobilitySpot(inUseMobilitySpot, true);
+        }
+
         return false;
     }
 
