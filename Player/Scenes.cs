@@ -169,7 +169,6 @@ public static class Scenes
         var mobilityIcon = icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform), "secondaryAnimator", "secondaryKeybindIcon");
         // Its second key prompt (a squeeze tunnel's way back), out of sight until a spot names a second key.
         mobilityIcon.secondaryAnimator = Add<Animator>("Secondary Prompt", mobilityIcon.transform);
-        mobilityIcon.secondaryKeybindIcon = mobilityIcon.secondaryAnimator.gameObject.AddComponent<Image>();
         mobilityIcon.secondaryAnimator.gameObject.SetActive(false);
         icons.myGroupIcon = Wired(Add<WSI_GroupIcon>("GroupIcon", icons.transform), "keybindIcon");
         // The refugees' waypoint marker: a particle on each waypoint a refugee is sent to, the first one in its own colour.

@@ -488,7 +488,7 @@ public class WSI_MobilityActionIcon : MonoBehaviour
             }
         }
 
-        if (secondaryKeybindIcon != null && string.IsNullOrEmpty(secondaryKeyName) == false)
+        if (secondaryKeybindIcon != null)
         {
             Sprite testIcon = Singleton<ControlLookupManager>.instance.SpriteFromActionName(secondaryKeyName);
             if (debug)
