@@ -90,8 +90,10 @@ namespace UnityEngine
                 var before = rb.transform.position;
                 rb.Integrate(dt, gravity);
                 float drop = before.y - rb.transform.position.y;
-                if (drop > 0f) StopOnGround(rb, drop, entries, obstacles);
-                StopAtWall(rb, before, drop, entries, obstacles);
+                var own = new List<Collider>();
+                foreach (var e in entries) if (e.body == rb && !e.collider.isTrigger) own.Add(e.collider);
+                if (drop > 0f) StopOnGround(rb, drop, own, obstacles);
+                StopAtWall(rb, before, drop, own, obstacles);
                 rb.CheckSleep();
             }
 
@@ -101,10 +103,8 @@ namespace UnityEngine
         }
 
         // A falling body that has just sunk into static ground is lifted back onto it and stops falling.
-        static void StopOnGround(Rigidbody rb, float drop, List<Entry> entries, List<Entry> obstacles)
+        static void StopOnGround(Rigidbody rb, float drop, List<Collider> own, List<Entry> obstacles)
         {
-            var own = new List<Collider>();
-            foreach (var e in entries) if (e.body == rb && !e.collider.isTrigger) own.Add(e.collider);
             if (own.Count == 0 || !Blocked(own, obstacles)) return;
             var t = rb.transform;
             var sunk = t.position;
@@ -123,16 +123,14 @@ namespace UnityEngine
 
         // A body that has moved into static colliders it could not step onto goes back along its sideways move to where it
         // touches them, as Unity's solver stops it at a wall; one blocked even without moving sideways stays where it is.
-        static void StopAtWall(Rigidbody rb, Vector3 before, float drop, List<Entry> entries, List<Entry> obstacles)
+        static void StopAtWall(Rigidbody rb, Vector3 before, float drop, List<Collider> own, List<Entry> obstacles)
         {
-            var own = new List<Collider>();
-            foreach (var e in entries) if (e.body == rb && !e.collider.isTrigger) own.Add(e.collider);
             var t = rb.transform;
             var moved = t.position;
             var side = new Vector3(moved.x - before.x, 0f, moved.z - before.z);
             if (own.Count == 0 || side == Vector3.zero || !Blocked(own, obstacles)) return;
             t.position = moved - side;
-            if (drop > 0f) StopOnGround(rb, drop, entries, obstacles);
+            if (drop > 0f) StopOnGround(rb, drop, own, obstacles);
             if (Blocked(own, obstacles)) { t.position = moved; return; }
             var start = t.position;
             float lo = 0f, hi = 1f;
