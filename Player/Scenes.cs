@@ -1178,6 +1178,14 @@ public static class Scenes
         ai.aIRace = AIEnum.AIRace.Mouse;
         ai.targetReachedDistance = 1f;
         ai.AIName = name;
+        ai.myRigidbody = refugee.GetComponent<Rigidbody>();
+        ai.myCollider = refugee.GetComponent<CapsuleCollider>();
+        // A mouse's animation script on the refugee's animator, as the AI's own.
+        var animation = refugee.AddComponent<NPCMouseAnimation>();
+        animation.myAI = ai;
+        animation.myAnimator = refugee.GetComponent<Animator>();
+        animation.myAnimator.runtimeAnimatorController = RefugeeAnimations();
+        ai.myAnimationScript = animation;
         refugee.AddComponent<AITarget>().myType = AITargetManager.AITargetType.Refugee;
         var join = refugee.AddComponent<GroupActivatable>();
         join.refugees = new List<Refugee_AI> { ai };
@@ -1186,5 +1194,43 @@ public static class Scenes
         onStart.activateEvent = MonoBehaviourEventActivator.ActivateEvent.OnStart;
         onStart.myActivatables = new List<Activatable> { join };
         return ai;
+    }
+
+    // A mouse refugee's animator controller: the parameters that Refugee_AI and its NPCMouseAnimation set, the states they cross-fade
+    // to, and the moves the AI's coroutines set off and wait for, each back to walking at its clip's end: a trigger's jump, climb
+    // (ClimbHeight picks onto a crate, a medium or a high scramble) or squeeze, and the squeeze hole's Enter (whose event sends the
+    // refugee through) and Exit. Gathering takes an item at each loop of its clip until the Gathering bool is cleared.
+    static RuntimeAnimatorController RefugeeAnimations()
+    {
+        var controller = new RuntimeAnimatorController();
+        foreach (var f in new[] { "Forward", "Turn", "CycleOffset", "ClimbHeight" }) controller.AddParameter(f, AnimatorControllerParameterType.Float);
+        foreach (var b in new[] { "OnGround", "Crouch", "MobilityMode", "Stunned", "Talking", "OnBalance", "Gathering", "InSqueezehole", "Sidling", "OnZipline" })
+            controller.AddParameter(b, AnimatorControllerParameterType.Bool);
+        foreach (var t in new[] { "RefugeeJump", "ClimbUp", "ClimbDown", "SqueezeThrough" }) controller.AddParameter(t, AnimatorControllerParameterType.Trigger);
+        foreach (var state in new[] { "Movement.Normal", "Movement.Sneak", "Conversation.Listen", "Conversation_Sitting.Listen", "Balance Beam Blend Tree", "Sidle" })
+            controller.AddState(state);
+        foreach (var move in new[] { "Get_Hit", "Wave Once", "Interact", "Refugee Jump", "Climb_On_Crate", "Mouse_Scramble_Medium", "Mouse_Scramble_High",
+            "Climb_Down", "SqueezeThrough", "Exit" })
+        {
+            controller.AddState(move, new AnimationClip(move, 1f));
+            controller.AddTransition(move, "Movement.Normal");
+        }
+        controller.AddState("Climb", new AnimationClip("Climb", 0.1f));
+        controller.AddTransition(null, "Climb", "ClimbUp");
+        controller.AddFloatTransition("Climb", "Mouse_Scramble_High", "ClimbHeight", 3f, true);
+        controller.AddFloatTransition("Climb", "Mouse_Scramble_Medium", "ClimbHeight", 1.5f, true);
+        controller.AddTransition("Climb", "Climb_On_Crate");
+        foreach (var (trigger, move) in new[] { ("RefugeeJump", "Refugee Jump"), ("ClimbDown", "Climb_Down"), ("SqueezeThrough", "SqueezeThrough") })
+            controller.AddTransition(null, move, trigger);
+        var enter = new AnimationClip("Enter", 1f);
+        enter.AddEvent(new AnimationEvent { time = 0.5f, functionName = "SqueezeholeTeleport" });
+        controller.AddState("Enter", enter);
+        controller.AddTransition(null, "Enter", "InSqueezehole");
+        controller.AddTransition("Enter", "Exit", "InSqueezehole", false);
+        var gather = new AnimationClip("Gather", 1f);
+        gather.AddEvent(new AnimationEvent { time = 0.8f, functionName = "AnimatorObtainResource" });
+        controller.AddState("Gather", gather);
+        controller.AddTransition("Gather", "Movement.Normal", "Gathering", false);
+        return controller;
     }
 }

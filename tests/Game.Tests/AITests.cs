@@ -534,5 +534,26 @@ namespace Game.Tests
             }
             AssertNoExceptions();
         }
+
+        // J31: the refugee's NPCMouseAnimation runs on her animator: its Forward follows her walking after the player, and
+        // settles once she stands beside him.
+        [Fact]
+        public void TheRefugeesAnimationFollowsHerWalking()
+        {
+            LevelScout(PlayerManager.Character.Liam);
+            var sophia = GameObject.Find("Sophia Refugee");
+            var animation = sophia.GetComponent<NPCAnimation>();
+            var animator = sophia.GetComponent<Animator>();
+            EngineLoop.RunSeconds(3f);
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(2f);
+            float walking = animator.GetFloat("Forward");
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(3f);
+            Assert.InRange(walking, 0.5f, 1f);
+            Assert.InRange(animator.GetFloat("Forward"), 0f, 0.05f);
+            Assert.True(animation.enabled);
+            AssertNoExceptions();
+        }
     }
 }
