@@ -535,6 +535,50 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J31: Sophia walks to a dumbwaiter with Liam following and presses e; Liam climbs in, is saved (the event, a checkpoint)
+        // and the story's line for him shows.
+        [Fact]
+        public void TheFollowingRefugeeIsSavedInTheDumbwaiter()
+        {
+            LevelScout();
+            var liam = GameObject.Find("Liam Refugee").GetComponent<Refugee_AI>();
+            var dumbwaiter = new GameObject("Dumbwaiter");
+            dumbwaiter.transform.position = new Vector3(-4.5f, 1f, 0f);
+            var zone = dumbwaiter.AddComponent<BoxCollider>();
+            zone.isTrigger = true;
+            zone.size = new Vector3(3f, 2f, 3f);
+            var waiter = dumbwaiter.AddComponent<RefugeeToDumbwaiter>();
+            waiter.target = new GameObject("Inside").AddComponent<AITarget>();
+            waiter.target.myType = AITargetManager.AITargetType.Final;
+            waiter.target.transform.position = new Vector3(-5.5f, 0.3f, 0f);
+            var saved = new List<Refugee_AI>();
+            RefugeeToDumbwaiter.RefugeeSaved record = ai => saved.Add(ai);
+            RefugeeToDumbwaiter.refugeeSaved += record;
+            var inside = Vector3.zero;
+            liam.refugeeInDumbwaiter += ai => inside = ai.transform.position;
+            try
+            {
+                EngineLoop.RunSeconds(2f);
+                InputFeed.PressControl("<Keyboard>/a");
+                EngineLoop.RunSeconds(2f);
+                InputFeed.ReleaseControl("<Keyboard>/a");
+                EngineLoop.RunSeconds(2f);
+                Assert.False(Singleton<SaveManager>.instance.HasCheckpointDataForScene(Scenes.Level));
+                InputFeed.PressControl("<Keyboard>/e");
+                EngineLoop.RunFrames(1);
+                InputFeed.ReleaseControl("<Keyboard>/e");
+                EngineLoop.RunSeconds(6f);
+                Assert.Equal(waiter.target.transform.position, inside);
+                Assert.Equal(new[] { liam }, saved);
+                Assert.False(liam.gameObject.activeSelf);
+                Assert.True(Singleton<SaveManager>.instance.HasCheckpointDataForScene(Scenes.Level));
+                var dialog = Singleton<DialogManager>.instance;
+                Assert.Equal(("Liam", "I'm in. Send me up to the camp!"), (dialog.nPCLabel.text, dialog.message.text));
+                AssertNoExceptions();
+            }
+            finally { RefugeeToDumbwaiter.refugeeSaved -= record; }
+        }
+
         // J31: the refugee's NPCMouseAnimation runs on her animator: its Forward follows her walking after the player, and
         // settles once she stands beside him.
         [Fact]
