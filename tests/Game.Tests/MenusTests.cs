@@ -148,6 +148,26 @@ namespace Game.Tests
             Assert.False(pause.IsPaused());
             Assert.True(returnButton != null && !returnButton.activeSelf);
         }
+
+        // J12, a panel shown with a SwitchPlayerButton on it: the button's label is already active when the panel's OnEnable
+        // reads it, and names the scout played.
+        [Fact]
+        public void ShownSwitchPlayerButtonNamesTheScout()
+        {
+            LevelScout();
+            var panel = new GameObject("Debug Panel").AddComponent<Panel>();
+            panel.gameObject.SetActive(false);
+            var button = new GameObject("Switch Player").AddComponent<Button>();
+            button.transform.SetParent(panel.transform, false);
+            var label = new GameObject("Switch Player Text").AddComponent<Text>();
+            label.transform.SetParent(button.transform, false);
+            label.text = "Switch";
+            panel.gameObject.AddComponent<SwitchPlayerButton>().myButton = button;
+
+            panel.Show();
+            Assert.Equal("Playing As: Sophia", label.text);
+            Assert.DoesNotContain("Exception: ", log.ToString());
+        }
     
         // J13 rules: a dynamic prompt names the bound key of its action and hides again; an icon type hidden by two
         // HideUIElements stays hidden until both have shown it again.

@@ -54,21 +54,30 @@ namespace UnityEngine
             RefreshActive(true);
         }
 
+        // As Unity: the whole subtree counts as active (or inactive) before any of its Awake/OnEnable (OnDisable) calls.
         internal void RefreshActive(bool sendMessages)
+        {
+            var changed = new List<GameObject>();
+            RefreshActive(changed);
+            if (!sendMessages) return;
+            foreach (var go in changed)
+            {
+                foreach (var c in go.m_Components.ToArray())
+                    if (c is Behaviour b) b.ActiveChanged(go.m_ActiveInHierarchy);
+                if (!go.m_ActiveInHierarchy) EngineLoop.StopCoroutinesOf(go);
+            }
+        }
+
+        void RefreshActive(List<GameObject> changed)
         {
             var parent = transform.parent;
             bool now = m_ActiveSelf && !m_Destroyed && (parent == null ? m_Scene.IsLoadedOrPending : parent.gameObject.m_ActiveInHierarchy);
             if (now != m_ActiveInHierarchy)
             {
                 m_ActiveInHierarchy = now;
-                if (sendMessages)
-                {
-                    foreach (var c in m_Components.ToArray())
-                        if (c is Behaviour b) b.ActiveChanged(now);
-                    if (!now) EngineLoop.StopCoroutinesOf(this);
-                }
+                changed.Add(this);
             }
-            foreach (var child in transform.m_Children.ToArray()) child.gameObject.RefreshActive(sendMessages);
+            foreach (var child in transform.m_Children.ToArray()) child.gameObject.RefreshActive(changed);
         }
 
         internal void MoveToScene(Scene s)
