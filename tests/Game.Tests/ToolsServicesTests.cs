@@ -129,6 +129,24 @@ namespace Game.Tests
             Assert.False(DebugMode.instance.flyCamActive);
         }
 
+        // J50, the fly cam on the keys: held W flies it forward, as Unity's default Vertical axis reads the key.
+        [Fact]
+        public void FlyCamFliesForwardOnKeyW()
+        {
+            LevelScout();
+            DebugMode.instance.debugScenes = new List<string> { "DebugRoom" };
+            SceneManager.Register("DebugRoom", () => new GameObject("Room"));
+            SceneManager.LoadScene("DebugRoom", LoadSceneMode.Additive);
+            EngineLoop.RunSeconds(1f);
+            Program.Command("click Fly Cam");
+            var flyCam = UnityEngine.Object.FindObjectOfType<DebugFlyCamBody>().transform;
+            var start = flyCam.position;
+
+            Program.Command("key W");
+            EngineLoop.RunFrames(50);
+            Assert.True(Vector3.Dot(flyCam.position - start, flyCam.forward) > 5f);
+        }
+
         // J51: a vote button submits the Architect task once; the points display updates, greeting without a Steam name.
         [Fact]
         public void ArchitectVoteUpdatesPointsDisplayWithoutSteam()

@@ -41,6 +41,18 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool anyKey { get { return s_Down.Count > 0; } }
         public static bool anyKeyDown { get { return s_AnyDownFrame == Time.frameCount; } }
-        public static float GetAxis(string axisName) { return s_Axes.TryGetValue(axisName, out var v) ? v : 0f; }
+        // As Unity's default axes: Horizontal follows A/D and Left/Right, Vertical S/W and Down/Up, on top of what SetAxis fed.
+        static readonly Dictionary<string, KeyCode[]> s_AxisKeys = new Dictionary<string, KeyCode[]>
+        {
+            { "Horizontal", new[] { KeyCode.A, KeyCode.LeftArrow, KeyCode.D, KeyCode.RightArrow } },
+            { "Vertical", new[] { KeyCode.S, KeyCode.DownArrow, KeyCode.W, KeyCode.UpArrow } }
+        };
+        public static float GetAxis(string axisName)
+        {
+            s_Axes.TryGetValue(axisName, out var v);
+            if (s_AxisKeys.TryGetValue(axisName, out var k))
+                v += (GetKey(k[2]) || GetKey(k[3]) ? 1f : 0f) - (GetKey(k[0]) || GetKey(k[1]) ? 1f : 0f);
+            return Mathf.Clamp(v, -1f, 1f);
+        }
     }
 }
