@@ -191,6 +191,18 @@ namespace Game.Tests
             Assert.True(MasterAudio.IsSoundGroupPlaying("Footsteps_TypeB"));
         }
 
+        // J43, rumble: after the host's typed `scheme Gamepad` a pad is connected, and a rumble event sets its motors.
+        [Fact]
+        public void RumbleOnThePadSchemeSetsThePadsMotors()
+        {
+            LevelScout();
+            Program.Command("scheme Gamepad");
+            var rumble = Build<ActivateRumble>("Rumble", r => { r.lowFreq = 0.3f; r.highFreq = 0.6f; r.duration = 1f; });
+            rumble.Activate();
+            EngineLoop.RunFrames(2);
+            Assert.Equal(new Vector2(0.3f, 0.6f), InputFeed.MotorSpeeds);
+        }
+
         // J44: a pushed slide crate slides from node to node until the next node is blocked, holding its destination while it slides; arriving on a lift node carries it up.
         [Fact]
         public void SlideCrateSlidesToTheLastFreeNode()

@@ -38,10 +38,15 @@ namespace UnityEngine.InputSystem
             if (s_Controls.Remove(controlPath)) Refresh();
         }
 
-        // Every PlayerInput moves to the scheme; those whose scheme changes fire onControlsChanged.
+        // Every PlayerInput moves to the scheme; those whose scheme changes fire onControlsChanged. A scheme with no
+        // keyboard or mouse binding is played on a pad, which is connected first.
         public static void SetControlScheme(string scheme)
         {
-            foreach (var player in Object.FindObjectsOfType<PlayerInput>()) player.SwitchControlScheme(scheme);
+            foreach (var player in Object.FindObjectsOfType<PlayerInput>())
+            {
+                if (!UsesKeyboard(player, scheme)) ConnectGamepad();
+                player.SwitchControlScheme(scheme);
+            }
         }
 
         public static Gamepad ConnectGamepad()
@@ -102,6 +107,18 @@ namespace UnityEngine.InputSystem
             foreach (var player in Object.FindObjectsOfType<PlayerInput>())
                 if (player.actions != null && !list.Contains(player.actions)) list.Add(player.actions);
             return list;
+        }
+
+        static bool UsesKeyboard(PlayerInput player, string scheme)
+        {
+            if (player.actions == null) return false;
+            foreach (var map in player.actions.m_Maps)
+                foreach (var b in map.m_Bindings)
+                {
+                    var device = InputControl.DeviceOf(b.effectivePath);
+                    if (b.InGroup(scheme) && (device == "Keyboard" || device == "Mouse")) return true;
+                }
+            return false;
         }
 
         // The first group of the bindings to this control, when none of them is in the player's current scheme.
