@@ -253,7 +253,7 @@ namespace Ink.Runtime
             }
             foreach (KeyValuePair<string, JsonNode> pair in condition)
             {
-                if (!variablesState.Has(pair.Key) || !SameValue(variablesState[pair.Key], ValueOf(pair.Value)))
+                if (!variablesState.Has(pair.Key) || !SameValue(variablesState.Raw(pair.Key), ValueOf(pair.Value)))
                 {
                     return false;
                 }
@@ -325,12 +325,13 @@ namespace Ink.Runtime
             }
         }
 
+        // A bool reads back as the int 1 or 0, as the game's callers parse it (isBool tells it is a bool).
         public object this[string variableName]
         {
             get
             {
-                object value;
-                return values.TryGetValue(variableName, out value) ? value : null;
+                object value = Raw(variableName);
+                return value is bool b ? (b ? 1 : 0) : value;
             }
             set
             {
@@ -344,7 +345,13 @@ namespace Ink.Runtime
 
         public bool isBool(string variableName)
         {
-            return this[variableName] is bool;
+            return Raw(variableName) is bool;
+        }
+
+        internal object Raw(string variableName)
+        {
+            object value;
+            return values.TryGetValue(variableName, out value) ? value : null;
         }
 
         public IEnumerator<string> GetEnumerator()
@@ -407,7 +414,7 @@ namespace Ink.Runtime
             JsonObject variables = new JsonObject();
             foreach (string name in story.variablesState)
             {
-                object value = story.variablesState[name];
+                object value = story.variablesState.Raw(name);
                 if (value is bool b)
                 {
                     variables[name] = b;

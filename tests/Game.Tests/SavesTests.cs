@@ -75,6 +75,27 @@ namespace Game.Tests
             Assert.False(Singleton<SaveManager>.instance.HasCheckpointData());
         }
 
+        // J6 with J33: a story bool set true reads back as 1 (a bool still), and the level's InkSaveable brings it back true
+        // from a checkpoint after it changed.
+        [Fact]
+        public void StoryBoolRoundTripsThroughInkSaveableAndCheckpoint()
+        {
+            LevelScout();
+            new GameObject("Story Variables").AddComponent<InkSaveable>().With("uniqueId", "ink-1");
+            var dialog = Singleton<DialogManager>.instance;
+            dialog.SetStoryVariable("agreed", "true");
+            Assert.Equal(1, dialog.GetStoryVariable("agreed"));
+            Assert.True(dialog.IsStoryVariableBool("agreed"));
+            Walk(1f, 2f);
+            Assert.Contains("ink-1", PlayerPrefs.GetString(SaveManager.checkpointSaveKey));
+
+            dialog.SetStoryVariable("agreed", "false");
+            new GameObject("Reset").AddComponent<ResetToCheckpoint>().Activate();
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal(1, dialog.GetStoryVariable("agreed"));
+            Assert.True(dialog.IsStoryVariableBool("agreed"));
+        }
+
         // J7: jam collected and a persistent flag set in a level are written to the persistent save at a checkpoint,
         // and a new session of the game reads them back when its managers come up.
         [Fact]
