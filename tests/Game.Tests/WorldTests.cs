@@ -264,6 +264,48 @@ namespace Game.Tests
             Assert.True(gate.activeSelf);
         }
 
+        // J44: in the pantry game the party's ally is given a node, and the scout's turn (InitiateTurn on ActiveScent) moves her
+        // there: the node records her, she is sent to its target and walks to it, and the scout calls for attention.
+        [Fact]
+        public void PantryTurnSendsTheAllyToHerNode()
+        {
+            var scout = LevelScout(PlayerManager.Character.Liam);
+            var sophia = GameObject.Find("Sophia Refugee").GetComponent<Refugee_AI>();
+            PantryNode Node(string name, Vector3 at)
+            {
+                var node = new GameObject(name).AddComponent<PantryNode>();
+                node.transform.position = at;
+                node.myTarget = node.gameObject.AddComponent<AITarget>();
+                node.myTarget.myType = AITargetManager.AITargetType.TravelTo;
+                node.alliesPresent = new List<Refugee_AI>();
+                return node;
+            }
+            var shelf = Node("Shelf", new Vector3(-1f, 0f, 0f));
+            var jar = Node("Jar", new Vector3(-4f, 0f, 3f));
+            shelf.neighbors = new List<PantryNode.PantryEdge> { new PantryNode.PantryEdge { neighbor = jar } };
+            jar.neighbors = new List<PantryNode.PantryEdge> { new PantryNode.PantryEdge { neighbor = shelf } };
+            shelf.alliesPresent.Add(sophia);
+            var grid = new GameObject("Pantry Grid").AddComponent<PantryGrid>();
+            grid.nodes = new List<PantryNode> { shelf, jar };
+            var game = Build<PantryGameManager>("Pantry Game", g => { g.graph = grid; g.enemies = new List<PantryGameManager.EnemyUnit>(); g.allies = new List<PantryGameManager.AllyUnit> { new PantryGameManager.AllyUnit { ally = sophia, currentNode = shelf } }; });
+            var turn = scout.gameObject.AddComponent<InitiateTurn>();
+            turn.keyName = "ActiveScent";
+            turn.gameManager = game;
+            turn.myAnimator = scout.GetComponent<Animator>();
+            var toJar = Build<PantryAssignNode>("Assign Jar", a => { a.myNode = jar; a.gameManager = game; });
+            EngineLoop.RunFrames(2);
+
+            toJar.Activate();
+            InputFeed.Press("ActiveScent");
+            EngineLoop.RunFrames(1);
+            InputFeed.Release("ActiveScent");
+            Assert.Same(jar, game.allies[0].currentNode);
+            Assert.Contains(jar.myTarget, sophia.targets);
+            Assert.True(turn.myAnimator.GetBool("Get Attention"));
+            EngineLoop.RunSeconds(5f);
+            Assert.InRange(Vector3.Distance(sophia.transform.position, jar.transform.position), 0f, 1.5f);
+        }
+
         // J45: a fog activatable blends the scene fog to its settings over time.
         [Fact]
         public void FogBlendsToActivatedSettings()

@@ -176,7 +176,7 @@ public class PantryGameManager : MonoBehaviour
 
     public void Start()
     {
-        giveTargets = new GiveAITargets();
+        giveTargets = gameObject.AddComponent<GiveAITargets>();
         giveTargets.newTargets = new List<AITarget>();
     }
 }
