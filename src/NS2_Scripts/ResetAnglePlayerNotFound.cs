@@ -91,7 +91,7 @@ public class ResetAnglePlayerNotFound : MonoBehaviour
             }
         }
 
-        if (other.tag == "refugee" && buddyWall != null)
+        if (other.tag == "Refugee" && buddyWall != null)
         {
             buddyWall.SetActive(false);
                
@@ -107,7 +107,7 @@ public class ResetAnglePlayerNotFound : MonoBehaviour
         }
 
         
-        if (other.tag == "refugee" && buddyWall != null)
+        if (other.tag == "Refugee" && buddyWall != null)
         {
             buddyWall.SetActive(true);
         }

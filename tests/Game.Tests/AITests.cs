@@ -390,6 +390,29 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J31: a refugee of the party sent into a tilting plank's zone hides its buddy wall, and sent out again brings it back.
+        [Fact]
+        public void RefugeeInTheTiltingPlankZoneHidesTheBuddyWall()
+        {
+            LevelScout(PlayerManager.Character.Liam);
+            var wall = new GameObject("Buddy Wall");
+            var zone = new GameObject("Tilting Plank Zone").AddComponent<BoxCollider>();
+            zone.isTrigger = true;
+            zone.size = new Vector3(2f, 2f, 2f);
+            zone.transform.position = new Vector3(-4f, 1f, 4f);
+            zone.gameObject.AddComponent<ResetAnglePlayerNotFound>().buddyWall = wall;
+            EngineLoop.RunSeconds(2f);
+            Assert.True(wall.activeSelf);
+
+            PlayerAIGroupManager.instance.CreateAiTargetsForGroup(new Vector3(-4f, 0f, 4f), 1f, AITargetManager.AITargetType.TravelTo);
+            EngineLoop.RunSeconds(5f);
+            Assert.False(wall.activeSelf);
+            PlayerAIGroupManager.instance.CreateAiTargetsForGroup(new Vector3(-4f, 0f, -2f), 1f, AITargetManager.AITargetType.TravelTo);
+            EngineLoop.RunSeconds(5f);
+            Assert.True(wall.activeSelf);
+            AssertNoExceptions();
+        }
+
         // A rat as a level holds one: a rat-sized body, eyes, a vision trigger, ears and a nose for the prints it sees.
         static Rat_AI Rat(Vector3 at, float facing)
         {
