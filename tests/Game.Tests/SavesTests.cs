@@ -75,6 +75,39 @@ namespace Game.Tests
             Assert.False(Singleton<SaveManager>.instance.HasCheckpointData());
         }
 
+        // J6 (J31): the list of refugees rescued through the dumbwaiter (here the fourth) is kept by the checkpoint, and loading
+        // the checkpoint brings back that same refugee to show.
+        [Fact]
+        public void RescuedRefugeesListRoundTripsThroughACheckpoint()
+        {
+            EnterLevel();
+            var loader = Part<LoadSavedRefugees>("Saved Refugees");
+            var saveable = loader.gameObject.AddComponent<LoadRefugeeSaveable>();
+            saveable.uniqueId = "refugees-1";
+            saveable.loadSavedRefugees = loader;
+            loader.savedRefugees = new List<Refugee_AI>();
+            loader.toLoadRefugees = new List<Refugee_AI>();
+            loader.loadRefugees = new List<Refugee_AI>();
+            for (int i = 0; i < 4; i++)
+            {
+                loader.savedRefugees.Add(AITests.MakeAI<Refugee_AI>("Rescued R" + i, new Vector3(-10f, 0f, i)));
+                loader.savedRefugees[i].gameObject.SetActive(false);
+                loader.toLoadRefugees.Add(AITests.MakeAI<Refugee_AI>("R" + i, new Vector3(10f, 0f, i)));
+            }
+            EngineLoop.RunFrames(1);
+            var r3 = loader.toLoadRefugees[3];
+            Assert.False(r3.gameObject.activeSelf);
+            loader.loadRefugees.Add(r3);
+            Walk(1f, 2f);
+
+            loader.loadRefugees.Clear();
+            new GameObject("Reset").AddComponent<ResetToCheckpoint>().Activate();
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal(new[] { r3 }, loader.loadRefugees);
+            loader.Activate();
+            Assert.True(r3.gameObject.activeSelf);
+        }
+
         // J7: jam collected and a persistent flag set in a level are written to the persistent save at a checkpoint,
         // and a new session of the game reads them back when its managers come up.
         [Fact]

@@ -10,7 +10,7 @@ public class LoadRefugeeSaveable: Saveable
 	//used to save data
 	public override JSONClass SaveMe()
 	{
-		JSONClass saveObject = new JSONClass();
+		JSONClass saveObject = base.SaveMe();
 
 		try
 		{
@@ -63,8 +63,8 @@ public class LoadRefugeeSaveable: Saveable
 				for(int i = 0; i < refugeeIndicesCount; i++)
 				{
 					int refugeeIndex  = loadedData["savedRefugees_"+i].AsInt;
-					if(loadSavedRefugees.savedRefugees.Count > i)
-						loadSavedRefugees.loadRefugees.Add(loadSavedRefugees.savedRefugees[i]);
+					if(loadSavedRefugees.toLoadRefugees.Count > refugeeIndex)
+						loadSavedRefugees.loadRefugees.Add(loadSavedRefugees.toLoadRefugees[refugeeIndex]);
 				}
 			}
 			else
