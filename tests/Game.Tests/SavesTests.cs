@@ -108,6 +108,31 @@ namespace Game.Tests
             Assert.True(r3.gameObject.activeSelf);
         }
 
+        // J6: a lockable door saved unlocked and open, then locked and closed, loads unlocked and open again.
+        [Fact]
+        public void LockableDoorLoadsOpenAndUnlocked()
+        {
+            EnterLevel();
+            var door = Part<LockableDoor>("Door");
+            door.myAnimator = door.gameObject.AddComponent<Animator>();
+            door.locked = true;
+            var saveable = door.gameObject.AddComponent<LockableDoorSaveable>();
+            saveable.uniqueId = "door-1";
+            saveable.theDoor = door;
+            EngineLoop.RunFrames(1);
+            door.Unlock();
+            door.Open();
+            Walk(1f, 2f);
+
+            door.Close();
+            door.Lock();
+            new GameObject("Reset").AddComponent<ResetToCheckpoint>().Activate();
+            EngineLoop.RunSeconds(3f);
+            Assert.False(door.locked);
+            Assert.True(door.open);
+            Assert.True(door.myAnimator.GetBool("Open"));
+        }
+
         // J7: jam collected and a persistent flag set in a level are written to the persistent save at a checkpoint,
         // and a new session of the game reads them back when its managers come up.
         [Fact]

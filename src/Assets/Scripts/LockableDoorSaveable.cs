@@ -31,9 +31,6 @@ public class LockableDoorSaveable: DoorSaveable
 	 */
 	public override void LoadMe(CMSimpleJSON.JSONNode loadedData)
 	{
-		//run the parent function
-		base.LoadMe(loadedData);
-
 		try
 		{
 			if( ((string)loadedData["uniqueId"])==uniqueId )
@@ -59,5 +56,8 @@ public class LockableDoorSaveable: DoorSaveable
 		{
 			throw(myException);
 		}
+
+		//run the parent function
+		base.LoadMe(loadedData);
 	}
 }
