@@ -196,6 +196,33 @@ namespace Game.Tests
             return tunnel;
         }
 
+        // J19, hiding tables: the way out from under a table is the side nearest the camera's heading; with the camera at 350
+        // degrees that is the side at 0 (10 degrees off), not the one at 270 (80 degrees off).
+        [Fact]
+        public void ScoutLeavesAHidingTableOnTheSideTheCameraFaces()
+        {
+            var scout = LevelScout();
+            var exit = Trigger<MobilitySpot_HidingTableExit>("Table Exit", new Vector3(6f, 1f, 0f));
+            foreach (var side in new[] { 0f, 90f, 180f, 270f })
+            {
+                var stage = Stage(exit, MobilitySpotStageInfo.MobilitySpotStageType.ExitHidingTable);
+                stage.referenceTransform = Child("Side " + side, exit.transform).transform;
+                stage.referenceTransform.rotation = Quaternion.Euler(0f, side, 0f);
+                stage.referenceTransform.position = new Vector3(6f, 0f, 0f) + stage.referenceTransform.forward * 1.5f;
+                exit.stageInfo_Normal.Add(stage);
+            }
+            Camera.main.transform.rotation = Quaternion.Euler(0f, 350f, 0f);
+            scout.transform.position = new Vector3(6f, 0f, 0f);
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/space");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(350f, Camera.main.transform.eulerAngles.y, 1);
+            Assert.Equal(6f, scout.transform.position.x, 1);
+            Assert.Equal(1.5f, scout.transform.position.z, 1);
+            Assert.DoesNotContain("Exception: ", log.ToString());
+        }
+
         // J18/J19 rules: a spot that is not ready for use is passed over, so the key jumps instead; no second jump in the air;
         // a use-on-trigger spot is used as soon as the scout walks into it, with no key.
         [Fact]

@@ -12,14 +12,14 @@ public class MobilitySpot_HidingTableExit : MobilitySpot
             Vector3 myCameraEulerAngles = Vector3.zero;
             MobilitySpotStageInfo msInfo = list[0];
 
-            float currentAngle = Mathf.Abs(msInfo.referenceTransform.eulerAngles.y - Camera.main.transform.eulerAngles.y) % 360;
+            float currentAngle = Mathf.Abs(Mathf.DeltaAngle(msInfo.referenceTransform.eulerAngles.y, Camera.main.transform.eulerAngles.y));
             float comparedAngle = 360;
 
             Debug.Log("Initial angle from: " + msInfo.referenceTransform.eulerAngles.ToString() + " to " + Camera.main.transform.eulerAngles.ToString() + " = " + currentAngle, msInfo.referenceTransform);
 
             for (int i = 1; i < list.Count; i++)
             {
-                comparedAngle = Mathf.Abs(list[i].referenceTransform.eulerAngles.y - Camera.main.transform.eulerAngles.y) % 360;
+                comparedAngle = Mathf.Abs(Mathf.DeltaAngle(list[i].referenceTransform.eulerAngles.y, Camera.main.transform.eulerAngles.y));
                 Debug.Log("Comparing angle: " + currentAngle, msInfo.referenceTransform);
                 Debug.Log("To angle from " + list[i].referenceTransform.eulerAngles.ToString() + " to " + Camera.main.transform.eulerAngles.ToString() + " = " + comparedAngle, list[i].referenceTransform);
                 if (comparedAngle < currentAngle)
