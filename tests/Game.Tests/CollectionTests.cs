@@ -280,6 +280,23 @@ namespace Game.Tests
             Assert.InRange(PlayerPrefs.GetFloat("BestTime_" + Scenes.Level, -1f), 1.9f, 2.2f);
         }
 
+        // J40: an UpdateGear activatable giving Sophia the silver hat shows it on her as she plays; Liam's hat rank stays bronze.
+        [Fact]
+        public void SophiasSilverHatShowsOnHer()
+        {
+            var scout = LevelScout(PlayerManager.Character.Sophia);
+            var gear = new GameObject("Hat Reward").AddComponent<UpdateGear>();
+            gear.gearToSet = new List<RankChange> { new RankChange(PlayerManager.Character.Sophia, RankChange.Gear.Hat, RankManager.PlayerRank.Silver) };
+            EngineLoop.RunFrames(1);
+            Assert.False(scout.mySilverHat.activeSelf);
+
+            gear.Activate();
+            Assert.Equal(RankManager.PlayerRank.Silver, Singleton<RankManager>.instance.sophiaHatRank);
+            Assert.Equal(RankManager.PlayerRank.Bronze, Singleton<RankManager>.instance.liamHatRank);
+            Assert.True(scout.mySilverHat.activeSelf);
+            Assert.False(scout.myGoldHat.activeSelf);
+        }
+
         // J41: the notebook shows the level's map; passing the old mill reveals its area, which survives the notebook's save and
         // load; a geocache of the level is counted when its pickup is activated.
         [Fact]

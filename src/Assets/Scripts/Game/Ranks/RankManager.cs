@@ -375,7 +375,7 @@ public class RankManager : Singleton<RankManager>
         if(debug)
         Debug.Log("Setting Hat");
 
-        PlayerRank hatRank = liamHatRank;
+        PlayerRank hatRank = GetCurrentPlayerHatRank();
         PlayerMovement_Base movement = PlayerManager.instance.playerMovement;
         if (movement != null)
         {
