@@ -652,6 +652,9 @@ public static class Scenes
         entryUI.title = entry.GetComponentInChildren<Text>(true);
         entryUI.mySelectable = entry;
         lore.textDisplay = entry.gameObject;
+        // The document viewer over the list, whose Back closes it.
+        lore.documentImageHolder = Child("Document Viewer", lore.transform, false);
+        MenuButton("Document Back", lore.documentImageHolder.transform, "Back").onClick.AddListener(lore.HideDocument);
         Wired(lore);
 
         // The scents page: a row of up to four entries for each scent, a known one with its name and icon; its button opens the

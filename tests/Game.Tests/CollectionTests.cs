@@ -311,7 +311,8 @@ namespace Game.Tests
             Assert.Equal(1, progression.numGeocachesCollectedInLevel);
         }
 
-        // J36, the document UI: the notebook's lore list shows the collected lore, an entry opens its page, and it closes.
+        // J36, the document UI: the notebook's lore list shows the collected lore, an entry opens its page, the viewer's Back
+        // closes it, and then the notebook key closes the notebook.
         [Fact]
         public void LoreListShowsCollectedPagesAndOpensOne()
         {
@@ -327,12 +328,14 @@ namespace Game.Tests
             var entry = Assert.Single(lore.entryHolder.GetComponentsInChildren<DocumentEntryUI>(true));
             Assert.Equal("The Old Mill", entry.title.text);
 
-            entry.GetComponent<Button>().onClick.Invoke();
+            Assert.True(UIScreen.Click("The Old Mill"));
             Assert.True(lore.documentImageHolder.activeSelf);
             Assert.True(Singleton<NotebookManager>.instance.documentShowing);
-            lore.HideDocument();
+            Assert.True(UIScreen.Click("Back"));
             Assert.False(lore.documentImageHolder.activeSelf);
             Assert.False(Singleton<NotebookManager>.instance.documentShowing);
+            Press("ToggleNotebook");
+            Assert.Equal(0f, Singleton<NotebookManager>.instance.mainCanvasGroup.alpha);
         }
 
         // J38, patrols: each Patrol placed in the level registers with its PatrolManager as it is enabled; a patrolling guard takes
