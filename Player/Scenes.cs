@@ -258,6 +258,10 @@ public static class Scenes
         scents.scentColors = new List<Color>();
         foreach (int type in System.Enum.GetValues(typeof(ScentManager.ScentObjectType)))
             while (scents.scentColors.Count <= type) scents.scentColors.Add(Color.white);
+        // And a blank icon for each, indexed the same way, which the scent emitters put on their particles.
+        scents.scentIconSprites = new List<Sprite>();
+        while (scents.scentIconSprites.Count < scents.scentColors.Count)
+            scents.scentIconSprites.Add(new Sprite { name = "Scent Icon " + (ScentManager.ScentObjectType)scents.scentIconSprites.Count });
 
         var targets = root.GetComponentInChildren<AITargetManager>(true);
         targets.aiTargetPrefab = Add<AITarget>("AITarget", Prefabs(targets.transform)).gameObject;

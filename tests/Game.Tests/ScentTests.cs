@@ -102,6 +102,25 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J24 (icons): a player scent emitter placed in the level starts on its scent's icon; while it listens, learning every scent
+        // (LearnAllScents) learns all 68, the emitter's own among them.
+        [Fact]
+        public void ScentEmitterStartsAndEveryScentIsLearned()
+        {
+            LevelScout();
+            var emitter = new GameObject("Mole Scent").AddComponent<PlayerScentEmitterTrigger>();
+            emitter.myScentType = ScentManager.ScentObjectType.Mole;
+            emitter.myParticleSystem = emitter.gameObject.AddComponent<ParticleSystem>();
+            emitter.GetComponent<ParticleSystemRenderer>().sharedMaterial = new Material(Shader.Find("Particles/Standard Unlit"));
+            var learnAll = new GameObject("Learn All Scents").AddComponent<LearnAllScents>();
+            EngineLoop.RunFrames(2);
+            learnAll.Activate();
+            EngineLoop.RunFrames(70);
+            Assert.Contains("Scents Learned: 68", log.ToString());
+            Assert.All((ScentManager.ScentObjectType[])Enum.GetValues(typeof(ScentManager.ScentObjectType)), t => Assert.True(ScentManager.instance.ScentKnown(t), t.ToString()));
+            AssertNoExceptions();
+        }
+
         // J26: a rat that walks into a stinking area turns to a spot outside it; the stink ends after its duration.
         [Fact]
         public void RatEnteringAStinkAreaIsSentAway()
