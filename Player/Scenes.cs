@@ -598,6 +598,10 @@ public static class Scenes
         }
         objectives.objectiveIconPrefab = Icon("Objective Icon");
         objectives.optionalObjectiveIconPrefab = Icon("Optional Objective Icon");
+        // The wayglass's mark: an icon on the objectives' canvas over the spot a wayglass target marks, out of sight until one does.
+        var mark = objectives.wayglassObjectiveData.icon = Add<Image>("Wayglass Objective Icon", objectives.parentCanvas.transform).gameObject.AddComponent<ScreenAlignment>();
+        mark.distanceScaler = new AnimationCurve(); // no keys: the icon keeps its size at any distance
+        mark.gameObject.SetActive(false);
     }
 
     // The notebook: a canvas group holding a tab (the toggle the manager selects) and a page per NotebookPanel, each page

@@ -184,6 +184,26 @@ namespace Game.Tests
             Assert.Equal(1, objectives.numMainObjectivesCompletedInLevel);
         }
 
+        // J38 (J22): a wayglass target that marks its spot when it is observed puts the objective manager's wayglass icon over it,
+        // on the screen, for its time; then the icon goes.
+        [Fact]
+        public void ObservedWayglassTargetShowsItsIconForItsTime()
+        {
+            LevelScout();
+            var target = new GameObject("Far Tower").AddComponent<WayglassTarget>();
+            target.transform.position = new Vector3(0f, 3f, 30f);
+            target.markLocationOnInteractTime = 2f;
+            EngineLoop.RunFrames(2);
+            target.WayglassInteract();
+            EngineLoop.RunFrames(2);
+            var icon = Singleton<ObjectiveManager>.instance.wayglassObjectiveData.icon;
+            Assert.True(icon.gameObject.activeInHierarchy);
+            Assert.Equal(target.transform, icon.myTargetTransform);
+            Assert.Equal(Camera.main.WorldToScreenPoint(target.transform.position), icon.transform.position);
+            EngineLoop.RunSeconds(2f);
+            Assert.False(icon.gameObject.activeSelf);
+        }
+
         static ActivatableAchievement Unlocks(Achievement.Type type)
         {
             var a = new GameObject(type + " Achievement").AddComponent<ActivatableAchievement>();
