@@ -890,6 +890,14 @@ public static class Scenes
         cheese.transform.position = new Vector3(-4f, 0.3f, -4f);
         cheese.gameObject.AddComponent<ScentEmitter>().myScentType = ScentManager.ScentObjectType.Cheese;
 
+        // A patch of tall grass off the path, to the right of the start: a scout in it hides from the AIs.
+        var grass = Add<BoxCollider>("Tall Grass");
+        grass.isTrigger = true;
+        grass.tag = "HidingArea";
+        grass.size = new Vector3(2f, 1f, 2f);
+        grass.transform.position = new Vector3(4f, 0.5f, 0f);
+        grass.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+
         // Both scouts, each as the playable character and as the refugee who follows when the other one is chosen.
         var selector = Add<CharacterSelector>("Character Selector");
         selector.sophiaPlayer = Player("Sophia", PlayerManager.Character.Sophia, new Vector3(0f, 0.05f, 0f));
@@ -1101,6 +1109,9 @@ public static class Scenes
         scent.middleNote = Add<ScentPoolCaller>("Middle Note", scent.transform);
         scent.highNote = Add<ScentPoolCaller>("High Note", scent.transform);
         scent.freshnessNote = Add<ScentPoolCaller>("Freshness Note", scent.transform);
+        // The particles that give the scout away to the AIs' noses, on their smell layer; hiding stops them.
+        scent.myAIDetectPS = Add<ParticleSystem>("AI Detection", scent.transform);
+        scent.myAIDetectPS.gameObject.layer = LayerMask.NameToLayer("Smell_AI_Emit");
         movement.myScentObject = scent;
 
         var lantern = player.AddComponent<ToggleLantern>();
@@ -1135,6 +1146,7 @@ public static class Scenes
         target.myType = AITargetManager.AITargetType.Player;
         target.myCollider = player.GetComponent<Collider>();
         target.raycastTarget = head.gameObject;
+        target.hideScript = player.AddComponent<HidingArea>();
         var waypoint = player.AddComponent<PlaceRefugeeAITarget>();
         waypoint.keyName = "PlaceRefugeeWaypoint";
         waypoint.activationType = PlayerAbility.AbilityActivationType.OnPressAndRelease;

@@ -486,6 +486,35 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J27 (J19): the scout walking into the level's tall grass hides: her detection particles stop, and a rat 5 m away facing her,
+        // which sees a hiding target only within 1 m, does not see her; walking out of it, she is seen.
+        [Fact]
+        public void ScoutHidingInTheTallGrassIsNotSeen()
+        {
+            var scout = LevelScout();
+            InputFeed.SetValue("MoveHorizontal", 1f);
+            EngineLoop.RunSeconds(2.2f);
+            InputFeed.SetValue("MoveHorizontal", 0f);
+            EngineLoop.RunFrames(2);
+            Assert.Contains("Hiding", log.ToString());
+            Assert.False(scout.myScentObject.myAIDetectPS.emission.enabled);
+            var at = scout.transform.position;
+            var rat = Rat(new Vector3(at.x, 0f, at.z + 5f), 180f);
+            rat.hiddenVisualRange = 1f;
+            rat.hiddenVisibleLayers = rat.visibleLayers;
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(0f, rat.GetPlayerAwareness());
+
+            InputFeed.SetValue("MoveHorizontal", -1f);
+            EngineLoop.RunSeconds(2f);
+            InputFeed.SetValue("MoveHorizontal", 0f);
+            EngineLoop.RunFrames(2);
+            Assert.Contains("Not Hiding", log.ToString());
+            Assert.True(scout.myScentObject.myAIDetectPS.emission.enabled);
+            Assert.True(rat.GetPlayerAwareness() > 0f);
+            AssertNoExceptions();
+        }
+
         // J27, smell: a rat that patrols where the scout walked (out of sight and earshot of the scout by then) takes the
         // scout's scent prints and follows the trail.
         [Fact]
