@@ -1083,6 +1083,10 @@ public static class Scenes
         smell.smellRange.radius = 10f;
         smell.smellRange.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
         smell.smellRange.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        // The scent prints within the range, which active smell shows as particles.
+        var printVisualizer = smell.mySmellPrintVisualizer = smell.smellRange.gameObject.AddComponent<SmellPrintVisualizer>();
+        printVisualizer.myParticleSystem = Add<ParticleSystem>("Smell Print Particles", smell.smellRange.transform);
+        smell.smellRange.gameObject.AddComponent<SmellRange>().myMarkerVis = printVisualizer;
         smell.scentIndicatorPrefab = Add<ScentIndicator>("Scent Indicator", prefabs);
         smell.scentIndicatorPrefab.indicatorBar = Child("Indicator Bar", smell.scentIndicatorPrefab.transform, false);
         smell.scentIndicatorIconPrefab = Add<Image>("Scent Indicator Icon", prefabs);

@@ -196,5 +196,30 @@ namespace Game.Tests
             Assert.Empty(FootStepManager.instance.GetCurrentScentPrints());
             AssertNoExceptions();
         }
+
+        // J24/J25 (smell prints): the scout's smell range takes the scent prints she leaves near her into its visualizer; while
+        // ActiveScent is held it shows them as particles, and letting go stops that.
+        [Fact]
+        public void ActiveScentShowsTheScentPrintsNearTheScout()
+        {
+            var scout = LevelScout();
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            var visualizer = scout.GetComponent<Smell>().mySmellPrintVisualizer;
+            var prints = FootStepManager.instance.GetCurrentScentPrints();
+            Assert.NotEmpty(prints);
+            Assert.All(prints, p => Assert.Contains(p, visualizer.scentPrints));
+            Assert.Equal(0, visualizer.myParticleSystem.particleCount);
+
+            InputFeed.Press("ActiveScent");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(visualizer.activeMode);
+            Assert.True(visualizer.myParticleSystem.particleCount >= prints.Count, "particles " + visualizer.myParticleSystem.particleCount);
+            InputFeed.Release("ActiveScent");
+            EngineLoop.RunSeconds(1f);
+            Assert.False(visualizer.activeMode);
+            AssertNoExceptions();
+        }
     }
 }
