@@ -258,6 +258,10 @@ public static class Scenes
         scents.scentColors = new List<Color>();
         foreach (int type in System.Enum.GetValues(typeof(ScentManager.ScentObjectType)))
             while (scents.scentColors.Count <= type) scents.scentColors.Add(Color.white);
+        // And a blank icon for each, indexed the same way, which the scent emitters put on their particles.
+        scents.scentIconSprites = new List<Sprite>();
+        while (scents.scentIconSprites.Count < scents.scentColors.Count)
+            scents.scentIconSprites.Add(new Sprite { name = "Scent Icon " + (ScentManager.ScentObjectType)scents.scentIconSprites.Count });
 
         var targets = root.GetComponentInChildren<AITargetManager>(true);
         targets.aiTargetPrefab = Add<AITarget>("AITarget", Prefabs(targets.transform)).gameObject;
@@ -594,6 +598,10 @@ public static class Scenes
         }
         objectives.objectiveIconPrefab = Icon("Objective Icon");
         objectives.optionalObjectiveIconPrefab = Icon("Optional Objective Icon");
+        // The wayglass's mark: an icon on the objectives' canvas over the spot a wayglass target marks, out of sight until one does.
+        var mark = objectives.wayglassObjectiveData.icon = Add<Image>("Wayglass Objective Icon", objectives.parentCanvas.transform).gameObject.AddComponent<ScreenAlignment>();
+        mark.distanceScaler = new AnimationCurve(); // no keys: the icon keeps its size at any distance
+        mark.gameObject.SetActive(false);
     }
 
     // The notebook: a canvas group holding a tab (the toggle the manager selects) and a page per NotebookPanel, each page
@@ -652,6 +660,9 @@ public static class Scenes
         entryUI.title = entry.GetComponentInChildren<Text>(true);
         entryUI.mySelectable = entry;
         lore.textDisplay = entry.gameObject;
+        // The document viewer over the list, whose Back closes it.
+        lore.documentImageHolder = Child("Document Viewer", lore.transform, false);
+        MenuButton("Document Back", lore.documentImageHolder.transform, "Back").onClick.AddListener(lore.HideDocument);
         Wired(lore);
 
         // The scents page: a row of up to four entries for each scent, a known one with its name and icon; its button opens the
@@ -879,6 +890,14 @@ public static class Scenes
         cheese.transform.position = new Vector3(-4f, 0.3f, -4f);
         cheese.gameObject.AddComponent<ScentEmitter>().myScentType = ScentManager.ScentObjectType.Cheese;
 
+        // A patch of tall grass off the path, to the right of the start: a scout in it hides from the AIs.
+        var grass = Add<BoxCollider>("Tall Grass");
+        grass.isTrigger = true;
+        grass.tag = "HidingArea";
+        grass.size = new Vector3(2f, 1f, 2f);
+        grass.transform.position = new Vector3(4f, 0.5f, 0f);
+        grass.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+
         // Both scouts, each as the playable character and as the refugee who follows when the other one is chosen.
         var selector = Add<CharacterSelector>("Character Selector");
         selector.sophiaPlayer = Player("Sophia", PlayerManager.Character.Sophia, new Vector3(0f, 0.05f, 0f));
@@ -1064,6 +1083,10 @@ public static class Scenes
         smell.smellRange.radius = 10f;
         smell.smellRange.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
         smell.smellRange.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        // The scent prints within the range, which active smell shows as particles.
+        var printVisualizer = smell.mySmellPrintVisualizer = smell.smellRange.gameObject.AddComponent<SmellPrintVisualizer>();
+        printVisualizer.myParticleSystem = Add<ParticleSystem>("Smell Print Particles", smell.smellRange.transform);
+        smell.smellRange.gameObject.AddComponent<SmellRange>().myMarkerVis = printVisualizer;
         smell.scentIndicatorPrefab = Add<ScentIndicator>("Scent Indicator", prefabs);
         smell.scentIndicatorPrefab.indicatorBar = Child("Indicator Bar", smell.scentIndicatorPrefab.transform, false);
         smell.scentIndicatorIconPrefab = Add<Image>("Scent Indicator Icon", prefabs);
@@ -1090,6 +1113,9 @@ public static class Scenes
         scent.middleNote = Add<ScentPoolCaller>("Middle Note", scent.transform);
         scent.highNote = Add<ScentPoolCaller>("High Note", scent.transform);
         scent.freshnessNote = Add<ScentPoolCaller>("Freshness Note", scent.transform);
+        // The particles that give the scout away to the AIs' noses, on their smell layer; hiding stops them.
+        scent.myAIDetectPS = Add<ParticleSystem>("AI Detection", scent.transform);
+        scent.myAIDetectPS.gameObject.layer = LayerMask.NameToLayer("Smell_AI_Emit");
         movement.myScentObject = scent;
 
         var lantern = player.AddComponent<ToggleLantern>();
@@ -1124,6 +1150,7 @@ public static class Scenes
         target.myType = AITargetManager.AITargetType.Player;
         target.myCollider = player.GetComponent<Collider>();
         target.raycastTarget = head.gameObject;
+        target.hideScript = player.AddComponent<HidingArea>();
         var waypoint = player.AddComponent<PlaceRefugeeAITarget>();
         waypoint.keyName = "PlaceRefugeeWaypoint";
         waypoint.activationType = PlayerAbility.AbilityActivationType.OnPressAndRelease;

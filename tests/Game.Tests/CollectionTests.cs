@@ -184,6 +184,26 @@ namespace Game.Tests
             Assert.Equal(1, objectives.numMainObjectivesCompletedInLevel);
         }
 
+        // J38 (J22): a wayglass target that marks its spot when it is observed puts the objective manager's wayglass icon over it,
+        // on the screen, for its time; then the icon goes.
+        [Fact]
+        public void ObservedWayglassTargetShowsItsIconForItsTime()
+        {
+            LevelScout();
+            var target = new GameObject("Far Tower").AddComponent<WayglassTarget>();
+            target.transform.position = new Vector3(0f, 3f, 30f);
+            target.markLocationOnInteractTime = 2f;
+            EngineLoop.RunFrames(2);
+            target.WayglassInteract();
+            EngineLoop.RunFrames(2);
+            var icon = Singleton<ObjectiveManager>.instance.wayglassObjectiveData.icon;
+            Assert.True(icon.gameObject.activeInHierarchy);
+            Assert.Equal(target.transform, icon.myTargetTransform);
+            Assert.Equal(Camera.main.WorldToScreenPoint(target.transform.position), icon.transform.position);
+            EngineLoop.RunSeconds(2f);
+            Assert.False(icon.gameObject.activeSelf);
+        }
+
         static ActivatableAchievement Unlocks(Achievement.Type type)
         {
             var a = new GameObject(type + " Achievement").AddComponent<ActivatableAchievement>();
@@ -328,7 +348,8 @@ namespace Game.Tests
             Assert.Equal(1, progression.numGeocachesCollectedInLevel);
         }
 
-        // J36, the document UI: the notebook's lore list shows the collected lore, an entry opens its page, and it closes.
+        // J36, the document UI: the notebook's lore list shows the collected lore, an entry opens its page, the viewer's Back
+        // closes it, and then the notebook key closes the notebook.
         [Fact]
         public void LoreListShowsCollectedPagesAndOpensOne()
         {
@@ -344,12 +365,14 @@ namespace Game.Tests
             var entry = Assert.Single(lore.entryHolder.GetComponentsInChildren<DocumentEntryUI>(true));
             Assert.Equal("The Old Mill", entry.title.text);
 
-            entry.GetComponent<Button>().onClick.Invoke();
+            Assert.True(UIScreen.Click("The Old Mill"));
             Assert.True(lore.documentImageHolder.activeSelf);
             Assert.True(Singleton<NotebookManager>.instance.documentShowing);
-            lore.HideDocument();
+            Assert.True(UIScreen.Click("Back"));
             Assert.False(lore.documentImageHolder.activeSelf);
             Assert.False(Singleton<NotebookManager>.instance.documentShowing);
+            Press("ToggleNotebook");
+            Assert.Equal(0f, Singleton<NotebookManager>.instance.mainCanvasGroup.alpha);
         }
 
         // J38, patrols: each Patrol placed in the level registers with its PatrolManager as it is enabled; a patrolling guard takes

@@ -102,6 +102,25 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J24 (icons): a player scent emitter placed in the level starts on its scent's icon; while it listens, learning every scent
+        // (LearnAllScents) learns all 68, the emitter's own among them.
+        [Fact]
+        public void ScentEmitterStartsAndEveryScentIsLearned()
+        {
+            LevelScout();
+            var emitter = new GameObject("Mole Scent").AddComponent<PlayerScentEmitterTrigger>();
+            emitter.myScentType = ScentManager.ScentObjectType.Mole;
+            emitter.myParticleSystem = emitter.gameObject.AddComponent<ParticleSystem>();
+            emitter.GetComponent<ParticleSystemRenderer>().sharedMaterial = new Material(Shader.Find("Particles/Standard Unlit"));
+            var learnAll = new GameObject("Learn All Scents").AddComponent<LearnAllScents>();
+            EngineLoop.RunFrames(2);
+            learnAll.Activate();
+            EngineLoop.RunFrames(70);
+            Assert.Contains("Scents Learned: 68", log.ToString());
+            Assert.All((ScentManager.ScentObjectType[])Enum.GetValues(typeof(ScentManager.ScentObjectType)), t => Assert.True(ScentManager.instance.ScentKnown(t), t.ToString()));
+            AssertNoExceptions();
+        }
+
         // J26: a rat that walks into a stinking area turns to a spot outside it; the stink ends after its duration.
         [Fact]
         public void RatEnteringAStinkAreaIsSentAway()
@@ -175,6 +194,31 @@ namespace Game.Tests
             Assert.All(prints, p => Assert.Equal("Smellprints", LayerMask.LayerToName(p.gameObject.layer)));
             EngineLoop.RunSeconds(10.5f);
             Assert.Empty(FootStepManager.instance.GetCurrentScentPrints());
+            AssertNoExceptions();
+        }
+
+        // J24/J25 (smell prints): the scout's smell range takes the scent prints she leaves near her into its visualizer; while
+        // ActiveScent is held it shows them as particles, and letting go stops that.
+        [Fact]
+        public void ActiveScentShowsTheScentPrintsNearTheScout()
+        {
+            var scout = LevelScout();
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            var visualizer = scout.GetComponent<Smell>().mySmellPrintVisualizer;
+            var prints = FootStepManager.instance.GetCurrentScentPrints();
+            Assert.NotEmpty(prints);
+            Assert.All(prints, p => Assert.Contains(p, visualizer.scentPrints));
+            Assert.Equal(0, visualizer.myParticleSystem.particleCount);
+
+            InputFeed.Press("ActiveScent");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(visualizer.activeMode);
+            Assert.True(visualizer.myParticleSystem.particleCount >= prints.Count, "particles " + visualizer.myParticleSystem.particleCount);
+            InputFeed.Release("ActiveScent");
+            EngineLoop.RunSeconds(1f);
+            Assert.False(visualizer.activeMode);
             AssertNoExceptions();
         }
     }
