@@ -660,8 +660,9 @@ public static class Scenes
         entryUI.title = entry.GetComponentInChildren<Text>(true);
         entryUI.mySelectable = entry;
         lore.textDisplay = entry.gameObject;
-        // The document viewer over the list, whose Back closes it.
+        // The document viewer over the list, with the document's image, whose Back closes it.
         lore.documentImageHolder = Child("Document Viewer", lore.transform, false);
+        lore.documentImage = Add<Image>("Document Image", lore.documentImageHolder.transform);
         MenuButton("Document Back", lore.documentImageHolder.transform, "Back").onClick.AddListener(lore.HideDocument);
         Wired(lore);
 

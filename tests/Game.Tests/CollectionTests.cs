@@ -366,7 +366,7 @@ namespace Game.Tests
             Assert.Equal("The Old Mill", entry.title.text);
 
             Assert.True(UIScreen.Click("The Old Mill"));
-            Assert.True(lore.documentImageHolder.activeSelf);
+            Assert.True(lore.documentImage.gameObject.activeInHierarchy);
             Assert.True(Singleton<NotebookManager>.instance.documentShowing);
             Assert.True(UIScreen.Click("Back"));
             Assert.False(lore.documentImageHolder.activeSelf);
