@@ -75,6 +75,22 @@ namespace Game.Tests
             Assert.False(Singleton<SaveManager>.instance.HasCheckpointData());
         }
 
+        // J6 (J27, J31): past the checkpoint, the following scout comes up close behind the standing scout; a reload (as a rat's
+        // capture or a death does) puts her back where it saved her, against the follower's body, and she stands there on the ground.
+        [Fact]
+        public void ReloadedScoutStandsOnTheGroundBesideTheFollower()
+        {
+            var scout = LevelScout();
+            EngineLoop.RunSeconds(1f);
+            InputFeed.SetValue("MoveVertical", 1f);
+            EngineLoop.RunFrames(75);
+            InputFeed.SetValue("MoveVertical", 0f);
+            EngineLoop.RunSeconds(4f);
+            Singleton<SaveManager>.instance.LoadLastCheckpoint();
+            EngineLoop.RunSeconds(3f);
+            Assert.InRange(Vector3.Distance(scout.transform.position, new Vector3(0f, 0f, 2.38f)), 0f, 0.01f);
+        }
+
         // J7: jam collected and a persistent flag set in a level are written to the persistent save at a checkpoint,
         // and a new session of the game reads them back when its managers come up.
         [Fact]

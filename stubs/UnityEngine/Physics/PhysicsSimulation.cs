@@ -102,7 +102,8 @@ namespace UnityEngine
             foreach (var m in messages) Deliver(m);
         }
 
-        // A falling body that has just sunk into static ground is lifted back onto it and stops falling.
+        // A falling body that has just sunk into static ground is lifted back onto it and stops falling. What it still overlaps
+        // lifted stands beside it, not under it (Unity's solver pushes it out sideways): it stops on the ground all the same.
         static void StopOnGround(Rigidbody rb, float drop, List<Collider> own, List<Entry> obstacles)
         {
             if (own.Count == 0 || !Blocked(own, obstacles)) return;
@@ -110,7 +111,12 @@ namespace UnityEngine
             var sunk = t.position;
             float lo = 0f, hi = drop + StepHeight;
             t.position = sunk + Vector3.up * hi;
-            if (Blocked(own, obstacles)) { t.position = sunk; return; }
+            if (Blocked(own, obstacles))
+            {
+                obstacles = obstacles.FindAll(o => !Blocked(own, new List<Entry> { o }));
+                t.position = sunk;
+                if (!Blocked(own, obstacles)) return;
+            }
             for (int i = 0; i < 16; i++)
             {
                 float mid = (lo + hi) * 0.5f;
