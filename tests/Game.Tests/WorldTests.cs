@@ -264,6 +264,38 @@ namespace Game.Tests
             Assert.True(gate.activeSelf);
         }
 
+        // J44: the level's scout presses Interact at a pushable rock: the push sends it sliding on the ground until friction stops
+        // it a little way on; asleep there, it is frozen again.
+        [Fact]
+        public void PushedRockSlidesToAStopAndIsFrozenAgain()
+        {
+            LevelScout();
+            var rock = Build<PushRigidbody>("Rock", r =>
+            {
+                r.myRigidbody = r.gameObject.AddComponent<Rigidbody>();
+                r.myRigidbody.constraints = RigidbodyConstraints.FreezeAll;
+                r.myRigidbody.useGravity = false;
+                r.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+                var reach = r.gameObject.AddComponent<BoxCollider>();
+                reach.isTrigger = true;
+                reach.size = new Vector3(2f, 1f, 2f);
+                r.pushForceMagnitude = 3f;
+                r.pushDelay = 0.3f;
+                r.timeToDisablePhysics = 1f;
+                r.transform.position = new Vector3(0f, 0.25f, 1.1f);
+            });
+            EngineLoop.RunFrames(3);
+            InputFeed.Press("Interact");
+            EngineLoop.RunFrames(1);
+            InputFeed.Release("Interact");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(rock.transform.position.z > 1.5f, "z " + rock.transform.position.z);
+            EngineLoop.RunSeconds(3f);
+            Assert.InRange(rock.transform.position.z, 1.5f, 4f);
+            Assert.Equal(RigidbodyConstraints.FreezeAll, rock.myRigidbody.constraints);
+            Assert.False(rock.myRigidbody.useGravity);
+        }
+
         // J45: a fog activatable blends the scene fog to its settings over time.
         [Fact]
         public void FogBlendsToActivatedSettings()

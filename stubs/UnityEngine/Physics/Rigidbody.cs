@@ -26,6 +26,8 @@ namespace UnityEngine
     {
         const float SleepEnergy = 0.005f;
         const int StepsToSleep = 20;
+        // Unity's default friction, for a body on the ground.
+        const float Friction = 0.6f;
 
         Vector3 m_Velocity, m_AngularVelocity;
         Vector3 m_LinearAccel, m_LinearDelta, m_AngularAccel, m_AngularDelta;
@@ -141,11 +143,14 @@ namespace UnityEngine
             if (++m_StillSteps >= StepsToSleep) Sleep();
         }
 
+        // The ground takes its fall, and by friction at most that share of it from its sideways speed.
         internal void StopFalling()
         {
             if (m_Velocity.y >= 0f) return;
             m_StepImpulse += Vector3.up * (-m_Velocity.y * m_Mass);
-            m_Velocity.y = 0f;
+            var side = new Vector3(m_Velocity.x, 0f, m_Velocity.z);
+            float slow = -m_Velocity.y * Friction;
+            m_Velocity = side.magnitude > slow ? side - side.normalized * slow : Vector3.zero;
         }
     }
 }
