@@ -346,6 +346,37 @@ namespace Game.Tests
             Assert.True(door.locked);
         }
 
+        // J45: the level's scout picks up a barrel with Interact and carries it; a second press puts it down: let go, it falls to
+        // the ground under it.
+        [Fact]
+        public void ReleasedBarrelFallsToTheGround()
+        {
+            var scout = LevelScout();
+            var barrel = Build<PickUpRigidbody>("Barrel", b =>
+            {
+                b.myRigidbody = b.gameObject.AddComponent<Rigidbody>();
+                b.myRigidbody.constraints = RigidbodyConstraints.FreezeAll;
+                b.myRigidbody.useGravity = false;
+                b.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+                b.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+                b.heldPosition = new Vector3(0f, 0.5f, 0.3f);
+                b.minGroundAngleForPhysics = 30f;
+                b.timeToDisablePhysics = 1f;
+                b.castingMask = 1;
+                b.transform.position = new Vector3(0f, 0.15f, 0.6f);
+            });
+            EngineLoop.RunFrames(3);
+            void Tap() { InputFeed.Press("Interact"); EngineLoop.RunFrames(1); InputFeed.Release("Interact"); }
+
+            Tap();
+            Assert.Same(scout.transform, barrel.transform.parent);
+            EngineLoop.RunSeconds(1f);
+            Tap();
+            Assert.Null(barrel.transform.parent);
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(0.15f, barrel.transform.position.y, 2);
+        }
+
         // J46: renderers hide when the main camera comes close and while force-hidden, and show again when it leaves.
         [Fact]
         public void RendererTogglesByCameraDistance()

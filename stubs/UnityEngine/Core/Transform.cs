@@ -14,20 +14,20 @@ namespace UnityEngine
         Quaternion m_LocalRotation = Quaternion.identity;
         Vector3 m_LocalScale = Vector3.one;
 
-        public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
+        public Vector3 localPosition { get { return m_LocalPosition; } set { if (m_LocalPosition != value) Moved(); m_LocalPosition = value; } }
+        public Quaternion localRotation { get { return m_LocalRotation; } set { if (m_LocalRotation != value) Moved(); m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
             get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
-            set { m_LocalPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
+            set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
         }
         public Quaternion rotation
         {
             get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
-            set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+            set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
@@ -58,6 +58,7 @@ namespace UnityEngine
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
             if (m_Parent != null) m_Parent.m_Children.Remove(this);
             m_Parent = p;
+            Moved();
             if (p != null) p.m_Children.Add(this);
             else gameObject.MoveToScene(gameObject.m_Scene.IsValid() ? gameObject.m_Scene : SceneManagement.SceneManager.CreationScene);
             if (worldPositionStays)
@@ -68,6 +69,13 @@ namespace UnityEngine
             }
             if (p != null) gameObject.m_Scene = p.gameObject.scene;
             gameObject.RefreshActive(true);
+        }
+
+        // As in Unity, a sleeping rigidbody on this object wakes when it is moved or changes parent.
+        void Moved()
+        {
+            if (m_GameObject == null) return;
+            foreach (var c in m_GameObject.m_Components) if (c is Rigidbody rb && rb.IsSleeping()) rb.WakeUp();
         }
 
         public Transform Find(string n)
@@ -109,13 +117,13 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
             var q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
+            if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
             else rotation = q * rotation;
         }
         public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
+            if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
         }
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }

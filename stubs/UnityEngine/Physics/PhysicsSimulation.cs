@@ -123,6 +123,8 @@ namespace UnityEngine
                 t.position = sunk + Vector3.up * mid;
                 if (Blocked(own, obstacles)) lo = mid; else hi = mid;
             }
+            // One that stood on the ground before the step (its height is within the last bracket) stays at that height.
+            if (lo <= drop && drop <= hi) hi = drop;
             t.position = sunk + Vector3.up * hi;
             rb.StopFalling();
         }

@@ -31,7 +31,8 @@ namespace UnityEngine
 
         Vector3 m_Velocity, m_AngularVelocity;
         Vector3 m_LinearAccel, m_LinearDelta, m_AngularAccel, m_AngularDelta;
-        bool m_IsKinematic, m_Sleeping;
+        bool m_IsKinematic, m_Sleeping, m_UseGravity = true;
+        RigidbodyConstraints m_Constraints;
         int m_StillSteps;
         float m_Mass = 1f;
         internal Vector3 m_StepImpulse;
@@ -39,12 +40,12 @@ namespace UnityEngine
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; if (value != Vector3.zero) WakeUp(); } }
         public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; if (value != Vector3.zero) WakeUp(); } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; if (!value) WakeUp(); } }
-        public bool useGravity { get; set; } = true;
+        public bool useGravity { get { return m_UseGravity; } set { if (m_UseGravity != value) WakeUp(); m_UseGravity = value; } }
         public float mass { get { return m_Mass; } set { m_Mass = Math.Max(value, 1e-7f); } }
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
         public float maxAngularVelocity { get; set; } = 7f;
-        public RigidbodyConstraints constraints { get; set; }
+        public RigidbodyConstraints constraints { get { return m_Constraints; } set { if (m_Constraints != value) WakeUp(); m_Constraints = value; } }
         public RigidbodyInterpolation interpolation { get; set; }
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; WakeUp(); } }
