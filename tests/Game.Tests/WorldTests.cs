@@ -318,6 +318,38 @@ namespace Game.Tests
             Assert.InRange(Vector3.Distance(sophia.transform.position, jar.transform.position), 0f, 1.5f);
         }
 
+        // J44: the level's scout presses Interact at a pushable rock: the push sends it sliding on the ground until friction stops
+        // it a little way on; asleep there, it is frozen again.
+        [Fact]
+        public void PushedRockSlidesToAStopAndIsFrozenAgain()
+        {
+            LevelScout();
+            var rock = Build<PushRigidbody>("Rock", r =>
+            {
+                r.myRigidbody = r.gameObject.AddComponent<Rigidbody>();
+                r.myRigidbody.constraints = RigidbodyConstraints.FreezeAll;
+                r.myRigidbody.useGravity = false;
+                r.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+                var reach = r.gameObject.AddComponent<BoxCollider>();
+                reach.isTrigger = true;
+                reach.size = new Vector3(2f, 1f, 2f);
+                r.pushForceMagnitude = 3f;
+                r.pushDelay = 0.3f;
+                r.timeToDisablePhysics = 1f;
+                r.transform.position = new Vector3(0f, 0.25f, 1.1f);
+            });
+            EngineLoop.RunFrames(3);
+            InputFeed.Press("Interact");
+            EngineLoop.RunFrames(1);
+            InputFeed.Release("Interact");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(rock.transform.position.z > 1.5f, "z " + rock.transform.position.z);
+            EngineLoop.RunSeconds(3f);
+            Assert.InRange(rock.transform.position.z, 1.5f, 4f);
+            Assert.Equal(RigidbodyConstraints.FreezeAll, rock.myRigidbody.constraints);
+            Assert.False(rock.myRigidbody.useGravity);
+        }
+
         // J45: a fog activatable blends the scene fog to its settings over time.
         [Fact]
         public void FogBlendsToActivatedSettings()
@@ -366,6 +398,37 @@ namespace Game.Tests
             Tap("Interact");
             Assert.False(door.open);
             Assert.True(door.locked);
+        }
+
+        // J45: the level's scout picks up a barrel with Interact and carries it; a second press puts it down: let go, it falls to
+        // the ground under it.
+        [Fact]
+        public void ReleasedBarrelFallsToTheGround()
+        {
+            var scout = LevelScout();
+            var barrel = Build<PickUpRigidbody>("Barrel", b =>
+            {
+                b.myRigidbody = b.gameObject.AddComponent<Rigidbody>();
+                b.myRigidbody.constraints = RigidbodyConstraints.FreezeAll;
+                b.myRigidbody.useGravity = false;
+                b.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+                b.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+                b.heldPosition = new Vector3(0f, 0.5f, 0.3f);
+                b.minGroundAngleForPhysics = 30f;
+                b.timeToDisablePhysics = 1f;
+                b.castingMask = 1;
+                b.transform.position = new Vector3(0f, 0.15f, 0.6f);
+            });
+            EngineLoop.RunFrames(3);
+            void Tap() { InputFeed.Press("Interact"); EngineLoop.RunFrames(1); InputFeed.Release("Interact"); }
+
+            Tap();
+            Assert.Same(scout.transform, barrel.transform.parent);
+            EngineLoop.RunSeconds(1f);
+            Tap();
+            Assert.Null(barrel.transform.parent);
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(0.15f, barrel.transform.position.y, 2);
         }
 
         // J46: renderers hide when the main camera comes close and while force-hidden, and show again when it leaves.
