@@ -560,7 +560,7 @@ namespace Game.Tests
         }
 
         // J31: the scout who was not chosen comes out as a refugee, joins the party at the level's start and, once she has
-        // reached the player, follows him as he walks one way and then another; she walks on to each waypoint the party is given.
+        // reached the player, follows him as he walks one way and then another, keeping her distance while he stands; she walks on to each waypoint the party is given.
         [Fact]
         public void TheOtherScoutJoinsThePartyAndFollowsThePlayer()
         {
@@ -577,6 +577,8 @@ namespace Game.Tests
                 EngineLoop.RunSeconds(2f);
                 Assert.InRange(Vector3.Distance(sophia.transform.position, scout.transform.position), 0.5f, 1.5f);
             }
+            EngineLoop.RunSeconds(8f);
+            Assert.InRange(Vector3.Distance(sophia.transform.position, scout.transform.position), 0.9f, 1.5f);
             Assert.True(scout.transform.position.z > 3f && scout.transform.position.x > 4f, "at " + scout.transform.position);
             foreach (var waypoint in new[] { new Vector3(-3f, 0f, 2f), new Vector3(-3f, 0f, -3f) })
             {

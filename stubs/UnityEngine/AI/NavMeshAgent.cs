@@ -163,10 +163,11 @@ namespace UnityEngine.AI
             if (m_HasPath) Replan();
         }
 
+        // A disabled agent loses its path, as in Unity: enabled again, it stands until it is given a destination.
         void OnDisable()
         {
             LeaveLink();
-            m_Velocity = Vector3.zero;
+            ResetPath();
         }
 
         void Update()
