@@ -65,6 +65,13 @@ namespace Game.Tests
             Input.SetKey(key, false);
         }
 
+        static void Press(string action)
+        {
+            InputFeed.Press(action);
+            EngineLoop.RunFrames(1);
+            InputFeed.Release(action);
+        }
+
         // J42: a key-press activator starts a camera shake; the manager drives the registered camera's noise, then stops it.
         [Fact]
         public void CameraShakeDrivesRegisteredVirtualCameraNoise()
@@ -308,9 +315,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
 
             toJar.Activate();
-            InputFeed.Press("ActiveScent");
-            EngineLoop.RunFrames(1);
-            InputFeed.Release("ActiveScent");
+            Press("ActiveScent");
             Assert.Same(jar, game.allies[0].currentNode);
             Assert.Contains(jar.myTarget, sophia.targets);
             Assert.True(turn.myAnimator.GetBool("Get Attention"));
@@ -339,9 +344,7 @@ namespace Game.Tests
                 r.transform.position = new Vector3(0f, 0.25f, 1.1f);
             });
             EngineLoop.RunFrames(3);
-            InputFeed.Press("Interact");
-            EngineLoop.RunFrames(1);
-            InputFeed.Release("Interact");
+            Press("Interact");
             EngineLoop.RunSeconds(1f);
             Assert.True(rock.transform.position.z > 1.5f, "z " + rock.transform.position.z);
             EngineLoop.RunSeconds(3f);
@@ -420,12 +423,11 @@ namespace Game.Tests
                 b.transform.position = new Vector3(0f, 0.15f, 0.6f);
             });
             EngineLoop.RunFrames(3);
-            void Tap() { InputFeed.Press("Interact"); EngineLoop.RunFrames(1); InputFeed.Release("Interact"); }
 
-            Tap();
+            Press("Interact");
             Assert.Same(scout.transform, barrel.transform.parent);
             EngineLoop.RunSeconds(1f);
-            Tap();
+            Press("Interact");
             Assert.Null(barrel.transform.parent);
             EngineLoop.RunSeconds(1f);
             Assert.Equal(0.15f, barrel.transform.position.y, 2);
@@ -512,9 +514,7 @@ namespace Game.Tests
             director.Play();
             EngineLoop.RunSeconds(1f);
 
-            InputFeed.Press("ContinueDialog");
-            EngineLoop.RunFrames(1);
-            InputFeed.Release("ContinueDialog");
+            Press("ContinueDialog");
             EngineLoop.RunSeconds(1f);
             Assert.InRange(director.time, 9.0, 10.0);
             Assert.Equal(0f, fade.canvas.alpha);
