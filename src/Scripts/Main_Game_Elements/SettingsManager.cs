@@ -378,7 +378,7 @@ public class SettingsManager : Singleton<SettingsManager>
     {
         if (!AddSetting(SettingType.MasterVolume, 100, 0, 100)) ChangeSetting(SettingType.MasterVolume, 100);
         if (!AddSetting(SettingType.MusicVolume, 100, 0, 100)) ChangeSetting(SettingType.MusicVolume, 100);
-        if (AddSetting(SettingType.SoundEffectVolume, 100, 0, 100)) ChangeSetting(SettingType.SoundEffectVolume, 100);
+        if (!AddSetting(SettingType.SoundEffectVolume, 100, 0, 100)) ChangeSetting(SettingType.SoundEffectVolume, 100);
         if (!AddSetting(SettingType.DialogVolume, 100, 0, 100)) ChangeSetting(SettingType.DialogVolume, 100);
         if (!AddSetting(SettingType.ShowSubtitles, 1, 0, 1)) ChangeSetting(SettingType.ShowSubtitles, 100);
 
