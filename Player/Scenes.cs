@@ -159,7 +159,10 @@ public static class Scenes
         Wired(Add<JournalManager>("JournalManager", root));
         Objectives(Wired(Add<ObjectiveManager>("ObjectiveManager", root)));
         Wired(Add<PlayerManager>("PlayerManager", root));
-        Wired(Add<SettingsManager>("SettingsManager", root));
+        var settings = Wired(Add<SettingsManager>("SettingsManager", root));
+        // The game's audio mixer: each volume setting (0..1 of its range) reaches it in decibels through the curve, -80 dB to 0 dB.
+        settings.myAudioMixer = new UnityEngine.Audio.AudioMixer { name = "Mixer" };
+        settings.audioVolumeCurve = AnimationCurve.Linear(0f, -80f, 1f, 0f);
         var icons = Wired(Add<WorldspaceIconManager>("WorldspaceIconManager", root));
         icons.myWorldSpaceIconParent = new GameObject("Worldspace Icons").transform;
         icons.myWorldSpaceIconParent.SetParent(icons.transform, false);
@@ -489,7 +492,7 @@ public static class Scenes
         return choice;
     }
 
-    // The settings panel opens the graphics, controls and keybinds pages. Each page's Apply button gives modalSettingsControl
+    // The settings panel opens the graphics, sound, controls and keybinds pages. Each page's Apply button gives modalSettingsControl
     // the page's apply action, which saves through the page's SaveSettings; its Reset Defaults button asks to reset its category.
     static Panel[] SettingsPages(BreadcrumbPanelManager panels, Panel main)
     {
@@ -499,7 +502,9 @@ public static class Scenes
         var controls = Page("Controls Panel", panels.transform);
         var keybinds = Page("Keybinds Panel", panels.transform);
         var keybindCheck = keybinds.gameObject.AddComponent<CheckCurrentKeybinds>();
+        var sound = Page("Sound Panel", panels.transform);
         MenuButton("Graphics", settings.transform, "Graphics").onClick.AddListener(() => panels.LoadPanel(graphics.name));
+        MenuButton("Sound", settings.transform, "Sound").onClick.AddListener(() => panels.LoadPanel(sound.name));
         MenuButton("Controls", settings.transform, "Controls").onClick.AddListener(() => panels.LoadPanel(controls.name));
         var toKeybinds = MenuButton("Keybinds", settings.transform, "Keybinds");
         toKeybinds.onClick.AddListener(keybindCheck.VerifyKeybinds);
@@ -523,6 +528,16 @@ public static class Scenes
         foreach (var type in new[] { SettingsManager.SettingType.GodRaysEnabled, SettingsManager.SettingType.PostProcessingEnabled,
             SettingsManager.SettingType.AmbientOcclusionEnabled, SettingsManager.SettingType.ColorGrating })
             SettingToggle(type, graphics.transform);
+
+        // The sound page: a slider for each volume (0 to 100), which changes its setting and shows it again as the page opens.
+        modal.audioPanelSave = sound.gameObject.AddComponent<SaveSettings>();
+        foreach (var type in new[] { SettingsManager.SettingType.MasterVolume, SettingsManager.SettingType.MusicVolume,
+            SettingsManager.SettingType.SoundEffectVolume, SettingsManager.SettingType.DialogVolume })
+        {
+            var volume = Add<Slider>(type.ToString(), sound.transform).With("m_MaxValue", 100f).With("m_WholeNumbers", true);
+            volume.onValueChanged.AddListener(v => SettingsManager.instance.ChangeSetting(type, (int)v));
+            sound.panelShowingStateChanged += showing => { if (showing) volume.value = SettingsManager.instance.GetSetting(type); };
+        }
 
         modal.controlPanelSave = controls.gameObject.AddComponent<SaveSettings>();
         foreach (var type in new[] { SettingsManager.SettingType.InvertMouseY, SettingsManager.SettingType.InvertMouseX,
@@ -568,6 +583,7 @@ public static class Scenes
         ask.initialSelection = cancel;
 
         foreach (var (page, apply, category) in new[] { (graphics, "applyVideo", ResetDefaultsButton.SettingsCategory.Graphics),
+            (sound, "applySound", ResetDefaultsButton.SettingsCategory.Sound),
             (controls, "applyControls", ResetDefaultsButton.SettingsCategory.Controls), (keybinds, "applyKeybinds", ResetDefaultsButton.SettingsCategory.Keybinds) })
         {
             MenuButton("Apply", page.transform, "Apply").onClick.AddListener(() => modal.inputModalAction(apply));
@@ -578,7 +594,7 @@ public static class Scenes
             reset.onClick.AddListener(defaults.UseMe);
             MenuButton("Back", page.transform, "Back").onClick.AddListener(panels.Backtrace);
         }
-        return new[] { main, settings, graphics, controls, keybinds };
+        return new[] { main, settings, graphics, controls, keybinds, sound };
     }
 
     // The objectives that the level's story gives (Player/Dialog/HilltopCamp.json) and their icons. The lookout's 101 has two

@@ -69,6 +69,36 @@ namespace Game.Tests
             Application.targetFrameRate = -1;
         }
 
+        // J9: the sound page's sliders show the volumes as it opens; the effects slider moved (clicked, then stepped by an
+        // arrow key) and Apply save it, and the next run starts with it in the mixer; Reset Defaults for Sound puts it back to 100.
+        [Fact]
+        public void SoundVolumesReachTheMixerAreSavedAndReset()
+        {
+            LoadManagers();
+            OpenSettingsPage("Sound");
+            Assert.Equal(100f, Shown<Slider>("SoundEffectVolume").value);
+            foreach (string line in new[] { "click SoundEffectVolume", "key LeftArrow", "key LeftArrow up", "key LeftArrow", "key LeftArrow up", "click Apply" })
+                Program.Command(line);
+            EngineLoop.RunFrames(30);
+            Assert.Contains("SoundEffectVolume=\"98\"", PlayerPrefs.GetString("Settings"));
+
+            EngineLoop.Reset();
+            LoadManagers();
+            EngineLoop.RunFrames(30);
+            float sfx;
+            Assert.True(SettingsManager.instance.myAudioMixer.GetFloat("volume_SFX", out sfx));
+            Assert.Equal(-1.6f, sfx, 3);
+            OpenSettingsPage("Sound");
+            Assert.Equal(98f, Shown<Slider>("SoundEffectVolume").value);
+            Assert.True(UIScreen.Click("Reset Defaults"));
+            Assert.True(UIScreen.Click("Confirm"));
+            EngineLoop.RunFrames(30);
+            Assert.Equal(100, SettingsManager.instance.GetSetting(SettingsManager.SettingType.SoundEffectVolume));
+            SettingsManager.instance.myAudioMixer.GetFloat("volume_SFX", out sfx);
+            Assert.Equal(0f, sfx, 3);
+            Assert.Contains("SoundEffectVolume=\"100\"", PlayerPrefs.GetString("Settings"));
+        }
+
         // J10: the keybinds page's Interact button takes the next key pressed, shows it and plays with it; the next run's page
         // and the controls page's prompt show it; a new game version's keybind check, as the page opens, puts the defaults back.
         [Fact]
