@@ -962,6 +962,15 @@ public static class Scenes
         movement.mySatchelObject.sharedMaterials = new[] { new Material(Shader.Find("Standard")) { name = "Satchel" } };
         movement.mySilverHat = Child("Silver Hat", player.transform, false);
         movement.myGoldHat = Child("Gold Hat", player.transform, false);
+        // Ledges and walls are the level's own geometry (Default layer), felt for at the scout's size: the ledge ahead to climb
+        // down to, the room for her body above the ledge she hangs from, and the wall ahead at mid-body to scramble up.
+        movement.hangCheckMask = movement.hangClimbCheckMask = movement.scrambleCheckMask = LayerMask.GetMask("Default");
+        movement.hangClimbCheckRadius = 0.15f;
+        movement.hangClimbCheckVerticalDistance = 0.3f;
+        movement.hangClimbCheckLocalOriginOffset = new Vector3(0f, 0.2f, 0.35f);
+        movement.scrambleCheckHeight = 0.3f;
+        movement.minScrambleVelocity = 3f;
+        movement.maxScrambleVelocity = 4.5f;
         player.GetComponent<Animator>().runtimeAnimatorController = ScoutAnimations();
         Abilities(movement);
         // The detector: a trigger a few steps wide that tells the icon manager which interactables are near, a body of its own
@@ -1010,6 +1019,29 @@ public static class Scenes
         var dismount = new AnimationClip("Dismount", 0.4f);
         dismount.AddEvent(new AnimationEvent { time = 0.35f, functionName = "DismountingLadderAnimationEnded" });
         controller.AddState("Top_Dismount_Manual", dismount);
+        // The ledge: climbing down to it ends in the hang, and climbing up from the hang starts and ends with its events.
+        var climbDown = new AnimationClip("Ledge Climb Down", 0.6f);
+        climbDown.AddEvent(new AnimationEvent { time = 0.55f, functionName = "ClimbDownAnimationExit" });
+        controller.AddState("Ledge Climb Down", climbDown);
+        controller.AddState("Hang Loop Blend Tree");
+        var climbUp = new AnimationClip("Hang Ledge Climb Up", 0.6f);
+        climbUp.AddEvent(new AnimationEvent { time = 0.05f, functionName = "ClimbUpAnimationStarted" });
+        climbUp.AddEvent(new AnimationEvent { time = 0.55f, functionName = "ClimbUpAnimationExit" });
+        controller.AddState("Hang Ledge Climb Up", climbUp);
+        controller.AddTransition("Hang Ledge Climb Up", "Normal");
+        // The zipline: OnZipline mounts (the clip's event takes hold of the line), rides, and dismounts when it ends.
+        controller.AddParameter("OnZipline", AnimatorControllerParameterType.Bool);
+        var zipMount = new AnimationClip("Zip Line Mount", 1f);
+        zipMount.AddEvent(new AnimationEvent { time = 0.85f, functionName = "StartZipline" });
+        controller.AddState("Mouse_Zip_Line_Mount", zipMount);
+        controller.AddState("Mouse_Zip_Line_Loop");
+        var zipDismount = new AnimationClip("Zip Line Dismount", 1f);
+        zipDismount.AddEvent(new AnimationEvent { time = 0.9f, functionName = "MobilityActionComplete" });
+        controller.AddState("Mouse_Zip_Line_Dismount", zipDismount);
+        controller.AddTransition("Normal", "Mouse_Zip_Line_Mount", "OnZipline");
+        controller.AddTransition("Mouse_Zip_Line_Mount", "Mouse_Zip_Line_Loop");
+        controller.AddTransition("Mouse_Zip_Line_Loop", "Mouse_Zip_Line_Dismount", "OnZipline", false);
+        controller.AddTransition("Mouse_Zip_Line_Dismount", "Normal");
         return controller;
     }
 

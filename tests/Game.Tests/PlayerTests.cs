@@ -331,6 +331,107 @@ namespace Game.Tests
             Assert.False(scout.onLadder);
         }
 
+        // A raised floor whose edge (top middle at edge) is a hangable ledge, the path of its HangArea along that edge and its cart.
+        public static HangArea Ledge(Vector3 edge)
+        {
+            var ledge = new GameObject("Ledge").AddComponent<BoxCollider>();
+            ledge.tag = "Hangable";
+            ledge.size = new Vector3(4f, edge.y, 2f);
+            ledge.transform.position = edge + new Vector3(0f, -edge.y / 2f, -1f);
+            var area = ledge.gameObject.AddComponent<HangArea>();
+            area.hangPath = new GameObject("Hang Path").AddComponent<CinemachinePath>();
+            area.hangPath.transform.position = edge;
+            area.hangPath.m_Waypoints = new[]
+            {
+                new CinemachinePath.Waypoint { position = new Vector3(2f, 0f, 0f), tangent = -Vector3.right },
+                new CinemachinePath.Waypoint { position = new Vector3(-2f, 0f, 0f), tangent = -Vector3.right },
+            };
+            area.myCart = new GameObject("Cart").AddComponent<CinemachineDollyCart>();
+            area.myCart.m_Path = area.hangPath;
+            return area;
+        }
+
+        // J19, walls and ledges: Jump facing a wall scrambles the scout up it until she slides back to the ground; at a ledge's
+        // edge the descend key climbs her down to hang from it, facing the wall (the climb-down clip's end takes hold), and the
+        // climb key, with room above, climbs her back up onto it (the climb-up clip's events) with her controls back.
+        [Fact]
+        public void ScoutScramblesUpAWallAndClimbsDownToALedgeAndBackUp()
+        {
+            var scout = LevelScout();
+            var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            wall.transform.position = new Vector3(0f, 1f, 0.75f);
+            wall.size = new Vector3(2f, 2f, 0.5f);
+            EngineLoop.RunFrames(2);
+            Tap("<Keyboard>/space");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(scout.isScrambling);
+            Assert.True(scout.transform.position.y > 0.6f, "y " + scout.transform.position.y);
+            EngineLoop.RunSeconds(1.5f);
+            Assert.False(scout.isScrambling);
+            Assert.True(scout.isGrounded && scout.myRB.useGravity);
+
+            Ledge(new Vector3(-8f, 1f, 6f));
+            scout.transform.position = new Vector3(-8f, 1f, 5.8f);
+            EngineLoop.RunSeconds(0.5f);
+            Tap("<Keyboard>/c");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(scout.onLedge && scout.myRB.isKinematic);
+            Assert.Equal(6f, scout.transform.position.z, 2);
+            Assert.Equal(180f, scout.transform.eulerAngles.y, 0);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Mobility));
+
+            Tap("<Keyboard>/space");
+            EngineLoop.RunSeconds(1f);
+            Assert.False(scout.onLedge || scout.climbingUpLedge);
+            Assert.True(scout.isGrounded);
+            Assert.Equal(1f, scout.transform.position.y, 2);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.DoesNotContain("Exception: ", log.ToString());
+        }
+
+        // J19, ziplines: the mobility action at a zipline's start mounts it (the mount clip's event takes hold of the grip on the
+        // line's cart), the cart carries the scout down the line, and at its end she dismounts onto the landing spot (the dismount
+        // clip's event) with her controls back.
+        [Fact]
+        public void ScoutRidesAZiplineToItsEnd()
+        {
+            var scout = LevelScout();
+            var line = new GameObject("Zip Line").AddComponent<CinemachinePath>();
+            line.m_Waypoints = new[]
+            {
+                new CinemachinePath.Waypoint { position = new Vector3(-8f, 1.4f, 0.5f), tangent = Vector3.forward },
+                new CinemachinePath.Waypoint { position = new Vector3(-8f, 1f, 8.5f), tangent = Vector3.forward },
+            };
+            var zipline = Trigger<MobilitySpot_Zipline>("Zipline", new Vector3(-8f, 1f, 0.5f));
+            zipline.myCart = new GameObject("Zip Cart").AddComponent<CinemachineDollyCart>();
+            zipline.myCart.m_Path = line;
+            zipline.speed = 4f;
+            zipline.acceleration = 8f;
+            var stage = zipline.gameObject.AddComponent<MobilitySpotStageInfo>();
+            stage.myType = MobilitySpotStageInfo.MobilitySpotStageType.Zipline;
+            stage.referenceTransform = Child("Grip", zipline.myCart.transform).transform;
+            var end = new GameObject("Line End").transform;
+            end.position = new Vector3(-8f, 1.05f, 7.5f);
+            var landing = new GameObject("Landing").transform;
+            landing.position = new Vector3(-8f, 0f, 8f);
+            stage.lerpPoints = new List<Transform> { end, landing };
+            zipline.stageInfo_Normal.Add(stage);
+            scout.transform.position = new Vector3(-8f, 0f, 0f);
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/space");
+            EngineLoop.RunSeconds(2f);
+            Assert.True(scout.onZipline);
+            Assert.InRange(scout.transform.position.z, 2f, 6f);
+            Assert.False(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            EngineLoop.RunSeconds(3f);
+            Assert.False(scout.onZipline);
+            Assert.InRange(Vector3.Distance(scout.transform.position, landing.position), 0f, 0.05f);
+            Assert.True(scout.isGrounded);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.DoesNotContain("Exception: ", log.ToString());
+        }
+
         // J20: a SetPlayerControlPath activatable holds the scout on the path: diagonal input only moves it along the path;
         // unsetting the path frees it again.
         [Fact]
