@@ -395,8 +395,6 @@ public class PlayerMoveScoutSaveable : Saveable
 					{
 						thePlayer.myPlayerAnimation.StopAllCoroutines();
 
-						thePlayerAnimation.ResetKinematicState();
-
 						thePlayerAnimation.myAnimator.SetFloat("Forward", 0f);
 						thePlayerAnimation.myAnimator.SetFloat("Turn", 0f);
 						thePlayerAnimation.myAnimator.SetBool("IsGrounded", true);
@@ -418,6 +416,7 @@ public class PlayerMoveScoutSaveable : Saveable
 
 						//Set root motion false
 						thePlayerAnimation.applyRootMotion = false;
+						thePlayerAnimation.ResetKinematicState();
 
 						thePlayerAnimation.Reset();
 					}

@@ -170,6 +170,30 @@ namespace Game.Tests
             Assert.InRange(Vector3.Distance(scout.transform.position, new Vector3(0f, 0f, 2.38f)), 0f, 0.01f);
         }
 
+        // J6 (J19): a checkpoint reset taken while the scout hangs from a ledge sets her back where it saved her, no longer
+        // kinematic, and she walks on from there.
+        [Fact]
+        public void ScoutWalksAfterAResetTakenWhileHanging()
+        {
+            var scout = LevelScout();
+            Walk(1f, 2f);
+            PlayerTests.Ledge(new Vector3(-8f, 1f, 6f));
+            scout.transform.position = new Vector3(-8f, 1f, 5.8f);
+            EngineLoop.RunSeconds(0.5f);
+            InputFeed.Press("DescendToLedge");
+            EngineLoop.RunFrames(1);
+            InputFeed.Release("DescendToLedge");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(scout.onLedge);
+
+            new GameObject("Reset").AddComponent<ResetToCheckpoint>().Activate();
+            EngineLoop.RunSeconds(3f);
+            Assert.False(scout.myRB.isKinematic);
+            float z = scout.transform.position.z;
+            Walk(-1f, 1f);
+            Assert.True(scout.transform.position.z < z - 0.5f, "z " + scout.transform.position.z);
+        }
+
         // J7: jam collected and a persistent flag set in a level are written to the persistent save at a checkpoint,
         // and a new session of the game reads them back when its managers come up.
         [Fact]
