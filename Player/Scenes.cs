@@ -449,6 +449,22 @@ public static class Scenes
         dialog.pCPortrait = Add<Image>("PC Portrait", box.transform);
         dialog.message = Label("Message", box.transform);
         dialog.pCResponse = Add<GridLayoutGroup>("Responses", box.transform);
+        // The reminder over the responses while the story waits for a choice, out of sight until shown, and the chapter title a
+        // line names (the manager hides it as it starts, and shows it when a title comes).
+        dialog.reminderPanel = Child("Reminder", box.transform, false);
+        dialog.reminderText = Label("Reminder Text", dialog.reminderPanel.transform);
+        dialog.chapterAnimator = Add<Animator>("Chapter Title", dialog.transform);
+        dialog.chapterText = Label("Chapter Text", dialog.chapterAnimator.transform);
+        // The favour meter: three hearts, each with its half and full image, out of sight until a line turns it on.
+        dialog.health = Child("Favor Meter", box.transform, false);
+        var hearts = dialog.health.AddComponent<DialogGameHeartController>();
+        for (int i = 1; i <= 3; i++)
+        {
+            var heart = Add<DialogGameHeart>("Heart " + i, dialog.health.transform);
+            heart.With("halfHeart", Add<Image>("Half Heart", heart.transform).gameObject).With("fullHeart", Add<Image>("Full Heart", heart.transform).gameObject);
+            hearts.With("heart" + i, heart);
+        }
+        dialog.With("heartController", hearts);
         var prefabs = Prefabs(dialog.transform);
         dialog.choicePrefab = Response("Response", prefabs);
         dialog.mvpChoicePrefab = Response("MVP Response", prefabs);
@@ -613,6 +629,18 @@ public static class Scenes
         var book = notebook.mainCanvasGroup.gameObject;
         book.SetActive(false);
         var prefabs = Prefabs(notebook.transform);
+        // The toast: the animator on the notebook's own object shows while popups are queued; each time its clip ends, the clip's
+        // event takes the shown popup off the queue, until none is left and it goes back to Hidden.
+        notebook.popupText = Add<TMPro.TextMeshProUGUI>("Popup Text", notebook.transform);
+        notebook.toastAnimator = notebook.gameObject.AddComponent<Animator>();
+        var toast = notebook.toastAnimator.runtimeAnimatorController = new RuntimeAnimatorController();
+        toast.AddParameter("PopupStack", AnimatorControllerParameterType.Int);
+        toast.AddState("Hidden");
+        var shown = new AnimationClip("Toast", 3f);
+        shown.AddEvent(new AnimationEvent { time = 2.9f, functionName = "RemoveTopPopup" });
+        toast.AddState("Showing", shown);
+        toast.AddTransition("Hidden", "Showing", "PopupStack");
+        toast.AddTransition("Showing", "Hidden", "PopupStack", false);
         notebook.panels = book.AddComponent<PanelManager>();
         var pages = notebook.panels.panels = new Panel[6];
         var tabFields = new[] { "map", "objective", "progress", "documents", "scents", "biographies" };

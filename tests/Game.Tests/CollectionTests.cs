@@ -107,6 +107,30 @@ namespace Game.Tests
             Assert.False(page.pickupInteractable.gameObject.activeSelf);
         }
 
+        // J36, J37: each document picked up pops its toast ("Document found: ...") on screen in turn; the toast animator on the
+        // notebook takes each off the queue as its clip ends, and goes back to Hidden when none is left.
+        [Fact]
+        public void DocumentToastsShowInTurnUntilTheQueueIsEmpty()
+        {
+            var player = LevelScout().gameObject;
+            var mill = LorePage(new GameObject("Page Model"));
+            var ridge = LorePage(new GameObject("Second Page Model"));
+            ridge.myDocument = Doc<DocumentObj>("The Far Ridge", DocumentType.Lore);
+            EngineLoop.RunFrames(2);
+            var toast = Singleton<NotebookManager>.instance.toastAnimator;
+
+            mill.pickupInteractable.Interact(player);
+            ridge.pickupInteractable.Interact(player);
+            EngineLoop.RunFrames(3);
+            Assert.Contains("[Popup Text] Document found: The Old Mill", UIScreen.ActiveTexts());
+            Assert.True(toast.GetCurrentAnimatorStateInfo(0).IsName("Showing"));
+            EngineLoop.RunSeconds(3f);
+            Assert.Contains("[Popup Text] Document found: The Far Ridge", UIScreen.ActiveTexts());
+            EngineLoop.RunSeconds(3f);
+            Assert.True(toast.GetCurrentAnimatorStateInfo(0).IsName("Hidden"));
+            Assert.Equal(0, toast.GetInteger("PopupStack"));
+        }
+
         static void Press(string action)
         {
             InputFeed.Press(action);

@@ -143,6 +143,42 @@ namespace Game.Tests
             Assert.Equal("Good. Take the path past the old mill to the ridge.", Singleton<DialogManager>.instance.message.text);
         }
 
+        // A story of the test's own, in the Ink stand-in's format, loaded into the level's DialogManager and started at its knot.
+        static DialogManager PlayStory(string knot, string lines, string variables = "")
+        {
+            var dm = Singleton<DialogManager>.instance;
+            dm.LoadStory(new TextAsset("{ \"variables\": { " + variables + " }, \"knots\": { \"" + knot + "\": { \"stitches\": { \"default\": { \"lines\": [ " + lines + " ] } } } } }"));
+            dm.StartStory(knot, "default", null);
+            EngineLoop.RunFrames(2);
+            return dm;
+        }
+
+        // J33, favour meter and titles: a line tagged fm_on shows the hearts for the story's Favor (3: full, half, empty) and the
+        // story goes on; its ct= chapter title shows on screen, and a rem= reminder when the story reaches a choice, whose answer
+        // raises Favor to 5 (full, full, half).
+        [Fact]
+        public void FavourMeterHeartsChapterTitleAndReminderShow()
+        {
+            LevelScout();
+            var dm = PlayStory("Favour", "{ \"text\": \"You kept your word.\", \"tags\": [\"s=Lookout\", \"fm_on\", \"ct=The Far Ridge\"] }, "
+                + "{ \"text\": \"Will you share the berries?\", \"tags\": [\"s=Lookout\", \"rem=The lookout is hungry\"] }, "
+                + "{ \"choices\": [ { \"text\": \"Here, take them.\", \"lines\": [ { \"set\": { \"Favor\": 5 } } ] } ] }, "
+                + "{ \"text\": \"Thank you, scout.\", \"tags\": [\"s=Lookout\"] }", "\"Favor\": 3");
+            string Hearts() => string.Join(" ", System.Array.ConvertAll(dm.health.GetComponentsInChildren<DialogGameHeart>(),
+                h => h.transform.Find("Full Heart").gameObject.activeSelf ? "full" : h.transform.Find("Half Heart").gameObject.activeSelf ? "half" : "empty"));
+            Assert.True(dm.health.activeInHierarchy);
+            Assert.Equal("full half empty", Hearts());
+            Assert.Equal("You kept your word.", dm.message.text);
+            Assert.Contains("[Chapter Text] Chapter: The Far Ridge", UIScreen.ActiveTexts());
+            ContinueDialog();
+            ContinueDialog();
+            Assert.Contains("[Reminder Text] The lookout is hungry", UIScreen.ActiveTexts());
+            Assert.True(UIScreen.Click("Here, take them."));
+            EngineLoop.RunFrames(4);
+            Assert.Equal("Thank you, scout.", dm.message.text);
+            Assert.Equal("full full half", Hearts());
+        }
+
         // J34, cutscene subtitles: a timeline's subtitle clip shows its line in the scene's language while it plays.
         [Fact]
         public void TimelineSubtitleClipShowsItsLine()
