@@ -179,6 +179,25 @@ namespace Game.Tests
             Assert.Equal("full full half", Hearts());
         }
 
+        // J33, J37, J38: one line's j, q and q_p tags make one objective with its journal text and popup; when the dialog ends its
+        // toast shows, then the toast of the line that completes it.
+        [Fact]
+        public void OneLinesJournalObjectiveAndPopupMakeOneObjective()
+        {
+            LevelScout();
+            PlayStory("Mill", "{ \"text\": \"The miller is gone.\", \"tags\": [\"s=Lookout\", \"j=The mill stands empty.\", \"q=102|Find the miller\", "
+                + "\"q_p=The miller is missing\"] }, { \"text\": \"There he is.\", \"tags\": [\"s=PLAYER\", \"q_c=102\"] }");
+            var entry = Assert.Single(Singleton<JournalManager>.instance.allEntries);
+            Assert.Equal((102, "The mill stands empty.", "Find the miller", "The miller is missing"), (entry.objetiveId, entry.journalText, entry.objectiveText, entry.objectivePopupText));
+            ContinueDialog();
+            Assert.True(Singleton<JournalManager>.instance.allEntries[0].objectiveComplete);
+            ContinueDialog();
+            Assert.False(Singleton<DialogManager>.instance.dialogIsShowing);
+            Assert.Contains("[Popup Text] The miller is missing", UIScreen.ActiveTexts());
+            EngineLoop.RunSeconds(3f);
+            Assert.Contains("[Popup Text] Completed: The miller is missing", UIScreen.ActiveTexts());
+        }
+
         // J34, cutscene subtitles: a timeline's subtitle clip shows its line in the scene's language while it plays.
         [Fact]
         public void TimelineSubtitleClipShowsItsLine()

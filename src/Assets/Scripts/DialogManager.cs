@@ -1182,6 +1182,7 @@ public class DialogManager : Singleton<DialogManager> {
                     break;
                 }
             }
+        }
             if (!string.IsNullOrEmpty(newJournal) && string.IsNullOrEmpty(newQuest))
             {
                 Singleton<JournalManager>.instance.NewEntry(newJournal, popUpText);
@@ -1205,7 +1206,6 @@ public class DialogManager : Singleton<DialogManager> {
                 Singleton<JournalManager>.instance.NewPopupText(popUpText);
                 popUpText = null;
             }
-        }
         if (!skippingAll)
         {
             dialogQueue.Add(newData);
