@@ -166,6 +166,8 @@ public static class Scenes
         icons.myAIAwarenessIconParent = new GameObject("AI Awareness Icons").transform;
         icons.myAIAwarenessIconParent.SetParent(icons.transform, false);
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
+        // The button-mash prompt that a timeline's TimelineButtonMash puts up while it waits on the key.
+        icons.myInteractionMashIcon = Wired(Add<WSI_InteractIcon>("InteractionMashIcon", icons.transform));
         var mobilityIcon = icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform), "secondaryAnimator", "secondaryKeybindIcon");
         // Its second key prompt (a squeeze tunnel's way back), out of sight until a spot names a second key.
         mobilityIcon.secondaryAnimator = Add<Animator>("Secondary Prompt", mobilityIcon.transform);

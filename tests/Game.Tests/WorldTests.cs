@@ -523,5 +523,32 @@ namespace Game.Tests
             Assert.True(skipped.activeSelf);
             Assert.False(watched.activeSelf);
         }
+
+        // J47: a timeline's button mash (started as its signal does) shows the HUD's mash prompt; mashing Interact plays the
+        // timeline on to the mash's end, which fires its activatable and puts the prompt away.
+        [Fact]
+        public void ButtonMashShowsItsPromptUntilTheMashIsWon()
+        {
+            LevelScout();
+            var director = Build<PlayableDirector>("Cutscene", d => d.With("m_PlayableAsset", Timeline(4.0)).With("m_PlayOnAwake", false));
+            var won = Shown("Won", false);
+            var mash = Build<TimelineButtonMash>("Button Mash", m => { m.buttonName = "Interact"; m.endMashTime = 2f; m.successActivatable = Show(won); m.dummyInteractable = m.gameObject.AddComponent<Interactable>(); });
+            var prompt = WorldspaceIconManager.instance.myInteractionMashIcon;
+            director.Play();
+            EngineLoop.RunSeconds(0.5f);
+            mash.StartButtonMash(director);
+            EngineLoop.RunFrames(1);
+            Assert.True(prompt.gameObject.activeInHierarchy && prompt.showing);
+            Assert.False(prompt.myAnimator.GetBool("Hidden"));
+
+            for (int i = 0; i < 50 && !won.activeSelf; i++)
+            {
+                Press("Interact");
+                EngineLoop.RunFrames(4);
+            }
+            Assert.True(won.activeSelf);
+            Assert.Equal(PlayState.Playing, director.state);
+            Assert.False(prompt.showing);
+        }
     }
 }
