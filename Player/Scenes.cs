@@ -1052,6 +1052,8 @@ public static class Scenes
         slingshot.ammoObjectPrefab = Add<ThrownObject>("Slingshot Note", prefabs);
         slingshot.ammoObjectPrefab.myRigidbody = slingshot.ammoObjectPrefab.gameObject.AddComponent<Rigidbody>();
         slingshot.ammoObjectPrefab.gameObject.AddComponent<SphereCollider>().radius = 0.1f;
+        // A note leaves ahead of the aim view, clear of the scout's own nose.
+        slingshot.startOffset = new Vector3(0f, 0f, 0.6f);
 
         var wayglass = player.AddComponent<Wayglass>();
         wayglass.keyName = "Spyglass";

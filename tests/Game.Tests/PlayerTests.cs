@@ -453,6 +453,28 @@ namespace Game.Tests
             Assert.Equal(Slingshot.SlingshotState.ReadyToFire, sling.State);
         }
 
+        // J21: a low shot at the following refugee (a SlingshotTarget), sent to wait so that she stands 3 m straight ahead, leaves
+        // ahead of the scout, clear of her own nose, and stuns the refugee; the scout lives.
+        [Fact]
+        public void SlingshotNoteLeavesAheadOfTheScoutAndStunsALowRefugee()
+        {
+            LevelScout();
+            var liam = GameObject.Find("Liam Refugee");
+            liam.AddComponent<SlingshotTarget>();
+            PlayerAIGroupManager.instance.CreateAiTargetsForGroup(new Vector3(-0.3f, 0f, 4f), 1f, AITargetManager.AITargetType.WaitAt);
+            EngineLoop.RunSeconds(5f);
+            InputFeed.Press("Slingshot");
+            EngineLoop.RunSeconds(1f);
+            Assert.Same(liam.transform, SlingshotManager.instance.myTargetAlignment.myTargetTransform);
+            InputFeed.Press("FireSlingshot");
+            EngineLoop.RunSeconds(1f);
+            InputFeed.Release("FireSlingshot");
+            EngineLoop.RunSeconds(1f);
+            Assert.Contains("I GOT HIT BY A ROCK!", log.ToString());
+            Assert.True(liam.GetComponent<Animator>().GetBool("Stunned"));
+            Assert.DoesNotContain("ThrownObject hit the Player!", log.ToString());
+        }
+
         // J22: in a wayglass area the interact key raises the wayglass view (the overlay shows behind a fade, walking is locked) and
         // the level's main camera takes it; the view settles on the target ahead, look input turns it onto a second target and a
         // second press observes that one, firing its activatables; Escape leaves the view.
