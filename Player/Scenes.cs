@@ -342,6 +342,23 @@ public static class Scenes
         flyCam.myCamera.Priority = 100;
         flyCam.myPOV = flyCam.myCamera.gameObject.AddComponent<Cinemachine.CinemachinePOV>();
         debug.debugFlyCamPrefab = flyCam.gameObject;
+        // The window's scales: none for Mouse (the level's own scout); for Human and Badger a scout of that size at the level's
+        // start, and a virtual camera as far back as the scout is large, which follows and looks at whichever scout is the player.
+        debug.playerScalePrefabs = new List<GameObject> { null };
+        debug.cameraScalePrefabs = new List<GameObject> { null };
+        foreach (var scale in new[] { DebugMode.CharacterScale.Human, DebugMode.CharacterScale.Badger })
+        {
+            float size = (float)scale / (float)DebugMode.CharacterScale.Mouse;
+            var scout = Player("Sophia " + scale, PlayerManager.Character.Sophia, new Vector3(0f, 0.05f, 0f), prefabs).gameObject;
+            scout.transform.localScale = Vector3.one * size;
+            debug.playerScalePrefabs.Add(scout);
+            var view = Add<Cinemachine.CinemachineVirtualCamera>(scale + " Camera", prefabs);
+            view.transform.position = new Vector3(0f, 3f, -6f) * size;
+            var follow = view.gameObject.AddComponent<CinemachineVCamAutoAssignPlayer>();
+            follow.cmCamera = view;
+            follow.assignFollow = follow.assignLookAt = true;
+            debug.cameraScalePrefabs.Add(view.gameObject);
+        }
     }
 
     // One entry for each scent, unknown until the scout learns it, with the serializer's default notes.
@@ -937,9 +954,10 @@ public static class Scenes
         return activator;
     }
 
-    static PlayerMovement_Base Player(string name, PlayerManager.Character character, Vector3 position)
+    static PlayerMovement_Base Player(string name, PlayerManager.Character character, Vector3 position, Transform parent = null)
     {
         var player = new GameObject(name);
+        if (parent != null) player.transform.SetParent(parent, false);
         player.tag = "Player";
         player.transform.position = position;
         player.AddComponent<Rigidbody>();

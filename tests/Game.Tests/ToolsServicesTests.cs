@@ -147,6 +147,47 @@ namespace Game.Tests
             Assert.True(Vector3.Dot(flyCam.position - start, flyCam.forward) > 5f);
         }
 
+        // J50, scales: the debug window's Human makes a scout three and a half times the mouse's size the player, who walks on the
+        // keys with her camera live behind her; Badger swaps her for one six times the size; Mouse gives Sophia back as the
+        // player, and the large scout and her camera go.
+        [Fact]
+        public void DebugScaleButtonsSwitchThePlayerScout()
+        {
+            var sophia = LevelScout();
+            DebugMode.instance.debugScenes = new List<string> { "DebugRoom" };
+            SceneManager.Register("DebugRoom", () => new GameObject("Room"));
+            SceneManager.LoadScene("DebugRoom", LoadSceneMode.Additive);
+            EngineLoop.RunFrames(2);
+            var brain = Camera.main.GetComponent<Cinemachine.CinemachineBrain>();
+
+            Program.Command("click Human");
+            var human = (PlayerMovement_Scout)PlayerManager.instance.playerMovement;
+            Assert.NotSame(sophia, human);
+            Assert.Equal(3.5f, human.transform.localScale.x);
+            Program.Command("key W");
+            EngineLoop.RunSeconds(1f);
+            Assert.True(human.transform.position.z > 1f, "at " + human.transform.position);
+            var live = (Cinemachine.CinemachineVirtualCamera)brain.ActiveVirtualCamera;
+            Assert.Same(human.transform, live.Follow);
+            Assert.Equal(live.transform.position, Camera.main.transform.position);
+            Assert.True(Camera.main.transform.position.z < human.transform.position.z - 10f);
+            Program.Command("key W up");
+
+            Program.Command("click Badger");
+            var badger = PlayerManager.instance.playerMovement;
+            Assert.Equal(6f, badger.transform.localScale.x);
+            Assert.True(human == null);
+            EngineLoop.RunFrames(1);
+            Assert.Same(badger.transform, ((Cinemachine.CinemachineVirtualCamera)brain.ActiveVirtualCamera).Follow);
+
+            Program.Command("click Mouse");
+            EngineLoop.RunFrames(2);
+            Assert.Same(sophia, PlayerManager.instance.playerMovement);
+            Assert.True(sophia.gameObject.activeSelf);
+            Assert.True(badger == null);
+            Assert.Null(brain.ActiveVirtualCamera);
+        }
+
         // J51: a vote button submits the Architect task once; the points display updates, greeting without a Steam name.
         [Fact]
         public void ArchitectVoteUpdatesPointsDisplayWithoutSteam()
