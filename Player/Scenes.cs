@@ -169,6 +169,8 @@ public static class Scenes
         icons.myAIAwarenessIconParent = new GameObject("AI Awareness Icons").transform;
         icons.myAIAwarenessIconParent.SetParent(icons.transform, false);
         icons.myInteractionIcon = Wired(Add<WSI_InteractIcon>("InteractionIcon", icons.transform));
+        // The button-mash prompt that a timeline's TimelineButtonMash puts up while it waits on the key.
+        icons.myInteractionMashIcon = Wired(Add<WSI_InteractIcon>("InteractionMashIcon", icons.transform));
         var mobilityIcon = icons.myMobilityActionIcon = Wired(Add<WSI_MobilityActionIcon>("MobilityActionIcon", icons.transform), "secondaryAnimator", "secondaryKeybindIcon");
         // Its second key prompt (a squeeze tunnel's way back), out of sight until a spot names a second key.
         mobilityIcon.secondaryAnimator = Add<Animator>("Secondary Prompt", mobilityIcon.transform);
@@ -343,6 +345,23 @@ public static class Scenes
         flyCam.myCamera.Priority = 100;
         flyCam.myPOV = flyCam.myCamera.gameObject.AddComponent<Cinemachine.CinemachinePOV>();
         debug.debugFlyCamPrefab = flyCam.gameObject;
+        // The window's scales: none for Mouse (the level's own scout); for Human and Badger a scout of that size at the level's
+        // start, and a virtual camera as far back as the scout is large, which follows and looks at whichever scout is the player.
+        debug.playerScalePrefabs = new List<GameObject> { null };
+        debug.cameraScalePrefabs = new List<GameObject> { null };
+        foreach (var scale in new[] { DebugMode.CharacterScale.Human, DebugMode.CharacterScale.Badger })
+        {
+            float size = (float)scale / (float)DebugMode.CharacterScale.Mouse;
+            var scout = Player("Sophia " + scale, PlayerManager.Character.Sophia, new Vector3(0f, 0.05f, 0f), prefabs).gameObject;
+            scout.transform.localScale = Vector3.one * size;
+            debug.playerScalePrefabs.Add(scout);
+            var view = Add<Cinemachine.CinemachineVirtualCamera>(scale + " Camera", prefabs);
+            view.transform.position = new Vector3(0f, 3f, -6f) * size;
+            var follow = view.gameObject.AddComponent<CinemachineVCamAutoAssignPlayer>();
+            follow.cmCamera = view;
+            follow.assignFollow = follow.assignLookAt = true;
+            debug.cameraScalePrefabs.Add(view.gameObject);
+        }
     }
 
     // One entry for each scent, unknown until the scout learns it, with the serializer's default notes.
@@ -979,9 +998,10 @@ public static class Scenes
         return activator;
     }
 
-    static PlayerMovement_Base Player(string name, PlayerManager.Character character, Vector3 position)
+    static PlayerMovement_Base Player(string name, PlayerManager.Character character, Vector3 position, Transform parent = null)
     {
         var player = new GameObject(name);
+        if (parent != null) player.transform.SetParent(parent, false);
         player.tag = "Player";
         player.transform.position = position;
         player.AddComponent<Rigidbody>();
@@ -1126,6 +1146,8 @@ public static class Scenes
         slingshot.ammoObjectPrefab = Add<ThrownObject>("Slingshot Note", prefabs);
         slingshot.ammoObjectPrefab.myRigidbody = slingshot.ammoObjectPrefab.gameObject.AddComponent<Rigidbody>();
         slingshot.ammoObjectPrefab.gameObject.AddComponent<SphereCollider>().radius = 0.1f;
+        // A note leaves ahead of the aim view, clear of the scout's own nose.
+        slingshot.startOffset = new Vector3(0f, 0f, 0.6f);
 
         var wayglass = player.AddComponent<Wayglass>();
         wayglass.keyName = "Spyglass";
