@@ -265,10 +265,12 @@ public static class Scenes
 
         var targets = root.GetComponentInChildren<AITargetManager>(true);
         targets.aiTargetPrefab = Add<AITarget>("AITarget", Prefabs(targets.transform)).gameObject;
-        // Highest first: the party's orders, then the player and refugees an AI sees, then what it hears, smells and tracks.
+        // Highest first: the party's orders, then the player and refugees an AI sees, then what it hears, smells and tracks,
+        // then a looting rat's stash (above the chest it loots, so it carries off what it took).
         var importance = new[] { AITargetManager.AITargetType.TravelTo, AITargetManager.AITargetType.WaitAt, AITargetManager.AITargetType.Player,
             AITargetManager.AITargetType.Refugee, AITargetManager.AITargetType.Sound, AITargetManager.AITargetType.Scent,
-            AITargetManager.AITargetType.Trail, AITargetManager.AITargetType.Search, AITargetManager.AITargetType.AIWander };
+            AITargetManager.AITargetType.Trail, AITargetManager.AITargetType.Search, AITargetManager.AITargetType.LootStash,
+            AITargetManager.AITargetType.LootableObject, AITargetManager.AITargetType.AIWander };
         targets.typeImportanceList = new List<AITargetTypeImportance>();
         for (int i = 0; i < importance.Length; i++) targets.typeImportanceList.Add(new AITargetTypeImportance(importance[i], importance.Length - i));
         // A refugee's squawk as it takes each of the party's targets.

@@ -559,6 +559,50 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J27, looting: a rat with a loot bag for one item loots a chest of two; it carries the item it took to its stash (which the
+        // level's target manager ranks above the chest), not back into the chest.
+        [Fact]
+        public void LootingRatCarriesWhatItTookToItsStash()
+        {
+            LevelScout();
+            var rat = Rat(new Vector3(10f, 0f, 0f), 0f);
+            rat.myRelevantTargetTypes.Clear();
+            // Its animator: each loop of looting or stashing takes or leaves an item (its clip's event).
+            var controller = new RuntimeAnimatorController();
+            foreach (var b in new[] { "Looting", "Stashing", "Has Loot" }) controller.AddParameter(b, AnimatorControllerParameterType.Bool);
+            controller.AddState("Idle");
+            foreach (var (state, handler) in new[] { ("Looting", "AnimationEvent_LootGrabbed"), ("Stashing", "AnimationEvent_LootStashed") })
+            {
+                var clip = new AnimationClip(state, 1f);
+                clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = handler });
+                controller.AddState(state, clip);
+                controller.AddTransition(null, state, state);
+                controller.AddTransition(state, "Idle", state, false);
+            }
+            rat.GetComponent<Animator>().runtimeAnimatorController = controller;
+            rat.lootBag = new GameObject("Loot Bag").AddComponent<Container>();
+            rat.maxHeldItems = 1;
+            Container Box(string name, Vector3 at, AITargetManager.AITargetType type)
+            {
+                var box = new GameObject(name).AddComponent<Container>();
+                box.transform.position = at;
+                box.gameObject.AddComponent<AITarget>().myType = type;
+                return box;
+            }
+            var chest = Box("Chest", new Vector3(10f, 0f, 3f), AITargetManager.AITargetType.LootableObject);
+            var bread = new Item { name = "Bread", type = Item.ItemType.Resource_Down, amount = 1 };
+            var cheese = new Item { name = "Cheese", type = Item.ItemType.Resource_Down, amount = 1 };
+            chest.contents.AddRange(new[] { bread, cheese });
+            var stash = Box("Stash", new Vector3(14f, 0f, 0f), AITargetManager.AITargetType.LootStash);
+            rat.lootStash = stash.GetComponent<AITarget>();
+            rat.targets.Add(chest.GetComponent<AITarget>());
+            EngineLoop.RunSeconds(9f);
+            Assert.Single(chest.contents);
+            Assert.Empty(rat.lootBag.contents);
+            Assert.Equal(new[] { bread, cheese }.Except(chest.contents), stash.contents);
+            AssertNoExceptions();
+        }
+
         // J31: the scout who was not chosen comes out as a refugee, joins the party at the level's start and, once she has
         // reached the player, follows him as he walks one way and then another, keeping her distance while he stands; she walks on to each waypoint the party is given.
         [Fact]
