@@ -1210,6 +1210,18 @@ public static class Scenes
         ai.AIName = name;
         ai.myRigidbody = refugee.GetComponent<Rigidbody>();
         ai.myCollider = refugee.GetComponent<CapsuleCollider>();
+        // Eyes (within the head, so the body hides nothing around), the layers they see through, and a vision trigger (off the
+        // raycast layers) through which the refugee sees a rat and hides.
+        ai.eyes = Child("Eyes", refugee.transform).transform;
+        ai.eyes.localPosition = new Vector3(0f, 0.45f, 0.1f);
+        ai.visibleLayers = ~LayerMask.GetMask("Ignore Raycast");
+        var vision = Add<SphereCollider>("Vision", refugee.transform);
+        vision.isTrigger = true;
+        vision.radius = 5f;
+        vision.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+        ai.myAIVision = vision.gameObject.AddComponent<AIVision>();
+        ai.myAIVision.myAI = ai;
+        ai.myAIVision.myVisionColliders = new List<Collider> { vision };
         // A mouse's animation script on the refugee's animator, as the AI's own.
         var animation = refugee.AddComponent<NPCMouseAnimation>();
         animation.myAI = ai;

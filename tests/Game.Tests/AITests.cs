@@ -603,6 +603,25 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J31 (J27): a silent rat walking past the party's Liam Refugee 3 m away, in plain sight, is seen through his vision and
+        // he hides.
+        [Fact]
+        public void RefugeeHidesFromARatHeSees()
+        {
+            LevelScout();
+            var liam = GameObject.Find("Liam Refugee").GetComponent<Refugee_AI>();
+            EngineLoop.RunSeconds(3f);
+            Assert.NotEqual(AIEnum.AIState.hide, liam.myState);
+            var at = liam.transform.position;
+            var rat = Rat(at + new Vector3(3f, 0f, 6f), 180f);
+            rat.myRelevantTargetTypes.Clear();
+            rat.ReceiveTarget(AITargetManager.instance.CreateTarget(at + new Vector3(3f, 0f, -8f), AITargetManager.AITargetType.TravelTo));
+            EngineLoop.RunSeconds(5f);
+            Assert.True(rat.transform.position.z < at.z + 1f, "rat at " + rat.transform.position);
+            Assert.Equal(AIEnum.AIState.hide, liam.myState);
+            AssertNoExceptions();
+        }
+
         // J31: the scout who was not chosen comes out as a refugee, joins the party at the level's start and, once she has
         // reached the player, follows him as he walks one way and then another, keeping her distance while he stands; she walks on to each waypoint the party is given.
         [Fact]

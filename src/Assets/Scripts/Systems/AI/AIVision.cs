@@ -130,7 +130,7 @@ public class AIVision : MonoBehaviour
     {
         if (myAI != null)
         {
-            if (myAI.GetType() == typeof(Rat_AI) && other.tag == "AI")
+            if (other.GetComponent(typeof(Rat_AI)) != null && other.tag == "AI")
             {
                 Rat_AI tempRatAIScript = other.GetComponent(typeof(Rat_AI)) as Rat_AI;
                 if (tempRatAIScript != null)
