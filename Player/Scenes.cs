@@ -270,10 +270,12 @@ public static class Scenes
 
         var targets = root.GetComponentInChildren<AITargetManager>(true);
         targets.aiTargetPrefab = Add<AITarget>("AITarget", Prefabs(targets.transform)).gameObject;
-        // Highest first: the party's orders, then the player and refugees an AI sees, then what it hears, smells and tracks.
+        // Highest first: the party's orders, then the player and refugees an AI sees, then what it hears, smells and tracks,
+        // then a looting rat's stash (above the chest it loots, so it carries off what it took).
         var importance = new[] { AITargetManager.AITargetType.TravelTo, AITargetManager.AITargetType.WaitAt, AITargetManager.AITargetType.Player,
             AITargetManager.AITargetType.Refugee, AITargetManager.AITargetType.Sound, AITargetManager.AITargetType.Scent,
-            AITargetManager.AITargetType.Trail, AITargetManager.AITargetType.Search, AITargetManager.AITargetType.AIWander };
+            AITargetManager.AITargetType.Trail, AITargetManager.AITargetType.Search, AITargetManager.AITargetType.LootStash,
+            AITargetManager.AITargetType.LootableObject, AITargetManager.AITargetType.AIWander };
         targets.typeImportanceList = new List<AITargetTypeImportance>();
         for (int i = 0; i < importance.Length; i++) targets.typeImportanceList.Add(new AITargetTypeImportance(importance[i], importance.Length - i));
         // A refugee's squawk as it takes each of the party's targets.
@@ -1306,6 +1308,18 @@ public static class Scenes
         ai.AIName = name;
         ai.myRigidbody = refugee.GetComponent<Rigidbody>();
         ai.myCollider = refugee.GetComponent<CapsuleCollider>();
+        // Eyes (within the head, so the body hides nothing around), the layers they see through, and a vision trigger (off the
+        // raycast layers) through which the refugee sees a rat and hides.
+        ai.eyes = Child("Eyes", refugee.transform).transform;
+        ai.eyes.localPosition = new Vector3(0f, 0.45f, 0.1f);
+        ai.visibleLayers = ~LayerMask.GetMask("Ignore Raycast");
+        var vision = Add<SphereCollider>("Vision", refugee.transform);
+        vision.isTrigger = true;
+        vision.radius = 5f;
+        vision.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+        ai.myAIVision = vision.gameObject.AddComponent<AIVision>();
+        ai.myAIVision.myAI = ai;
+        ai.myAIVision.myVisionColliders = new List<Collider> { vision };
         // A mouse's animation script on the refugee's animator, as the AI's own.
         var animation = refugee.AddComponent<NPCMouseAnimation>();
         animation.myAI = ai;
