@@ -633,6 +633,41 @@ namespace Game.Tests
             finally { RefugeeToDumbwaiter.refugeeSaved -= record; }
         }
 
+        // J27, J31: a rat and the following refugee, each sent to a target past a jump link, jump across it (the agent off and on)
+        // and walk on to the target.
+        [Fact]
+        public void RatAndRefugeeCrossAJumpLinkAndWalkOnToTheirTargets()
+        {
+            LevelScout();
+            var liam = GameObject.Find("Liam Refugee").GetComponent<Refugee_AI>();
+            var rat = Rat(new Vector3(20f, 0f, 10f), 180f);
+            rat.myRigidbody = rat.GetComponent<Rigidbody>();
+            var jump = new RuntimeAnimatorController();
+            jump.AddState("Idle");
+            jump.AddState("Rat_Jump_Short", new AnimationClip("Rat_Jump_Short", 1f));
+            jump.AddTransition(null, "Rat_Jump_Short", "Jump_Trigger");
+            jump.AddTransition("Rat_Jump_Short", "Idle");
+            rat.GetComponent<Animator>().runtimeAnimatorController = jump;
+            EngineLoop.RunSeconds(2f);
+
+            var toward = new Vector3(0f, 0f, -1f);
+            foreach (var from in new[] { rat.transform.position, liam.transform.position })
+            {
+                var link = new GameObject("Jump Link").AddComponent<NavMeshLink>();
+                link.startPoint = from + toward * 2f;
+                link.endPoint = from + toward * 4f;
+                link.area = 2;
+            }
+            var ratTarget = AITargetManager.instance.CreateTarget(rat.transform.position + toward * 7f, AITargetManager.AITargetType.TravelTo);
+            rat.ReceiveTarget(ratTarget);
+            var waypoint = liam.transform.position + toward * 7f;
+            PlayerAIGroupManager.instance.CreateAiTargetsForGroup(waypoint, 1f, AITargetManager.AITargetType.TravelTo);
+            EngineLoop.RunSeconds(8f);
+            Assert.InRange(Vector3.Distance(rat.transform.position, ratTarget.transform.position), 0f, 1f);
+            Assert.InRange(Vector3.Distance(liam.transform.position, waypoint), 0f, 1.5f);
+            AssertNoExceptions();
+        }
+
         // J31: the refugee's NPCMouseAnimation runs on her animator: its Forward follows her walking after the player, and
         // settles once she stands beside him.
         [Fact]

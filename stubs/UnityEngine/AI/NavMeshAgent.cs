@@ -40,8 +40,8 @@ namespace UnityEngine.AI
         public bool updateUpAxis { get; set; } = true;
         public bool isStopped { get; set; }
 
-        // An agent off the navmesh (a disabled one) has no destination: it reads as infinitely far, as in Unity.
-        public Vector3 destination { get { return isOnNavMesh ? m_Destination : Vector3.one * Mathf.Infinity; } set { SetDestination(value); } }
+        // An agent off the navmesh (a disabled one) has no destination: it reads as infinitely far, as in Unity; one with no path reads its own position.
+        public Vector3 destination { get { return isOnNavMesh ? (m_HasPath ? m_Destination : m_Position) : Vector3.one * Mathf.Infinity; } set { SetDestination(value); } }
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
         public Vector3 nextPosition
         {
