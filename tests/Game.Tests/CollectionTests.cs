@@ -300,6 +300,30 @@ namespace Game.Tests
             Assert.InRange(PlayerPrefs.GetFloat("BestTime_" + Scenes.Level, -1f), 1.9f, 2.2f);
         }
 
+        // J40: the lookout's score-sheet story gives Sophia the gold stealth coat (act=ScoreSheet_Stealth_Gold, then act=AcceptRank
+        // as she takes it) through the level's PlayerUpgradeFromInkAction and its UpdateGear; her coat wears it.
+        [Fact]
+        public void TheScoreSheetStoryGivesSophiaTheGoldCoat()
+        {
+            LevelScout(PlayerManager.Character.Sophia);
+            var reward = new GameObject("Score Sheet Reward");
+            var gear = reward.AddComponent<UpdateGear>();
+            var upgrade = reward.AddComponent<PlayerUpgradeFromInkAction>();
+            upgrade.myUpdateGear = gear;
+            upgrade.myActivatables = new List<Activatable> { gear };
+            EngineLoop.RunFrames(1);
+
+            Singleton<DialogManager>.instance.StartStory("ScoreSheet", null);
+            EngineLoop.RunFrames(2);
+            InputFeed.Press("ContinueDialog");
+            EngineLoop.RunFrames(1);
+            InputFeed.Release("ContinueDialog");
+            EngineLoop.RunFrames(2);
+            Assert.Equal(RankManager.PlayerRank.Gold, Singleton<RankManager>.instance.sophiaCoatRank);
+            var coat = ((PlayerMovement_Scout)Singleton<PlayerManager>.instance.playerMovement).myCoatObject;
+            Assert.Equal("gold Uniform Sophia", coat.sharedMaterials[1].name);
+        }
+
         // J40: an UpdateGear activatable giving Sophia the silver hat shows it on her as she plays; Liam's hat rank stays bronze.
         [Fact]
         public void SophiasSilverHatShowsOnHer()
