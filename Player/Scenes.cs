@@ -222,7 +222,13 @@ public static class Scenes
         Wired(Add<MailBag>("MailBag", root));
         Wired(ContainerMenu(Add<ContainerInventory>("ContainerInventory", root)));
         Wired(Add<GameSaveManager>("GameSaveManager", root));
-        Wired(Add<AnalyticsManager>("AnalyticsManager", root));
+        // The FPS analytics' sampling: a sample each second, the last 30 kept, and once 5 are kept a frame rate under three
+        // quarters of their average is sent as an event.
+        var analytics = Wired(Add<AnalyticsManager>("AnalyticsManager", root));
+        analytics.timeBetweenSamples = 1f;
+        analytics.fpsSampleHistoryMaxSize = 30;
+        analytics.fpsSampleHistoryMinCountToSendHeatmapEvent = 5;
+        analytics.minPercentOfAverageFPSToSendHeatmapEvent = 0.75f;
         FootSteps(Wired(Add<FootStepManager>("FootStepManager", root)));
         Wired(Add<RumbleManager>("RumbleManager", root));
         Wired(Add<NarrationManager>("NarrationManager", root));

@@ -201,5 +201,19 @@ namespace Game.Tests
             AnalyticsManager.instance.currentAnalyticsType = AnalyticsManager.AnalyticsType.NonHeatmaps;
             Assert.Contains("Analytics event geocache_found: scene_name=", Logged(() => { pickup.Activate(); EngineLoop.RunFrames(1); }));
         }
+
+        // J51: a client in the FramesPerSecond group, the application in focus, measures its frame rate (50 a second here) and
+        // keeps a sample of it each time its sample interval passes.
+        [Fact]
+        public void FpsAnalyticsSampleTheFrameRate()
+        {
+            LoadManagers();
+            var analytics = AnalyticsManager.instance;
+            analytics.currentAnalyticsType = AnalyticsManager.AnalyticsType.FramesPerSecond;
+            string log = Logged(() => EngineLoop.RunSeconds(5f));
+            Assert.DoesNotContain("Exception", log);
+            Assert.InRange((float)SerializedFields.Get(analytics, "fps"), 48f, 52f);
+            Assert.InRange(((List<float>)SerializedFields.Get(analytics, "fpsSampleHistory")).Count, 4, 5);
+        }
     }
 }

@@ -81,7 +81,8 @@ namespace UnityEngine
             {
                 var pending = Behaviours().Where(b => b.m_Awoken && !b.m_Started && b.isActiveAndEnabled).ToList();
                 if (pending.Count == 0) return;
-                foreach (var b in pending) if (!b.m_Started && b && b.isActiveAndEnabled) { b.m_Started = true; Message(b, "Start"); }
+                // The application has focus: as in Unity, each behaviour hears it once it has started.
+                foreach (var b in pending) if (!b.m_Started && b && b.isActiveAndEnabled) { b.m_Started = true; Message(b, "Start"); Message(b, "OnApplicationFocus", true); }
             }
         }
 
