@@ -323,6 +323,56 @@ namespace Game.Tests
             Assert.InRange(Vector3.Distance(sophia.transform.position, jar.transform.position), 0f, 1.5f);
         }
 
+        // J44: in the pantry game a noise at the far node E sends the patrolling rat there node by node on the scout's turns (it is
+        // given each node's target), and back to its patrol; a second noise at E sends it there again.
+        [Fact]
+        public void PantryRatInvestigatesASecondNoise()
+        {
+            var scout = LevelScout();
+            var nodes = new List<PantryNode>();
+            foreach (var name in new[] { "A", "B", "C", "D", "E" })
+            {
+                var node = new GameObject(name).AddComponent<PantryNode>();
+                node.transform.position = new Vector3(-4f + 2f * nodes.Count, 0f, 15f);
+                node.myTarget = node.gameObject.AddComponent<AITarget>();
+                node.myTarget.myType = AITargetManager.AITargetType.TravelTo;
+                node.alliesPresent = new List<Refugee_AI>();
+                node.neighbors = new List<PantryNode.PantryEdge>();
+                if (nodes.Count > 0)
+                {
+                    node.neighbors.Add(new PantryNode.PantryEdge { neighbor = nodes[nodes.Count - 1] });
+                    nodes[nodes.Count - 1].neighbors.Add(new PantryNode.PantryEdge { neighbor = node });
+                }
+                nodes.Add(node);
+            }
+            var grid = new GameObject("Pantry Grid").AddComponent<PantryGrid>();
+            grid.nodes = nodes;
+            var rat = AITests.MakeAI<Rat_AI>("Pantry Rat", nodes[0].transform.position);
+            var unit = new PantryGameManager.EnemyUnit { enemy = rat, currentNode = nodes[0], patrolNodes = new List<PantryNode> { nodes[0], nodes[1] } };
+            var game = Build<PantryGameManager>("Pantry Game", g => { g.graph = grid; g.enemies = new List<PantryGameManager.EnemyUnit> { unit }; g.allies = new List<PantryGameManager.AllyUnit>(); });
+            var turn = scout.gameObject.AddComponent<InitiateTurn>();
+            turn.keyName = "ActiveScent";
+            turn.gameManager = game;
+            var noise = Build<ActivatablePantryMakeNoise>("Noise at E", n => { n.myNode = nodes[4]; n.gameManager = game; });
+            EngineLoop.RunFrames(2);
+
+            Press("ActiveScent");
+            EngineLoop.RunFrames(1);
+            for (int round = 0; round < 2; round++)
+            {
+                noise.Activate();
+                var visited = new List<string>();
+                for (int i = 0; i < 10; i++)
+                {
+                    Press("ActiveScent");
+                    EngineLoop.RunFrames(1);
+                    visited.Add(unit.currentNode.name);
+                    if (i == 3) Assert.Contains(nodes[4].myTarget, rat.targets);
+                }
+                Assert.Equal("B C D E E D C B A B".Split(' '), visited); // out to E, back to A, on along its patrol
+            }
+        }
+
         // J44: the level's scout presses Interact at a pushable rock: the push sends it sliding on the ground until friction stops
         // it a little way on; asleep there, it is frozen again.
         [Fact]

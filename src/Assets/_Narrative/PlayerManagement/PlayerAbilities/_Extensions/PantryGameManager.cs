@@ -117,6 +117,7 @@ public class PantryGameManager : MonoBehaviour
             {
                 nextNode = patrolNodes[1];
                 patrolIndex = 0;
+                pathIndex = 0;
                 behavior = EnemyBehavior.Patrolling;
                 path = null;
             }
