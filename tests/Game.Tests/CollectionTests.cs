@@ -339,10 +339,7 @@ namespace Game.Tests
 
             Singleton<DialogManager>.instance.StartStory("ScoreSheet", null);
             EngineLoop.RunFrames(2);
-            InputFeed.Press("ContinueDialog");
-            EngineLoop.RunFrames(1);
-            InputFeed.Release("ContinueDialog");
-            EngineLoop.RunFrames(2);
+            Press("ContinueDialog");
             Assert.Equal(RankManager.PlayerRank.Gold, Singleton<RankManager>.instance.sophiaCoatRank);
             var coat = ((PlayerMovement_Scout)Singleton<PlayerManager>.instance.playerMovement).myCoatObject;
             Assert.Equal("gold Uniform Sophia", coat.sharedMaterials[1].name);

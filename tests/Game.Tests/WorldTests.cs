@@ -436,7 +436,7 @@ namespace Game.Tests
             handle.transform.position = new Vector3(0f, 0.5f, 0.5f);
             handle.gameObject.AddComponent<BoxCollider>().isTrigger = true;
             EngineLoop.RunFrames(3);
-            void Tap(string action) { InputFeed.Press(action); EngineLoop.RunFrames(1); InputFeed.Release(action); EngineLoop.RunFrames(5); }
+            void Tap(string action) { Press(action); EngineLoop.RunFrames(5); }
 
             Tap("Interact");
             Assert.False(door.open);
