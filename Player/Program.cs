@@ -1,6 +1,7 @@
 // The start: does the Unity player's part for this game. It registers the build's scenes, loads the first one
 // and runs the frame loop while typed lines feed the keyboard and pad, until Application.Quit or end of input.
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
@@ -54,12 +55,12 @@ public static class Program
                 InputFeed.Release(w[1]);
                 break;
             case "move":
-                InputFeed.SetValue("MoveHorizontal", float.Parse(w[1]));
-                InputFeed.SetValue("MoveVertical", float.Parse(w[2]));
+                InputFeed.SetValue("MoveHorizontal", float.Parse(w[1], CultureInfo.InvariantCulture));
+                InputFeed.SetValue("MoveVertical", float.Parse(w[2], CultureInfo.InvariantCulture));
                 break;
             case "value":
-                if (w.Length > 3) InputFeed.SetValue(w[1], new Vector2(float.Parse(w[2]), float.Parse(w[3])));
-                else InputFeed.SetValue(w[1], float.Parse(w[2]));
+                if (w.Length > 3) InputFeed.SetValue(w[1], new Vector2(float.Parse(w[2], CultureInfo.InvariantCulture), float.Parse(w[3], CultureInfo.InvariantCulture)));
+                else InputFeed.SetValue(w[1], float.Parse(w[2], CultureInfo.InvariantCulture));
                 break;
             case "scheme":
                 InputFeed.SetControlScheme(w[1]);
