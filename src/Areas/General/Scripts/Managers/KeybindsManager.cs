@@ -303,7 +303,7 @@ public class KeybindsManager : Singleton<KeybindsManager>
                     rebinds[binding.id] = binding.overridePath;
                 }
             }
-            map.Dispose();
+
         }
 
         var saveKeys = new CMSimpleJSON.JSONClass();
@@ -466,7 +466,7 @@ public class KeybindsManager : Singleton<KeybindsManager>
         }
         PlayerPrefs.DeleteKey(keybindPrefKey);
 
-        UpdateControllerBindingsByScheme();
+        UpdateControllerBindingsByScheme(Singleton<SettingsManager>.instance.GetSetting(SettingsManager.SettingType.ControllerScheme));
     }
 
     [ContextMenu("Clear Keybinds")]
