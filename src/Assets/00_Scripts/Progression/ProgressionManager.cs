@@ -297,6 +297,7 @@ public class ProgressionManager : Singleton<ProgressionManager>
         jamInLevel.Clear();
         learnableScentsInLevel.Clear();
         unlockableBiosInLevel.Clear();
+        geocachesInLevel?.Clear();
         geocachesCollectedInLevel = 0;
     }
 
@@ -406,6 +407,7 @@ public class ProgressionManager : Singleton<ProgressionManager>
         }
 
         geocachesCollectedInLevel++;
+        geocachesCollectedInGame++;
     }
 
     #endregion
