@@ -55,7 +55,7 @@ public class SlingshotTarget : MonoBehaviour
             if (visionTest.x >= 0 && visionTest.y >= 0 && visionTest.x <= 1 && visionTest.y <= 1 && visionTest.z >= 0 && visionTest.z <= SlingshotManager.instance.slingshotTargetRange)
             {
                 myScreenCoord = myCamera.WorldToScreenPoint(targetTransform.position);
-                if (Vector3.Distance(myScreenCoord, new Vector3(Screen.width * 0.5f, Screen.height * 0.5f)) < SlingshotManager.instance.targetStickyRange * Screen.width / 100f)
+                if (Vector2.Distance(myScreenCoord, new Vector2(Screen.width * 0.5f, Screen.height * 0.5f)) < SlingshotManager.instance.targetStickyRange * Screen.width / 100f)
                 {
                     if (!inStickyRange)
                     {
