@@ -18,7 +18,7 @@ public class CameraRotater : MonoBehaviour
     {
         if (rotating)
         {
-            myRotation.y += (Input.GetAxis("Mouse X") * 5) - currentX;
+            myRotation.y += Input.GetAxis("Mouse X") * mouseSensitivity;
             this.transform.localEulerAngles = myRotation;
         }
         
