@@ -360,6 +360,7 @@ public class Scumsnout_AI : Rat_AI
         if (chargeDistance > 0 && distance > chargeDistance)
         {
             distance = chargeDistance;
+            chargePositionLocation = startingLocation + direction * distance;
         }
 
         if (!string.IsNullOrEmpty(chargeTargetAudio))
