@@ -173,7 +173,7 @@ public class AITarget : MonoBehaviour
 			oneUse = loadedData["oneUse"].AsInt == 1;
 			managed = loadedData["managed"].AsInt == 1;
 			expiring = loadedData["expiring"].AsInt == 1;
-			expireTimer = loadedData["expireTimer"].AsInt;
+			expireTimer = loadedData["expireTimer"].AsFloat;
 		}
 		catch (System.Exception e)
 		{
