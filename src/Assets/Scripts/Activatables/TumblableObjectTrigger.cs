@@ -56,12 +56,14 @@ public class TumblableObjectTrigger : Activatable
     protected override void OnDisable()
     {
         SaveManager.checkPointResetStarted -= SaveManager_checkPointResetStarted;
-        DisconnectPlayer();
+        if (this == myTumblableObject.currentActiveSide)
+            DisconnectPlayer();
     }
 
     protected virtual void SaveManager_checkPointResetStarted()
     {
-        DisconnectPlayer();
+        if (this == myTumblableObject.currentActiveSide)
+            DisconnectPlayer();
     }
 
     protected override void VirtualActivate()
