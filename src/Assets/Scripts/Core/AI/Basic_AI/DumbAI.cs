@@ -69,7 +69,7 @@ public class DumbAI : BaseAI
 	void SelectWaypoint(){
 		Transform newPoint = nextPoint;
 
-		while(newPoint == nextPoint){
+		while(newPoint == nextPoint && (myWaypoints.Length > 1 || myWaypoints[0] != nextPoint)){
 			newPoint = myWaypoints[Random.Range(0, myWaypoints.Length)];
 		}
 
