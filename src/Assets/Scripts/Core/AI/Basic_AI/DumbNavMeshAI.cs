@@ -84,6 +84,7 @@ public class DumbNavMeshAI : BaseAI {
 			if(myState != BaseAI.AIStates.ChasingFightTarget && fightStartTime + minFightDuration < Time.time){
 				fightTarget = null;
 				myStatus = AIStatus.None;
+				myAgent.speed = patrolSpeed;
 				Think();
 			}
 		}
@@ -258,7 +259,7 @@ public class DumbNavMeshAI : BaseAI {
 	void SelectRandomWaypoint(){
 		int tempIndex = newPointIndex;
 		
-		while(tempIndex == newPointIndex){
+		while(tempIndex == newPointIndex && myWaypoints.Length > 1){
 			tempIndex = Random.Range(0, myWaypoints.Length);
 		}
 		
