@@ -31,6 +31,6 @@ public class FallingTime : StateMachineBehaviour {
 			currentTime += Time.unscaledDeltaTime / transitionTime;
 		}
 		
-		animator.SetFloat("FallTime",currentTime / transitionTime);
+		animator.SetFloat("FallTime",currentTime);
 	}
 }
