@@ -52,7 +52,7 @@ public class LODSynchronizer : MonoBehaviour
 
         if (inputList != null && inputList.Length > 0)
         {
-            Vector2 tempBounds = Vector2.zero;
+            Vector2 tempBounds = new Vector2(float.MaxValue, float.MinValue);
             for (int i = 0; i < inputList.Length; i++)
             {
                 if (inputList[i] != null) // Prevents referencing a renderer that may or may not have been destroyed
@@ -76,7 +76,7 @@ public class LODSynchronizer : MonoBehaviour
             float maxHeight = MaxWorldHeight(inputLOD.renderers);
             if (maxHeight > 0)
             {
-                returnFloat = (maxHeight * 0.5f / inputLOD.screenRelativeTransitionHeight) / Mathf.Atan(Mathf.PI * Camera.main.fieldOfView / 360.0f);
+                returnFloat = (maxHeight * 0.5f / inputLOD.screenRelativeTransitionHeight) / Mathf.Tan(Mathf.PI * Camera.main.fieldOfView / 360.0f);
 
             }
         }
@@ -92,7 +92,7 @@ public class LODSynchronizer : MonoBehaviour
             float maxHeight = MaxWorldHeight(inputLOD.renderers);
             if (maxHeight > 0)
             {
-                returnFloat = maxHeight / (2 * Mathf.Atan(Mathf.PI * Camera.main.fieldOfView / 360.0f));
+                returnFloat = maxHeight / (2 * distance * Mathf.Tan(Mathf.PI * Camera.main.fieldOfView / 360.0f));
             }
             Debug.Log(string.Format("Subject: {0} Distance: {1}, World Height: {2}, New Screen Height: {3}", inputLOD.renderers[0].gameObject.name, distance, maxHeight, returnFloat));
 
