@@ -35,13 +35,13 @@ public class MolePathHelper : MonoBehaviour
             myPath.m_Waypoints[myPath.m_Waypoints.Length - 1] = manipulationPoint;
 
             manipulationPoint = myPath.m_Waypoints[0];
-            newTanget = myPath.transform.InverseTransformDirection(Vector3.Normalize(myPath.m_Waypoints[1].position - myPath.m_Waypoints[0].position));
+            newTanget = Vector3.Normalize(myPath.m_Waypoints[1].position - myPath.m_Waypoints[0].position);
             newTanget.y = 0;
             manipulationPoint.tangent = newTanget;
             myPath.m_Waypoints[0] = manipulationPoint;
             
             manipulationPoint = myPath.m_Waypoints[myPath.m_Waypoints.Length - 1];
-            newTanget = myPath.transform.InverseTransformDirection(Vector3.Normalize(myPath.m_Waypoints[myPath.m_Waypoints.Length - 1].position - myPath.m_Waypoints[myPath.m_Waypoints.Length - 2].position));
+            newTanget = Vector3.Normalize(myPath.m_Waypoints[myPath.m_Waypoints.Length - 1].position - myPath.m_Waypoints[myPath.m_Waypoints.Length - 2].position);
             manipulationPoint.tangent = newTanget;
             myPath.m_Waypoints[myPath.m_Waypoints.Length - 1] = manipulationPoint;
 
