@@ -44,7 +44,7 @@ public class PlaceAlongPath : MonoBehaviour
                 totalValue = Mathf.Min(totalValue, Mathf.FloorToInt(myPath.PathLength / distanceMin) + 1);
 
                 
-                distanceIncrement = (myPath.PathLength) / totalValue;
+                distanceIncrement = ((maxPathValue - minPathValue) * myPath.PathLength) / totalValue;
             }
             else if(populationStyle == populationType.distance)
             {
@@ -188,7 +188,28 @@ public class PlaceAlongPath : MonoBehaviour
 
         if(transformsToDelete.Count > 0)
         {
-            StartCoroutine(DelayedDeletion());// In case we are removing transforms in the edit mode, this allows Unity to catch up with itself
+            if(Application.isPlaying)
+            {
+                StartCoroutine(DelayedDeletion());// In case we are removing transforms in the edit mode, this allows Unity to catch up with itself
+            }
+            else
+            {
+#if UNITY_EDITOR
+                UnityEditor.EditorApplication.delayCall += DeleteQueuedTransforms;
+#endif
+            }
+        }
+    }
+
+    private void DeleteQueuedTransforms()
+    {
+        for(int i = transformsToDelete.Count - 1; i >= 0; i--)
+        {
+            if(transformsToDelete[i] != null)
+            {
+                DestroyImmediate(transformsToDelete[i].gameObject);
+            }
+            transformsToDelete.RemoveAt(i);
         }
     }
     public void NewInstance(out GameObject holder)
