@@ -29,7 +29,8 @@ public class PopulateWithPrefab : MonoBehaviour
     
     private void OnEnable()
     {
-        prefabInstances = new List<PrefabInstance>();
+        if(prefabInstances == null)
+            prefabInstances = new List<PrefabInstance>();
     }
 
     private void OnValidate()
@@ -68,6 +69,8 @@ public class PopulateWithPrefab : MonoBehaviour
 
     private void RegenerateInstances()
     {
+        if(prefabList == null || prefabList.Count == 0)
+            return;
         for(int i = 0; i < width; i++)
         {
             for(int j = 0; j < length; j++)
