@@ -1262,7 +1262,10 @@ public class DialogManager : Singleton<DialogManager> {
                     }
                 } else
                 {
-                    subManager.HideSubtitle(true);
+                    if (subManager != null)
+                    {
+                        subManager.HideSubtitle(true);
+                    }
                     ContinueStory();
                 }
                 if (isConversation) {
@@ -1719,6 +1722,7 @@ public class DialogManager : Singleton<DialogManager> {
                         showChapterTime = showChapterFor;
                     } else {
                         chapterAnimator.SetBool("Showing", false);
+                        showingChapter = false;
                         chapterShown = true;
                         chapterWait = true;
 
