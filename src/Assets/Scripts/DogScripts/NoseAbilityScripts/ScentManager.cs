@@ -278,10 +278,12 @@ public class ScentManager : Singleton<ScentManager>
         if(scentIconSprites == null || scentIconSprites.Count == 0)
         {
             scentIconSprites = new List<Sprite>();
-            string[] scentMaterialTypes = Enum.GetNames(typeof(ScentObjectType));
-            foreach (string loop in scentMaterialTypes)
+            Array scentMaterialTypes = Enum.GetValues(typeof(ScentObjectType));
+            foreach (ScentObjectType loop in scentMaterialTypes)
             {
-                scentIconSprites.Add(LoadIconForScentType(loop));
+                while (scentIconSprites.Count <= (int)loop)
+                    scentIconSprites.Add(null);
+                scentIconSprites[(int)loop] = LoadIconForScentType(loop.ToString());
             }
         }
     }
@@ -299,6 +301,7 @@ public class ScentManager : Singleton<ScentManager>
                 if (loopData.myType == scentObjectType)
                 {
                     foundData = true;
+                    returnedData = new ReturnNoteData();
                     returnedData.emissionRate = loopData.emissionRate;
                     returnedData.duration = loopData.duration;
 
