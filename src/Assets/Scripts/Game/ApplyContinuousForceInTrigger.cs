@@ -38,7 +38,7 @@ public class ApplyContinuousForceInTrigger : MonoBehaviour
     
     void OnTriggerEnter(Collider other)
     {
-        if(!rigidbodiesInTrigger.Contains(other.attachedRigidbody))
+        if(other.attachedRigidbody != null && !rigidbodiesInTrigger.Contains(other.attachedRigidbody))
         {
             rigidbodiesInTrigger.Add(other.attachedRigidbody);
         }
@@ -52,10 +52,16 @@ public class ApplyContinuousForceInTrigger : MonoBehaviour
         }
     }
     
-    void Update()
+    void FixedUpdate()
     {
         for(int a = 0; a < rigidbodiesInTrigger.Count; a++)
         {
+            if(rigidbodiesInTrigger[a] == null)
+            {
+                rigidbodiesInTrigger.RemoveAt(a);
+                a--;
+                continue;
+            }
             if(rigidbodiesWhitelist == null || rigidbodiesWhitelist.Count == 0 || rigidbodiesWhitelist.Contains(rigidbodiesInTrigger[a]))
             {
                 if(forceSpace == ForceSpace.Relative)
