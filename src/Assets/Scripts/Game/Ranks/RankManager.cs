@@ -715,6 +715,18 @@ public class RankManager : Singleton<RankManager>
         try
         {
             int count = 0;
+            if (loadedData["coatSophia"] != null) sophiaCoatRank = (PlayerRank)loadedData["coatSophia"].AsInt;
+            if (loadedData["satchelSophia"] != null) sophiaSatchelRank = (PlayerRank)loadedData["satchelSophia"].AsInt;
+            if (loadedData["wayglassRingSophia"] != null) sophiaWayglassRingRank = (PlayerRank)loadedData["wayglassRingSophia"].AsInt;
+            if (loadedData["wayglassLensSophia"] != null) sophiaWayglassLensRank = (PlayerRank)loadedData["wayglassLensSophia"].AsInt;
+            if (loadedData["slingshotSophia"] != null) sophiaSlingshotRank = (PlayerRank)loadedData["slingshotSophia"].AsInt;
+            if (loadedData["hatSophia"] != null) sophiaHatRank = (PlayerRank)loadedData["hatSophia"].AsInt;
+            if (loadedData["coatLiam"] != null) liamCoatRank = (PlayerRank)loadedData["coatLiam"].AsInt;
+            if (loadedData["satchelLiam"] != null) liamSatchelRank = (PlayerRank)loadedData["satchelLiam"].AsInt;
+            if (loadedData["spyglassLiam"] != null) liamWayglassRingRank = (PlayerRank)loadedData["spyglassLiam"].AsInt;
+            if (loadedData["spyglassLensLiam"] != null) liamWayglassLensRank = (PlayerRank)loadedData["spyglassLensLiam"].AsInt;
+            if (loadedData["slingshotLiam"] != null) liamSlingshotRank = (PlayerRank)loadedData["slingshotLiam"].AsInt;
+            if (loadedData["hatLiam"] != null) liamHatRank = (PlayerRank)loadedData["hatLiam"].AsInt;
             if (loadedData["SRUTHit_Count"] != null)
             {
                 if (slingshotRankUnlockTargetsHit == null)
