@@ -120,6 +120,7 @@ public class PlayerManager : Singleton<PlayerManager>
 
         //find the first registered character, with the right name
         if (debug) { Debug.Log("Checking registered players for matching character.", this); }
+        playerMovement = null;
         foreach (PlayerMovement_Base pc in playableCharactersInScene)
         {
             if (pc.myCharacter == playerCharacter)
