@@ -4,6 +4,8 @@ public class EntryContainer : Container
 {
     public DisplayDialog myDisplayDialog;
 
+    private static EntryContainer dialogOwner;
+
     protected override void OnEnable()
     {
         base.OnEnable();
@@ -20,8 +22,9 @@ public class EntryContainer : Container
 
     private void StoryAction(string action)
     {
-        if (action == "open_chest")
+        if (action == "open_chest" && dialogOwner == this)
         {
+            dialogOwner = null;
             Open();
             Singleton<ContainerInventory>.instance.OpenContainer(this);
         }
@@ -40,6 +43,7 @@ public class EntryContainer : Container
             {
                 if (myDisplayDialog != null)
                 {
+                    dialogOwner = this;
                     myDisplayDialog.ShowDialog();
                 }
             }
