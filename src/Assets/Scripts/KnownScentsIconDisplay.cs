@@ -236,7 +236,7 @@ public class KnownScentsIconDisplay : MonoBehaviour {
 				if (index == 2) {
 					scentDetailsUI.scentNote3.text = "";
 				}
-				if (index == 1) {
+				if (index == 2) {
 					scentDetailsUI.scentNote2.text = "";
 				}
 			}
