@@ -545,6 +545,14 @@ public class Scumsnout_AI_LighthouseChase : MonoBehaviour
                 }
                 currentState = State.ChasePlayer;
                 myNavMeshAgent.ResetPath();
+                if (myNavMeshAgent.enabled)
+                {
+                    myAnimator.applyRootMotion = false;
+                    myNavMeshAgent.Warp(this.transform.position);
+                    myNavMeshAgent.isStopped = false;
+                    myNavMeshAgent.updatePosition = true;
+                    myNavMeshAgent.updateRotation = true;
+                }
             }
         }
     }
@@ -919,8 +927,11 @@ public class Scumsnout_AI_LighthouseChase : MonoBehaviour
                 currentThrowLocation = throwLocation;
                 myAnimator.SetInteger("Throw_Kind", 0);
                 myAnimator.SetTrigger(throwTriggerName);
+                yield break;
             }
         }
+        yield return null;
+        currentCoroutine = null;
     }
 
     public void AnimationEvent_AttachThrownObject()
