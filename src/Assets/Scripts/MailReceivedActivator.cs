@@ -5,7 +5,7 @@ public class MailReceivedActivator : Activator
     [SerializeField]
     private MailBox myMailBox;
 
-    private void Start()
+    private void OnEnable()
     {
         if (myMailBox != null)
         {
