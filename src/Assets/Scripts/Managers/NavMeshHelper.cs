@@ -9,10 +9,10 @@ public class NavMeshHelper : MonoBehaviour {
     public List<Renderer> navMeshObjectsToNotRender;
 
     private void Awake() {
-        navMeshObjectsToShow = new List<GameObject>();
-        navMeshObjectsToHide = new List<GameObject>();
+        if (navMeshObjectsToShow == null) navMeshObjectsToShow = new List<GameObject>();
+        if (navMeshObjectsToHide == null) navMeshObjectsToHide = new List<GameObject>();
 
-        navMeshObjectsToRender = new List<Renderer>();
-        navMeshObjectsToNotRender = new List<Renderer>();
+        if (navMeshObjectsToRender == null) navMeshObjectsToRender = new List<Renderer>();
+        if (navMeshObjectsToNotRender == null) navMeshObjectsToNotRender = new List<Renderer>();
     }
 }
