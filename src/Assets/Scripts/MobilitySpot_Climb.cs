@@ -80,10 +80,14 @@ public class MobilitySpot_Climb : MobilitySpot
 
             base.Activate();
 
-            foreach (MobilitySpot_Climb spot in toggleReadyForUseSpots)
+            foreach (MobilitySpot item in toggleReadyForUseSpots)
             {
-                spot.readyForUse = !spot.readyForUse;
-                spot.locked = false;
+                item.readyForUse = !item.readyForUse;
+                MobilitySpot_Climb spot = item as MobilitySpot_Climb;
+                if (spot != null)
+                {
+                    spot.locked = false;
+                }
             }
 
             foreach (GameObject obj in turnOnObjects)
