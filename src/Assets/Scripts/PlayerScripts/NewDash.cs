@@ -143,6 +143,10 @@ public class NewDash : PlayerAbility
                 {
                     transform.rotation = Quaternion.Euler(0, transform.rotation.eulerAngles.y, 0);
                     transform.Rotate(Vector3.up, 180);
+                    if (myRigidbody != null)
+                    {
+                        myRigidbody.useGravity = true;
+                    }
                     dashRate = Jump(dismountHeightModifier, dismountSpeedModifier);
                     if (debug)
                     {
