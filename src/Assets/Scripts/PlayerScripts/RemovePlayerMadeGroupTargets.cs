@@ -19,6 +19,9 @@ public class RemovePlayerMadeGroupTargets : PlayerAbility
     }
     protected override void EndAbility()
     {
-        Singleton<PlayerAIGroupManager>.instance.RemoveCurrentGroupAbilityAITargets();
+        if (Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Grouping) == true)
+        {
+            Singleton<PlayerAIGroupManager>.instance.RemoveCurrentGroupAbilityAITargets();
+        }
     }
 }
