@@ -69,6 +69,10 @@ public class PreventMovementTrigger : MonoBehaviour
         {
             Debug.Log("OnTriggerExit(" + other.name + ")", other.gameObject);
         }
+        if (other.tag != "Player")
+        {
+            return;
+        }
         if (currentController != null)
         {
             currentController.preventedMovement[(int)myType] = false;
