@@ -34,8 +34,10 @@ public class SlideCrateSaveable : Saveable
                 if(mySlideCratePuzzle != null && mySlideCrate != null){
                     Debug.Log("Slide Crate Loading: " + loadedData.ToString(), this);
                     Vector2 nodeLoc = new Vector2(-1, -1);
-                    nodeLoc.x = loadedData["node_x"].AsInt;
-                    nodeLoc.y = loadedData["node_y"].AsInt;
+                    if(!string.IsNullOrEmpty((string)loadedData["node_x"]) && !string.IsNullOrEmpty((string)loadedData["node_y"])){
+                        nodeLoc.x = loadedData["node_x"].AsInt;
+                        nodeLoc.y = loadedData["node_y"].AsInt;
+                    }
                     if(nodeLoc.x >= 0 && nodeLoc.y >= 0){ // Then it's valid
                         mySlideCrate.SetCurrentNode(mySlideCratePuzzle.GetNodeAtIndex((int)nodeLoc.x, (int)nodeLoc.y));
                     }
