@@ -651,7 +651,7 @@ public class Refugee : MonoBehaviour
 
         }
 
-        return true;
+        return waypointVisible;
     }
 
     public void Capture()
