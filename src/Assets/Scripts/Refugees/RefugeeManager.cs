@@ -229,7 +229,7 @@ public class RefugeeManager : Singleton<RefugeeManager>
         if (NavMesh.SamplePosition(newWaypoint, out NavMeshHit hit, navMeshSampleDistance, 1))
         {
             //Verify that a path exists between each refugee and the waypoint.  If none can reach it, don't put the waypoint in.
-            if (RefugeeCanReachWaypoint(newWaypoint))
+            if (RefugeeCanReachWaypoint(hit.position))
             {
                 //Instantiate a new waypoint.
                 RefugeeWaypoint newRW = Instantiate(waypointPrefab, hit.position, Quaternion.identity, waypointParentObject).GetComponent<RefugeeWaypoint>();
