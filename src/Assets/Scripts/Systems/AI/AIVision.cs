@@ -77,6 +77,12 @@ public class AIVision : MonoBehaviour
             //Check Target List for newly visible targets
             for (int i = targetsInVision.Count - 1; i >= 0; i--)
             {
+                if (targetsInVision[i] == null)
+                {
+                    targetsInVision.RemoveAt(i);
+                    continue;
+                }
+
                 //Raycast Visibility Check
                 if (TargetVisible(targetsInVision[i].gameObject))
                 {
@@ -88,12 +94,22 @@ public class AIVision : MonoBehaviour
             //Check Rat List for newly visible rats
             for (int i = ratsInVision.Count - 1; i >= 0; i--)
             {
+                if (ratsInVision[i] == null)
+                {
+                    ratsInVision.RemoveAt(i);
+                    continue;
+                }
+
                 //Raycast Visibility Check
                 if (TargetVisible(ratsInVision[i].gameObject))
                 {
                     if (myAI.GetType() == typeof(Rat_AI))
                     {
                         ((Rat_AI)myAI).RatSeen(ratsInVision[i]);
+                    }
+                    else if (myAI.GetType() == typeof(Refugee_AI))
+                    {
+                        ((Refugee_AI)myAI).RatSeen(ratsInVision[i]);
                     }
                     ratsInVision.RemoveAt(i);
                 }
@@ -313,7 +329,7 @@ public class AIVision : MonoBehaviour
                 }
             }
         }
-        else if (isValidTarget(other))
+        else if (isValidTarget(other) || other.tag == "AI")
         {
             if (myAI != null)
             {
@@ -345,7 +361,7 @@ public class AIVision : MonoBehaviour
 
     void RefugeeVisionEnd(Collider other)
     {
-        if (isValidTarget(other))
+        if (isValidTarget(other) || other.tag == "AI")
         {
             if (myAI != null)
             {
@@ -362,7 +378,7 @@ public class AIVision : MonoBehaviour
                 }
 
                 //Is this rat still relevant to this AI?
-                else if (myAI.GetType() == typeof(Rat_AI))
+                else if (myAI.GetType() == typeof(Refugee_AI))
                 {
                     Rat_AI lostRat = other.GetComponent(typeof(Rat_AI)) as Rat_AI;
 
