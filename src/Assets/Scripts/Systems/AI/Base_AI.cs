@@ -277,15 +277,17 @@ public class Base_AI : MonoBehaviour
 			myBehaviours.RemoveAt(0);
 
 			//Announce new behaviour OR reset
-			if (myState != AIEnum.AIState.none && aiStateChanged != null)
+			if (myState != AIEnum.AIState.none)
 			{
 				if (myBehaviours.Count > 0)
                 {
-					aiStateChanged(this, myState, myBehaviours[0]);
+					if (aiStateChanged != null)
+						aiStateChanged(this, myState, myBehaviours[0]);
                 }
 				else
                 {
-					aiStateChanged(this, myState, AIEnum.AIBehaviours.none);
+					if (aiStateChanged != null)
+						aiStateChanged(this, myState, AIEnum.AIBehaviours.none);
 
 					ResetAI();
 				}
@@ -379,9 +381,9 @@ public class Base_AI : MonoBehaviour
 	protected void SetHeadingByDestination(Vector3 destination)
     {
 		//Gets the angle towards the destination
-		heading = Vector3.Angle(Vector3.up, destination - transform.position);
+		heading = Vector3.Angle(Vector3.forward, Vector3.ProjectOnPlane(destination - transform.position, Vector3.up));
 
-		if (transform.position.x < destination.x)
+		if (transform.position.x > destination.x)
 		{
 			heading = (360 - heading);
 		}
