@@ -56,6 +56,7 @@ public class DebugMode : Singleton<DebugMode>
     }
     private bool hidePlayer = true;
     private bool hidden = false;
+    private bool playerHiddenByDebug = false;
     private bool guiShowing = true;
 
     public bool flyCamActive
@@ -246,7 +247,10 @@ public class DebugMode : Singleton<DebugMode>
         }
         GUI.color = new Color(1, 1, 1, 1);
 
-        active = GUI.Toggle(new Rect(40, 30, 150, 30), active, "Toggle Debug Mode");
+        if (GUI.Toggle(new Rect(40, 30, 150, 30), active, "Toggle Debug Mode") != active)
+        {
+            ToggleDebugMode();
+        }
 
         if (active)
         {
@@ -298,6 +302,7 @@ public class DebugMode : Singleton<DebugMode>
 
                 }
                 mover.makeHidden = hidePlayer;
+                playerHiddenByDebug = hidePlayer;
             }
         }
     }
@@ -360,6 +365,16 @@ public class DebugMode : Singleton<DebugMode>
             foreach (DebugParticleSystem part in debugParticleSystems)
             {
                 part.SetDebugMode(active);
+            }
+        }
+
+        if (!active && playerHiddenByDebug)
+        {
+            playerHiddenByDebug = false;
+            PlayerMovement mover = FindObjectOfType<PlayerMovement>();
+            if (mover != null)
+            {
+                mover.makeHidden = false;
             }
         }
     }
