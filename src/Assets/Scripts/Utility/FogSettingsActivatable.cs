@@ -5,6 +5,7 @@ using UnityEngine;
 public class FogSettingsActivatable : Activatable
 {
     private static Coroutine activationCoroutine;
+    private static MonoBehaviour activationOwner;
 
     [SerializeField]
     private Color fogColor;
@@ -37,10 +38,12 @@ public class FogSettingsActivatable : Activatable
         {
             if (activationCoroutine != null)
             {
-                StopCoroutine(activationCoroutine);
+                if (activationOwner != null)
+                    activationOwner.StopCoroutine(activationCoroutine);
                 activationCoroutine = null;
             }
 
+            activationOwner = this;
             activationCoroutine = StartCoroutine(ActivateOverTime());
         }
     }
