@@ -19,6 +19,9 @@ public class AIScumsnoutChaseOverideableSaveable : AIScumsnoutChaseSaveable
         }
 
         CMSimpleJSON.JSONClass saveData = base.SaveMe();
+        if(scumsnoutAI == null){
+            return saveData;
+        }
 
         try{
             saveData["aiEnabled"] = scumsnoutAI.enabled ? "t" : "f";
