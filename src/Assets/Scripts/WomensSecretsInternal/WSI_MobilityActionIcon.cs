@@ -257,7 +257,7 @@ public class WSI_MobilityActionIcon : MonoBehaviour
         }
         else
         {
-            for (int i = 0; i < rimList.Count; i++)
+            for (int i = 0; rimList != null && i < rimList.Count; i++)
             {
                 rimList[i].transform.SetParent(transform);
             }
