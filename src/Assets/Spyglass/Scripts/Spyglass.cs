@@ -301,6 +301,7 @@ public class Spyglass : PlayerAbility
         {
             myGroupScript = GetComponent<Group>();
         }
+        ClearGroup();
         groupWayglassTarget = currentViewedCollider.GetComponent<GroupWithWayglass>();
         if (groupWayglassTarget != null)
         {
