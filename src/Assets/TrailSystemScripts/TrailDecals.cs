@@ -133,8 +133,8 @@ public class TrailDecals : Singleton<TrailDecals>
                     m_DecalProjectors.Add(decalProjector);
                     m_DecalsMesh.AddProjector(decalProjector);
 
-                    Matrix4x4 toLocalMatrix = raycastHit.collider.GetComponent<Renderer>().transform.worldToLocalMatrix;
-                    Matrix4x4 toWorldMatrix = raycastHit.collider.GetComponent<Renderer>().transform.localToWorldMatrix;
+                    Matrix4x4 toLocalMatrix = raycastHit.collider.transform.worldToLocalMatrix;
+                    Matrix4x4 toWorldMatrix = raycastHit.collider.transform.localToWorldMatrix;
                     m_DecalsMesh.Add(mesh, toLocalMatrix, toWorldMatrix);
 
                     m_DecalsMeshCutter.CutDecalsPlanes(m_DecalsMesh);
