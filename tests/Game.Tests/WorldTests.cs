@@ -367,9 +367,9 @@ namespace Game.Tests
                     Press("ActiveScent");
                     EngineLoop.RunFrames(1);
                     visited.Add(unit.currentNode.name);
-                    if (i == 3) Assert.Contains(nodes[4].myTarget, rat.targets);
+                    if (i == 4) Assert.Contains(nodes[4].myTarget, rat.targets);
                 }
-                Assert.Equal("B C D E E D C B A B".Split(' '), visited); // out to E, back to A, on along its patrol
+                Assert.Equal("A B C D E E D C B A".Split(' '), visited); // from A, where its patrol has it, out to E and back to A
             }
         }
 

@@ -58,7 +58,7 @@ public class PantryGameManager : MonoBehaviour
             pathFound = false;
             teemo = 0;
             current = targetNode;
-            while (!pathFound)
+            while (!pathFound && current != null)
             {
                 path.Add(current);
                 if (current == currentNode) pathFound = true;
@@ -84,13 +84,17 @@ public class PantryGameManager : MonoBehaviour
         public void EnemyPatrol()
         {
             enemy.ReplaceTargetsWith(patrolNodes[patrolIndex].myTarget);
-            patrolIndex = (patrolIndex + 1) % patrolNodes.Count;
             currentNode = patrolNodes[patrolIndex];
+            patrolIndex = (patrolIndex + 1) % patrolNodes.Count;
         }
 
         public void EnemyInvestigate(PantryGrid graph)
         {
-            if (path == null) FindPath(graph);
+            if (path == null || path[path.Count - 1] != targetNode)
+            {
+                FindPath(graph);
+                pathIndex = 0;
+            }
 
             FollowPath();
 
