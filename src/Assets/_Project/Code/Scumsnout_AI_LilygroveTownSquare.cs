@@ -90,6 +90,8 @@ public class Scumsnout_AI_LilygroveTownSquare : Base_Sense_AI {
                     currentAIDestructables.Remove (theDestructible);
                     if (currentAIDestructables.Count == 0) {
                         ResetAI ();
+                    } else {
+                        targetDestructable = currentAIDestructables[0];
                     }
                 }
             }
@@ -254,11 +256,11 @@ public class Scumsnout_AI_LilygroveTownSquare : Base_Sense_AI {
         if (targetDestructable != null) {
             myNavMeshAgent.destination    = this.transform.position;
             Quaternion newRot = Quaternion.LookRotation (targetDestructable.transform.position - transform.position);
-            if (Mathf.DeltaAngle (transform.eulerAngles.y, newRot.eulerAngles.y) > 1) {
+            if (Mathf.Abs (Mathf.DeltaAngle (transform.eulerAngles.y, newRot.eulerAngles.y)) > 1) {
                 Vector3 temp = transform.eulerAngles;
                 temp.y                    = Mathf.LerpAngle (temp.y, newRot.eulerAngles.y, Time.deltaTime * 2);
                 transform.eulerAngles = temp;
-                if (Mathf.DeltaAngle (transform.eulerAngles.y, newRot.eulerAngles.y) <= 1) {
+                if (Mathf.Abs (Mathf.DeltaAngle (transform.eulerAngles.y, newRot.eulerAngles.y)) <= 1) {
                     transform.eulerAngles = newRot.eulerAngles;
                 }
             } else {
