@@ -95,13 +95,11 @@ public class ToggleCameraOffsetDuringDialog : MonoBehaviour
         {
             if (logDebug)
             {
-                Debug.LogWarning("Already running a co-routine in ToggleCameraOffsetDuringDialog, don't run TransitionToOffset()", this);
+                Debug.LogWarning("Already running a co-routine in ToggleCameraOffsetDuringDialog, stopping it before running TransitionToOffset()", this);
             }
+            StopCoroutine(myCoroutine);
         }
-        else
-        {
-            myCoroutine = StartCoroutine(TransitionToOffset());
-        }
+        myCoroutine = StartCoroutine(TransitionToOffset());
     }
 
     [ContextMenu("Set Off")]
@@ -111,13 +109,11 @@ public class ToggleCameraOffsetDuringDialog : MonoBehaviour
         {
             if (logDebug)
             {
-                Debug.LogWarning("Already running a co-routine in ToggleCameraOffsetDuringDialog, don't run TransitionFromOffset()", this);
+                Debug.LogWarning("Already running a co-routine in ToggleCameraOffsetDuringDialog, stopping it before running TransitionFromOffset()", this);
             }
+            StopCoroutine(myCoroutine);
         }
-        else
-        {
-            myCoroutine = StartCoroutine(TransitionFromOffset());
-        }
+        myCoroutine = StartCoroutine(TransitionFromOffset());
     }
 
     IEnumerator TransitionToOffset()
