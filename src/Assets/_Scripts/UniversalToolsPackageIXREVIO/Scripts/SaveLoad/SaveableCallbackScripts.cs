@@ -371,6 +371,8 @@ public class StartNewSave_Demo : MonoBehaviour
 
     public bool setSophia;
 
+    private bool clearPersistentOnStart = true;
+
     void OnDisable()
     {
         manageModalPanel.confirmOptionSelected -= ManageModalPanel_confirmOptionSelected;
@@ -380,6 +382,7 @@ public class StartNewSave_Demo : MonoBehaviour
     {
         if(confirmed)
         {
+            clearPersistentOnStart = optionalConfirmed;
             StartTheNewSave();
 
             if(optionalConfirmed)
@@ -409,6 +412,7 @@ public class StartNewSave_Demo : MonoBehaviour
         }
         else
         {
+            clearPersistentOnStart = true;
             StartTheNewSave();
         }
     }
@@ -417,7 +421,10 @@ public class StartNewSave_Demo : MonoBehaviour
     {
         Singleton<SaveManager>.instance.continueGame = false;
         Singleton<SaveManager>.instance.ClearAllUnpersistentProgress();
-        Singleton<SaveManager>.instance.ClearPersistentProgress();
+        if (clearPersistentOnStart)
+        {
+            Singleton<SaveManager>.instance.ClearPersistentProgress();
+        }
 
         if (!setSophia)
         {
