@@ -104,16 +104,16 @@ public class ScentObject : MonoBehaviour {
             switch (myCurrentFreshness) {
                 case ScentManager.ScentObjectFreshness.Rotten:
                     data = Singleton<ScentManager>.instance.ResolveNoteDataForScentTypeObjectNoteLevel(myCurrentType, ScentManager.NoteLevel.Low);
-                    data.noteType = ScentManager.ScentNoteType.Rotten;
+                    if (data != null) data.noteType = ScentManager.ScentNoteType.Rotten;
                     break;
 
                 case ScentManager.ScentObjectFreshness.Fresh:
                     data = Singleton<ScentManager>.instance.ResolveNoteDataForScentTypeObjectNoteLevel(myCurrentType, ScentManager.NoteLevel.High);
-                    data.noteType = ScentManager.ScentNoteType.Fresh;
+                    if (data != null) data.noteType = ScentManager.ScentNoteType.Fresh;
                     break;
 
                 default:
-                    data.noteType = ScentManager.ScentNoteType.None;
+                    if (data != null) data.noteType = ScentManager.ScentNoteType.None;
                     break;
             }
 
