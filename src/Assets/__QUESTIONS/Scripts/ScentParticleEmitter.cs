@@ -92,6 +92,9 @@ public class ScentParticleEmitter : MonoBehaviour {
             if (smellRange != null) {
                 smellCollider = smellRange.GetComponent<SphereCollider>();
                 if (smellCollider != null) {
+                    if (myPS == null) {
+                        myPS = GetComponent<ParticleSystem>();
+                    }
                     myPS.trigger.SetCollider(0, smellCollider);
                 }
             }
