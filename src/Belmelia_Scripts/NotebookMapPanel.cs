@@ -111,6 +111,9 @@ public class NotebookMapPanel : MonoBehaviour {
 		foreach (MapFog mapFog in omcMapFogs) {
 			mapFog.gameObject.SetActive(false);
 		}
+		foreach (MapFog mapFog in silversandsMapFogs) {
+			mapFog.gameObject.SetActive(false);
+		}
 	}
 
 	public JSONClass SaveMe() {
@@ -152,6 +155,15 @@ public class NotebookMapPanel : MonoBehaviour {
 		}
 		data["omcRevealedMapFogIDs_Count"] = "" + count;
 
+		count = 0;
+		foreach (MapFog mapFog in silversandsMapFogs) {
+			if (mapFog.gameObject.activeSelf) {
+				data["silversandsRevealedMapFogIDs_" + count] = mapFog.fogID.ToString();
+				count += 1;
+			}
+		}
+		data["silversandsRevealedMapFogIDs_Count"] = "" + count;
+
 		return data;
 	}
 
@@ -166,6 +178,9 @@ public class NotebookMapPanel : MonoBehaviour {
 			mapFog.gameObject.SetActive(false);
 		}
 		foreach (MapFog mapFog in omcMapFogs) {
+			mapFog.gameObject.SetActive(false);
+		}
+		foreach (MapFog mapFog in silversandsMapFogs) {
 			mapFog.gameObject.SetActive(false);
 		}
 
@@ -207,6 +222,17 @@ public class NotebookMapPanel : MonoBehaviour {
 			for (int index = 0; index < arrayCount; index++) {
 				int mapFogID = data["omcRevealedMapFogIDs_" + index].AsInt;
 				foreach (MapFog mapFog in omcMapFogs) {
+					if (mapFog.fogID == mapFogID) {
+						mapFog.gameObject.SetActive(true);
+					}
+				}
+			}
+		}
+		if (data["silversandsRevealedMapFogIDs_Count"] != null) {
+			int arrayCount = data["silversandsRevealedMapFogIDs_Count"].AsInt;
+			for (int index = 0; index < arrayCount; index++) {
+				int mapFogID = data["silversandsRevealedMapFogIDs_" + index].AsInt;
+				foreach (MapFog mapFog in silversandsMapFogs) {
 					if (mapFog.fogID == mapFogID) {
 						mapFog.gameObject.SetActive(true);
 					}
