@@ -1101,7 +1101,7 @@ public class Refugee_AI : Base_Smell_AI
 
     protected virtual void SetDelayTime()
     {
-        if (currentTarget.myType != AITargetManager.AITargetType.Patrol)
+        if (currentTarget == null || currentTarget.myType != AITargetManager.AITargetType.Patrol)
         {
             timeDelay = UnityEngine.Random.Range(minTimeDelay, maxTimeDelay);
         }
@@ -2086,7 +2086,13 @@ public class Refugee_AI : Base_Smell_AI
     {
         if (aIRace == AIEnum.AIRace.Mole)
         {
-            thisDigInfo = linkData.offMeshLink.GetComponent<MoleDigInfo>();
+            thisDigInfo = (linkData.offMeshLink != null) ? linkData.offMeshLink.GetComponent<MoleDigInfo>() : null;
+            if (thisDigInfo == null)
+            {
+                EndNavmeshLink();
+                currentMovementCoroutine = null;
+                yield break;
+            }
 
             if (thisDigInfo != null)
             {
