@@ -126,11 +126,11 @@ public class CInputToCMachineInput : MonoBehaviour
         }
         else if (type == SettingsManager.SettingType.MouseXSensitivity)//set our horizontal sensitivity
         {
-            myCameraController.m_XAxis.m_MaxSpeed = (maxHorizontalSensitivity - minHorizontalSensitivity) * (value / 100f);
+            myCameraController.m_XAxis.m_MaxSpeed = minHorizontalSensitivity + (maxHorizontalSensitivity - minHorizontalSensitivity) * (value / 100f);
         }
         else if (type == SettingsManager.SettingType.MouseYSensitivity)//set our vertical sensitivity
         {
-            myCameraController.m_YAxis.m_MaxSpeed = (maxVerticalSensitivity - minVerticalSensitivity) * (value / 100f);
+            myCameraController.m_YAxis.m_MaxSpeed = minVerticalSensitivity + (maxVerticalSensitivity - minVerticalSensitivity) * (value / 100f);
         }
     }
 
