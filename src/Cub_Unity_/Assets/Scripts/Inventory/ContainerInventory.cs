@@ -106,6 +106,8 @@ public class ContainerInventory : Singleton<ContainerInventory>
         if (openContainer != null)
 		{
             CloseContainer();
+            myMainObject.SetActive(true);
+            Singleton<PauseManager>.instance.Pause(false);
 		}
         else
 		{
