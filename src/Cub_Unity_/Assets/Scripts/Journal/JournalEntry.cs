@@ -34,9 +34,9 @@ public class JournalEntry
     {
         get
         {
-            if (m_journalText != "") return m_journalText;
-            if (m_objectiveText != "") return m_objectiveText;
-            if (m_objectivePopupText != "") return m_objectivePopupText;
+            if (!string.IsNullOrEmpty(m_journalText)) return m_journalText;
+            if (!string.IsNullOrEmpty(m_objectiveText)) return m_objectiveText;
+            if (!string.IsNullOrEmpty(m_objectivePopupText)) return m_objectivePopupText;
             return "";
         }
     }
@@ -69,9 +69,9 @@ public class JournalEntry
     {
         get
         {
-            if (m_objectiveText != "") return m_objectiveText;
-            if (m_objectivePopupText != "") return m_objectivePopupText;
-            if (m_journalText != "") return m_journalText;
+            if (!string.IsNullOrEmpty(m_objectiveText)) return m_objectiveText;
+            if (!string.IsNullOrEmpty(m_objectivePopupText)) return m_objectivePopupText;
+            if (!string.IsNullOrEmpty(m_journalText)) return m_journalText;
             return "";
         }
     }
@@ -81,9 +81,9 @@ public class JournalEntry
     {
         get
         {
-            if (m_objectivePopupText != "") return m_objectivePopupText;
-            if (m_objectiveText != "") return m_objectiveText;
-            if (m_journalText != "") return m_journalText;
+            if (!string.IsNullOrEmpty(m_objectivePopupText)) return m_objectivePopupText;
+            if (!string.IsNullOrEmpty(m_objectiveText)) return m_objectiveText;
+            if (!string.IsNullOrEmpty(m_journalText)) return m_journalText;
             return "";
         }
     }
