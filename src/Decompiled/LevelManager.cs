@@ -356,6 +356,8 @@ public class LevelManager : Singleton<LevelManager>
 		Debug.Log("Now Save my Persistent Things!! Pretty please?");
 		Singleton<SaveManager>.instance.SavePersistentThings();
 		CheckAct1LevelCompletionAchievments();
+		CheckAct2LevelCompletionAchievments();
+		CheckAct3LevelCompletionAchievments();
 	}
 
 	private void CheckAct1LevelCompletionAchievments()
