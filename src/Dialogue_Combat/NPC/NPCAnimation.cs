@@ -117,7 +117,7 @@ public class NPCAnimation : CharacterAnimation
         if (myAnimator != null && myAI != null)
         {
             //If there is a Nav Mesh Agent
-            if (myNavMeshAgent.enabled)
+            if (myNavMeshAgent != null && myNavMeshAgent.enabled)
             {
                 if(myAI.myNavigationSpeed == AIEnum.NavigationSpeed.Stationary)
                 {
@@ -185,7 +185,7 @@ public class NPCAnimation : CharacterAnimation
                 //This also includes a limiting feature: the clamp01 makes it so that if the animator calculates that the npc could go beyond the forward=1 state (which should be equal to the nav mesh speed),
                 //then it's clamped to 1 instead, to ensure they don't slide on the ground as they move.
 
-                if (myNavMeshAgent.enabled)
+                if (myNavMeshAgent != null && myNavMeshAgent.enabled)
                 {
                     animatorForward = functionInputMove.z;
 
