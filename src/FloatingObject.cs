@@ -68,7 +68,7 @@ public class FloatingObject : MonoBehaviour
         //otherwise, check if we're below the water level
         else
         {
-            if(transform.position.y < floatHeight)
+            if(currentFloatingAreas.Count > 0 && transform.position.y < floatHeight)
             {
                 StartFloating();
             }
