@@ -20,6 +20,8 @@ public class TriggerDestruction : MonoBehaviour
 
     void OnEnable()
     {
+        Start();
+
         if (myExplosion != null)
         {
             myExplosion.Explode();
