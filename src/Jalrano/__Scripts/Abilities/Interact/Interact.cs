@@ -493,6 +493,11 @@ public class Interact : PlayerAbility
         {
             StartCoroutine(AlignForAnimation(false));
         }
+        else
+        {
+            inUseInteractable = null;
+            interacting = false;
+        }
         handleLongPressCoroutine = null;
     }
 
