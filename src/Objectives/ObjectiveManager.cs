@@ -429,8 +429,8 @@ public class ObjectiveManager : Singleton<ObjectiveManager>
         if (newObjectives.Count > 0 && !string.IsNullOrEmpty(newObjectives[0]))
         {
             // split into subparts (where | is) and take the first [0] and only the ID before the | (game owner should have set | to separate main from temp text)
-            int id = int.Parse(newObjectives[0].Split('|')[0].Trim());
-            objectiveCache = GetObjectiveById(id);
+            int id;
+            objectiveCache = int.TryParse(newObjectives[0].Split('|')[0].Trim(), out id) ? GetObjectiveById(id) : null;
             if (objectiveCache != null)
             {
                 objectiveCache.SetActive(true);
