@@ -16,7 +16,22 @@ public class PlatformDependentBehaviour : MonoBehaviour
 
     void Start()
     {
-        SetState(myPlatforms.Contains(Platforms.Standalone));
+        SetState((alsoInEditor && Application.isEditor) || myPlatforms.Exists(IsCurrentPlatform));
+    }
+
+    private bool IsCurrentPlatform(Platforms platform)
+    {
+        switch (platform)
+        {
+            case Platforms.XboxOne:
+                return Application.platform == RuntimePlatform.XboxOne;
+            case Platforms.Playstation4:
+                return Application.platform == RuntimePlatform.PS4;
+            default:
+                return Application.platform == RuntimePlatform.WindowsPlayer
+                    || Application.platform == RuntimePlatform.OSXPlayer
+                    || Application.platform == RuntimePlatform.LinuxPlayer;
+        }
     }
     
     void SetState(bool newState)
