@@ -43,6 +43,7 @@ public class ActivateActivatableWithFriend : Interactable {
 
     private AITarget moveTarget;
     private AITarget oldTarget;
+    private Refugee_AI targetHolder;
 
     protected override void OnEnable()
     {
@@ -232,6 +233,10 @@ public class ActivateActivatableWithFriend : Interactable {
             }
 
             //create our actual target
+            if (moveTarget != null)
+            {
+                ReleaseMoveTarget();
+            }
             moveTarget = Singleton<AITargetManager>.instance.CreateNavMeshTarget(position, aiTargetRadius, AITargetManager.AITargetType.TravelTo);
 
             if (moveTarget != null)
@@ -249,6 +254,7 @@ public class ActivateActivatableWithFriend : Interactable {
                     }
                     oldTarget = interactBuddy.currentTarget;
                     interactBuddy.ReceiveTarget(moveTarget);
+                    targetHolder = interactBuddy;
 
                     if (lockPlayerControls)
                     {
@@ -265,6 +271,18 @@ public class ActivateActivatableWithFriend : Interactable {
         }
 
         return false;
+    }
+
+    private void ReleaseMoveTarget()
+    {
+        if (targetHolder != null)
+        {
+            targetHolder.RemoveTarget(moveTarget);
+            targetHolder.ReceiveTarget(oldTarget);
+        }
+        Destroy(moveTarget);
+        moveTarget = null;
+        targetHolder = null;
     }
 
     Vector3 GetPosition()
@@ -312,9 +330,7 @@ public class ActivateActivatableWithFriend : Interactable {
 
             if (moveTarget != null)
             {
-                interactBuddy.RemoveTarget(moveTarget);
-                Destroy(moveTarget);
-                interactBuddy.ReceiveTarget(oldTarget);
+                ReleaseMoveTarget();
             }
 
             if (expendInteraction)
