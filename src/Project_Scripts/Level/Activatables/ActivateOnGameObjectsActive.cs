@@ -22,7 +22,7 @@ public class ActivateOnGameObjectsActive : Activatable
 
     protected override void VirtualActivate()
     {
-        if (activatablesWhenAllOn.Count > 0)
+        if (checkObjectOn != null && checkObjectOn.Length > 0)
         {
             bool allActive = true;
 
