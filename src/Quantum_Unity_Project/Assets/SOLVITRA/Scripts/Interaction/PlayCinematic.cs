@@ -51,6 +51,10 @@ public class PlayCinematic : Activatable
             yield return new WaitWhile(() => myDirector.state == UnityEngine.Playables.PlayState.Playing);
             CinematicEnded();
         }
+        else
+        {
+            Singleton<ControlManager>.instance.EnablePlayerControls(this, new ControlManager.ControlType[] { ControlManager.ControlType.Movement, ControlManager.ControlType.Interaction, ControlManager.ControlType.Mobility });
+        }
     }
 
     protected virtual void CinematicStarted()
