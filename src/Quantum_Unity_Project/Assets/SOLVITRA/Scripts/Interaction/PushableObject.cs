@@ -43,14 +43,20 @@ public class PushableObject : Activatable
     protected override void OnDisable()
     {
         SaveManager.checkPointResetStarted -= SaveManager_checkPointResetStarted;
-        active = false;
-        DisconnectPlayer();
+        if (active)
+        {
+            active = false;
+            DisconnectPlayer();
+        }
     }
 
     protected virtual void SaveManager_checkPointResetStarted()
     {
-        active = false;
-        DisconnectPlayer();
+        if (active)
+        {
+            active = false;
+            DisconnectPlayer();
+        }
     }
 
     protected override void VirtualActivate()
