@@ -8,6 +8,7 @@ public class PushableObjectWithFriend : PushableObject
 
     bool friendInPosition;
     float distanceMoved;
+    Vector3 lastPosition;
     Refugee_AI attachedFriend;
 
     protected override void SaveManager_checkPointResetStarted()
@@ -48,7 +49,12 @@ public class PushableObjectWithFriend : PushableObject
         if (friendInPosition)
         {
             base.Update();
-            distanceMoved += forwardAmount * Time.deltaTime;
+            if (!active)
+            {
+                ReleaseRefugee();
+            }
+            distanceMoved += Vector3.Dot(transform.position - lastPosition, transform.forward);
+            lastPosition = transform.position;
 
             if (attachedFriend != null)
             {
@@ -81,6 +87,7 @@ public class PushableObjectWithFriend : PushableObject
             attachedFriend.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
         }
 
+        lastPosition = transform.position;
         friendInPosition = true;
     }
 
