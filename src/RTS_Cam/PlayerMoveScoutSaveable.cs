@@ -391,7 +391,11 @@ public class PlayerMoveScoutSaveable : Saveable
 					thePlayer.SetColliderTriggerState(false);
 
 					//Reset animator bools and close coroutines
-					if (thePlayer.myPlayerAnimation != null && thePlayer.myPlayerAnimation.myAnimator != null)
+					if (thePlayerAnimation == null)
+					{
+						thePlayerAnimation = thePlayer.myPlayerAnimation as PlayerAnimation_Scout;
+					}
+					if (thePlayer.myPlayerAnimation != null && thePlayerAnimation != null && thePlayerAnimation.myAnimator != null)
 					{
 						thePlayer.myPlayerAnimation.StopAllCoroutines();
 
