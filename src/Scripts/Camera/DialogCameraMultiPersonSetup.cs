@@ -86,7 +86,7 @@ public class DialogCameraMultiPersonSetup : DialogCameraOperator
             }
         }
 
-        for (int i = 0; i < npcFacingCamerasData.Count; i++)
+        for (int i = 0; i < npcFacingCamerasData.Count && i < npcs.Count; i++)
         {
             var currentCameraData = npcFacingCamerasData[i];
             if (currentCameraData != null && currentCameraData.isValid)
