@@ -53,7 +53,7 @@ public class OilReservoir : Interactable
         OnInteractionEnd.AddListener(ResetCam);
 
         //Turn off particles at the beginning
-        GetComponent<ParticleSystem>().gameObject.SetActive(false);
+        GetComponent<ParticleSystem>().emissionRate = 0f;
     }
 
     void Update()
@@ -97,7 +97,7 @@ public class OilReservoir : Interactable
 
         if(debugAngle > a1 || debugAngle < a4)
         {
-            GetComponent<ParticleSystem>().gameObject.SetActive(false);
+            GetComponent<ParticleSystem>().emissionRate = 0f;
         }
         else if((debugAngle <= a1 && debugAngle > a2) || (debugAngle < a3 && debugAngle >= a4))
         {
@@ -112,7 +112,7 @@ public class OilReservoir : Interactable
         }
         else
         {
-            GetComponent<ParticleSystem>().gameObject.SetActive(false);
+            GetComponent<ParticleSystem>().emissionRate = 0f;
         }
 
         if (oilContained >= oilNeeded)
