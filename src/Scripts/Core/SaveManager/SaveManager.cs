@@ -757,6 +757,10 @@ Singleton<SaveManager>
             theSave = null;
             for (int i = 0; i < saveLength; i++)
             {
+                if (i >= currentSaveables.Count)
+                {
+                    break;
+                }
                 theSave = currentSaveables[i];
                 saveableCount++;
                 if (saveableCount % 40 == 0)
