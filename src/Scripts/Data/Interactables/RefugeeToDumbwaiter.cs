@@ -112,6 +112,7 @@ public class RefugeeToDumbwaiter : Interactable
 			}
 			myRefugees[0].ReceiveTarget(target, true);
 			refugeeInside = myRefugees[0];
+			refugeeInside.refugeeInDumbwaiter -= RefugeeInside_refugeeInDumbwaiter;
 			refugeeInside.refugeeInDumbwaiter += RefugeeInside_refugeeInDumbwaiter;
 
 			if(debug) Debug.Log("Telling refugee '" + refugeeInside.AIName + "' to enter dumbwaiter.");
@@ -119,6 +120,10 @@ public class RefugeeToDumbwaiter : Interactable
 	}
 	private void RefugeeInside_refugeeInDumbwaiter(Refugee_AI theRefugee)
 	{
+		if(theRefugee != null)
+		{
+			theRefugee.refugeeInDumbwaiter -= RefugeeInside_refugeeInDumbwaiter;
+		}
 		saveRefugeeCoroutine = StartCoroutine(SaveRefugee());
 	}
 	private IEnumerator SaveRefugee()
