@@ -48,7 +48,10 @@ public class WayglassTarget : Activatable
 
 		foreach(Activatable tempActivatable in myActivatables)
         {
-			tempActivatable.Activate();
+			if(tempActivatable != null)
+            {
+				tempActivatable.Activate();
+            }
         }
     }
 	public bool HasInteractAction()
