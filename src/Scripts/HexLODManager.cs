@@ -161,7 +161,17 @@ public class HexLODManager : MonoBehaviour
         {
             Vector3 corPos = WorldPointToGridPoint(assetsToManage[i].transform.position);
 
-            LODHex foundHex = new LODHex();
+            LODHex foundHex = null;
+            float bestDistance = float.MaxValue;
+            for (int j = 0; j < Mathf.Min(totalHexCount, normalHexes.Length, positionArray.Length); j++)
+            {
+                float distance = new Vector2(positionArray[j].x - corPos.x, positionArray[j].z - corPos.z).sqrMagnitude;
+                if (normalHexes[j] != null && distance < bestDistance)
+                {
+                    bestDistance = distance;
+                    foundHex = normalHexes[j];
+                }
+            }
 
             if(foundHex != null)
                 foundHex.AddAssetToManage(ref assetsToManage[i]);
@@ -185,7 +195,7 @@ public class HexLODManager : MonoBehaviour
 
     public Vector3 GridPointToWorldPoint(Vector3 input)
     {
-        return transform.InverseTransformPoint(input) - originCorner;
+        return transform.TransformPoint(input - originCorner);
     }
 
     public ref LODHex HexReference(int normalHexIndex)

@@ -25,6 +25,7 @@ namespace UnityEngine
 
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
+        public static int Min(params int[] values) { int min = values.Length > 0 ? values[0] : 0; foreach (int v in values) if (v < min) min = v; return min; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
 
