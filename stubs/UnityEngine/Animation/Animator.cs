@@ -131,6 +131,7 @@ namespace UnityEngine
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
         public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
         public void Play(string stateName, int layer, float normalizedTime) { Enter(stateName, layer, 0f, normalizedTime, false); }
+        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
         public void Play(int stateNameHash, int layer, float normalizedTime) { Enter(NameOf(stateNameHash), layer, 0f, normalizedTime, false); }
         public void CrossFade(string stateName, float normalizedTransitionDuration)
         {

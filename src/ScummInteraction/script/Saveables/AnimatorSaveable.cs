@@ -190,6 +190,15 @@ public class AnimatorSaveable : Saveable
                         s = "";
                     }
                 }
+
+                if (saveState)
+                {
+                    int stateHash = 0;
+                    if (int.TryParse((string)loadedData["cP"], out stateHash))
+                    {
+                        myAnimator.Play(stateHash, 0);
+                    }
+                }
             }
         }
         catch (System.Exception e)
