@@ -6,6 +6,6 @@ public class RandomIdle : StateMachineBehaviour
     public AnimatorStateInfo myState;
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        lastPlayedIdle = (Random.Range(0, idles.Length - 2) + lastPlayedIdle) % (idles.Length - 1);
+        lastPlayedIdle = (Random.Range(1, idles.Length) + lastPlayedIdle) % idles.Length;
     }
 }
