@@ -46,7 +46,7 @@ public class RatPrison : MonoBehaviour
                 {
                     Debug.Log("Prison has guard(s), see if there is one with a higher standing (reputaion * rank)", this);
                 }
-                Rat_AI higherRankingGuard = captor;
+                Rat_AI higherRankingGuard = guards[0];
                 foreach (Rat_AI guard in guards)
                 {
                     if (guard.standing > higherRankingGuard.standing)
@@ -55,11 +55,11 @@ public class RatPrison : MonoBehaviour
                     }
                 }
 
-                if (higherRankingGuard != captor)
+                if (captor.standing >= higherRankingGuard.standing)
                 {
                     if (debug)
                     {
-                        Debug.Log("Found guard with higher standing", this);
+                        Debug.Log("Captor has the highest standing", this);
                     }
                     //make current guard step down
                     higherRankingGuard.SetGuardStatus(false, captor, this);
