@@ -153,6 +153,7 @@ public class PlayDialogList : Activatable
 
             if (idx < myDialogLines.Count)
             {
+                currentSpeaker = null;
                 if(myDialogLines[idx] != null && myDialogLines[idx].speaker != null)
                 {
                     currentSpeaker = myDialogLines[idx].speaker.GetComponent(typeof(Base_AI)) as Base_AI;
