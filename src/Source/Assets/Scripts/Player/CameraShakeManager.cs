@@ -72,7 +72,10 @@ public class CameraShakeManager : Singleton<CameraShakeManager> {
     {
         if(cameraShakePaused)
         {
-            ActivateCameraShake();
+            if (activeCameraShakeEvent != null)
+            {
+                ActivateCameraShake();
+            }
             cameraShakePaused = false;
         }
     }
