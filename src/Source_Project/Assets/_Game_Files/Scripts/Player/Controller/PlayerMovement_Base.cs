@@ -262,6 +262,10 @@ public class PlayerMovement_Base : PlayerMovement
             rawMoveInput = Vector2.zero;
             rawJumpInputHeld = false;
             rawJumpInputDownSinceLastFixedUpdate = false;
+            if (Singleton<KeybindsManager>.instance.GetButtonUp("Stealth"))
+            {
+                rawSneakInput = false;
+            }
         }
 
         if (Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Mobility))
