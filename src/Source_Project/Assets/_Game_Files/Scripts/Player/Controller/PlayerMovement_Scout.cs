@@ -379,7 +379,7 @@ public class PlayerMovement_Scout : PlayerMovement_Base
         {
             if(isControlStick && Singleton<SettingsManager>.instance.ShouldAutoScurry())
             {
-                if(move.sqrMagnitude > scurryThreshold)
+                if(move.sqrMagnitude > scurryThreshold && !disableScurry)
                 {
                     currentMovementMode = PlayerMovement_Enum.MovementMode.Scurrying;
                 }
