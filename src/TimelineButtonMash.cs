@@ -118,6 +118,9 @@ public class TimelineButtonMash : MonoBehaviour
     public void EndButtonMash(bool success)
     {
         minTimelineTime = 0;
+        rawActivationLevel = 0;
+        smoothedActivationLevel = 0;
+        buttonPressedSinceLastCheck = false;
 
         if(currentDirector != null)
         {
