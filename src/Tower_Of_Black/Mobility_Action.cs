@@ -41,6 +41,7 @@ public class MobilityAction : PlayerAbility
     #endregion
 
     private bool interactKeybindConflict = false;
+    private Coroutine ziplineRoutine = null;
     private bool aligning = false;
 
     #region Delegates
@@ -626,14 +627,18 @@ private MobilitySpot GetClosestMobilitySpot()
 		(inUseMobilitySpot as MobilitySpot_Zipline).PlayZipStartAudio();
         (inUseMobilitySpot as MobilitySpot_Zipline).StartZipping();
 
-        StartCoroutine(ZiplineRoutine());
+        ziplineRoutine = StartCoroutine(ZiplineRoutine());
     }
 
     public void ReleaseZipline()
     {
         Debug.Log("RELEASE ZIPLINE!!!");
         
-        StopCoroutine(ZiplineRoutine());
+        if (ziplineRoutine != null)
+        {
+            StopCoroutine(ziplineRoutine);
+            ziplineRoutine = null;
+        }
         DismountZipline();
 
         if(myRigidBody != null && inUseMobilitySpot != null && inUseMobilitySpot.GetType() == typeof(MobilitySpot_Zipline))
