@@ -124,7 +124,12 @@ public class PhysicsEventDelayedActivator : Activator
 			if(!(forceThreshold > 0 && forceThreshold >= other.impulse.sqrMagnitude / Time.fixedDeltaTime))
 			{
 				collidingObject = other.collider;
-				TryActivateActivatables();
+				if(CanActivate())
+				{
+					activating = true;
+					startedActivation = Time.time;
+					activateCheckTime = startedActivation + activationTime;
+				}
 			}
 		}
 	}
@@ -138,7 +143,34 @@ public class PhysicsEventDelayedActivator : Activator
 		if(triggerTime == TriggerTime.OnCollisionStay)
 		{
 			collidingObject = other.collider;
-			TryActivateActivatables();
+			if(CanActivate())
+			{
+				activating = false;
+			}
+		}
+	}
+
+	protected virtual void OnCollisionStay(Collision other)
+	{
+		if(debug)
+		{
+			Debug.Log("PhysicsEventActivator.OnCollisionStay(" + other.collider.name + ")", other.collider);
+		}
+		if(triggerTime == TriggerTime.OnCollisionStay)
+		{
+			collidingObject = other.collider;
+			if(activating)
+			{
+				if(CanActivate())
+				{
+					currentTime = Time.time;
+					if(activateCheckTime < Time.time)
+					{
+						activating = false;
+						TryActivateActivatables();
+					}
+				}
+			}
 		}
 	}
 
