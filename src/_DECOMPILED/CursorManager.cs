@@ -57,7 +57,7 @@ public class CursorManager : Singleton<CursorManager>
     private void Start()
     {
         Singleton<KeybindsManager>.instance.playerInput.onControlsChanged += PlayerInput_onControlsChanged;
-        visibleCursorDependents = new List<MonoBehaviour>();
+        if (visibleCursorDependents == null) visibleCursorDependents = new List<MonoBehaviour>();
         UpdateCursorState();
     }
 
@@ -68,6 +68,7 @@ public class CursorManager : Singleton<CursorManager>
 
     public bool ShowCursor(MonoBehaviour dependant)
     {
+        if (visibleCursorDependents == null) visibleCursorDependents = new List<MonoBehaviour>();
         if (!ReferenceEquals(dependant, null) && !visibleCursorDependents.Contains(dependant))
         {
             visibleCursorDependents.Add(dependant);
