@@ -142,7 +142,7 @@ public class RatLootbagAnimationSyncing : MonoBehaviour
 
 		if (lootBagAnimator != null)
 		{
-			lootBagAnimator.CrossFadeInFixedTime(stashingName, 0.25f, 0, currentTime);
+			lootBagAnimator.CrossFadeInFixedTime(stashName, 0.25f, 0, currentTime);
 			ToggleWalking(false);
 		}
 	}
@@ -191,6 +191,7 @@ public class RatLootbagAnimationSyncing : MonoBehaviour
 	// While walking, the right hand is locked to the bag neck
 	public void OnAnimatorIK()
 	{
+		bool ikFading = updateIKValue;
 		if (updateIKValue)
 		{
 			updateIKValue = false;
@@ -204,11 +205,11 @@ public class RatLootbagAnimationSyncing : MonoBehaviour
 		{
 			if (ratAnimator != null && BagNeck != null)
 			{
-				ratAnimator.SetIKPositionWeight(AvatarIKGoal.RightHand, 1f);
+				if (!ikFading) ratAnimator.SetIKPositionWeight(AvatarIKGoal.RightHand, 1f);
 				ratAnimator.SetIKPosition(AvatarIKGoal.RightHand, BagNeck.position);
 			}
 		}
-		else if (ratAnimator != null)
+		else if (ratAnimator != null && !ikFading)
 		{
 			ratAnimator.SetIKPositionWeight(AvatarIKGoal.RightHand, 0f);
 		}
