@@ -332,7 +332,8 @@ public class PlayerMoveBaseSaveable : Saveable
 					position = Vector3.zero;
 
                     // if we have rotation data
-                    position.y = loadedData["rotation"].AsFloat;
+                    string[] rotStr = loadedData["rotation"].Value.Split(':');
+                    position.y = (rotStr.Length > 2) ? float.Parse(rotStr[1]) : loadedData["rotation"].AsFloat;
 
 					// move to the save position
 					thePlayer.transform.localEulerAngles = position;
