@@ -395,6 +395,7 @@ public class RefugeePatrolPlayerCharacter : MonoBehaviour {
         }
 
         myAnimator.SetTrigger("ClimbUpObject");
+        startPosition = transform.position;
 
         timer = 0f;
         keepLerping = true;
