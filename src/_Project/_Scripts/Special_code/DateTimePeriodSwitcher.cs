@@ -47,9 +47,11 @@ public class DateTimePeriodSwitcher : MonoBehaviour
         DateTime startDateTime = new DateTime();
         DateTime endDateTime = new DateTime();
         for (int i = 0; i < _timePeriods.Count; i++) {
-            startDateTime = new DateTime(DateTime.Now.Year, (int)_timePeriods[i].startMonth, _timePeriods[i].startDay);
-            endDateTime = new DateTime(DateTime.Now.Year, (int)_timePeriods[i].endMonth, _timePeriods[i].endDay);
-            if (DateTime.Now.Date >= startDateTime.Date && DateTime.Now.Date <= endDateTime.Date) {
+            startDateTime = new DateTime(DateTime.Now.Year, (int)_timePeriods[i].startMonth, Math.Min(_timePeriods[i].startDay, DateTime.DaysInMonth(DateTime.Now.Year, (int)_timePeriods[i].startMonth)));
+            endDateTime = new DateTime(DateTime.Now.Year, (int)_timePeriods[i].endMonth, Math.Min(_timePeriods[i].endDay, DateTime.DaysInMonth(DateTime.Now.Year, (int)_timePeriods[i].endMonth)));
+            if (startDateTime.Date <= endDateTime.Date
+                ? (DateTime.Now.Date >= startDateTime.Date && DateTime.Now.Date <= endDateTime.Date)
+                : (DateTime.Now.Date >= startDateTime.Date || DateTime.Now.Date <= endDateTime.Date)) {
                 result = true;
                 break;
             }
