@@ -315,12 +315,12 @@ public class PlayerAnimation : CharacterAnimation
 	}
 
 	#region Ladder
-	public IEnumerator OnAnimatorIK(int layerIndex)
+	public void OnAnimatorIK(int layerIndex)
 	{
 		//Handle Ladder IK
 		if (useLadderIK)
 		{
-			if (myPlayerMovement.ladderPosition >= 0 && myPlayerMovement.ladderPosition < myPlayerMovement.ladderMatchTargets.Count)
+			if (myPlayerMovement.ladderPosition >= 2 && myPlayerMovement.ladderPosition < myPlayerMovement.ladderMatchTargets.Count)
 			{
 				if (!myAnimator.isMatchingTarget)
 				{
@@ -338,7 +338,6 @@ public class PlayerAnimation : CharacterAnimation
 					while (myAnimator.isMatchingTarget)
 					{
 						myAnimator.InterruptMatchTarget(false);
-						yield return null;
 					}
 
 					if (debug)
