@@ -39,7 +39,7 @@ public class SmellRangeAI : MonoBehaviour
             ParticleSystem aPS = other.GetComponent<ParticleSystem>();
             if (aPS != null)
             {
-                ScentObject myScent = aPS.transform.parent.GetComponent<ScentObject>();
+                ScentObject myScent = aPS.transform.parent != null ? aPS.transform.parent.GetComponent<ScentObject>() : null;
 
                 if (myScent == null)
                     myScent = aPS.GetComponent<ScentObject>();
