@@ -445,8 +445,9 @@ public class Smell : PlayerAbility
             if (setPlayerSmellRange != null)
                 setPlayerSmellRange(currentRange);
 
-            StopCoroutine("AdjustSmellRange");
-            StartCoroutine(AdjustSmellVariablesOverTime(currentRange, currentScentEffectAlpha, timeToChange));
+            if (adjustSmellCoroutine != null)
+                StopCoroutine(adjustSmellCoroutine);
+            adjustSmellCoroutine = StartCoroutine(AdjustSmellVariablesOverTime(currentRange, currentScentEffectAlpha, timeToChange));
         }
     }
 
@@ -670,4 +671,6 @@ public class Smell : PlayerAbility
     #endregion
 
     private Vector3 smellOffset = new Vector3(0, 0.5f, 0);
+
+    private Coroutine adjustSmellCoroutine;
 }
