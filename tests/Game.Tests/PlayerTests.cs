@@ -331,6 +331,38 @@ namespace Game.Tests
             Assert.False(scout.onLadder);
         }
 
+        // J19, ladders: a ladder's foot may hand readiness to a spot of another kind (a vault at its top): the mobility action
+        // still mounts the ladder and toggles that spot (its cast to a climb spot threw before, and the ladder was not mounted).
+        [Fact]
+        public void LadderFootTogglesASpotOfAnotherKindAndMounts()
+        {
+            var scout = LevelScout();
+            var ladder = new GameObject("Ladder").AddComponent<Ladder>();
+            ladder.rungs = new List<Transform>();
+            for (int i = 0; i < 5; i++)
+            {
+                var rung = Child("Rung " + i, ladder.transform).transform;
+                rung.position = new Vector3(0f, 0.5f * i, 0.6f);
+                ladder.rungs.Add(rung);
+            }
+            var top = Trigger<MobilitySpot>("Ladder Top", new Vector3(0f, 4f, 0.8f));
+            top.stageInfo_Normal.Add(Stage(top, MobilitySpotStageInfo.MobilitySpotStageType.Vault));
+            top.readyForUse = false;
+            var foot = Trigger<MobilitySpot_Climb>("Ladder Foot", new Vector3(0f, 1f, 0.4f));
+            foot.stageInfo_Normal.Add(Stage(foot, MobilitySpotStageInfo.MobilitySpotStageType.Climb_Begin));
+            foot.stageInfo_Normal[0].requiresPosition = false;
+            foot.ladderMountingPoint = true;
+            foot.bottomOfLadder = true;
+            foot.myLadder = ladder;
+            foot.toggleReadyForUseSpots = new List<MobilitySpot> { top };
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/space");
+            Assert.True(scout.onLadder);
+            Assert.True(top.readyForUse);
+            Assert.DoesNotContain("Exception: ", log.ToString());
+        }
+
         // A raised floor whose edge (top middle at edge) is a hangable ledge, the path of its HangArea along that edge and its cart.
         public static HangArea Ledge(Vector3 edge)
         {
