@@ -726,6 +726,46 @@ namespace Game.Tests
             Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
         }
 
+        // J23: a dash into a wall scrambles the older character up it; the back key then jumps it off the wall, and it falls
+        // back to the ground with its controls back (it floated on with gravity off and its movement locked before).
+        [Fact]
+        public void OlderCharacterDashesUpAWallJumpsOffAndLands()
+        {
+            LevelScout();
+            var player = new GameObject("Older Character");
+            player.transform.position = new Vector3(-6f, 0.05f, 0f);
+            player.AddComponent<Rigidbody>();
+            player.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+            player.AddComponent<Animator>();
+            player.AddComponent<PlayerCharacter>();
+            player.AddComponent<PlayerCharacterController>();
+            var dash = player.AddComponent<NewDash>();
+            dash.keyName = "Dash";
+            dash.dashDistance = 3f;
+            dash.dashDuration = 0.5f;
+            dash.scrambleUpDistance = 1f;
+            dash.wallHeightFactor = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+            dash.maxAngleDeviation = 30f;
+            dash.jumpPower = 3f;
+            dash.jumpSpeed = 2f;
+            dash.dismountHeightModifier = 1f;
+            dash.dismountSpeedModifier = 1f;
+            var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            wall.transform.position = new Vector3(-6f, 1.5f, 1.5f);
+            wall.size = new Vector3(2f, 3f, 0.5f);
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/leftShift");
+            InputFeed.PressControl("<Keyboard>/s");
+            EngineLoop.RunSeconds(0.3f);
+            Assert.True(dash.jumping);
+            EngineLoop.RunSeconds(2f);
+            InputFeed.ReleaseControl("<Keyboard>/s");
+            Assert.False(dash.dashing);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.Equal(0f, player.transform.position.y, 1);
+        }
+
         // J23, lantern: the scout's lantern (out from the start) is stowed while it scurries and comes back when it walks again.
         [Fact]
         public void LanternIsStowedWhileScurryingAndReturns()
