@@ -133,6 +133,30 @@ namespace Game.Tests
             Assert.Equal(Application.version, PlayerPrefs.GetString("KeybindsVersion"));
         }
 
+        // J10: the keybind check, as the keybinds page first opens, puts the default keys back but keeps the pad layout of the
+        // controller scheme chosen on the controls page (Hyper: no Dash, ActiveScent on the right trigger), not the Default one.
+        [Fact]
+        public void KeybindCheckKeepsTheChosenControllerScheme()
+        {
+            LoadManagers();
+            OpenSettingsPage("Controls");
+            Program.Command("click Controller Scheme");
+            Program.Command("key LeftArrow");
+            Assert.Equal("Hyper", Shown<ControllerSchemeSelector>("Controller Scheme").schemeNameLabel.text);
+            Assert.True(UIScreen.Click("Apply"));
+            EngineLoop.RunFrames(30);
+            Assert.True(UIScreen.Click("Back"));
+            Assert.True(UIScreen.Click("Keybinds"));
+            Assert.Equal(Application.version, PlayerPrefs.GetString("KeybindsVersion"));
+
+            InputFeed.PressControl("<Keyboard>/leftShift");
+            Assert.False(KeybindsManager.instance.GetButtonDown("Dash"));
+            InputFeed.ReleaseControl("<Keyboard>/leftShift");
+            InputFeed.PressControl("<Gamepad>/rightTrigger");
+            Assert.True(KeybindsManager.instance.GetButtonDown("ActiveScent"));
+            InputFeed.ReleaseControl("<Gamepad>/rightTrigger");
+        }
+
         // J11: control locks count their lockers: a LockControls activatable and a DisableControlsWhileEnabled object both
         // hold Movement; it comes back only when both let go; ForceUnlockControls clears every lock at once.
         [Fact]
