@@ -248,9 +248,12 @@ public class ScentManager : Singleton<ScentManager>
     private void ChangeSmellLevel(int newSmellLevel)
     {
         currentSmellLevel = newSmellLevel;
-        StopCoroutine("UpdateScentObjectsToNewSmellLevel");//stop the coroutine if it is already running and we need to change levels again
-        StartCoroutine(UpdateScentObjectsToNewSmellLevel(newSmellLevel));
+        if (updateScentObjectsCoroutine != null)
+            StopCoroutine(updateScentObjectsCoroutine);//stop the coroutine if it is already running and we need to change levels again
+        updateScentObjectsCoroutine = StartCoroutine(UpdateScentObjectsToNewSmellLevel(newSmellLevel));
     }
+
+    private Coroutine updateScentObjectsCoroutine;
 
     private IEnumerator UpdateScentObjectsToNewSmellLevel(int newSmellLevel)
     {
