@@ -95,6 +95,17 @@ namespace Game.Tests
             Assert.False(subtitles.subtitleBackground.gameObject.activeSelf);
         }
 
+        // J34: a narrated story whose first line is empty (tags alone) goes on to its next narrated line, which shows as the subtitle.
+        [Fact]
+        public void AnEmptyFirstNarratedLineGoesOnToTheNext()
+        {
+            LevelScout();
+            var dm = PlayStory("Owls", "{ \"text\": \"\", \"tags\": [\"s=Lookout\", \"nar\"] }, "
+                + "{ \"text\": \"Mind the owls on the way!\", \"tags\": [\"s=Lookout\", \"nar\"] }");
+            EngineLoop.RunFrames(2);
+            Assert.Equal("Lookout: Mind the owls on the way!", Object.FindObjectOfType<SubtitleManager>().subtitleText.text);
+        }
+
         // J33, the plain dialog box: the scout stepping into a DialogTrigger with no chapter shows its text in the DialogBox, which
         // opens and closes with dialogStarted/dialogStopped; a second line while showing keeps it open for the full time.
         [Fact]
@@ -177,6 +188,19 @@ namespace Game.Tests
             EngineLoop.RunFrames(4);
             Assert.Equal("Thank you, scout.", dm.message.text);
             Assert.Equal("full full half", Hearts());
+        }
+
+        // J33, titles: a later story's ct= chapter title shows as well, after the first title has shown its time and gone.
+        [Fact]
+        public void ALaterChapterTitleShowsAfterTheFirstHasGone()
+        {
+            LevelScout();
+            PlayStory("Camp", "{ \"text\": \"The camp wakes.\", \"tags\": [\"s=Lookout\", \"ct=The Camp\"] }");
+            Assert.Contains("[Chapter Text] Chapter: The Camp", UIScreen.ActiveTexts());
+            EngineLoop.RunSeconds(6f);
+            Assert.DoesNotContain("[Chapter Text] Chapter: The Camp", UIScreen.ActiveTexts());
+            PlayStory("Ridge", "{ \"text\": \"Smoke on the ridge.\", \"tags\": [\"s=Lookout\", \"ct=The Far Ridge\"] }");
+            Assert.Contains("[Chapter Text] Chapter: The Far Ridge", UIScreen.ActiveTexts());
         }
 
         // J33, J37, J38: one line's j, q and q_p tags make one objective with its journal text and popup; when the dialog ends its
