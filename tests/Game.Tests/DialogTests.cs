@@ -246,6 +246,30 @@ namespace Game.Tests
             Assert.Equal("", subtitles.subtitleText.text);
         }
 
+        // J34, voiced lines: a PlayDialogList whose next line has lost its speaker stops the last speaker's animation and ends
+        // with its follow-ups instead of playing that line.
+        [Fact]
+        public void DialogListEndsAtALineWithoutItsSpeaker()
+        {
+            LoadManagers();
+            var wren = AITests.MakeAI<Refugee_AI>("Wren", Vector3.zero).GetComponent<Animator>();
+            var done = Flag("Done");
+            var list = new GameObject("Banter").AddComponent<PlayDialogList>();
+            list.myDialogLines = new List<AudioInteractions> {
+                new AudioInteractions { speaker = wren.gameObject, audioGroup = "WrenLine", animationType = AudioInteractions.AnimationType.Talk },
+                new AudioInteractions { speaker = null, audioGroup = "PipLine", animationType = AudioInteractions.AnimationType.Laugh } };
+            list.onFinishActivatables = new List<Activatable> { Sets(done) };
+            EngineLoop.RunFrames(1);
+
+            list.Activate();
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(wren.GetBool("Talking"));
+            EngineLoop.RunSeconds(1.5f);
+            Assert.False(wren.GetBool("Talking"));
+            Assert.False(DarkTonic.MasterAudio.MasterAudio.IsSoundGroupPlaying("PipLine"));
+            Assert.True(done.activeSelf);
+        }
+
         // J34, voiced lines: a key through a KeyPressActivator plays a PlayDialogList: each line's sound group on its speaker
         // through MasterAudio with the speaker's talking animation, the next line when the sound ends, then the follow-ups.
         [Fact]
