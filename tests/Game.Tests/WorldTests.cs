@@ -373,6 +373,89 @@ namespace Game.Tests
             }
         }
 
+        // The pantry nodes A, B, C, D, E in a line, each joined to the next both ways, on a grid.
+        static List<PantryNode> PantryLine(out PantryGrid grid)
+        {
+            var nodes = new List<PantryNode>();
+            foreach (var name in new[] { "A", "B", "C", "D", "E" })
+            {
+                var node = new GameObject(name).AddComponent<PantryNode>();
+                node.transform.position = new Vector3(-4f + 2f * nodes.Count, 0f, 15f);
+                node.myTarget = node.gameObject.AddComponent<AITarget>();
+                node.myTarget.myType = AITargetManager.AITargetType.TravelTo;
+                node.alliesPresent = new List<Refugee_AI>();
+                node.neighbors = new List<PantryNode.PantryEdge>();
+                if (nodes.Count > 0)
+                {
+                    node.neighbors.Add(new PantryNode.PantryEdge { neighbor = nodes[nodes.Count - 1] });
+                    nodes[nodes.Count - 1].neighbors.Add(new PantryNode.PantryEdge { neighbor = node });
+                }
+                nodes.Add(node);
+            }
+            grid = new GameObject("Pantry Grid").AddComponent<PantryGrid>();
+            grid.nodes = nodes;
+            return nodes;
+        }
+
+        // J44: in the pantry game a noise at A while the rat is on its way to a noise at E turns it back to A on the next turns.
+        [Fact]
+        public void PantryRatTurnsToTheNewestNoise()
+        {
+            var scout = LevelScout();
+            var nodes = PantryLine(out var grid);
+            var rat = AITests.MakeAI<Rat_AI>("Pantry Rat", nodes[0].transform.position);
+            var unit = new PantryGameManager.EnemyUnit { enemy = rat, currentNode = nodes[0], patrolNodes = new List<PantryNode> { nodes[0], nodes[1] } };
+            var game = Build<PantryGameManager>("Pantry Game", g => { g.graph = grid; g.enemies = new List<PantryGameManager.EnemyUnit> { unit }; g.allies = new List<PantryGameManager.AllyUnit>(); });
+            var turn = scout.gameObject.AddComponent<InitiateTurn>();
+            turn.keyName = "ActiveScent";
+            turn.gameManager = game;
+            var noiseAtE = Build<ActivatablePantryMakeNoise>("Noise at E", n => { n.myNode = nodes[4]; n.gameManager = game; });
+            var noiseAtA = Build<ActivatablePantryMakeNoise>("Noise at A", n => { n.myNode = nodes[0]; n.gameManager = game; });
+            EngineLoop.RunFrames(2);
+
+            Press("ActiveScent");
+            EngineLoop.RunFrames(1);
+            noiseAtE.Activate();
+            var visited = new List<string>();
+            for (int i = 0; i < 6; i++)
+            {
+                if (i == 3) noiseAtA.Activate();
+                Press("ActiveScent");
+                EngineLoop.RunFrames(1);
+                visited.Add(unit.currentNode.name);
+            }
+            Assert.Equal("A B C C B A".Split(' '), visited); // on towards E, then back from C to the new noise at A
+            Assert.Contains(nodes[0].myTarget, rat.targets);
+        }
+
+        // J44: in the pantry game a noise at E beyond a blocked edge (D to E) does not stop the turn: the party's ally still goes
+        // to the node she is given.
+        [Fact]
+        public void PantryTurnGoesOnWhenTheNoiseIsBeyondABlockedEdge()
+        {
+            var scout = LevelScout(PlayerManager.Character.Liam);
+            var sophia = GameObject.Find("Sophia Refugee").GetComponent<Refugee_AI>();
+            var nodes = PantryLine(out var grid);
+            nodes[0].alliesPresent.Add(sophia);
+            var rat = AITests.MakeAI<Rat_AI>("Pantry Rat", nodes[2].transform.position);
+            var unit = new PantryGameManager.EnemyUnit { enemy = rat, currentNode = nodes[2], patrolNodes = new List<PantryNode> { nodes[2], nodes[3] } };
+            var game = Build<PantryGameManager>("Pantry Game", g => { g.graph = grid; g.enemies = new List<PantryGameManager.EnemyUnit> { unit }; g.allies = new List<PantryGameManager.AllyUnit> { new PantryGameManager.AllyUnit { ally = sophia, currentNode = nodes[0] } }; });
+            var turn = scout.gameObject.AddComponent<InitiateTurn>();
+            turn.keyName = "ActiveScent";
+            turn.gameManager = game;
+            var block = Build<ActivatableSetPantryEdgeStatus>("Block D-E", b => b.edgesToUpdate = new List<ActivatableSetPantryEdgeStatus.EdgeSettings> { new ActivatableSetPantryEdgeStatus.EdgeSettings { node = nodes[3], edgeIndex = 1, blocked = true }, new ActivatableSetPantryEdgeStatus.EdgeSettings { node = nodes[4], edgeIndex = 0, blocked = true } });
+            var noise = Build<ActivatablePantryMakeNoise>("Noise at E", n => { n.myNode = nodes[4]; n.gameManager = game; });
+            var toB = Build<PantryAssignNode>("Assign B", a => { a.myNode = nodes[1]; a.gameManager = game; });
+            EngineLoop.RunFrames(2);
+
+            block.Activate();
+            noise.Activate();
+            toB.Activate();
+            Press("ActiveScent");
+            Assert.Same(nodes[1], game.allies[0].currentNode);
+            Assert.Contains(nodes[1].myTarget, sophia.targets);
+        }
+
         // J44: the level's scout presses Interact at a pushable rock: the push sends it sliding on the ground until friction stops
         // it a little way on; asleep there, it is frozen again.
         [Fact]
