@@ -657,6 +657,37 @@ namespace Game.Tests
             Assert.False(watched.activeSelf);
         }
 
+        // J47: after a won button mash the next timeline's mash starts from rest: without a press its timeline does not play on
+        // to the mash's end and does not win.
+        [Fact]
+        public void NextButtonMashDoesNotWinWithoutPresses()
+        {
+            LevelScout();
+            var first = Build<PlayableDirector>("First Cutscene", d => d.With("m_PlayableAsset", Timeline(4.0)).With("m_PlayOnAwake", false));
+            var second = Build<PlayableDirector>("Second Cutscene", d => d.With("m_PlayableAsset", Timeline(4.0)).With("m_PlayOnAwake", false));
+            var won = Shown("Won", false);
+            var wonAgain = Shown("Won Again", false);
+            var mash = Build<TimelineButtonMash>("Button Mash", m => { m.buttonName = "Interact"; m.endMashTime = 2f; m.successActivatable = Show(won); });
+            first.Play();
+            EngineLoop.RunSeconds(0.5f);
+            mash.StartButtonMash(first);
+            for (int i = 0; i < 50 && !won.activeSelf; i++)
+            {
+                Press("Interact");
+                EngineLoop.RunFrames(4);
+            }
+            Assert.True(won.activeSelf);
+
+            mash.successActivatable = Show(wonAgain);
+            second.Play();
+            EngineLoop.RunSeconds(1.7f);
+            double start = second.time;
+            mash.StartButtonMash(second);
+            EngineLoop.RunSeconds(1f);
+            Assert.False(wonAgain.activeSelf);
+            Assert.InRange(second.time, start - 0.01, start + 0.01);
+        }
+
         // J47: a timeline's button mash (started as its signal does) shows the HUD's mash prompt; mashing Interact plays the
         // timeline on to the mash's end, which fires its activatable and puts the prompt away.
         [Fact]
