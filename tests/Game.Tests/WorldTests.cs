@@ -486,6 +486,26 @@ namespace Game.Tests
             Assert.False(rock.myRigidbody.useGravity);
         }
 
+        // J45: a seasonal period that runs over the new year, from the day after today round to today, holds today: on start the
+        // switcher fires its activatables.
+        [Fact]
+        public void SeasonalPeriodOverTheNewYearHoldsToday()
+        {
+            var today = System.DateTime.Now;
+            var decorations = Shown("Winter Decorations", false);
+            Build<DateTimePeriodSwitcher>("Seasonal Switch", s =>
+            {
+                s.With("myActivatables", new List<Activatable> { Show(decorations) });
+                var periods = (System.Collections.IList)SerializedFields.Get(s, "_timePeriods");
+                var period = System.Activator.CreateInstance(periods.GetType().GetGenericArguments()[0]);
+                var month = System.Enum.ToObject(period.GetType().GetField("startMonth").FieldType, today.Month);
+                int endDay = System.Math.Min(today.Day, 30);
+                periods.Add(period.With("startMonth", month).With("startDay", endDay + 1).With("endMonth", month).With("endDay", endDay));
+            });
+            EngineLoop.RunFrames(1);
+            Assert.True(decorations.activeSelf);
+        }
+
         // J45: a fog activatable blends the scene fog to its settings over time.
         [Fact]
         public void FogBlendsToActivatedSettings()
