@@ -690,6 +690,32 @@ namespace Game.Tests
             Assert.True(door.activeSelf);
         }
 
+        // J23: a long-press interactable (a crank held down) ignores a short tap, and the next press held past the long-press
+        // time still uses it.
+        [Fact]
+        public void ShortTapOnALongPressInteractableLeavesTheKeyWorking()
+        {
+            LevelScout();
+            var crank = Trigger<ActivateActivatable>("Crank", new Vector3(0f, 1f, 0.5f));
+            crank.myType = Interactable.InteractableType.LongPress;
+            var gate = new GameObject("Gate");
+            gate.SetActive(false);
+            var openGate = crank.gameObject.AddComponent<SetObjectActiveStatus>();
+            openGate.myGameObjects.Add(gate);
+            crank.myActivatables.Add(openGate);
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/e");
+            EngineLoop.RunSeconds(1.5f);
+            Assert.False(gate.activeSelf);
+
+            InputFeed.PressControl("<Keyboard>/e");
+            EngineLoop.RunSeconds(1.5f);
+            InputFeed.ReleaseControl("<Keyboard>/e");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(gate.activeSelf);
+        }
+
         // J18/J23, the older character (a PlayerCharacter with its controller and NewDash, which no scene of the program holds;
         // placed here in the level beside the scouts): W turns it toward the camera's forward and feeds the animator's Forward;
         // the Dash key's NewDash carries it forward its dash distance with movement locked meanwhile.
