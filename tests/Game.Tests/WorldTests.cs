@@ -506,6 +506,53 @@ namespace Game.Tests
             Assert.True(decorations.activeSelf);
         }
 
+        // J44: the level's scout takes hold of a tumblable crate's near side with Interact: the crate's top and bottom sides go
+        // out as it checks which side is up, and the scout still pushes it with W; a second press lets go and gives movement back.
+        [Fact]
+        public void TumblableCrateStaysHeldWhileItsOtherSidesSwitch()
+        {
+            LevelScout();
+            var crate = new GameObject("Crate");
+            crate.SetActive(false);
+            crate.transform.position = new Vector3(0f, 0.4f, 1.2f);
+            var body = crate.AddComponent<Rigidbody>();
+            body.isKinematic = true;
+            crate.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
+            var tumblable = crate.AddComponent<TumblableObject>().With("myRigidbody", body);
+            var sides = new TumblableObjectTrigger[6];
+            for (int i = 0; i < 6; i++)
+            {
+                var side = new GameObject("Side " + "ABCDEF"[i]);
+                side.transform.SetParent(crate.transform, false);
+                sides[i] = side.AddComponent<TumblableObjectTrigger>();
+                sides[i].myTumblableObject = tumblable;
+                sides[i].objectToMove = crate;
+                sides[i].myRB = body;
+                sides[i].movingRBConstraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionY;
+                tumblable.With("side" + "ABCDEF"[i], sides[i]);
+            }
+            sides[0].transform.localPosition = new Vector3(0f, 0f, -0.4f);
+            var reach = sides[0].gameObject.AddComponent<BoxCollider>();
+            reach.isTrigger = true;
+            reach.size = new Vector3(1f, 2f, 2f);
+            sides[0].gameObject.AddComponent<ActivateActivatable>().myActivatables.Add(sides[0]);
+            crate.SetActive(true);
+            EngineLoop.RunFrames(3);
+
+            Press("Interact");
+            EngineLoop.RunSeconds(0.5f);
+            Assert.False(sides[4].gameObject.activeSelf);
+            InputFeed.PressControl("<Keyboard>/w");
+            EngineLoop.RunSeconds(0.5f);
+            InputFeed.ReleaseControl("<Keyboard>/w");
+            Assert.True(crate.transform.position.z > 1.4f, "z " + crate.transform.position.z);
+
+            Press("Interact");
+            EngineLoop.RunFrames(5);
+            Assert.True(Singleton<ControlManager>.instance.IsPlayerControlEnabled(ControlManager.ControlType.Movement));
+            Assert.True(body.isKinematic);
+        }
+
         // J45: a fog activatable blends the scene fog to its settings over time.
         [Fact]
         public void FogBlendsToActivatedSettings()
