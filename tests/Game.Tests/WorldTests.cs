@@ -553,6 +553,32 @@ namespace Game.Tests
             Assert.True(body.isKinematic);
         }
 
+        // J44 (J6): a pushable rock nobody holds keeps its rigidbody kinematic and frozen through a checkpoint reset, and its
+        // let-go activatables stay quiet.
+        [Fact]
+        public void UnheldPushableStaysFrozenThroughACheckpointReset()
+        {
+            LevelScout();
+            var letGo = Shown("Let Go", false);
+            var rock = Build<PushableObject>("Rock", p =>
+            {
+                p.objectToMove = p.gameObject;
+                p.myRB = p.gameObject.AddComponent<Rigidbody>();
+                p.myRB.isKinematic = true;
+                p.myRB.constraints = RigidbodyConstraints.FreezeAll;
+                p.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+                p.disconnectActivatables = new List<Activatable> { Show(letGo) };
+                p.transform.position = new Vector3(3f, 0.25f, 3f);
+            });
+            EngineLoop.RunFrames(3);
+
+            new GameObject("Reset").AddComponent<ResetToCheckpoint>().Activate();
+            EngineLoop.RunSeconds(3f);
+            Assert.True(rock.myRB.isKinematic);
+            Assert.Equal(RigidbodyConstraints.FreezeAll, rock.myRB.constraints);
+            Assert.False(letGo.activeSelf);
+        }
+
         // J45: a fog activatable blends the scene fog to its settings over time.
         [Fact]
         public void FogBlendsToActivatedSettings()
