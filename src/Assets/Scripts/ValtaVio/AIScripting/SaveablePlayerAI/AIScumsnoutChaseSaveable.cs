@@ -43,6 +43,9 @@ public class AIScumsnoutChaseSaveable : Saveable
         }
 
         CMSimpleJSON.JSONClass saveData = base.SaveMe();
+        if(scumsnoutAI == null){
+            return saveData;
+        }
 
         try{
             saveData["aiEnabled"] = scumsnoutAI.enabled ? "t" : "f";
