@@ -28,7 +28,7 @@ public class ScentDetection : MonoBehaviour {
         }
         ParticleSystem otherPS = other.GetComponent<ParticleSystem>();
         if (otherPS != null) {
-            ScentEmitter otherEmitter = otherPS.transform.parent.GetComponent<ScentEmitter>();
+            ScentEmitter otherEmitter = otherPS.transform.parent != null ? otherPS.transform.parent.GetComponent<ScentEmitter>() : null;
             if (otherEmitter != null) {
                 Vector3 myRot = overrideRotation ? customRotation : this.transform.localEulerAngles;
                 myNose.DetectScent(otherEmitter.myScentType, other.transform.parent.gameObject, myRot);
