@@ -622,6 +622,30 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J31 (J27): a silent rat that walks into the party's Liam Refugee's vision behind a wall is not seen there; once it
+        // steps out from behind the wall, in plain sight, he sees it and hides.
+        [Fact]
+        public void RefugeeHidesFromARatThatStepsOutFromBehindAWall()
+        {
+            LevelScout();
+            var liam = GameObject.Find("Liam Refugee").GetComponent<Refugee_AI>();
+            EngineLoop.RunSeconds(3f);
+            var at = liam.transform.position;
+            var wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            wall.size = new Vector3(0.5f, 2f, 3f);
+            wall.transform.position = at + new Vector3(1.5f, 1f, 2.5f);
+            var rat = Rat(at + new Vector3(3f, 0f, 6f), 180f);
+            rat.myRelevantTargetTypes.Clear();
+            rat.ReceiveTarget(AITargetManager.instance.CreateTarget(at + new Vector3(3f, 0f, -8f), AITargetManager.AITargetType.TravelTo));
+            EngineLoop.RunSeconds(3.5f);
+            Assert.InRange(Vector3.Distance(rat.transform.position, liam.transform.position), 3.5f, 4.8f);
+            Assert.NotEqual(AIEnum.AIState.hide, liam.myState);
+            EngineLoop.RunSeconds(3f);
+            Assert.True(rat.transform.position.z < at.z + 1f, "rat at " + rat.transform.position);
+            Assert.Equal(AIEnum.AIState.hide, liam.myState);
+            AssertNoExceptions();
+        }
+
         // J31: the scout who was not chosen comes out as a refugee, joins the party at the level's start and, once she has
         // reached the player, follows him as he walks one way and then another, keeping her distance while he stands; she walks on to each waypoint the party is given.
         [Fact]
