@@ -755,6 +755,33 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J31: a mole refugee sent to a target past a mole link that has no dig info of its own (a NavMeshLink) gets over it
+        // and walks on to the target, and later crosses a second such link too.
+        [Fact]
+        public void MoleRefugeeCrossesMoleLinksWithoutDigInfoAndWalksOn()
+        {
+            LoadManagers();
+            var mole = MakeAI<Refugee_AI>("Mole", Vector3.zero);
+            mole.aIRace = AIEnum.AIRace.Mole;
+            mole.myRelevantTargetTypes = new List<AITargetManager.AITargetType> { AITargetManager.AITargetType.TravelTo };
+            EngineLoop.RunFrames(2);
+
+            foreach (var z in new[] { 2f, 9f })
+            {
+                var link = new GameObject("Mole Link").AddComponent<NavMeshLink>();
+                link.startPoint = new Vector3(0f, 0f, z);
+                link.endPoint = new Vector3(0f, 0f, z + 2f);
+                link.area = 7;
+            }
+            foreach (var z in new[] { 6f, 13f })
+            {
+                var target = AITargetManager.instance.CreateTarget(new Vector3(0f, 0f, z), AITargetManager.AITargetType.TravelTo);
+                EngineLoop.RunSeconds(6f);
+                Assert.InRange(Vector3.Distance(mole.transform.position, target.transform.position), 0f, 1f);
+            }
+            AssertNoExceptions();
+        }
+
         // J31: the refugee's NPCMouseAnimation runs on her animator: its Forward follows her walking after the player, and
         // settles once she stands beside him.
         [Fact]
