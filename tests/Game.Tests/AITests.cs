@@ -268,6 +268,29 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
+        // J28: a loud distraction makes Scumsnout charge at his target 15 m off; with a charge distance of 3 m his charge
+        // ends after 3 m (he walks on from there).
+        [Fact]
+        public void ScumsnoutsChargeStopsAtItsChargeDistance()
+        {
+            LevelScout();
+            var scumsnout = MakeAI<Scumsnout_AI>("Scumsnout", new Vector3(10f, 0f, -5f));
+            scumsnout.myRigidbody = scumsnout.GetComponent<Rigidbody>();
+            scumsnout.chargeDistance = 3f;
+            var noise = new GameObject("Horn").AddComponent<NoiseMaker>();
+            noise.noiseType = NoiseManager.NoiseType.LoudRatDistraction;
+            noise.volume = 50;
+            EngineLoop.RunFrames(2);
+            scumsnout.ReceiveTarget(AITargetManager.instance.CreateTarget(new Vector3(10f, 0f, 10f), AITargetManager.AITargetType.TravelTo));
+            EngineLoop.RunSeconds(1.5f);
+
+            var from = scumsnout.transform.position;
+            noise.makeNoise = true;
+            EngineLoop.RunSeconds(0.7f);
+            Assert.InRange(Vector3.Distance(from, scumsnout.transform.position), 2.5f, 3.5f);
+            AssertNoExceptions();
+        }
+
         // J27 (spawning): an activatable sends a spare rat out of the level's pool to its spawn point with its first
         // target; the rat's containers reach it while it is out, so a WarpNavMeshAgent through the container moves it.
         [Fact]
