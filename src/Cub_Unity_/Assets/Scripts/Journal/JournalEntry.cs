@@ -137,7 +137,7 @@ public class JournalEntry
         if (newObjectiveText != "")
         {
             string[] splitText = newObjectiveText.Split('|');
-            m_objectiveId = Int32.Parse(splitText[0]);
+            Int32.TryParse(splitText[0], out m_objectiveId);
             if (Singleton<ObjectiveManager>.instance_Initialised)
             {
                 Objective tempObjective = Singleton<ObjectiveManager>.instance.GetObjectiveById(m_objectiveId);
