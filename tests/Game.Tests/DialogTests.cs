@@ -222,6 +222,23 @@ namespace Game.Tests
             Assert.Contains("[Popup Text] Completed: The miller is missing", UIScreen.ActiveTexts());
         }
 
+        // J33, J38: a q tag without an objective number gives a journal entry only; the story goes on, and the objective that a
+        // later line gives is still taken up and shows its icon.
+        [Fact]
+        public void ObjectiveTagWithoutANumberLeavesLaterObjectivesWorking()
+        {
+            LevelScout();
+            var dm = PlayStory("Mill", "{ \"text\": \"Something is wrong at the mill.\", \"tags\": [\"s=Lookout\", \"q=Look around the mill\"] }, "
+                + "{ \"text\": \"Go and look at the smoke.\", \"tags\": [\"s=Lookout\", \"q=101|Look at the smoke on the far ridge\"] }");
+            Assert.Equal("Something is wrong at the mill.", dm.message.text);
+            ContinueDialog();
+            Assert.Equal("Go and look at the smoke.", dm.message.text);
+            EngineLoop.RunFrames(3);
+            var smoke = Singleton<ObjectiveManager>.instance.GetObjectiveById(101);
+            Assert.True(smoke.GetActive());
+            Assert.True(Assert.Single(smoke.objectiveData[0].iconPrefabs).gameObject.activeSelf);
+        }
+
         // J34, cutscene subtitles: a timeline's subtitle clip shows its line in the scene's language while it plays.
         [Fact]
         public void TimelineSubtitleClipShowsItsLine()
