@@ -212,6 +212,25 @@ namespace Game.Tests
             Assert.Equal(1, LevelManager.instance.GetPersistentFlag("met_owl"));
         }
 
+        // J7, J40: a gear rank given in a level is written to the persistent save at a checkpoint, and a new session of the
+        // game has it back when its managers come up.
+        [Fact]
+        public void GearRanksSurviveANewSession()
+        {
+            EnterLevel();
+            var gear = new GameObject("Hat Reward").AddComponent<UpdateGear>();
+            gear.gearToSet = new List<RankChange> { new RankChange(PlayerManager.Character.Sophia, RankChange.Gear.Hat, RankManager.PlayerRank.Silver) };
+            EngineLoop.RunFrames(1);
+            gear.Activate();
+            Walk(1f, 2f);
+
+            EngineLoop.Reset();
+            LoadManagers();
+            EngineLoop.RunFrames(5);
+            Assert.Equal(RankManager.PlayerRank.Silver, RankManager.instance.sophiaHatRank);
+            Assert.Equal(RankManager.PlayerRank.Bronze, RankManager.instance.liamHatRank);
+        }
+
         // Our prefs in a company/product folder, as a player keeps them, and another product's folder beside it.
         string OtherProductFolder(string product)
         {
