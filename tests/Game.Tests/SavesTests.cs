@@ -5,6 +5,7 @@ using System.Text.Json;
 using CMSimpleJSON;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -53,6 +54,26 @@ namespace Game.Tests
             new GameObject("Reset").AddComponent<ResetToCheckpoint>().Activate();
             EngineLoop.RunSeconds(3f);
             Assert.Equal(new Vector3(1f, 2f, 3f), crate.transform.position);
+        }
+
+        // J6: a soft checkpoint of a level with many saveables that a level load cuts short (the saveables it walks through
+        // replaced by the new level's) still ends, so the new level's checkpoint saves when the scout walks into it.
+        [Fact]
+        public void SoftCheckpointCutShortByALevelLoadLetsTheNextCheckpointSave()
+        {
+            LevelScout();
+            for (int i = 0; i < 45; i++)
+            {
+                var crate = new GameObject("Crate " + i);
+                crate.AddComponent<GameObjectSaveable>().With("uniqueId", "crate-" + i).myGameObjects = new List<GameObject> { crate };
+            }
+            EngineLoop.RunFrames(1);
+            Singleton<SaveManager>.instance.CreateSoftCheckpoint();
+            SceneManager.LoadScene(Scenes.Level);
+            EngineLoop.RunFrames(5);
+            Assert.False(Singleton<SaveManager>.instance.HasCheckpointDataForScene(Scenes.Level));
+            Walk(1f, 2f);
+            Assert.True(Singleton<SaveManager>.instance.HasCheckpointDataForScene(Scenes.Level));
         }
 
         // J6 rules: a later checkpoint (walking back through it) waits out its safety delay; dying inside it (LoadCheckpoint)
