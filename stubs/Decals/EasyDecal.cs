@@ -8,10 +8,3 @@ namespace ch.sycoforge.Decal
         public Material DecalMaterial;
     }
 }
-
-// The game's files also import the capitalised spelling Ch.Sycoforge.Decal; they use no type from it.
-namespace Ch.Sycoforge.Decal
-{
-    // A namespace only exists in a referenced assembly when it holds a type.
-    internal static class NamespaceMarker { }
-}

@@ -1,4 +1,4 @@
-using Ch.Sycoforge.Decal;
+using ch.sycoforge.Decal;
 using DecalSystem.Runtime.Scripts.Generic;
 using Edelweiss.DecalSystem;
 using System.Collections.Generic;
