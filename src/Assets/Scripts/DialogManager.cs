@@ -551,7 +551,7 @@ public class DialogManager : Singleton<DialogManager> {
                 Debug.Log("Dialog Manager has no valid transform reference", this);
             }
         }
-        StartStory(chapter, "default", new CDialogParticipant(speakerTransform), (DialogCameraOperator)null);
+        StartStory(chapter, "default", new CDialogParticipant(speakerTransform), null);
     }
 
     public void StartStory(string chapter, Transform speakerTransform, DialogCameraOperator cameraSetup) {
@@ -584,7 +584,7 @@ public class DialogManager : Singleton<DialogManager> {
                 Debug.Log("Dialog Manager has no valid transform reference", this);
             }
         }
-        StartStory(chapter, paragraph, new CDialogParticipant(speakerTransform), (DialogCameraOperator)null);
+        StartStory(chapter, paragraph, new CDialogParticipant(speakerTransform), null);
     }
 
     public void StartStory(string chapter, string paragraph, Transform speakerTransform, DialogCameraOperator cameraSetup) {
@@ -806,7 +806,7 @@ public class DialogManager : Singleton<DialogManager> {
                                 holding.Add(choice.transform);
                             }
 
-                            Selectable sel = ((Selectable)choice.GetComponentInChildren(typeof(Selectable))) as Selectable;
+                            Selectable sel = (Selectable)choice.GetComponentInChildren(typeof(Selectable));
 
                             if (sel != null)
                             {
