@@ -136,16 +136,16 @@ public class KnownScentsIconDisplay : MonoBehaviour {
 			if (scentEntry != null && listParent != null) {
 				bool first = true;
 				for (i = 0; i < Singleton<ScentManager>.instance.scentTypeNotes.Count; i++) {
-					sod = (ScentManager.ScentObjectData)(Singleton<ScentManager>.instance.scentTypeNotes [i]);
+					sod = Singleton<ScentManager>.instance.scentTypeNotes [i];
 					if (sod.myType != ScentManager.ScentObjectType.UnknownFriendlyAnimal &&
 						sod.myType != ScentManager.ScentObjectType.Player_Character)
 					{
 						if (index++ % 4 == 0) {
-							myHorizontalLayoutObj = Instantiate (horizontalLayout) as GameObject;
+							myHorizontalLayoutObj = Instantiate (horizontalLayout);
 							myHorizontalLayoutObj.transform.SetParent (listParent, false);
 							myHorizontalLayoutObj.transform.localScale = Vector3.one;
 						}
-						o = Instantiate (scentEntry) as GameObject;
+						o = Instantiate (scentEntry);
 						if (o != null) {
 							o.transform.SetParent (myHorizontalLayoutObj.transform, false);
 							o.transform.localScale = Vector3.one;
