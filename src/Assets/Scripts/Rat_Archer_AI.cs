@@ -494,7 +494,7 @@ public class Rat_Archer_AI : Rat_AI {
     /// </summary>
     public void ReleaseArrow()
     {
-						GameObject arrow = Instantiate(arrowPrefab) as GameObject;
+						GameObject arrow = Instantiate(arrowPrefab);
 						            arrow.transform.position = transform.TransformPoint(fireOffset) ;
 						
 						            Vector3 arrowAim = currentTarget.transform.position - transform.TransformPoint(fireOffset);

@@ -275,7 +275,7 @@ public class WorldspaceIconManager : Singleton<WorldspaceIconManager>
                     }
                     else if (iconIndex == -1)
                     {
-                        WSI_WorldspaceInteractIcon newWSII = Instantiate(myWorldSpaceInteractionIconPrefab) as WSI_WorldspaceInteractIcon;
+                        WSI_WorldspaceInteractIcon newWSII = Instantiate(myWorldSpaceInteractionIconPrefab);
                         if (newWSII != null)
                         {
                             newWSII.transform.SetParent(myWorldSpaceIconParent);
@@ -412,7 +412,7 @@ public class WorldspaceIconManager : Singleton<WorldspaceIconManager>
                 }
                 else if (iconIndex == -1)
                 {
-                    WSI_WorldspaceMobilityActionIcon newWSII = Instantiate(myWorldSpaceMobilityActionIconPrefab) as WSI_WorldspaceMobilityActionIcon;
+                    WSI_WorldspaceMobilityActionIcon newWSII = Instantiate(myWorldSpaceMobilityActionIconPrefab);
                     if (newWSII != null)
                     {
                         newWSII.transform.SetParent(myWorldSpaceIconParent);
@@ -554,7 +554,7 @@ public class WorldspaceIconManager : Singleton<WorldspaceIconManager>
                         }
                         else if (iconIndex == -1)
                         {
-                            WSI_WorldspaceGroupIcon newWSII = Instantiate(myWorldSpaceGroupIconPrefab) as WSI_WorldspaceGroupIcon;
+                            WSI_WorldspaceGroupIcon newWSII = Instantiate(myWorldSpaceGroupIconPrefab);
                             if (newWSII != null)
                             {
                                 newWSII.transform.SetParent(myWorldSpaceIconParent);
@@ -849,7 +849,7 @@ public class WorldspaceIconManager : Singleton<WorldspaceIconManager>
             }
             else if (iconIndex == -1)
             {
-                myAI_States.Add(Instantiate(permanentAIState) as WSI_AIState);
+                myAI_States.Add(Instantiate(permanentAIState));
                 iconIndex = myAI_States.Count - 1;
                 myAI_States[iconIndex].transform.SetParent(permanentAIState.transform.parent);
                 myAI_States[iconIndex].transform.localScale = permanentAIState.transform.localScale;
