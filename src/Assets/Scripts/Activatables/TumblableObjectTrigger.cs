@@ -70,7 +70,7 @@ public class TumblableObjectTrigger : Activatable
     {
         if(null == theAnimation && null != Singleton<PlayerManager>.instance)
         {
-            theAnimation = Singleton<PlayerManager>.instance.playerMovement.myPlayerAnimation as PlayerAnimation_Base;
+            theAnimation = Singleton<PlayerManager>.instance.playerMovement.myPlayerAnimation;
         }
 
         if(null == myTumblableObject.currentActiveSide)
