@@ -36,7 +36,7 @@ public class NotebookBiographyPanel : MonoBehaviour {
     }
 
     private void LoadMyEntities() {
-        for (int i = (int)biographyEntryParent.childCount - 1; i >= 0; i--) {
+        for (int i = biographyEntryParent.childCount - 1; i >= 0; i--) {
             Destroy(biographyEntryParent.GetChild(i).gameObject);
         }
 

@@ -493,7 +493,7 @@ public class AIVision : MonoBehaviour
             otherTargetScript.hideScript.hiding)
         {
             //Check for rays up to this alternative distance
-            visionRange = (float)myAI.hiddenVisualRange;
+            visionRange = myAI.hiddenVisualRange;
 
             //Check for these layers ONLY
             //	NOTE: this is hard mask (exclusively draws from hiddenVisibleLayers) not a soft mask (combines visibleLayers and hiddenVisibleLayers).
