@@ -349,7 +349,7 @@ public class DebugMode : Singleton<DebugMode>
         }
         if (mainCamera != null)
         {
-            int layerMask = (int)System.Math.Pow((double)2, (double)LayerMask.NameToLayer("Smell_AI_Emit"));
+            int layerMask = (int)System.Math.Pow(2, LayerMask.NameToLayer("Smell_AI_Emit"));
             if (!active)
             {
                 mainCamera.cullingMask &= ~layerMask;
@@ -385,7 +385,7 @@ public class DebugMode : Singleton<DebugMode>
         {
             Debug.Log("Trying to disract rat.");
         }
-        RaycastHit[] hits = Physics.SphereCastAll(Camera.main.ScreenPointToRay(new Vector3((float)(Screen.width / 2), (float)(Screen.height / 2))), 0.5f, 20);
+        RaycastHit[] hits = Physics.SphereCastAll(Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2)), 0.5f, 20);
         if (hits != null && hits.Length > 0)
         {
             if (logDebugs)
