@@ -70,13 +70,13 @@ public class WSI_RefugeeWaypoint : MonoBehaviour
                 transform.position = targetPositions[i];
                 if(i == 0)  //  First waypoint is colored on the spot
                 {
-                    main.startColor = (Color)firstColorOverride;
+                    main.startColor = firstColorOverride;
                 }
                 if (usingBursts)
                 {
                     for (int j = 0; j < bursts.Length; j++)
                     {
-                        myParticleSystem.Emit((int)Random.Range(bursts[j].minCount, bursts[j].maxCount));
+                        myParticleSystem.Emit(Random.Range(bursts[j].minCount, bursts[j].maxCount));
                     }
                 }
                 else
