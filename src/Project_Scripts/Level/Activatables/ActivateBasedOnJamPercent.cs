@@ -26,7 +26,7 @@ public class ActivateBasedOnJamPercent : Activatable {
 
         Debug.Log("jamCollected: " + Singleton<ExternalGameSaveManager>.instance.jamCollected + ", jamGrandTotal: " + Singleton<RankManager>.instance.jamGrandTotal);
 
-        float jamPercent = (float)Singleton<ExternalGameSaveManager>.instance.jamCollected / (float)Singleton<RankManager>.instance.jamGrandTotal;
+        float jamPercent = (float)Singleton<ExternalGameSaveManager>.instance.jamCollected / Singleton<RankManager>.instance.jamGrandTotal;
 
         foreach(JamThreshold jamThreshold in jamThresholds) {
 

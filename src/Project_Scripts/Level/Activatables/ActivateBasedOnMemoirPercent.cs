@@ -27,7 +27,7 @@ public class ActivateBasedOnMemoirPercent : Activatable {
 
         Singleton<ExternalGameSaveManager>.instance.UpdateMemoirCounts();
 
-        float memoirPercent = (float)Singleton<ExternalGameSaveManager>.instance.memoirsCollected / (float)totalMemoirsAcrossActs;
+        float memoirPercent = (float)Singleton<ExternalGameSaveManager>.instance.memoirsCollected / totalMemoirsAcrossActs;
 
         foreach(MemoirThreshold memoirThreshold in memoirThresholds) {
 
