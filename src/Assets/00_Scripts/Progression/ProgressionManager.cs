@@ -354,7 +354,7 @@ public class ProgressionManager : Singleton<ProgressionManager>
 
         if (!ScentManager.instance.IsDefaultKnownScent(type) && learnableScentsInLevel != null && !learnableScentsInLevel.Contains(type))
         {
-            if((int)type != 0)
+            if(type != ScentManager.ScentObjectType.None)
             {
                 if (logDebug)
                 {
