@@ -785,7 +785,7 @@ public class PlayerAnimation_Base : CharacterAnimation
         }
         yield return null;
 
-        yield return new WaitForSecondsRealtime(0.25f);
+        yield return new WaitForSecondsRealtime(rollTransitionTime);
         if (myAnimator != null)
         {
             myAnimator.updateMode = tempMode;
