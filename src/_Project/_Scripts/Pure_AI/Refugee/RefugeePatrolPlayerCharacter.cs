@@ -379,7 +379,7 @@ public class RefugeePatrolPlayerCharacter : MonoBehaviour {
         float timer = 0f;
         float t = 0.0f;
         bool keepLerping = true;
-        while (keepLerping && timer < 0.5f) {
+        while (keepLerping && timer < duration) {
             timer = Mathf.Min(timer + Time.deltaTime, duration);
             t = timer / duration;
             keepLerping = false;
@@ -400,7 +400,7 @@ public class RefugeePatrolPlayerCharacter : MonoBehaviour {
         timer = 0f;
         keepLerping = true;
 
-        while (keepLerping && timer < 0.5f) {
+        while (keepLerping && timer < duration) {
             timer = Mathf.Min(timer + Time.deltaTime, duration);
             t = timer / duration;
             keepLerping = false;
