@@ -28,7 +28,7 @@ public class PantryGameManager : MonoBehaviour
 
             bool pathFound = false;
             PantryNode current;
-            int teemo = 0;
+            int iterations = 0;
             while (!pathFound)
             {
                 newFront.Clear();
@@ -51,20 +51,20 @@ public class PantryGameManager : MonoBehaviour
                     if (pathFound) break;
                 }
                 front = new List<PantryNode>(newFront);
-                teemo++;
-                if (teemo > 20) pathFound = true;
+                iterations++;
+                if (iterations > 20) pathFound = true;
             }
 
             pathFound = false;
-            teemo = 0;
+            iterations = 0;
             current = targetNode;
             while (!pathFound && current != null)
             {
                 path.Add(current);
                 if (current == currentNode) pathFound = true;
                 current = edgeTo[graph.nodes.IndexOf(current)];
-                teemo++;
-                if (teemo > 10) pathFound = true;
+                iterations++;
+                if (iterations > 10) pathFound = true;
             }
 
             path.Reverse();
