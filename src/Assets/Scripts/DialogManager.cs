@@ -2107,14 +2107,14 @@ public class DialogManager : Singleton<DialogManager> {
 
     public SceneCharacterAssociations GetSceneAssociationByName(string name)
     {
-        SceneCharacterAssociations ass = null;
+        SceneCharacterAssociations association = null;
         
         int aId = GetAssociateIndexByName(name);
         if (aId >= 0 && charactersInScene.Count > aId)
         {
-            ass = charactersInScene[aId];
+            association = charactersInScene[aId];
         }
-        return ass;
+        return association;
     }
 
     int GetAssociateIndexByName(string name)
