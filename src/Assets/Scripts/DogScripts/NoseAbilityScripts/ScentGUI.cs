@@ -85,12 +85,12 @@ public class ScentGUI : MonoBehaviour
                             currentScentData = checkData;
                             if (currentScentData != null)
                             {
-                                float noseAngle = followCamera.transform.localEulerAngles.y;
-                                float doggoAngle = mySmell.transform.localEulerAngles.y;
+                                float cameraYaw = followCamera.transform.localEulerAngles.y;
+                                float scoutYaw = mySmell.transform.localEulerAngles.y;
 
                                 float pointToScentAngle = currentScentData.direction.y;
 
-                                float rawValue = (360 - noseAngle + pointToScentAngle + doggoAngle) % 360;
+                                float rawValue = (360 - cameraYaw + pointToScentAngle + scoutYaw) % 360;
 
                                 if(ShouldIActivate(rawValue) && activeScent == false)
                                 {
