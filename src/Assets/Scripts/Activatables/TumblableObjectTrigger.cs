@@ -143,7 +143,7 @@ public class TumblableObjectTrigger : Activatable
                 }
             }
 
-            //Step 31: Then, after both player and object are positioned, if Rigidbody Angular Speed/Velocity are above a EXPORTED speed/velocity, then disconenct from the object.
+            //Then, after both player and object are positioned, if Rigidbody Angular Speed/Velocity are above a EXPORTED speed/velocity, then disconenct from the object.
             if(null != myRB)
             {                
                 if(myRB.angularVelocity.sqrMagnitude > maxAngularVelocitySqrd || myRB.velocity.sqrMagnitude > maxVelocitySqrd || !Singleton<PlayerManager>.instance.playerMovement.isGrounded)
