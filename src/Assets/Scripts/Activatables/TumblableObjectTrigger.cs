@@ -70,7 +70,7 @@ public class TumblableObjectTrigger : Activatable
     {
         if(null == theAnimation && null != Singleton<PlayerManager>.instance)
         {
-            theAnimation = Singleton<PlayerManager>.instance.playerMovement.myPlayerAnimation as PlayerAnimation_Base;
+            theAnimation = Singleton<PlayerManager>.instance.playerMovement.myPlayerAnimation;
         }
 
         if(null == myTumblableObject.currentActiveSide)
@@ -143,7 +143,7 @@ public class TumblableObjectTrigger : Activatable
                 }
             }
 
-            //Step 31: Then, after both player and object are positioned, if Rigidbody Angular Speed/Velocity are above a EXPORTED speed/velocity, then disconenct from the object.
+            //Then, after both player and object are positioned, if Rigidbody Angular Speed/Velocity are above a EXPORTED speed/velocity, then disconenct from the object.
             if(null != myRB)
             {                
                 if(myRB.angularVelocity.sqrMagnitude > maxAngularVelocitySqrd || myRB.velocity.sqrMagnitude > maxVelocitySqrd || !Singleton<PlayerManager>.instance.playerMovement.isGrounded)
