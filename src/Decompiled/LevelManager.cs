@@ -89,23 +89,23 @@ public class LevelManager : Singleton<LevelManager>
 				loadedBundle = null;
 			}
 
-			GameObject gameObject = GameObject.Find("BG-Image 2Replace");
-			GameObject gameObject2 = GameObject.Find("Chapter_Title_To_Replace");
-			bool flag = false;
-			if ((bool)gameObject)
+			GameObject loadingImageObject = GameObject.Find("BG-Image 2Replace");
+			GameObject chapterTitleObject = GameObject.Find("Chapter_Title_To_Replace");
+			bool foundLoadingImage = false;
+			if ((bool)loadingImageObject)
 			{
-				Image component = gameObject.GetComponent<Image>();
-				Text component2 = gameObject2.GetComponent<Text>();
-				if ((bool)component)
+				Image loadingImage = loadingImageObject.GetComponent<Image>();
+				Text chapterTitleText = chapterTitleObject.GetComponent<Text>();
+				if ((bool)loadingImage)
 				{
 					Sprite sprite = null;
 					for (int i = 0; i < loadingImages.Count; i++)
 					{
 						if (SceneToLoad == loadingImages[i].name)
 						{
-							flag = true;
+							foundLoadingImage = true;
 							sprite = Resources.Load<Sprite>("LoadingScreens/" + loadingImages[i].imageName);
-							component2.text = loadingImages[i].chapterTitle;
+							chapterTitleText.text = loadingImages[i].chapterTitle;
 							if (!string.IsNullOrEmpty(loadingImages[i].soundGroup))
 							{
 								MasterAudio.PlaySound(loadingImages[i].soundGroup);
@@ -113,13 +113,13 @@ public class LevelManager : Singleton<LevelManager>
 							break;
 						}
 					}
-					component.sprite = sprite;
-					component.color = ((!(sprite != null)) ? Color.black : Color.white);
+					loadingImage.sprite = sprite;
+					loadingImage.color = ((!(sprite != null)) ? Color.black : Color.white);
 				}
 			}
-			if (!flag && gameObject2 != null && gameObject2.transform.parent != null)
+			if (!foundLoadingImage && chapterTitleObject != null && chapterTitleObject.transform.parent != null)
 			{
-				gameObject2.transform.parent.gameObject.SetActive(value: false);
+				chapterTitleObject.transform.parent.gameObject.SetActive(value: false);
 			}
 			LoadAudio loadAudio = UnityEngine.Object.FindObjectOfType<LoadAudio>();
 			if (loadAudio != null)
@@ -219,36 +219,36 @@ public class LevelManager : Singleton<LevelManager>
 		Debug.Log(text, this);
 	}
 
-	public bool EvaluateLevelFlagRequirement(FlagRequierment lfr)
+	public bool EvaluateLevelFlagRequirement(FlagRequierment requirement)
 	{
-		int num = 0;
-		switch (lfr.flagType)
+		int flagValue = 0;
+		switch (requirement.flagType)
 		{
 		case FlagRequierment.FlagType.Level:
-			num = GetLevelFlag(lfr.key);
+			flagValue = GetLevelFlag(requirement.key);
 			break;
 		case FlagRequierment.FlagType.Persistent:
-			num = GetPersistentFlag(lfr.key);
+			flagValue = GetPersistentFlag(requirement.key);
 			break;
 		}
-		switch (lfr.comparisonType)
+		switch (requirement.comparisonType)
 		{
 		case FlagRequierment.ComparisonType.Equals:
-			return num == lfr.value;
+			return flagValue == requirement.value;
 		case FlagRequierment.ComparisonType.NotEquals:
-			return num != lfr.value;
+			return flagValue != requirement.value;
 		case FlagRequierment.ComparisonType.GreaterThan:
-			return num > lfr.value;
+			return flagValue > requirement.value;
 		case FlagRequierment.ComparisonType.GreaterThanOrEqualTo:
-			return num >= lfr.value;
+			return flagValue >= requirement.value;
 		case FlagRequierment.ComparisonType.LessThan:
-			return num < lfr.value;
+			return flagValue < requirement.value;
 		case FlagRequierment.ComparisonType.LessThanOrEqualTo:
-			return num <= lfr.value;
+			return flagValue <= requirement.value;
 		case FlagRequierment.ComparisonType.IsTrue:
-			return num != 0;
+			return flagValue != 0;
 		case FlagRequierment.ComparisonType.IsFalse:
-			return num == 0;
+			return flagValue == 0;
 		default:
 			return false;
 		}
@@ -362,41 +362,41 @@ public class LevelManager : Singleton<LevelManager>
 
 	private void CheckAct1LevelCompletionAchievments()
 	{
-		bool flag = Singleton<ProgressionManager>.instance.numDocumentsCollectedInLevel >= Singleton<ProgressionManager>.instance.numDocumentsInLevel && Singleton<ProgressionManager>.instance.numJamCollectedInLevel >= Singleton<ProgressionManager>.instance.numJamInLevel;
+		bool collectedEverything = Singleton<ProgressionManager>.instance.numDocumentsCollectedInLevel >= Singleton<ProgressionManager>.instance.numDocumentsInLevel && Singleton<ProgressionManager>.instance.numJamCollectedInLevel >= Singleton<ProgressionManager>.instance.numJamInLevel;
 		Scene activeScene = SceneManager.GetActiveScene();
 		switch (activeScene.name)
 		{
 		case "Dev_Level_1_HilltopCamp_Combined":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Glamping, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Exemplary_Performance, status: true);
 			}
 			break;
 		case "Dev_Level_1_Hilltop_TheApproach_2":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Yo_Ho_Ho, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Shadow_King, status: true);
 			}
 			break;
 		case "Dev_Level_2_Liligrove_Underground_Catacombs_Combined":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Some_Shortcut, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Crypt_Klepto, status: true);
 			}
 			break;
 		case "Courtyard_2":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.My_Better_Half, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Gutter_Ghost, status: true);
 			}
 			break;
 		case "Dev_Level_3_LighthouseChase_Combined":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.The_Beaconing, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Olympian, status: true);
 			}
@@ -418,48 +418,48 @@ public class LevelManager : Singleton<LevelManager>
 
 	private void CheckAct2LevelCompletionAchievments()
 	{
-		bool flag = Singleton<ProgressionManager>.instance.numDocumentsCollectedInLevel >= Singleton<ProgressionManager>.instance.numDocumentsInLevel && Singleton<ProgressionManager>.instance.numJamCollectedInLevel >= Singleton<ProgressionManager>.instance.numJamInLevel && Singleton<ProgressionManager>.instance.numObjectivesCompletedInLevel >= Singleton<ProgressionManager>.instance.numCompletableObjectivesInLevel && Singleton<ProgressionManager>.instance.numScentsLearnedInLevel >= Singleton<ProgressionManager>.instance.numLearnableScentsInLevel && Singleton<ProgressionManager>.instance.numBiosUnlockedInLevel >= Singleton<ProgressionManager>.instance.numUnlockableBiosInLevel;
+		bool collectedEverything = Singleton<ProgressionManager>.instance.numDocumentsCollectedInLevel >= Singleton<ProgressionManager>.instance.numDocumentsInLevel && Singleton<ProgressionManager>.instance.numJamCollectedInLevel >= Singleton<ProgressionManager>.instance.numJamInLevel && Singleton<ProgressionManager>.instance.numObjectivesCompletedInLevel >= Singleton<ProgressionManager>.instance.numCompletableObjectivesInLevel && Singleton<ProgressionManager>.instance.numScentsLearnedInLevel >= Singleton<ProgressionManager>.instance.numLearnableScentsInLevel && Singleton<ProgressionManager>.instance.numBiosUnlockedInLevel >= Singleton<ProgressionManager>.instance.numUnlockableBiosInLevel;
 		Scene activeScene = SceneManager.GetActiveScene();
 		switch (activeScene.name)
 		{
 		case "Act_2_Prologue":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Pros_and_Cons, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Prologue_Pro, status: true);
 			}
 			break;
 		case "Act_2_OMC":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.A_Rolling_Stone, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Moss_Boss, status: true);
 			}
 			break;
 		case "Act_2_CapnSnow":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Aye_Aye_Captain, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Captain_Obvious, status: true);
 			}
 			break;
 		case "Act_2_SilverSands":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.A_Silver_Lining, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Silver_Spoon, status: true);
 			}
 			break;
 		case "Act_2_Pantry":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Biggest_Pantry_Ever, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Pantry_Pirate, status: true);
 			}
 			break;
 		case "Act_2_Pontederia":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Down_The_Rabbit_Hole, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Ace_in_the_Hole, status: true);
 			}
@@ -473,41 +473,41 @@ public class LevelManager : Singleton<LevelManager>
 
 	private void CheckAct3LevelCompletionAchievments()
 	{
-		bool flag = Singleton<ProgressionManager>.instance.numDocumentsCollectedInLevel >= Singleton<ProgressionManager>.instance.numDocumentsInLevel && Singleton<ProgressionManager>.instance.numJamCollectedInLevel >= Singleton<ProgressionManager>.instance.numJamInLevel && Singleton<ProgressionManager>.instance.numObjectivesCompletedInLevel >= Singleton<ProgressionManager>.instance.numCompletableObjectivesInLevel && Singleton<ProgressionManager>.instance.numScentsLearnedInLevel >= Singleton<ProgressionManager>.instance.numLearnableScentsInLevel && Singleton<ProgressionManager>.instance.numBiosUnlockedInLevel >= Singleton<ProgressionManager>.instance.numUnlockableBiosInLevel;
+		bool collectedEverything = Singleton<ProgressionManager>.instance.numDocumentsCollectedInLevel >= Singleton<ProgressionManager>.instance.numDocumentsInLevel && Singleton<ProgressionManager>.instance.numJamCollectedInLevel >= Singleton<ProgressionManager>.instance.numJamInLevel && Singleton<ProgressionManager>.instance.numObjectivesCompletedInLevel >= Singleton<ProgressionManager>.instance.numCompletableObjectivesInLevel && Singleton<ProgressionManager>.instance.numScentsLearnedInLevel >= Singleton<ProgressionManager>.instance.numLearnableScentsInLevel && Singleton<ProgressionManager>.instance.numBiosUnlockedInLevel >= Singleton<ProgressionManager>.instance.numUnlockableBiosInLevel;
 		Scene activeScene = SceneManager.GetActiveScene();
 		switch (activeScene.name)
 		{
 		case "Act_3_WinsomeWraith":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Grapes_of_Wraith, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Pirate_Plunder, status: true);
 			}
 			break;
 		case "Act_3_PortmansSlough":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Sticky_Wicket, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Mud_Runner, status: true);
 			}
 			break;
 		case "Act_3_GratingGulley":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Good_Gulley_Gosh, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Aquaduct_Accumulator, status: true);
 			}
 			break;
 		case "Act_3_BolosBetrayal":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Pity_The_Fool, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Camp_Bandit, status: true);
 			}
 			break;
 		case "Act_3_OttersDen":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Deep_Dark_Dash, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Tunnel_Raider, status: true);
 			}
@@ -518,7 +518,7 @@ public class LevelManager : Singleton<LevelManager>
 			break;
 		case "Act_3_CavernHole":
 			Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.THE_END, status: true);
-			if (flag)
+			if (collectedEverything)
 			{
 				Singleton<AchievementManager>.instance.SetAchievementStatus(Achievement.Type.Hoarder_or_Historian, status: true);
 			}
@@ -529,21 +529,21 @@ public class LevelManager : Singleton<LevelManager>
 	public void LoadNextScene()
 	{
 		Debug.Log("Load Next Scene");
-		bool flag = false;
-		string name = SceneManager.GetActiveScene().name;
+		bool foundNextScene = false;
+		string activeSceneName = SceneManager.GetActiveScene().name;
 		foreach (SceneCompletionAssociation sceneAssociation in sceneAssociations)
 		{
-			Debug.Log("Check Next Scene: " + name + "==" + sceneAssociation.nextScene + " is " + (sceneAssociation.scene == name));
-			if (!(sceneAssociation.scene == name))
+			Debug.Log("Check Next Scene: " + activeSceneName + "==" + sceneAssociation.nextScene + " is " + (sceneAssociation.scene == activeSceneName));
+			if (!(sceneAssociation.scene == activeSceneName))
 			{
 				continue;
 			}
 			Debug.Log("Loading Scene: " + sceneAssociation.nextScene);
-			flag = true;
+			foundNextScene = true;
 			assetBundleScene = sceneAssociation.nextSceneAssetBundle;
 			ScreenFade.LoadLevel(sceneAssociation.nextScene);
 		}
-		if (!flag && fallbackLevel != "")
+		if (!foundNextScene && fallbackLevel != "")
 		{
 			Debug.Log("Load Fallback Scene");
 			ScreenFade.LoadLevel(fallbackLevel);
@@ -552,18 +552,18 @@ public class LevelManager : Singleton<LevelManager>
 
 	public JSONClass SaveMe()
 	{
-		JSONClass jSONClass = new JSONClass();
+		JSONClass savedData = new JSONClass();
 		try
 		{
 			if (levelFlags != null)
 			{
-				jSONClass["FlagsCount"] = levelFlags.Count.ToString();
-				int num = 0;
+				savedData["FlagsCount"] = levelFlags.Count.ToString();
+				int index = 0;
 				foreach (KeyValuePair<string, int> levelFlag in levelFlags)
 				{
-					jSONClass["Key_" + num] = levelFlag.Key;
-					jSONClass["Value_" + num] = levelFlag.Value.ToString();
-					num++;
+					savedData["Key_" + index] = levelFlag.Key;
+					savedData["Value_" + index] = levelFlag.Value.ToString();
+					index++;
 				}
 			}
 		}
@@ -571,23 +571,23 @@ public class LevelManager : Singleton<LevelManager>
 		{
 			Debug.LogError("<color=red>EXCEPTION ENCOUNTERED: in script " + GetType().ToString() + " on object " + base.name + " while saving: " + ex.Message + "</color>", base.gameObject);
 		}
-		return jSONClass;
+		return savedData;
 	}
 
 	public JSONClass SaveMePersistent()
 	{
-		JSONClass jSONClass = new JSONClass();
+		JSONClass savedData = new JSONClass();
 		try
 		{
 			if (persistentFlags != null)
 			{
-				jSONClass["FlagsCount"] = persistentFlags.Count.ToString();
-				int num = 0;
+				savedData["FlagsCount"] = persistentFlags.Count.ToString();
+				int index = 0;
 				foreach (KeyValuePair<string, int> persistentFlag in persistentFlags)
 				{
-					jSONClass["Key_" + num] = persistentFlag.Key;
-					jSONClass["Value_" + num] = persistentFlag.Value.ToString();
-					num++;
+					savedData["Key_" + index] = persistentFlag.Key;
+					savedData["Value_" + index] = persistentFlag.Value.ToString();
+					index++;
 				}
 			}
 		}
@@ -595,33 +595,33 @@ public class LevelManager : Singleton<LevelManager>
 		{
 			Debug.LogError("<color=red>EXCEPTION ENCOUNTERED: in script " + GetType().ToString() + " on object " + base.name + " while saving persistent: " + ex.Message + "</color>", base.gameObject);
 		}
-		return jSONClass;
+		return savedData;
 	}
 
 	public void LoadMe(JSONNode loadedData)
 	{
-		int num;
+		int flagCount;
 		try
 		{
-			num = loadedData["FlagsCount"].AsInt;
+			flagCount = loadedData["FlagsCount"].AsInt;
 		}
 		catch (Exception ex)
 		{
 			Debug.LogError("<color=red>EXCEPTION ENCOUNTERED: in script " + GetType().ToString() + " on object " + base.name + ": " + ex.Message + "</color>", base.gameObject);
-			num = 0;
+			flagCount = 0;
 		}
 		if (levelFlags != null)
 		{
 			levelFlags.Clear();
 		}
-		levelFlags = new Dictionary<string, int>(num);
-		for (int i = 0; i < num; i++)
+		levelFlags = new Dictionary<string, int>(flagCount);
+		for (int i = 0; i < flagCount; i++)
 		{
 			try
 			{
-				string value = loadedData["Key_" + i].Value;
-				int asInt = loadedData["Value_" + i].AsInt;
-				levelFlags.Add(value, asInt);
+				string flagKey = loadedData["Key_" + i].Value;
+				int flagValue = loadedData["Value_" + i].AsInt;
+				levelFlags.Add(flagKey, flagValue);
 			}
 			catch (Exception ex2)
 			{
@@ -632,23 +632,23 @@ public class LevelManager : Singleton<LevelManager>
 
 	public void LoadMePersistent(JSONNode loadedData)
 	{
-		int num;
+		int flagCount;
 		try
 		{
-			num = loadedData["FlagsCount"].AsInt;
+			flagCount = loadedData["FlagsCount"].AsInt;
 		}
 		catch (Exception ex)
 		{
 			throw new Exception("<color=red>EXCEPTION ENCOUNTERED: in script " + GetType().ToString() + " on object " + base.name + " while loading persistent: " + ex.Message + "</color>");
 		}
-		persistentFlags = new Dictionary<string, int>(num);
-		for (int i = 0; i < num; i++)
+		persistentFlags = new Dictionary<string, int>(flagCount);
+		for (int i = 0; i < flagCount; i++)
 		{
 			try
 			{
-				string value = loadedData["Key_" + i].Value;
-				int asInt = loadedData["Value_" + i].AsInt;
-				persistentFlags.Add(value, asInt);
+				string flagKey = loadedData["Key_" + i].Value;
+				int flagValue = loadedData["Value_" + i].AsInt;
+				persistentFlags.Add(flagKey, flagValue);
 			}
 			catch (Exception ex2)
 			{
