@@ -213,8 +213,7 @@ public class LevelManager : Singleton<LevelManager>
 		string text = "Flag Count - " + levelFlags.Count + "\n";
 		foreach (string key in levelFlags.Keys)
 		{
-			object obj = text;
-			text = string.Concat(obj, key, " : ", levelFlags[key], "\n");
+			text += key + " : " + levelFlags[key] + "\n";
 		}
 		Debug.Log(text, this);
 	}
@@ -309,8 +308,7 @@ public class LevelManager : Singleton<LevelManager>
 		string text = "Flag Count - " + persistentFlags.Count + "\n";
 		foreach (string key in persistentFlags.Keys)
 		{
-			object obj = text;
-			text = string.Concat(obj, key, " : ", persistentFlags[key], "\n");
+			text += key + " : " + persistentFlags[key] + "\n";
 		}
 		Debug.Log(text, this);
 	}
