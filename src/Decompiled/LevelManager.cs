@@ -92,11 +92,11 @@ public class LevelManager : Singleton<LevelManager>
 			GameObject loadingImageObject = GameObject.Find("BG-Image 2Replace");
 			GameObject chapterTitleObject = GameObject.Find("Chapter_Title_To_Replace");
 			bool foundLoadingImage = false;
-			if ((bool)loadingImageObject)
+			if (loadingImageObject != null)
 			{
 				Image loadingImage = loadingImageObject.GetComponent<Image>();
 				Text chapterTitleText = chapterTitleObject.GetComponent<Text>();
-				if ((bool)loadingImage)
+				if (loadingImage != null)
 				{
 					Sprite sprite = null;
 					for (int i = 0; i < loadingImages.Count; i++)

@@ -54,7 +54,7 @@ public class WSI_WorldspaceMobilityActionIcon : WSI_MobilityActionIcon
 		{
 			Unfocus();
 		}
-		if ((bool)iconImage)
+		if (iconImage != null)
 		{
 			if (focused)
 			{
