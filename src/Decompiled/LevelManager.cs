@@ -114,7 +114,7 @@ public class LevelManager : Singleton<LevelManager>
 						}
 					}
 					loadingImage.sprite = sprite;
-					loadingImage.color = ((!(sprite != null)) ? Color.black : Color.white);
+					loadingImage.color = sprite != null ? Color.white : Color.black;
 				}
 			}
 			if (!foundLoadingImage && chapterTitleObject != null && chapterTitleObject.transform.parent != null)
@@ -176,7 +176,7 @@ public class LevelManager : Singleton<LevelManager>
 
 	public void SetLevelFlag(string flagKey, bool flagValue)
 	{
-		SetLevelFlag(flagKey, (!flagValue) ? 0 : 1);
+		SetLevelFlag(flagKey, flagValue ? 1 : 0);
 	}
 
 	public int GetLevelFlag(string flagKey)
@@ -271,7 +271,7 @@ public class LevelManager : Singleton<LevelManager>
 
 	public void SetPersistentFlag(string flagKey, bool flagValue)
 	{
-		SetPersistentFlag(flagKey, (!flagValue) ? 0 : 1);
+		SetPersistentFlag(flagKey, flagValue ? 1 : 0);
 	}
 
 	public int GetPersistentFlag(string flagKey)
@@ -532,7 +532,7 @@ public class LevelManager : Singleton<LevelManager>
 		foreach (SceneCompletionAssociation sceneAssociation in sceneAssociations)
 		{
 			Debug.Log("Check Next Scene: " + activeSceneName + "==" + sceneAssociation.nextScene + " is " + (sceneAssociation.scene == activeSceneName));
-			if (!(sceneAssociation.scene == activeSceneName))
+			if (sceneAssociation.scene != activeSceneName)
 			{
 				continue;
 			}
