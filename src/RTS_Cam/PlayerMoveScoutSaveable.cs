@@ -285,17 +285,17 @@ public class PlayerMoveScoutSaveable : Saveable
 				{
 					transform.SetParent(null);
 					thePlayer.gameObject.SetActive(loadedData["GOActive"].Value == "t");
-					Vector3 zero = Vector3.zero;
-					string[] array = ((string)loadedData["position"]).Split(new char[]
+					Vector3 position = Vector3.zero;
+					string[] positionParts = ((string)loadedData["position"]).Split(new char[]
 					{
 						':'
 					});
 
-					if (array.Length > 2)
+					if (positionParts.Length > 2)
 					{
-						zero.x = float.Parse(array[0]);
-						zero.y = float.Parse(array[1]);
-						zero.z = float.Parse(array[2]);
+						position.x = float.Parse(positionParts[0]);
+						position.y = float.Parse(positionParts[1]);
+						position.z = float.Parse(positionParts[2]);
 					}
 
 					thePlayer.StopAllCoroutines();
@@ -306,19 +306,19 @@ public class PlayerMoveScoutSaveable : Saveable
 
 					//Raycast to get floor position
 					RaycastHit hit;
-					if (Physics.Raycast(new Ray(zero, Vector3.down), out hit, 1, thePlayer.groundCheckMask, QueryTriggerInteraction.Ignore))
+					if (Physics.Raycast(new Ray(position, Vector3.down), out hit, 1, thePlayer.groundCheckMask, QueryTriggerInteraction.Ignore))
                     {
-						zero = hit.point;
+						position = hit.point;
 					}
 
 					
 					if (gameObject.activeInHierarchy)
 					{
-						StartCoroutine(MovePlayerRigidbodyCoroutine(zero, loadedData["rotation"].AsFloat));
+						StartCoroutine(MovePlayerRigidbodyCoroutine(position, loadedData["rotation"].AsFloat));
 					}
 					else
 					{
-						MovePlayerRigidbody(zero, loadedData["rotation"].AsFloat);
+						MovePlayerRigidbody(position, loadedData["rotation"].AsFloat);
 					}
 
 					if(loadedData["cameraX"] != null && !string.IsNullOrEmpty(loadedData["cameraX"].Value))

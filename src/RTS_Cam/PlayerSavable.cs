@@ -30,30 +30,30 @@ public class PlayerSavable : Saveable
 		{
 			if ((string)loadedData["uniqueId"] == uniqueId)
 			{
-				Vector3 zero = Vector3.zero;
-				string[] array = ((string)loadedData["position"]).Split(new char[]
+				Vector3 parsedVector = Vector3.zero;
+				string[] positionParts = ((string)loadedData["position"]).Split(new char[]
 				{
 					':'
 				});
-				if (array.Length > 2)
+				if (positionParts.Length > 2)
 				{
-					zero.x = float.Parse(array[0]);
-					zero.y = float.Parse(array[1]);
-					zero.z = float.Parse(array[2]);
+					parsedVector.x = float.Parse(positionParts[0]);
+					parsedVector.y = float.Parse(positionParts[1]);
+					parsedVector.z = float.Parse(positionParts[2]);
 				}
-				thePlayer.transform.position = zero;
-				zero = Vector3.zero;
-				string[] array2 = ((string)loadedData["rotation"]).Split(new char[]
+				thePlayer.transform.position = parsedVector;
+				parsedVector = Vector3.zero;
+				string[] rotationParts = ((string)loadedData["rotation"]).Split(new char[]
 				{
 					':'
 				});
-				if (array2.Length > 2)
+				if (rotationParts.Length > 2)
 				{
-					zero.x = float.Parse(array2[0]);
-					zero.y = float.Parse(array2[1]);
-					zero.z = float.Parse(array2[2]);
+					parsedVector.x = float.Parse(rotationParts[0]);
+					parsedVector.y = float.Parse(rotationParts[1]);
+					parsedVector.z = float.Parse(rotationParts[2]);
 				}
-				thePlayer.transform.localEulerAngles = zero;
+				thePlayer.transform.localEulerAngles = parsedVector;
 				thePlayer.m_AnimateVertically = false;
 				playerRigidbody.useGravity = true;
 				playerCollider.isTrigger = false;

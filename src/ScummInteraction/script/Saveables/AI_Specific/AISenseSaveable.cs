@@ -152,26 +152,26 @@ public class AISenseSaveable : Saveable
                 this.theRigidbody.useGravity = loadedData["rigidbodyUseGravity"].Value == "t";
                 this.theRigidbody.isKinematic = loadedData["rigidbodyisKinematic"].Value == "t";
                 this.theRigidbody.constraints = (RigidbodyConstraints)loadedData["rigidbodyConstraints"].AsInt;
-                Vector3 zero = Vector3.zero;
-                string[] position = ((string)loadedData["position"]).Split(':');
-                if (position.Length > 2)
+                Vector3 parsedVector = Vector3.zero;
+                string[] positionParts = ((string)loadedData["position"]).Split(':');
+                if (positionParts.Length > 2)
                 {
-                    zero.x = float.Parse(position[0]);
-                    zero.y = float.Parse(position[1]);
-                    zero.z = float.Parse(position[2]);
+                    parsedVector.x = float.Parse(positionParts[0]);
+                    parsedVector.y = float.Parse(positionParts[1]);
+                    parsedVector.z = float.Parse(positionParts[2]);
                 }
 
-                this.theNavMeshAgent.Warp(zero);
-                zero = Vector3.zero;
-                string[] rotation = ((string)loadedData["rotation"]).Split(':');
-                if (rotation.Length > 2)
+                this.theNavMeshAgent.Warp(parsedVector);
+                parsedVector = Vector3.zero;
+                string[] rotationParts = ((string)loadedData["rotation"]).Split(':');
+                if (rotationParts.Length > 2)
                 {
-                    zero.x = float.Parse(rotation[0]);
-                    zero.y = float.Parse(rotation[1]);
-                    zero.z = float.Parse(rotation[2]);
+                    parsedVector.x = float.Parse(rotationParts[0]);
+                    parsedVector.y = float.Parse(rotationParts[1]);
+                    parsedVector.z = float.Parse(rotationParts[2]);
                 }
 
-                this.theAI.transform.eulerAngles = zero;
+                this.theAI.transform.eulerAngles = parsedVector;
                 if (this.theNavMeshAgent.isActiveAndEnabled && this.theNavMeshAgent.isOnNavMesh)
                 {
                     this.theNavMeshAgent.ResetPath();
