@@ -172,30 +172,18 @@ public class PlayerMoveScoutSaveable : Saveable
 				if (Singleton<SaveManager>.instance != null && Singleton<SaveManager>.instance.overridePlayerPosition && Singleton<SaveManager>.instance.playerPosition != null)
 				{
 					jsonclass["position"] = Singleton<SaveManager>.instance.playerPosition.transform.position.x + ":" + Singleton<SaveManager>.instance.playerPosition.transform.position.y + ":" + Singleton<SaveManager>.instance.playerPosition.transform.position.z;
-					JSONClass obj = jsonclass;
-					string key = "rotation";
-					Vector3 vector = Singleton<SaveManager>.instance.playerPosition.transform.eulerAngles;
-					obj[key] = vector.y.ToString();
+					jsonclass["rotation"] = Singleton<SaveManager>.instance.playerPosition.transform.eulerAngles.y.ToString();
 				}
 				else
 				{
 					jsonclass["position"] = thePlayer.transform.position.x + ":" + thePlayer.transform.position.y + ":" + thePlayer.transform.position.z;
-					JSONClass obj2 = jsonclass;
-					string key2 = "rotation";
-					Vector3 vector = thePlayer.transform.eulerAngles;
-					obj2[key2] = vector.y.ToString();
+					jsonclass["rotation"] = thePlayer.transform.eulerAngles.y.ToString();
 				}
 
 				if (Singleton<SaveManager>.instance != null && Singleton<SaveManager>.instance.overrideCameraOrientation && Singleton<SaveManager>.instance.cameraOrientation != null)
                 {
-					JSONClass obj = jsonclass;
-					string key = "cameraX";
-					Vector3 vector = Singleton<SaveManager>.instance.cameraOrientation.rotation.eulerAngles;
-					obj[key] = vector.x.ToString();
-					JSONClass obj2 = jsonclass;
-					string key2 = "cameraY";
-					Vector3 vector2 = Singleton<SaveManager>.instance.cameraOrientation.rotation.eulerAngles;
-					obj2[key2] = vector2.y.ToString();
+					jsonclass["cameraX"] = Singleton<SaveManager>.instance.cameraOrientation.rotation.eulerAngles.x.ToString();
+					jsonclass["cameraY"] = Singleton<SaveManager>.instance.cameraOrientation.rotation.eulerAngles.y.ToString();
 				}
 				else
                 {
