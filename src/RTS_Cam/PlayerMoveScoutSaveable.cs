@@ -172,30 +172,18 @@ public class PlayerMoveScoutSaveable : Saveable
 				if (Singleton<SaveManager>.instance != null && Singleton<SaveManager>.instance.overridePlayerPosition && Singleton<SaveManager>.instance.playerPosition != null)
 				{
 					jsonclass["position"] = Singleton<SaveManager>.instance.playerPosition.transform.position.x + ":" + Singleton<SaveManager>.instance.playerPosition.transform.position.y + ":" + Singleton<SaveManager>.instance.playerPosition.transform.position.z;
-					JSONClass obj = jsonclass;
-					string key = "rotation";
-					Vector3 vector = Singleton<SaveManager>.instance.playerPosition.transform.eulerAngles;
-					obj[key] = vector.y.ToString();
+					jsonclass["rotation"] = Singleton<SaveManager>.instance.playerPosition.transform.eulerAngles.y.ToString();
 				}
 				else
 				{
 					jsonclass["position"] = thePlayer.transform.position.x + ":" + thePlayer.transform.position.y + ":" + thePlayer.transform.position.z;
-					JSONClass obj2 = jsonclass;
-					string key2 = "rotation";
-					Vector3 vector = thePlayer.transform.eulerAngles;
-					obj2[key2] = vector.y.ToString();
+					jsonclass["rotation"] = thePlayer.transform.eulerAngles.y.ToString();
 				}
 
 				if (Singleton<SaveManager>.instance != null && Singleton<SaveManager>.instance.overrideCameraOrientation && Singleton<SaveManager>.instance.cameraOrientation != null)
                 {
-					JSONClass obj = jsonclass;
-					string key = "cameraX";
-					Vector3 vector = Singleton<SaveManager>.instance.cameraOrientation.rotation.eulerAngles;
-					obj[key] = vector.x.ToString();
-					JSONClass obj2 = jsonclass;
-					string key2 = "cameraY";
-					Vector3 vector2 = Singleton<SaveManager>.instance.cameraOrientation.rotation.eulerAngles;
-					obj2[key2] = vector2.y.ToString();
+					jsonclass["cameraX"] = Singleton<SaveManager>.instance.cameraOrientation.rotation.eulerAngles.x.ToString();
+					jsonclass["cameraY"] = Singleton<SaveManager>.instance.cameraOrientation.rotation.eulerAngles.y.ToString();
 				}
 				else
                 {
@@ -285,17 +273,17 @@ public class PlayerMoveScoutSaveable : Saveable
 				{
 					transform.SetParent(null);
 					thePlayer.gameObject.SetActive(loadedData["GOActive"].Value == "t");
-					Vector3 zero = Vector3.zero;
-					string[] array = ((string)loadedData["position"]).Split(new char[]
+					Vector3 position = Vector3.zero;
+					string[] positionParts = ((string)loadedData["position"]).Split(new char[]
 					{
 						':'
 					});
 
-					if (array.Length > 2)
+					if (positionParts.Length > 2)
 					{
-						zero.x = float.Parse(array[0]);
-						zero.y = float.Parse(array[1]);
-						zero.z = float.Parse(array[2]);
+						position.x = float.Parse(positionParts[0]);
+						position.y = float.Parse(positionParts[1]);
+						position.z = float.Parse(positionParts[2]);
 					}
 
 					thePlayer.StopAllCoroutines();
@@ -306,19 +294,19 @@ public class PlayerMoveScoutSaveable : Saveable
 
 					//Raycast to get floor position
 					RaycastHit hit;
-					if (Physics.Raycast(new Ray(zero, Vector3.down), out hit, 1, thePlayer.groundCheckMask, QueryTriggerInteraction.Ignore))
+					if (Physics.Raycast(new Ray(position, Vector3.down), out hit, 1, thePlayer.groundCheckMask, QueryTriggerInteraction.Ignore))
                     {
-						zero = hit.point;
+						position = hit.point;
 					}
 
 					
 					if (gameObject.activeInHierarchy)
 					{
-						StartCoroutine(MovePlayerRigidbodyCoroutine(zero, loadedData["rotation"].AsFloat));
+						StartCoroutine(MovePlayerRigidbodyCoroutine(position, loadedData["rotation"].AsFloat));
 					}
 					else
 					{
-						MovePlayerRigidbody(zero, loadedData["rotation"].AsFloat);
+						MovePlayerRigidbody(position, loadedData["rotation"].AsFloat);
 					}
 
 					if(loadedData["cameraX"] != null && !string.IsNullOrEmpty(loadedData["cameraX"].Value))
