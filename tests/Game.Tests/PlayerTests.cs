@@ -300,20 +300,7 @@ namespace Game.Tests
         public void ScoutMountsClimbsAndLeavesALadder()
         {
             var scout = LevelScout();
-            var ladder = new GameObject("Ladder").AddComponent<Ladder>();
-            ladder.rungs = new List<Transform>();
-            for (int i = 0; i < 5; i++)
-            {
-                var rung = Child("Rung " + i, ladder.transform).transform;
-                rung.position = new Vector3(0f, 0.5f * i, 0.6f);
-                ladder.rungs.Add(rung);
-            }
-            var foot = Trigger<MobilitySpot_Climb>("Ladder Foot", new Vector3(0f, 1f, 0.4f));
-            foot.stageInfo_Normal.Add(Stage(foot, MobilitySpotStageInfo.MobilitySpotStageType.Climb_Begin));
-            foot.stageInfo_Normal[0].requiresPosition = false;
-            foot.ladderMountingPoint = true;
-            foot.bottomOfLadder = true;
-            foot.myLadder = ladder;
+            var foot = LadderFoot();
             EngineLoop.RunFrames(5);
 
             Tap("<Keyboard>/space");
@@ -337,6 +324,22 @@ namespace Game.Tests
         public void LadderFootTogglesASpotOfAnotherKindAndMounts()
         {
             var scout = LevelScout();
+            var top = Trigger<MobilitySpot>("Ladder Top", new Vector3(0f, 4f, 0.8f));
+            top.stageInfo_Normal.Add(Stage(top, MobilitySpotStageInfo.MobilitySpotStageType.Vault));
+            top.readyForUse = false;
+            var foot = LadderFoot();
+            foot.toggleReadyForUseSpots = new List<MobilitySpot> { top };
+            EngineLoop.RunFrames(5);
+
+            Tap("<Keyboard>/space");
+            Assert.True(scout.onLadder);
+            Assert.True(top.readyForUse);
+            Assert.DoesNotContain("Exception: ", log.ToString());
+        }
+
+        // A five-rung ladder and the climb spot at its foot that mounts it.
+        static MobilitySpot_Climb LadderFoot()
+        {
             var ladder = new GameObject("Ladder").AddComponent<Ladder>();
             ladder.rungs = new List<Transform>();
             for (int i = 0; i < 5; i++)
@@ -345,22 +348,13 @@ namespace Game.Tests
                 rung.position = new Vector3(0f, 0.5f * i, 0.6f);
                 ladder.rungs.Add(rung);
             }
-            var top = Trigger<MobilitySpot>("Ladder Top", new Vector3(0f, 4f, 0.8f));
-            top.stageInfo_Normal.Add(Stage(top, MobilitySpotStageInfo.MobilitySpotStageType.Vault));
-            top.readyForUse = false;
             var foot = Trigger<MobilitySpot_Climb>("Ladder Foot", new Vector3(0f, 1f, 0.4f));
             foot.stageInfo_Normal.Add(Stage(foot, MobilitySpotStageInfo.MobilitySpotStageType.Climb_Begin));
             foot.stageInfo_Normal[0].requiresPosition = false;
             foot.ladderMountingPoint = true;
             foot.bottomOfLadder = true;
             foot.myLadder = ladder;
-            foot.toggleReadyForUseSpots = new List<MobilitySpot> { top };
-            EngineLoop.RunFrames(5);
-
-            Tap("<Keyboard>/space");
-            Assert.True(scout.onLadder);
-            Assert.True(top.readyForUse);
-            Assert.DoesNotContain("Exception: ", log.ToString());
+            return foot;
         }
 
         // A raised floor whose edge (top middle at edge) is a hangable ledge, the path of its HangArea along that edge and its cart.

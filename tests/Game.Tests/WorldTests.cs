@@ -329,24 +329,7 @@ namespace Game.Tests
         public void PantryRatInvestigatesASecondNoise()
         {
             var scout = LevelScout();
-            var nodes = new List<PantryNode>();
-            foreach (var name in new[] { "A", "B", "C", "D", "E" })
-            {
-                var node = new GameObject(name).AddComponent<PantryNode>();
-                node.transform.position = new Vector3(-4f + 2f * nodes.Count, 0f, 15f);
-                node.myTarget = node.gameObject.AddComponent<AITarget>();
-                node.myTarget.myType = AITargetManager.AITargetType.TravelTo;
-                node.alliesPresent = new List<Refugee_AI>();
-                node.neighbors = new List<PantryNode.PantryEdge>();
-                if (nodes.Count > 0)
-                {
-                    node.neighbors.Add(new PantryNode.PantryEdge { neighbor = nodes[nodes.Count - 1] });
-                    nodes[nodes.Count - 1].neighbors.Add(new PantryNode.PantryEdge { neighbor = node });
-                }
-                nodes.Add(node);
-            }
-            var grid = new GameObject("Pantry Grid").AddComponent<PantryGrid>();
-            grid.nodes = nodes;
+            var nodes = PantryLine(out var grid);
             var rat = AITests.MakeAI<Rat_AI>("Pantry Rat", nodes[0].transform.position);
             var unit = new PantryGameManager.EnemyUnit { enemy = rat, currentNode = nodes[0], patrolNodes = new List<PantryNode> { nodes[0], nodes[1] } };
             var game = Build<PantryGameManager>("Pantry Game", g => { g.graph = grid; g.enemies = new List<PantryGameManager.EnemyUnit> { unit }; g.allies = new List<PantryGameManager.AllyUnit>(); });
