@@ -330,12 +330,8 @@ namespace Game.Tests
         {
             var scout = LevelScout();
             var nodes = PantryLine(out var grid);
-            var rat = AITests.MakeAI<Rat_AI>("Pantry Rat", nodes[0].transform.position);
-            var unit = new PantryGameManager.EnemyUnit { enemy = rat, currentNode = nodes[0], patrolNodes = new List<PantryNode> { nodes[0], nodes[1] } };
-            var game = Build<PantryGameManager>("Pantry Game", g => { g.graph = grid; g.enemies = new List<PantryGameManager.EnemyUnit> { unit }; g.allies = new List<PantryGameManager.AllyUnit>(); });
-            var turn = scout.gameObject.AddComponent<InitiateTurn>();
-            turn.keyName = "ActiveScent";
-            turn.gameManager = game;
+            var game = PantryGame(scout, nodes, grid, 0, out var unit);
+            var rat = unit.enemy;
             var noise = Build<ActivatablePantryMakeNoise>("Noise at E", n => { n.myNode = nodes[4]; n.gameManager = game; });
             EngineLoop.RunFrames(2);
 
@@ -380,18 +376,28 @@ namespace Game.Tests
             return nodes;
         }
 
+        // The pantry game on those nodes: a rat patrolling from the node at ratNode to the next, the given allies, and the
+        // scout's ActiveScent key taking the turns.
+        static PantryGameManager PantryGame(PlayerMovement_Scout scout, List<PantryNode> nodes, PantryGrid grid, int ratNode, out PantryGameManager.EnemyUnit unit, params PantryGameManager.AllyUnit[] allies)
+        {
+            var rat = AITests.MakeAI<Rat_AI>("Pantry Rat", nodes[ratNode].transform.position);
+            var enemy = new PantryGameManager.EnemyUnit { enemy = rat, currentNode = nodes[ratNode], patrolNodes = new List<PantryNode> { nodes[ratNode], nodes[ratNode + 1] } };
+            var game = Build<PantryGameManager>("Pantry Game", g => { g.graph = grid; g.enemies = new List<PantryGameManager.EnemyUnit> { enemy }; g.allies = new List<PantryGameManager.AllyUnit>(allies); });
+            var turn = scout.gameObject.AddComponent<InitiateTurn>();
+            turn.keyName = "ActiveScent";
+            turn.gameManager = game;
+            unit = enemy;
+            return game;
+        }
+
         // J44: in the pantry game a noise at A while the rat is on its way to a noise at E turns it back to A on the next turns.
         [Fact]
         public void PantryRatTurnsToTheNewestNoise()
         {
             var scout = LevelScout();
             var nodes = PantryLine(out var grid);
-            var rat = AITests.MakeAI<Rat_AI>("Pantry Rat", nodes[0].transform.position);
-            var unit = new PantryGameManager.EnemyUnit { enemy = rat, currentNode = nodes[0], patrolNodes = new List<PantryNode> { nodes[0], nodes[1] } };
-            var game = Build<PantryGameManager>("Pantry Game", g => { g.graph = grid; g.enemies = new List<PantryGameManager.EnemyUnit> { unit }; g.allies = new List<PantryGameManager.AllyUnit>(); });
-            var turn = scout.gameObject.AddComponent<InitiateTurn>();
-            turn.keyName = "ActiveScent";
-            turn.gameManager = game;
+            var game = PantryGame(scout, nodes, grid, 0, out var unit);
+            var rat = unit.enemy;
             var noiseAtE = Build<ActivatablePantryMakeNoise>("Noise at E", n => { n.myNode = nodes[4]; n.gameManager = game; });
             var noiseAtA = Build<ActivatablePantryMakeNoise>("Noise at A", n => { n.myNode = nodes[0]; n.gameManager = game; });
             EngineLoop.RunFrames(2);
@@ -420,12 +426,7 @@ namespace Game.Tests
             var sophia = GameObject.Find("Sophia Refugee").GetComponent<Refugee_AI>();
             var nodes = PantryLine(out var grid);
             nodes[0].alliesPresent.Add(sophia);
-            var rat = AITests.MakeAI<Rat_AI>("Pantry Rat", nodes[2].transform.position);
-            var unit = new PantryGameManager.EnemyUnit { enemy = rat, currentNode = nodes[2], patrolNodes = new List<PantryNode> { nodes[2], nodes[3] } };
-            var game = Build<PantryGameManager>("Pantry Game", g => { g.graph = grid; g.enemies = new List<PantryGameManager.EnemyUnit> { unit }; g.allies = new List<PantryGameManager.AllyUnit> { new PantryGameManager.AllyUnit { ally = sophia, currentNode = nodes[0] } }; });
-            var turn = scout.gameObject.AddComponent<InitiateTurn>();
-            turn.keyName = "ActiveScent";
-            turn.gameManager = game;
+            var game = PantryGame(scout, nodes, grid, 2, out var unit, new PantryGameManager.AllyUnit { ally = sophia, currentNode = nodes[0] });
             var block = Build<ActivatableSetPantryEdgeStatus>("Block D-E", b => b.edgesToUpdate = new List<ActivatableSetPantryEdgeStatus.EdgeSettings> { new ActivatableSetPantryEdgeStatus.EdgeSettings { node = nodes[3], edgeIndex = 1, blocked = true }, new ActivatableSetPantryEdgeStatus.EdgeSettings { node = nodes[4], edgeIndex = 0, blocked = true } });
             var noise = Build<ActivatablePantryMakeNoise>("Noise at E", n => { n.myNode = nodes[4]; n.gameManager = game; });
             var toB = Build<PantryAssignNode>("Assign B", a => { a.myNode = nodes[1]; a.gameManager = game; });
