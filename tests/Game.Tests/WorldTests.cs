@@ -791,5 +791,26 @@ namespace Game.Tests
             Assert.Equal(PlayState.Playing, director.state);
             Assert.False(prompt.showing);
         }
+
+        // J44: each press that its activator passes on raises the mash lift's level, and the platform climbs at its speed
+        // per second, whatever the frame rate (here the first frame is short).
+        [Fact]
+        public void ButtonMashLiftClimbsAtItsSpeedWhateverTheFrameRate()
+        {
+            var platform = new GameObject("Platform");
+            var top = new GameObject("Top");
+            top.transform.position = new Vector3(0f, 5f, 0f);
+            var lift = Build<ActivateOnButtonMash>("Lift", m => { m.myDirector = m.gameObject.AddComponent<PlayableDirector>(); m.objectToMove = platform.transform; m.startLocation = new GameObject("Bottom").transform; m.endLocation = top.transform; });
+            EngineLoop.FrameTime = 0.001f;
+            try { EngineLoop.RunFrames(1); }
+            finally { EngineLoop.FrameTime = 0.02f; }
+
+            for (int i = 0; i < 50; i++)
+            {
+                lift.Activate();
+                EngineLoop.RunFrames(1);
+            }
+            Assert.InRange(platform.transform.position.y, 0.5f, 5f);
+        }
     }
 }

@@ -170,8 +170,8 @@ public class ActivateOnButtonMash : Activatable
             if (setSpeed != speed)
             {
                 setSpeed = speed;
-                deltaSpeed = setSpeed * Time.deltaTime;
             }
+            deltaSpeed = setSpeed * Time.deltaTime;
             if (timeSinceLastCheck > timeBetweenButtonMash)
             {
                 timeSinceLastCheck = 0f;
