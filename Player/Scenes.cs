@@ -901,7 +901,8 @@ public static class Scenes
         var refugees = Add<RefugeeManager>("RefugeeManager");
         refugees.navMeshSampleDistance = 2f;
         refugees.waypointPrefab = Add<RefugeeWaypoint>("Refugee Waypoint", Prefabs(refugees.transform)).gameObject;
-        Add<TrailManager>("TrailManager");
+        // The trails' breadcrumbs fade with the scent prints.
+        Add<TrailManager>("TrailManager").breadcrumbLifetime = 10f;
         Add<NoiseManager>("NoiseManager");
         Add<PatrolManager>("PatrolManager");
 

@@ -177,7 +177,7 @@ namespace Game.Tests
         }
 
         // J25: each step of the walking scout (its walk clip's events) plays the ground's step sound and starts and feeds its
-        // trail with a scent print where it stepped, on the prints' layer; the prints fade after their lifetime.
+        // trail with a breadcrumb and a scent print where it stepped, on the prints' layer; both fade after their lifetime.
         [Fact]
         public void WalkingScoutLeavesScentPrintsThatFade()
         {
@@ -188,12 +188,14 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
             Assert.True(DarkTonic.MasterAudio.MasterAudio.IsSoundGroupPlaying("Footsteps_TypeA"));
             Assert.NotEmpty(TrailManager.instance.myTrails);
+            Assert.True(TrailManager.instance.totalBreadcrumbs >= 3, "breadcrumbs " + TrailManager.instance.totalBreadcrumbs);
             var prints = FootStepManager.instance.GetCurrentScentPrints();
             Assert.True(prints.Count >= 3, "prints " + prints.Count);
             Assert.All(prints, p => Assert.InRange(p.transform.position.z, -0.01f, scout.transform.position.z + 0.01f));
             Assert.All(prints, p => Assert.Equal("Smellprints", LayerMask.LayerToName(p.gameObject.layer)));
             EngineLoop.RunSeconds(10.5f);
             Assert.Empty(FootStepManager.instance.GetCurrentScentPrints());
+            Assert.Equal(0, TrailManager.instance.totalBreadcrumbs);
             AssertNoExceptions();
         }
 

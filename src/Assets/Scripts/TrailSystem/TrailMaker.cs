@@ -190,6 +190,7 @@ public class TrailMaker : MonoBehaviour
         {
             Debug.Log("AddBreadcrumb(" + position.ToString() + ", " + breadcrumbModifier + ", " + scentModifier + ")", this);
         }
+        myTrail.AddBreadcrumb(position, direction, breadcrumbModifier);
         if (scentModifier > 0f && scentPrintPrefab != null)
         {
             currentScentPrint++;
