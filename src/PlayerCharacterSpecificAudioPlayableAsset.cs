@@ -3,7 +3,7 @@ using UnityEngine.Audio;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 
-public class PlayerCharacterSpecificAudioPlayableAsset1 : AudioPlayableAsset
+public class PlayerCharacterSpecificAudioPlayableAsset : AudioPlayableAsset
 {
     public AudioClip sophiaClip, liamClip;
 
