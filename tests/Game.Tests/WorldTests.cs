@@ -801,9 +801,10 @@ namespace Game.Tests
             var top = new GameObject("Top");
             top.transform.position = new Vector3(0f, 5f, 0f);
             var lift = Build<ActivateOnButtonMash>("Lift", m => { m.myDirector = m.gameObject.AddComponent<PlayableDirector>(); m.objectToMove = platform.transform; m.startLocation = new GameObject("Bottom").transform; m.endLocation = top.transform; });
+            float frameTime = EngineLoop.FrameTime;
             EngineLoop.FrameTime = 0.001f;
             try { EngineLoop.RunFrames(1); }
-            finally { EngineLoop.FrameTime = 0.02f; }
+            finally { EngineLoop.FrameTime = frameTime; }
 
             for (int i = 0; i < 50; i++)
             {
